@@ -426,9 +426,9 @@ namespace BusinessModule
         /// </summary>
         public void FinallyPause()
         {
-            PelveNo.Instance.WriteLog("FinallyPause set ispharwaitpause false", (PelveNoTypeEnum)PelveNoTypeEnum.COMMAND);
+            PelveNo.Instance.WriteLog("FinallyPause set ispharwaitpause false", (PelveNoTypeEnum)PelveNoTypeEnum.None);
             statusdata.isPharWaitPause = false;
-            PelveNo.Instance.WriteLog("FinallyPause set ispharpause true", (PelveNoTypeEnum)PelveNoTypeEnum.COMMAND);
+            PelveNo.Instance.WriteLog("FinallyPause set ispharpause true", (PelveNoTypeEnum)PelveNoTypeEnum.None);
             statusdata.isPharPause = true;
             RegulatorLog.GetLog().WriteLog(String.Format("账号\"{0}\"已处于暂停服务状态 。", DoctorDmn.Instance.account));
         }

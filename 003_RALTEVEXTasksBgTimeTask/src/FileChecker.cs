@@ -1914,7 +1914,7 @@ namespace RALTEVEX.Tasks.BgTimeTask
 
             try
             {
-                PelveNo.Instance.WriteLog(string.Format("DoUploadLocalRecommand busiId={0}", busiId), PelveNoTypeEnum.Normal);
+                PelveNo.Instance.WriteLog(string.Format("DoUploadLocalRecommand busiId={0}", busiId), PelveNoTypeEnum.None);
                 CommandLog.GetLog().WriteLog(string.Format("DoUploadLocalRecommand busiId={0}", busiId));
                 // Empty caches, or caches without a store, return without deleting, so the file is
                 // read again on every pass.

@@ -199,7 +199,7 @@ namespace RALTEVEX.Tasks.BgTimeTask
                 {
                     thThread = new Thread(DoWork);
                     thThread.Start();
-                    PelveNo.Instance.WriteLog("HisPresWorker 线程启动", PelveNoTypeEnum.LogNormal);
+                    PelveNo.Instance.WriteLog("HisPresWorker 线程启动", PelveNoTypeEnum.None);
                 }
             }
             catch (Exception err)
@@ -220,7 +220,7 @@ namespace RALTEVEX.Tasks.BgTimeTask
                     {
                         thThread.Join();
                     }
-                    PelveNo.Instance.WriteLog("HisPresWorker 线程停止", PelveNoTypeEnum.LogNormal);
+                    PelveNo.Instance.WriteLog("HisPresWorker 线程停止", PelveNoTypeEnum.None);
                 }
             }
             catch (Exception err)
@@ -290,7 +290,7 @@ namespace RALTEVEX.Tasks.BgTimeTask
                                 {
                                     waitTime = 6;
                                     StatusInfoDmn.Instance.isInHisBusiness = true;
-                                    PelveNo.Instance.WriteLog($"HisPresWorker 推送未审核处方业务，presUrl={presUrl}", PelveNoTypeEnum.LogNormal);
+                                    PelveNo.Instance.WriteLog($"HisPresWorker 推送未审核处方业务，presUrl={presUrl}", PelveNoTypeEnum.None);
                                     GalaSoft.MvvmLight.Messaging.Messenger.Default.Send<Dictionary<string, object>>(paras, "ShowHisElectPres"); 
                                 }
                                 else

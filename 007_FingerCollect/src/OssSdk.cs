@@ -4,6 +4,7 @@ using System.Xml;
 using Aliyun.OSS;
 using Aliyun.OSS.Common;
 using System.Windows;
+using Common.Tools;
 
 namespace FingerCollect
 {
@@ -348,23 +349,6 @@ namespace FingerCollect
         public bool IsMultiPartUploading()
         {
             return uploadFlag;
-        }
-
-        /// <summary>
-        /// Filled from the EndingPoint, ID, Key, Bucket, VideoDirectory, PresDirectory,
-        /// AudioDirectory, PicPresDirectory and PicBucket tags.
-        /// </summary>
-        public class OssFileServerConfig
-        {
-            public string endingPoint;
-            public string accessKeyId;
-            public string accessKeySecret;
-            public string bucketName;
-            public string videoDirectory;
-            public string audioDirectory;
-            public string presDirectory;
-            public string picPresDirectory;
-            public string picBucketName;
         }
     }
 }

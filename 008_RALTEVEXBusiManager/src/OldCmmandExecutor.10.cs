@@ -517,7 +517,7 @@ namespace RALTEVEX.Busi.Manager
                 PatientDmn.Instance.Clear();
                 StoreDmn.Instance.ClearEx();
 
-                PelveNo.Instance.WriteLog("Set BusinessDmn.Instance.endStatus = 6", PelveNoTypeEnum.写日志到本地文件);
+                PelveNo.Instance.WriteLog("Set BusinessDmn.Instance.endStatus = 6", PelveNoTypeEnum.None);
                 // endStatus 6 and the ChangeDoctorStatus value 6 are set together at the end of
                 // cleanup; keep them in step.
                 BusinessDmn.Instance.endStatus = 6;

@@ -32,7 +32,7 @@ namespace RALTEVEX.Busi.Manager
                 {
                     string msg = "Set BusinessInfoDmn.Instance.endStatus = 3";
 
-                    PelveNo.Instance.WriteLog(msg, PelveNoTypeEnum.BusinessLog);
+                    PelveNo.Instance.WriteLog(msg, PelveNoTypeEnum.businessLog);
                 }
 
                 // endStatus is set and posted before any branch, so listeners see the end even if
@@ -291,7 +291,7 @@ namespace RALTEVEX.Busi.Manager
                                         "phone：{0};IdNumber:{1}",
                                         PatientInfoDmn.Instance.Phone,
                                         PatientInfoDmn.Instance.IdNumber);
-                                    PelveNo.Instance.WriteLog(log, PelveNoTypeEnum.BusinessLog);
+                                    PelveNo.Instance.WriteLog(log, PelveNoTypeEnum.businessLog);
 
                                     SaveCaseInfo();
                                 }
@@ -303,7 +303,7 @@ namespace RALTEVEX.Busi.Manager
                                             "phone：{0};IdNumber:{1}",
                                             PatientInfoDmn.Instance.Phone,
                                             PatientInfoDmn.Instance.IdNumber);
-                                        PelveNo.Instance.WriteLog(log, PelveNoTypeEnum.BusinessLog);
+                                        PelveNo.Instance.WriteLog(log, PelveNoTypeEnum.businessLog);
 
                                         SaveCaseInfo();
                                     }

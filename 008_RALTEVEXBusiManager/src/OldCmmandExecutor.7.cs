@@ -153,12 +153,12 @@ namespace RALTEVEX.Busi.Manager
 
                         //WflwWebService服务对讲
                         int nr = BusinessModule.ConsultSDK.PharmacistOpenFCTalker();
-                        PelveNo.Instance.WriteLog(string.Format("HandleReceiveTalk PharmacistOpenFCTalker nr = {0}", nr), PelveNoTypeEnum.INFO);
+                        PelveNo.Instance.WriteLog(string.Format("HandleReceiveTalk PharmacistOpenFCTalker nr = {0}", nr), PelveNoTypeEnum.None);
                         if (nr != (int)ResultEnum.SUCCESS)
                             throw new Exception("调用SDK启动对讲接口失败");
                         // 初始化麦克风\音频
                         nr = BusinessModule.ConsultSDK.PharmacistOpenAudio(BusinessDmn.Instance.talkparam.remotescreen, 16000, 1, 32768);
-                        PelveNo.Instance.WriteLog(string.Format("HandleReceiveTalk PharmacistOpenAudio nr = {0}", nr), PelveNoTypeEnum.INFO);
+                        PelveNo.Instance.WriteLog(string.Format("HandleReceiveTalk PharmacistOpenAudio nr = {0}", nr), PelveNoTypeEnum.None);
                         if (nr != (int)ResultEnum.SUCCESS)
                             throw new Exception("调用SDK启动音频失败");
                         // 初始化摄像头\视频
@@ -168,7 +168,7 @@ namespace RALTEVEX.Busi.Manager
                                videowidth, videoheight, videoframes, videobrate * 1024,
                                BusinessDmn.Instance.talkparam.cutwidth, BusinessDmn.Instance.talkparam.cutheight, BusinessDmn.Instance.talkparam.talkangle, -1);
                             PelveNo.Instance.WriteLog(string.Format("HandleReceiveTalk PharmacistOpenVideo nr={0}, talkangle={1},  localscreen={2}, remotescreen={3}",
-                                nr, BusinessDmn.Instance.talkparam.talkangle, BusinessDmn.Instance.talkparam.localscreen, BusinessDmn.Instance.talkparam.remotescreen), PelveNoTypeEnum.INFO);
+                                nr, BusinessDmn.Instance.talkparam.talkangle, BusinessDmn.Instance.talkparam.localscreen, BusinessDmn.Instance.talkparam.remotescreen), PelveNoTypeEnum.None);
 
                             if (nr != (int)ResultEnum.SUCCESS)
                                 throw new Exception("调用SDK启动视频失败");
@@ -258,7 +258,7 @@ namespace RALTEVEX.Busi.Manager
                            videoframes, videobrate * 1024,
                            BusinessDmn.Instance.talkparam.cutwidth, BusinessDmn.Instance.talkparam.cutheight, BusinessDmn.Instance.talkparam.talkangle, -1);
                         PelveNo.Instance.WriteLog(string.Format("HandleReceiveTalk PharmacistOpenVideo nr={0}, talkangle={1}, localscreen={2}, remotescreen={3}",
-                            nr, BusinessDmn.Instance.talkparam.talkangle, BusinessDmn.Instance.talkparam.localscreen, BusinessDmn.Instance.talkparam.remotescreen), PelveNoTypeEnum.INFO);
+                            nr, BusinessDmn.Instance.talkparam.talkangle, BusinessDmn.Instance.talkparam.localscreen, BusinessDmn.Instance.talkparam.remotescreen), PelveNoTypeEnum.None);
                     }
                 }
                 response = bOpen;
@@ -334,7 +334,7 @@ namespace RALTEVEX.Busi.Manager
                     // USERHANDEND unless a network exception or break status is already recorded.
                     if (cmd.data == null || (int)cmd.data != (int)(EndStatus.USERCANCELWAIT))
                     {
-                        PelveNo.Instance.WriteLog("Set BusinessInfoDmn.Instance.endStatus = 1", PelveNoTypeEnum.INFO);
+                        PelveNo.Instance.WriteLog("Set BusinessInfoDmn.Instance.endStatus = 1", PelveNoTypeEnum.None);
 
                         if (BusinessDmn.Instance.endStatus != (int)EndStatus.USERNETEXCEPTION
                         && BusinessDmn.Instance.endStatus != (int)EndStatus.USERBREAKAVAILABLE)
@@ -703,16 +703,16 @@ namespace RALTEVEX.Busi.Manager
                 // work finishes.
                 if (BusinessDmn.Instance.waitNum == 0 && !StatusInfoDmn.Instance.isInBusiness && !StatusInfoDmn.Instance.isWaitToEnd)
                 {
-                    PelveNo.Instance.WriteLog("HandlePause set ispharwaitpause false", PelveNoTypeEnum.INFO);
+                    PelveNo.Instance.WriteLog("HandlePause set ispharwaitpause false", PelveNoTypeEnum.None);
                     StatusInfoDmn.Instance.isPharWaitPause = false;
-                    PelveNo.Instance.WriteLog("HandlePause set ispharpause true", PelveNoTypeEnum.INFO);
+                    PelveNo.Instance.WriteLog("HandlePause set ispharpause true", PelveNoTypeEnum.None);
                     StatusInfoDmn.Instance.isPharPause = true;
                 }
                 else
                 {
-                    PelveNo.Instance.WriteLog("HandlePause set ispharwaitpause true", PelveNoTypeEnum.INFO);
+                    PelveNo.Instance.WriteLog("HandlePause set ispharwaitpause true", PelveNoTypeEnum.None);
                     StatusInfoDmn.Instance.isPharWaitPause = true;
-                    PelveNo.Instance.WriteLog("HandlePause set ispharpause false", PelveNoTypeEnum.INFO);
+                    PelveNo.Instance.WriteLog("HandlePause set ispharpause false", PelveNoTypeEnum.None);
                     StatusInfoDmn.Instance.isPharPause = false;
                 }
 
@@ -754,11 +754,11 @@ namespace RALTEVEX.Busi.Manager
                 if (!StatusInfoDmn.Instance.isInit)
                     throw new Exception("尚未初始化");
 
-                PelveNo.Instance.WriteLog("HandleResume set ispharwaitpause false", PelveNoTypeEnum.INFO);
+                PelveNo.Instance.WriteLog("HandleResume set ispharwaitpause false", PelveNoTypeEnum.None);
                 // Both pause flags are cleared before any SDK call, so resume clears them even if
                 // a later call fails.
                 StatusInfoDmn.Instance.isPharWaitPause = false;
-                PelveNo.Instance.WriteLog("HandleResume set ispharpause false", PelveNoTypeEnum.INFO);
+                PelveNo.Instance.WriteLog("HandleResume set ispharpause false", PelveNoTypeEnum.None);
                 StatusInfoDmn.Instance.isPharPause = false;
                 Domain.WebService.Doctor doct = DoctorDmn.Instance.ConvertToDoctor();
 

@@ -29,27 +29,27 @@ namespace RALTEVEX.Busi.Manager
 		{
 			// The end status and its message are posted before any check, so they go out even when
 			// this method then throws.
-			PelveNo.Instance.WriteLog("Set BusinessInfoDmn.Instance.endStatus = 2", PelveNoTypeEnum.ERROR);
+			PelveNo.Instance.WriteLog("Set BusinessInfoDmn.Instance.endStatus = 2", PelveNoTypeEnum.None);
 			BusinessDmn.Instance.endStatus = 2;
-			PelveNo.Instance.WriteLog($"HandleUploadRecommandResult busiId={BusinessDmn.Instance.busiId}", PelveNoTypeEnum.ERROR);
+			PelveNo.Instance.WriteLog($"HandleUploadRecommandResult busiId={BusinessDmn.Instance.busiId}", PelveNoTypeEnum.None);
 			CommandPoster.Instance.PostCommand(CbCommandType.PostMessage, 2);
 			try
 			{
 				if (!StatusInfoDmn.Instance.isInit)
 				{
-					PelveNo.Instance.WriteLog("HandleUploadRecommandResult  尚未初始化", PelveNoTypeEnum.ERROR);
+					PelveNo.Instance.WriteLog("HandleUploadRecommandResult  尚未初始化", PelveNoTypeEnum.None);
 					throw new Exception("尚未初始化");
 				}
 				// With neither drugs nor pairings there is nothing to upload, so this returns true
 				// without saving anything locally.
 				if ((BusinessDmn.Instance.postedDrugs == null || BusinessDmn.Instance.postedDrugs.Length == 0) && (BusinessDmn.Instance.drugPartners == null || BusinessDmn.Instance.drugPartners.Count == 0))
 				{
-					PelveNo.Instance.WriteLog("HandleUploadRecommandResult  无推荐药品", PelveNoTypeEnum.ERROR);
+					PelveNo.Instance.WriteLog("HandleUploadRecommandResult  无推荐药品", PelveNoTypeEnum.None);
 					return true;
 				}
 				if (StoreDmn.Instance.ID < 0)
 				{
-					PelveNo.Instance.WriteLog("HandleUploadRecommandResult  没有定位药店", PelveNoTypeEnum.ERROR);
+					PelveNo.Instance.WriteLog("HandleUploadRecommandResult  没有定位药店", PelveNoTypeEnum.None);
 					throw new Exception("没有定位药店");
 				}
 				string custName = PatientDmn.Instance.CustName;
@@ -61,14 +61,14 @@ namespace RALTEVEX.Busi.Manager
 				string symptom = PatientDmn.Instance.inquiryDmnData?.TentativeDiagnosisString;
 				try
 				{
-					PelveNo.Instance.WriteLog("HandleUploadRecommandResult  开始检查处方要素", PelveNoTypeEnum.ERROR);
+					PelveNo.Instance.WriteLog("HandleUploadRecommandResult  开始检查处方要素", PelveNoTypeEnum.None);
 					// Only the message is carried into the rethrown exception. The catch block at
 					// the end decides what to do by matching that message text.
 					PatientDmn.Instance.CheckPatientIntegrity(custName, sex, allergyHistory, custMonthAge, symptom);
 				}
 				catch (Exception ex7)
 				{
-					PelveNo.Instance.WriteLog($"HandleUploadRecommandResult  error={ex7.Message}", PelveNoTypeEnum.ERROR);
+					PelveNo.Instance.WriteLog($"HandleUploadRecommandResult  error={ex7.Message}", PelveNoTypeEnum.None);
 					throw new Exception(ex7.Message);
 				}
 				// The pairing upload further down runs only if this drug upload returns 0 or there
@@ -295,19 +295,19 @@ namespace RALTEVEX.Busi.Manager
 			}
 			catch (Exception ex2)
 			{
-				PelveNo.Instance.WriteLog($"HandleUploadRecommandResult Exception message={ex2.Message}", PelveNoTypeEnum.ERROR);
+				PelveNo.Instance.WriteLog($"HandleUploadRecommandResult Exception message={ex2.Message}", PelveNoTypeEnum.None);
 				// The "missing key parameter" and "drug does not exist" failures are not saved
 				// locally. Every other failure saves both the drugs and the pairings so they can
 				// be sent again.
 				if (!ex2.Message.Contains("缺少关键参数") && !ex2.Message.Contains("药品不存在"))
 				{
-					PelveNo.Instance.WriteLog($"HandleUploadRecommandResult SaveRecommandResultToFile busiid={BusinessDmn.Instance.busiId}", PelveNoTypeEnum.ERROR);
+					PelveNo.Instance.WriteLog($"HandleUploadRecommandResult SaveRecommandResultToFile busiid={BusinessDmn.Instance.busiId}", PelveNoTypeEnum.None);
 					SaveRecommandResultToFile();
 					SavePartnersResultToFile();
 				}
 				else if (ex2.Message.Contains("药品不存在"))
 				{
-					PelveNo.Instance.WriteLog($"HandleUploadRecommandResult 药品不存在视作医生没有推药 set BusinessInfoDmn.Instance.postedDrugs = null; busiid={BusinessDmn.Instance.busiId}", PelveNoTypeEnum.ERROR);
+					PelveNo.Instance.WriteLog($"HandleUploadRecommandResult 药品不存在视作医生没有推药 set BusinessInfoDmn.Instance.postedDrugs = null; busiid={BusinessDmn.Instance.busiId}", PelveNoTypeEnum.None);
 				}
 				// Posted drugs are cleared on every failure, so a later call for this consultation
 				// will not resend them.
@@ -412,7 +412,7 @@ namespace RALTEVEX.Busi.Manager
 				{
 					throw new Exception("尚未初始化");
 				}
-				PelveNo.Instance.WriteLog("Set BusinessDmn.Instance.endStatus = 4", PelveNoTypeEnum.ERROR);
+				PelveNo.Instance.WriteLog("Set BusinessDmn.Instance.endStatus = 4", PelveNoTypeEnum.None);
 				BusinessDmn.Instance.endStatus = 4;
 				CommandPoster.Instance.PostCommand(CbCommandType.PostMessage, 4);
 				CommandLog.GetLog().WriteLog("HandleUploadRecord origin BusinessDmn.Instance.recordFile = ", BusinessDmn.Instance.recordFile);
@@ -541,14 +541,14 @@ namespace RALTEVEX.Busi.Manager
 				// record have succeeded.
 				File.Delete(BusinessDmn.Instance.recordFile);
 				CommandLog.GetLog().WriteLog($"HandleUploadRecord File.Delete {BusinessDmn.Instance.recordFile}");
-				PelveNo.Instance.WriteLog("Set BusinessInfoDmn.Instance.endStatus = 5", PelveNoTypeEnum.ERROR);
+				PelveNo.Instance.WriteLog("Set BusinessInfoDmn.Instance.endStatus = 5", PelveNoTypeEnum.None);
 				BusinessDmn.Instance.endStatus = 5;
 				CommandPoster.Instance.PostCommand(CbCommandType.PostMessage, 5);
 				return true;
 			}
 			catch (Exception ex2)
 			{
-				PelveNo.Instance.WriteLog($"HandleUploadRecord异常：{ex2.Message}", PelveNoTypeEnum.ERROR);
+				PelveNo.Instance.WriteLog($"HandleUploadRecord异常：{ex2.Message}", PelveNoTypeEnum.None);
 				throw ex2;
 			}
 			finally

@@ -330,7 +330,7 @@ namespace RALTEVEX.Busi.Manager
 
 							StoreDmn.Instance.FromNearStore(tStore);
 
-                            PelveNo.Instance.WriteLog(string.Format("set storeId WebGetMobileUserInfo ,storeId={0}", tStore.storeId), PelveNoTypeEnum.CommonLog);
+                            PelveNo.Instance.WriteLog(string.Format("set storeId WebGetMobileUserInfo ,storeId={0}", tStore.storeId), PelveNoTypeEnum.None);
 						}
 					}
 					break;
@@ -416,7 +416,7 @@ namespace RALTEVEX.Busi.Manager
 						}
 						StoreDmn.Instance.FromPcStore(store);
 						StoreDmn.Instance.ID = Convert.ToInt64(storeId);
-                        PelveNo.Instance.WriteLog(string.Format("set storeId WebGetPcStoreInfo ,storeId={0}", storeId), PelveNoTypeEnum.CommonLog);
+                        PelveNo.Instance.WriteLog(string.Format("set storeId WebGetPcStoreInfo ,storeId={0}", storeId), PelveNoTypeEnum.None);
 						StoreDmn.Instance.serviceStatus = 1;
 						StoreDmn.Instance.type = (int)StoreType.WHOLE;
 						StoreDmn.Instance.PcStoreSpecial.configs = configs;
@@ -494,7 +494,7 @@ namespace RALTEVEX.Busi.Manager
 						// storeInfo may be null here; the extra info lookup below runs only for a
 						// real store.
 						StoreDmn.Instance.FromNearStore(storeInfo);
-                        PelveNo.Instance.WriteLog(string.Format("set storeId WebGetNearByStores ,storeId={0}", storeInfo?.storeId), PelveNoTypeEnum.CommonLog);
+                        PelveNo.Instance.WriteLog(string.Format("set storeId WebGetNearByStores ,storeId={0}", storeInfo?.storeId), PelveNoTypeEnum.None);
 
 						if (storeInfo != null)
 						{
@@ -2697,7 +2697,7 @@ namespace RALTEVEX.Busi.Manager
 			// configs are not preserved.
 			StoreDmn.Instance.ID = Convert.ToInt64(storeId);
 			StoreDmn.Instance.FromPcStore(store);
-            PelveNo.Instance.WriteLog(string.Format("set storeId OnGetPCStoreName ,storeId={0}", storeId), PelveNoTypeEnum.CommonLog);
+            PelveNo.Instance.WriteLog(string.Format("set storeId OnGetPCStoreName ,storeId={0}", storeId), PelveNoTypeEnum.None);
 		}
 
 		/// <summary>

@@ -66,7 +66,7 @@ namespace RALTEVEX.ChatUI
                     ShowConsultReqBaseInfo(null);
                     GetStoreNoticeInfo();
                     
-                    PelveNo.Instance.WriteLog("业务到达,弹出接收业务通知窗口 AcceptConsultWindow！", PelveNoTypeEnum.INFO);
+                    PelveNo.Instance.WriteLog("业务到达,弹出接收业务通知窗口 AcceptConsultWindow！", PelveNoTypeEnum.None);
                     missionWindow.Show();
                     missionWindow.Topmost = true;
                     // Topmost alone does not take keyboard focus, so the window is also brought to
@@ -540,7 +540,7 @@ namespace RALTEVEX.ChatUI
         {
             if (bAuto)
             {
-                PelveNo.Instance.WriteLog("接收业务窗口 配置文件配置自动接收业务！", PelveNoTypeEnum.INFO);
+                PelveNo.Instance.WriteLog("接收业务窗口 配置文件配置自动接收业务！", PelveNoTypeEnum.None);
                 OnRecvTask();
                 return;
             }
@@ -551,7 +551,7 @@ namespace RALTEVEX.ChatUI
 
         public void OnRecvTaskClick()
         {
-            PelveNo.Instance.WriteLog("接收业务窗口 用户点击接收按钮！", PelveNoTypeEnum.INFO);
+            PelveNo.Instance.WriteLog("接收业务窗口 用户点击接收按钮！", PelveNoTypeEnum.None);
             OnRecvTask();
         }
 
@@ -694,7 +694,7 @@ namespace RALTEVEX.ChatUI
             // later only hides it again.
             DispatcherHelper.UIDispatcher.Invoke(() =>
             {
-                PelveNo.Instance.WriteLog("OnRecvTask 开始关闭 接收业务窗口！", PelveNoTypeEnum.INFO);
+                PelveNo.Instance.WriteLog("OnRecvTask 开始关闭 接收业务窗口！", PelveNoTypeEnum.None);
                 if (missionWindow != null)
                 {
                     missionWindow.Close();
@@ -740,7 +740,7 @@ namespace RALTEVEX.ChatUI
                     (ConsultText as RALTEVEX.ChatUI.Views.GalvaRexConsultWindow).DoNew();
                 }
 
-                PelveNo.Instance.WriteLog("OnRecvTask 打开 ConsultWindow！", PelveNoTypeEnum.INFO);
+                PelveNo.Instance.WriteLog("OnRecvTask 打开 ConsultWindow！", PelveNoTypeEnum.None);
 
                 // 通知界面上方显示提示语
                 string strNotice = String.Format("【{0}】业务，请注意服务质量！", BusinessDmn.Instance.BusinessTypeString);

@@ -265,13 +265,13 @@ namespace RALTEVEX.ChatUI
             object[] obj = new object[2] { true, bSave };
             if (res)
             {
-                PelveNo.Instance.WriteLog("OnWebUploadBusiEvaluationComplete Success", PelveNoTypeEnum.RunningInfo);
+                PelveNo.Instance.WriteLog("OnWebUploadBusiEvaluationComplete Success", PelveNoTypeEnum.None);
             }
             else
             {
                 string msg = "反馈提交失败!";
                 Messenger.Default.Send(msg, "ShowError");
-                PelveNo.Instance.WriteLog("OnWebUploadBusiEvaluationComplete failure", PelveNoTypeEnum.RunningInfo);
+                PelveNo.Instance.WriteLog("OnWebUploadBusiEvaluationComplete failure", PelveNoTypeEnum.None);
             }
             Messenger.Default.Send(obj, "UploadBusiEvaluationOver");
         }
@@ -307,7 +307,7 @@ namespace RALTEVEX.ChatUI
             }
             catch (Exception e)
             {
-                PelveNo.Instance.WriteLog("保存反馈信息ServiceType 失败 SaveBusiServiceType", e, PelveNoTypeEnum.RunningInfo);
+                PelveNo.Instance.WriteLog("保存反馈信息ServiceType 失败 SaveBusiServiceType", e, PelveNoTypeEnum.None);
                 return;
             }
         }
@@ -324,7 +324,7 @@ namespace RALTEVEX.ChatUI
             }
             else
             {
-                PelveNo.Instance.WriteLog("保存反馈信息ServiceType 失败 CallSaveBusiServiceType", PelveNoTypeEnum.RunningInfo);
+                PelveNo.Instance.WriteLog("保存反馈信息ServiceType 失败 CallSaveBusiServiceType", PelveNoTypeEnum.None);
             }
         }
 
@@ -344,11 +344,11 @@ namespace RALTEVEX.ChatUI
         {
             if (res)
             {
-                PelveNo.Instance.WriteLog("OnSaveBusiServiceTypeComplete Success", PelveNoTypeEnum.RunningInfo);
+                PelveNo.Instance.WriteLog("OnSaveBusiServiceTypeComplete Success", PelveNoTypeEnum.None);
             }
             else
             {
-                PelveNo.Instance.WriteLog(string.Format("OnSaveBusiServiceTypeComplete failure error.message={0}", error?.Message), PelveNoTypeEnum.RunningInfo);
+                PelveNo.Instance.WriteLog(string.Format("OnSaveBusiServiceTypeComplete failure error.message={0}", error?.Message), PelveNoTypeEnum.None);
                 // When the back office rejects the in-person service kind, it is kept locally so
                 // it is not lost.
                 SaveParamToFile();

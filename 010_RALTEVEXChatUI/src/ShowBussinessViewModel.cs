@@ -370,7 +370,7 @@ namespace RALTEVEX.ChatUI
                     {
                         // Failures are both shown to staff and written to the error log.
                         Messenger.Default.Send<string>(error.Message, "ShowError");
-                        PelveNo.Instance.WriteLog(error.ToString(), PelveNoTypeEnum.Error);
+                        PelveNo.Instance.WriteLog(error.ToString(), PelveNoTypeEnum.None);
                     }
                 });
             }

@@ -41,8 +41,8 @@ namespace RALTEVEX.ChatUI
                 // InitializeComponent has built the hosted controls.
                 systemDmn.Instance.LocalHandleDic.Add(_parentWindowName, this.local.Handle);
                 systemDmn.Instance.RemoteHandleDic.Add(_parentWindowName, this.remote.Handle);
-                PelveNo.Instance.WriteLog(string.Format("{0} LocalHandleDic 添加:{1}", _parentWindowName, this.local.Handle), PelveNoTypeEnum.INFO);
-                PelveNo.Instance.WriteLog(string.Format("{0} RemoteHandleDic 添加:{1}", _parentWindowName, this.remote.Handle), PelveNoTypeEnum.INFO);
+                PelveNo.Instance.WriteLog(string.Format("{0} LocalHandleDic 添加:{1}", _parentWindowName, this.local.Handle), PelveNoTypeEnum.None);
+                PelveNo.Instance.WriteLog(string.Format("{0} RemoteHandleDic 添加:{1}", _parentWindowName, this.remote.Handle), PelveNoTypeEnum.None);
             }
             get
             {
@@ -141,7 +141,7 @@ namespace RALTEVEX.ChatUI
                 ConsultArea.Visibility = Visibility.Visible;
                 if (BusinessDmn.Instance.IsTalkOnlyAudio)
                 {
-                    PelveNo.Instance.WriteLog("VideoControl receive OnlyAudioTalk event", PelveNoTypeEnum.INFO);
+                    PelveNo.Instance.WriteLog("VideoControl receive OnlyAudioTalk event", PelveNoTypeEnum.None);
                     this.OnlyAudioArea.Visibility = Visibility.Visible;
                     this.winLocal.Visibility = Visibility.Collapsed;
                     this.winRemote.Visibility = Visibility.Collapsed;

@@ -248,12 +248,12 @@ namespace RALTEVEX.CommonUI
             }
             catch (Exception ex)
             {
-                PelveNo.Instance.WriteLog("LoginWindow LoginWindow()", ex, PelveNoTypeEnum.FILE);
+                PelveNo.Instance.WriteLog("LoginWindow LoginWindow()", ex, PelveNoTypeEnum.None);
             }
         }
         private void DisServerLoginFailed(object obj)
         {
-            PelveNo.Instance.WriteLog("新版本登录窗口 DisServerLoginFailed 信息到达", PelveNoTypeEnum.FILE);
+            PelveNo.Instance.WriteLog("新版本登录窗口 DisServerLoginFailed 信息到达", PelveNoTypeEnum.None);
             ErrorTips = "检测到重复登录，您可能已在其他电脑登录，请检查后重试。";
             RegulatorLog.GetLog().WriteLog($"账号\"{DoctorDmn.Instance.account}\"检测到重复登录，已被服务器强制离线。");
             Messenger.Default.Send(ErrorTips, "ShowForceExitNotice");
@@ -439,7 +439,7 @@ namespace RALTEVEX.CommonUI
         {
             try
             {
-                PelveNo.Instance.WriteLog("LoginViewModel FaceRecognition", PelveNoTypeEnum.FILE);
+                PelveNo.Instance.WriteLog("LoginViewModel FaceRecognition", PelveNoTypeEnum.None);
                 ErrorTips = "";
                 DispatcherHelper.UIDispatcher.BeginInvoke(new Action(() =>
                 {
@@ -574,7 +574,7 @@ namespace RALTEVEX.CommonUI
             }
             catch (Exception ex)
             {
-                PelveNo.Instance.WriteLog("LoginViewModel FaceRecognition ", ex, PelveNoTypeEnum.FILE);
+                PelveNo.Instance.WriteLog("LoginViewModel FaceRecognition ", ex, PelveNoTypeEnum.None);
             }
         }
 
@@ -685,17 +685,17 @@ namespace RALTEVEX.CommonUI
                     }
                     else
                     {
-                        PelveNo.Instance.WriteLog($"OnGetDoctorPermissionList 获取医生平台权限失败 permissionList == null || permissionList.Count = 0", PelveNoTypeEnum.FILE);
+                        PelveNo.Instance.WriteLog($"OnGetDoctorPermissionList 获取医生平台权限失败 permissionList == null || permissionList.Count = 0", PelveNoTypeEnum.None);
                     }
                 }
                 else
                 {
-                    PelveNo.Instance.WriteLog($"OnGetDoctorPermissionList 获取医生平台权限失败 error==" + error, PelveNoTypeEnum.FILE);
+                    PelveNo.Instance.WriteLog($"OnGetDoctorPermissionList 获取医生平台权限失败 error==" + error, PelveNoTypeEnum.None);
                 }
             }
             catch (Exception ex)
             {
-                PelveNo.Instance.WriteLog($"OnGetDoctorPermissionList 获取医生平台权限失败 ", ex, PelveNoTypeEnum.FILE);
+                PelveNo.Instance.WriteLog($"OnGetDoctorPermissionList 获取医生平台权限失败 ", ex, PelveNoTypeEnum.None);
             }
             DoctorDmn.Instance.permissionDmn.IsGetPermissions = res;
         }
@@ -731,12 +731,12 @@ namespace RALTEVEX.CommonUI
                 }
                 else
                 {
-                    PelveNo.Instance.WriteLog($"OnGetDoctorPermissionList 获取医生平台权限失败 error.Message==" + error.Message, PelveNoTypeEnum.FILE);
+                    PelveNo.Instance.WriteLog($"OnGetDoctorPermissionList 获取医生平台权限失败 error.Message==" + error.Message, PelveNoTypeEnum.None);
                 }
             }
             catch (Exception ex)
             {
-                PelveNo.Instance.WriteLog($"OnGetDoctorPermissionList 获取医生平台权限失败 ", ex, PelveNoTypeEnum.FILE);
+                PelveNo.Instance.WriteLog($"OnGetDoctorPermissionList 获取医生平台权限失败 ", ex, PelveNoTypeEnum.None);
             }
             
         }
@@ -923,7 +923,7 @@ namespace RALTEVEX.CommonUI
                 if (isFingerLogin || IsFaceFingerLogin)
                 {
                     StopFingerCompare();
-                    PelveNo.Instance.WriteLog($"GetUserFingerFunc 未检测到指纹仪", PelveNoTypeEnum.FILE);
+                    PelveNo.Instance.WriteLog($"GetUserFingerFunc 未检测到指纹仪", PelveNoTypeEnum.None);
                 }
             }
         }
@@ -952,7 +952,7 @@ namespace RALTEVEX.CommonUI
                 StopFingerCompare();
                 FingerErrorTips = "识别失败次数过多，请重新验证";
                 ErrorTips = "识别失败次数过多，请重新验证";
-                PelveNo.Instance.WriteLog($"ReGetUserFinger 识别失败次数过多", PelveNoTypeEnum.FILE);
+                PelveNo.Instance.WriteLog($"ReGetUserFinger 识别失败次数过多", PelveNoTypeEnum.None);
             }
             else
             {
@@ -1063,7 +1063,7 @@ namespace RALTEVEX.CommonUI
                 if (result)
                 {
                     CommandLog.GetLog().WriteLog($"比对人脸照片成功starthandle");
-                    PelveNo.Instance.WriteLog($"{DateTime.Now.ToLongTimeString()} {Account}" + " 比对人脸照片成功", PelveNoTypeEnum.FILE);
+                    PelveNo.Instance.WriteLog($"{DateTime.Now.ToLongTimeString()} {Account}" + " 比对人脸照片成功", PelveNoTypeEnum.None);
                     Messenger.Default.Send((object)this, "FaceComparePass");
                     DispatcherHelper.CheckBeginInvokeOnUI(() =>
                     {
@@ -1112,7 +1112,7 @@ namespace RALTEVEX.CommonUI
                             StopFaceCompare();
                         });
                         Messenger.Default.Send(string.Format("检测到非本人登录，请重试"), "FaceCompareError");
-                        PelveNo.Instance.WriteLog($"{DateTime.Now.ToLongTimeString()} {Account} 比对人脸照片异常，不是同一人，结束此次人脸识别", PelveNoTypeEnum.FILE);
+                        PelveNo.Instance.WriteLog($"{DateTime.Now.ToLongTimeString()} {Account} 比对人脸照片异常，不是同一人，结束此次人脸识别", PelveNoTypeEnum.None);
                     }
                     else if (errorcount >= 60)
                     {
@@ -1121,13 +1121,13 @@ namespace RALTEVEX.CommonUI
                             StopFaceCompare();
                         });
                         Messenger.Default.Send(string.Format("人脸登录超时，请重试"), "FaceCompareError");
-                        PelveNo.Instance.WriteLog($"{DateTime.Now.ToLongTimeString()} {Account} 比对人脸照片异常超过60次，结束此次人脸识别", PelveNoTypeEnum.FILE);
+                        PelveNo.Instance.WriteLog($"{DateTime.Now.ToLongTimeString()} {Account} 比对人脸照片异常超过60次，结束此次人脸识别", PelveNoTypeEnum.None);
                     }
                     else
                     {
                         errorcount++;
                     }
-                    PelveNo.Instance.WriteLog($"{DateTime.Now.ToLongTimeString()} {Account} 比对人脸照片异常：{strErr}", PelveNoTypeEnum.FILE);
+                    PelveNo.Instance.WriteLog($"{DateTime.Now.ToLongTimeString()} {Account} 比对人脸照片异常：{strErr}", PelveNoTypeEnum.None);
                 }
             }
         }

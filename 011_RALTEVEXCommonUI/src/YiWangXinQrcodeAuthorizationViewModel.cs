@@ -74,7 +74,7 @@ namespace RALTEVEX.CommonUI
             {
                 try
                 {
-                    PelveNo.Instance.WriteLog("YiWangXinQrcodeAuthorizationViewModel YiWangXinQrcodeAuthorizationWindow start to show", PelveNoTypeEnum.none);
+                    PelveNo.Instance.WriteLog("YiWangXinQrcodeAuthorizationViewModel YiWangXinQrcodeAuthorizationWindow start to show", PelveNoTypeEnum.None);
                     if (null != this.authorizationQrcodeWindow)
                     {
                         this.authorizationQrcodeWindow.Close();
@@ -85,7 +85,7 @@ namespace RALTEVEX.CommonUI
                 catch (Exception ex)
                 {
                     PelveNo.Instance.WriteLog(string.Format("YiWangXinQrcodeAuthorizationViewModel ShowYWXAuthorizationQrcode  exception.message={0}",
-                            ex.Message), PelveNoTypeEnum.none);
+                            ex.Message), PelveNoTypeEnum.None);
                 }
                 finally
                 {
@@ -110,14 +110,14 @@ namespace RALTEVEX.CommonUI
                 int rtv = GetQrcodeInfo(ref data);
                 if (rtv != 0 || data == null)
                 {
-                    PelveNo.Instance.WriteLog("YiWangXinQrcodeAuthorizationViewModel GetQrcodeAndAuthorizationStatus (rtv != 0 || data == null)", PelveNoTypeEnum.none);
+                    PelveNo.Instance.WriteLog("YiWangXinQrcodeAuthorizationViewModel GetQrcodeAndAuthorizationStatus (rtv != 0 || data == null)", PelveNoTypeEnum.None);
                     return false;
                 }
                 if (data.status == "0")
                 {
                     if (string.IsNullOrEmpty(data.data))
                     {
-                        PelveNo.Instance.WriteLog("YiWangXinQrcodeAuthorizationViewModel GetQrcodeAndAuthorizationStatus string.IsNullOrEmpty(data.data)", PelveNoTypeEnum.none);
+                        PelveNo.Instance.WriteLog("YiWangXinQrcodeAuthorizationViewModel GetQrcodeAndAuthorizationStatus string.IsNullOrEmpty(data.data)", PelveNoTypeEnum.None);
                     }
                     QrcodeBase64String = data.data;
                     return true;
@@ -132,7 +132,7 @@ namespace RALTEVEX.CommonUI
                 {
                     if (string.IsNullOrEmpty(data.message))
                     {
-                        PelveNo.Instance.WriteLog("YiWangXinQrcodeAuthorizationViewModel GetQrcodeAndAuthorizationStatus (data.status != 0&&string.IsNullOrEmpty(data.message))", PelveNoTypeEnum.none);
+                        PelveNo.Instance.WriteLog("YiWangXinQrcodeAuthorizationViewModel GetQrcodeAndAuthorizationStatus (data.status != 0&&string.IsNullOrEmpty(data.message))", PelveNoTypeEnum.None);
                     }
                     else
                     {
@@ -143,7 +143,7 @@ namespace RALTEVEX.CommonUI
             catch (Exception ex)
             {
                 PelveNo.Instance.WriteLog(string.Format("YiWangXinQrcodeAuthorizationViewModel GetQrcodeAndAuthorizationStatus exception.message={0}",
-                    ex.Message), PelveNoTypeEnum.none);
+                    ex.Message), PelveNoTypeEnum.None);
             }
             if (string.IsNullOrEmpty(this.ErrorMessage))
             {

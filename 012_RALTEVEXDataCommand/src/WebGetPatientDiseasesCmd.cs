@@ -49,7 +49,7 @@ namespace RALTEVEX.DataCommand
             catch(Exception ex)
             {
                 // Every exception is logged before it is rethrown to the caller.
-                PelveNo.Instance.WriteLog(ex.ToString(), PelveNoTypeEnum.BUSINESS);
+                PelveNo.Instance.WriteLog(ex.ToString(), PelveNoTypeEnum.businessLog);
                 throw ex;
             }
         }

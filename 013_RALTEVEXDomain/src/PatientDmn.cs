@@ -72,7 +72,7 @@ namespace RALTEVEX.Domain
             try
             {
                 PatientInfoDmn.Instance.UserName = userInfo.custName;
-                PelveNo.Instance.WriteLog(string.Format("CopyFromWxUser UserName:{0}", userInfo.custName), PelveNoTypeEnum.System);
+                PelveNo.Instance.WriteLog(string.Format("CopyFromWxUser UserName:{0}", userInfo.custName), PelveNoTypeEnum.None);
                 PatientInfoDmn.Instance.Sex = GetSexValue(userInfo.custSex);
                 SetAgeObj(userInfo.ageMonth.ToString(), userInfo.custAge);
                 // This assignment always runs, so a zero or negative ageMonth replaces the month
@@ -88,7 +88,7 @@ namespace RALTEVEX.Domain
             }
             catch(Exception ex)
             {
-                PelveNo.Instance.WriteLog(ex, PelveNoTypeEnum.System);
+                PelveNo.Instance.WriteLog(ex, PelveNoTypeEnum.None);
             }
         }
 
@@ -97,7 +97,7 @@ namespace RALTEVEX.Domain
             try
             {
                 PatientInfoDmn.Instance.UserName = userInfo.userName;
-                PelveNo.Instance.WriteLog(string.Format("CopyFromPhoneUser UserName:{0}", userInfo.userName), PelveNoTypeEnum.System);
+                PelveNo.Instance.WriteLog(string.Format("CopyFromPhoneUser UserName:{0}", userInfo.userName), PelveNoTypeEnum.None);
                 PatientInfoDmn.Instance.Sex = GetSexValue(userInfo.sex);                
                 // This channel has no month value. Passing an empty string makes SetAgeObj parse
                 // the age text instead.
@@ -117,7 +117,7 @@ namespace RALTEVEX.Domain
             }
             catch (Exception ex)
             {
-                PelveNo.Instance.WriteLog(ex, PelveNoTypeEnum.System);
+                PelveNo.Instance.WriteLog(ex, PelveNoTypeEnum.None);
             }
         }
          
@@ -126,7 +126,7 @@ namespace RALTEVEX.Domain
             try
             {
                 PatientInfoDmn.Instance.UserName = userInfo.userName;
-                PelveNo.Instance.WriteLog(string.Format("CopyFromPcUser UserName:{0}", userInfo.userName), PelveNoTypeEnum.System);
+                PelveNo.Instance.WriteLog(string.Format("CopyFromPcUser UserName:{0}", userInfo.userName), PelveNoTypeEnum.None);
                 PatientInfoDmn.Instance.Sex = GetSexValue(userInfo.sex);
                 SetAgeObj(userInfo.ageMonth.ToString(), userInfo.age);
                 PatientInfoDmn.Instance.Weight = userInfo.weight;
@@ -139,7 +139,7 @@ namespace RALTEVEX.Domain
             }
             catch (Exception ex)
             {
-                PelveNo.Instance.WriteLog(ex, PelveNoTypeEnum.System);
+                PelveNo.Instance.WriteLog(ex, PelveNoTypeEnum.None);
             }
         }
         /// <summary>
@@ -152,7 +152,7 @@ namespace RALTEVEX.Domain
             try
             {
                 PatientInfoDmn.Instance.UserName = pcInfo.custName;
-                PelveNo.Instance.WriteLog(string.Format("CopyFromPcConsultJson UserName:{0}", pcInfo.custName), PelveNoTypeEnum.System);
+                PelveNo.Instance.WriteLog(string.Format("CopyFromPcConsultJson UserName:{0}", pcInfo.custName), PelveNoTypeEnum.None);
                 PatientInfoDmn.Instance.Sex = pcInfo.sex;
                 SetAgeObj("", pcInfo.age.ToString());
                 PatientInfoDmn.Instance.Weight = pcInfo.weight;
@@ -168,7 +168,7 @@ namespace RALTEVEX.Domain
             }
             catch (System.Exception ex)    
             {
-                PelveNo.Instance.WriteLog(ex, PelveNoTypeEnum.System);
+                PelveNo.Instance.WriteLog(ex, PelveNoTypeEnum.None);
             }
         }
 
@@ -179,7 +179,7 @@ namespace RALTEVEX.Domain
         private void CopyFromWxCust(WxCust userInfo)
         {
             PatientInfoDmn.Instance.UserName = userInfo.custName;
-            PelveNo.Instance.WriteLog(string.Format("CopyFromWxCust UserName:{0}", userInfo.custName), PelveNoTypeEnum.System);
+            PelveNo.Instance.WriteLog(string.Format("CopyFromWxCust UserName:{0}", userInfo.custName), PelveNoTypeEnum.None);
             PatientInfoDmn.Instance.Sex = GetSexValue(userInfo.custSex);            
             SetAgeObj(userInfo.custMonth,userInfo.custAge);            
             if (ConvertHelper.IsNumberic(userInfo.custWeight))
@@ -325,7 +325,7 @@ namespace RALTEVEX.Domain
                 {
                     this.CustName = baseInfo.caseInfo.name;
                 }
-                PelveNo.Instance.WriteLog(string.Format("FromCaseInfo UserName:{0}", baseInfo.caseInfo.name), PelveNoTypeEnum.System);
+                PelveNo.Instance.WriteLog(string.Format("FromCaseInfo UserName:{0}", baseInfo.caseInfo.name), PelveNoTypeEnum.None);
                 if (string.IsNullOrEmpty(this.Sex))
                 {
                     this.Sex = baseInfo.caseInfo.gender.ToString();

@@ -209,7 +209,7 @@ namespace RALTEVEX.HandleCommand
                 param.rpStatus = (int)simpleReq.paras["rpStatus"];
                 param.notPassReason = simpleReq.paras["reason"] as string;
                 PelveNo.Instance.WriteLog(string.Format("BravoLorService UpdatePharPres id:{0},rpStatus:{1}, Account:{2}, reason:{3};", param.id,
-                                            param.rpStatus, param.pharmacistAccount, param.notPassReason), PelveNoTypeEnum.DEBUG);
+                                            param.rpStatus, param.pharmacistAccount, param.notPassReason), PelveNoTypeEnum.None);
 
                 BravoLorService.GetInstance().UpdatePharPres(param);
 
@@ -226,7 +226,7 @@ namespace RALTEVEX.HandleCommand
             }
             catch (Exception e)
             {
-                PelveNo.Instance.WriteLog(e.ToString(), PelveNoTypeEnum.DEBUG);
+                PelveNo.Instance.WriteLog(e.ToString(), PelveNoTypeEnum.None);
                 // The failure log uses the current business's originBusiId, not the id from the
                 // request, which may not have been read yet.
                 RegulatorLog.GetLog().WriteLog(string.Format("账号\"{0}\"审核处方失败，业务id：{1} ，失败原因：{2}。",

@@ -42,7 +42,7 @@ namespace RALTEVEX.HandleCommand
             auth.origPic = simpleReq.paras["origPic"] as string;
             auth.localFile = simpleReq.paras["localFile"] as string;
             PelveNo.Instance.WriteLog(string.Format("AuthPicPresCmd auth.opType:{0},  auth.reason:{1}, auth.origPic:{2}, auth.localFile:{3}", auth.opType, auth.reason,
-                                                    auth.origPic, auth.localFile), PelveNoTypeEnum.DEBUG);
+                                                    auth.origPic, auth.localFile), PelveNoTypeEnum.None);
 
             OldCommand cmd = new OldCommand();
             cmd.type = OpCommandType.C_AUTHEN_PICTURE;
@@ -96,7 +96,7 @@ namespace RALTEVEX.HandleCommand
             auth.picId = auth.localFile + '\n' + picId;
 
             PelveNo.Instance.WriteLog(string.Format("PCAuthPicPresCmd auth.opType:{0},  auth.reason:{1}, auth.origPic:{2}, auth.picId:{3}", auth.opType, auth.reason,
-                                                    auth.origPic, auth.picId), PelveNoTypeEnum.DEBUG);
+                                                    auth.origPic, auth.picId), PelveNoTypeEnum.None);
 
             var cmd = new OldCommand();
             cmd.type = OpCommandType.C_AUTHEN_PICTURE;

@@ -34,7 +34,7 @@ namespace RALTEVEX.HandleCommand
                     return false;
 
                 PelveNo.Instance.WriteLog(string.Format("FastPresService.GetInstance().SendMessage({0}, {1}, {2});", 
-                                    simpleReq.paras["openId"] as string, (long)simpleReq.paras["busiId"], simpleReq.paras["custName"] as string), PelveNoTypeEnum.DEBUG);
+                                    simpleReq.paras["openId"] as string, (long)simpleReq.paras["busiId"], simpleReq.paras["custName"] as string), PelveNoTypeEnum.None);
 
                 FastPresService.GetInstance().SendMessage(
                                     simpleReq.paras["openId"] as string, (long)simpleReq.paras["busiId"], simpleReq.paras["custName"] as string);
@@ -42,7 +42,7 @@ namespace RALTEVEX.HandleCommand
             }
             catch (Exception e)
             {
-                PelveNo.Instance.WriteLog(e.ToString(), PelveNoTypeEnum.DEBUG);
+                PelveNo.Instance.WriteLog(e.ToString(), PelveNoTypeEnum.None);
                 return false;
             }
         }

@@ -37,19 +37,19 @@ namespace RALTEVEX.HandleCommand
                 // false.
                 if (iRet == 1)
                 {
-                    PelveNo.Instance.WriteLog("设置处理历史业务状态 PharmacistSetReview(true) 调用成功!", PelveNoTypeEnum.LogInterface);
+                    PelveNo.Instance.WriteLog("设置处理历史业务状态 PharmacistSetReview(true) 调用成功!", PelveNoTypeEnum.None);
                     return true;
                 }
                 else
                 {
-                    PelveNo.Instance.WriteLog(string.Format("设置处理历史业务状态 PharmacistSetReview(true) 调用失败! iRet={0}", iRet), PelveNoTypeEnum.LogInterface);
+                    PelveNo.Instance.WriteLog(string.Format("设置处理历史业务状态 PharmacistSetReview(true) 调用失败! iRet={0}", iRet), PelveNoTypeEnum.None);
                     return false;
                 }
 
             }
             else
             {
-                PelveNo.Instance.WriteLog("当前正在业务中/排队人数大于0/正在等待业务结束/已经暂离或者离开，不能设置处理历史业务状态!", PelveNoTypeEnum.LogInterface);
+                PelveNo.Instance.WriteLog("当前正在业务中/排队人数大于0/正在等待业务结束/已经暂离或者离开，不能设置处理历史业务状态!", PelveNoTypeEnum.None);
                 return false;
             }
         }

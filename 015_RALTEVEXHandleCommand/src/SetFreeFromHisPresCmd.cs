@@ -39,11 +39,11 @@ namespace RALTEVEX.HandleCommand
                     var retVal = ConsultSDK.PharmacistSetReview(false);
                     if (0 == retVal)
                     {
-                        PelveNo.Instance.WriteLog("设置恢复空闲状态 PharmacistSetReview(false) 调用成功!", PelveNoTypeEnum.DEBUG);
+                        PelveNo.Instance.WriteLog("设置恢复空闲状态 PharmacistSetReview(false) 调用成功!", PelveNoTypeEnum.None);
                         return true;
                     }
                 }
-                PelveNo.Instance.WriteLog("设置恢复空闲状态 PharmacistSetReview(false) 调用失败!", PelveNoTypeEnum.DEBUG);
+                PelveNo.Instance.WriteLog("设置恢复空闲状态 PharmacistSetReview(false) 调用失败!", PelveNoTypeEnum.None);
                 return false;
             }
             else
@@ -54,7 +54,7 @@ namespace RALTEVEX.HandleCommand
                     BusinessDataMng.Instance.FinallyPause();
                 }
                 PelveNo.Instance.WriteLog(string.Format("设置恢复空闲状态，但当前IsLeave：{0}、IsPause：{1}、IsWaitPause：{2}，不再调用PharmacistSetReview！", 
-                            BusinessDataMng.Instance.IsLeave(), BusinessDataMng.Instance.IsPause(), BusinessDataMng.Instance.IsWaitPause()), PelveNoTypeEnum.DEBUG);
+                            BusinessDataMng.Instance.IsLeave(), BusinessDataMng.Instance.IsPause(), BusinessDataMng.Instance.IsWaitPause()), PelveNoTypeEnum.None);
             }
             // The not-allowed path still returns true, so callers cannot tell it apart from
             // success.

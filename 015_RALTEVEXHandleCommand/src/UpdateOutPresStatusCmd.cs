@@ -36,7 +36,7 @@ namespace RALTEVEX.HandleCommand
                 // type makes the casts throw, which lands in the catch below.
                 PelveNo.Instance.WriteLog(string.Format("FastPresService.GetInstance().UpdateStatus({0}, {1}, {2}, {3}, {4},  {5});",
                     (int)srq.paras["status"], srq.paras["pharAcct"] as string, srq.paras["pharName"] as string,
-                    srq.paras["reason"] as string, (long)srq.paras["busiId"], srq.paras["fastBusiId"] as string), PelveNoTypeEnum.LogInterface);
+                    srq.paras["reason"] as string, (long)srq.paras["busiId"], srq.paras["fastBusiId"] as string), PelveNoTypeEnum.None);
                 FastPresService.GetInstance().UpdateStatus(
                     (int)srq.paras["status"],
                     srq.paras["pharAcct"] as string,
@@ -67,7 +67,7 @@ namespace RALTEVEX.HandleCommand
             }
             catch (Exception ex)
             {
-                PelveNo.Instance.WriteLog(ex.ToString(), PelveNoTypeEnum.LogInterface);
+                PelveNo.Instance.WriteLog(ex.ToString(), PelveNoTypeEnum.None);
                 RegulatorLog.GetLog().WriteLog(string.Format("账号\"{0}\"审核处方失败，业务id：{1} ，失败原因：{2}。", Domain.DoctorDmn.Instance.account, Domain.BusinessDmn.Instance.busiId, ex.Message));
                 throw ex;
             }

@@ -32,7 +32,7 @@ namespace RALTEVEX.HandleCommand
             paras[2] = srq.paras["storeName"];
             paras[3] = srq.paras["drugs"];
             paras[4] = srq.paras["busiType"];
-            PelveNo.Instance.WriteLog(string.Format("WebUPloadBusinessDrugsCmd  busiId={0};", paras[0]), PelveNoTypeEnum.LogInterface);
+            PelveNo.Instance.WriteLog(string.Format("WebUPloadBusinessDrugsCmd  busiId={0};", paras[0]), PelveNoTypeEnum.None);
             OldCommand oldCmd = new OldCommand();
             oldCmd.type = OpCommandType.COMMAND_WEBSERVERVICE_REPORT_DRUGS;
             oldCmd.data = paras;

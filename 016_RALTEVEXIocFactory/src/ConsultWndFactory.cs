@@ -49,7 +49,7 @@ namespace RALTEVEX.IocFactory
             }
             catch (Exception ex)
             {
-                PelveNo.Instance.WriteLog(this.GetType().FullName + " error: " + ex.ToString(), PelveNoTypeEnum.Normal);
+                PelveNo.Instance.WriteLog(this.GetType().FullName + " error: " + ex.ToString(), PelveNoTypeEnum.None);
             }
         }
 

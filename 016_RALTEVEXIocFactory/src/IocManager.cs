@@ -39,7 +39,7 @@ namespace RALTEVEX.IocFactory
         /// </summary>
         public void Init()
         {
-            Log.PelveNo.Instance.WriteLog("IocManager int begin!", Log.PelveNoTypeEnum.Normal);
+            Log.PelveNo.Instance.WriteLog("IocManager int begin!", Log.PelveNoTypeEnum.None);
 
             try
             {
@@ -47,7 +47,7 @@ namespace RALTEVEX.IocFactory
             }
             catch (Exception ex)
             {
-                PelveNo.Instance.WriteLog(this.GetType().FullName + " error: " + ex.ToString(), Log.PelveNoTypeEnum.Normal);
+                PelveNo.Instance.WriteLog(this.GetType().FullName + " error: " + ex.ToString(), Log.PelveNoTypeEnum.None);
             }
         }
 
@@ -91,7 +91,7 @@ namespace RALTEVEX.IocFactory
             // Registering before start-up creation lets StartInit instances resolve names from
             // this module and earlier ones.
             BuildFactory.Instance.AddInstanceInfoDic(moduleInfo.ModuleName, iocDic);
-            Log.PelveNo.Instance.WriteLog(string.Format("IocManager readModule: {0} complete!", moduleInfo.ModuleName), Log.PelveNoTypeEnum.Normal);
+            Log.PelveNo.Instance.WriteLog(string.Format("IocManager readModule: {0} complete!", moduleInfo.ModuleName), Log.PelveNoTypeEnum.None);
 
             // 开始初始化项
             foreach (KeyValuePair<string, InstanceInfo> iocDic1 in iocDic)
@@ -103,7 +103,7 @@ namespace RALTEVEX.IocFactory
                 {
                     InstanceFactory.Instance.CreateInstance(instance.ClassFullName, instance.FileName, instance.AssembleName, true);
 
-                    Log.PelveNo.Instance.WriteLog(string.Format("IocManager Instance: {0} init complete, classname is {1}!", instance.InstanceName, instance.ClassFullName), Log.PelveNoTypeEnum.Normal);
+                    Log.PelveNo.Instance.WriteLog(string.Format("IocManager Instance: {0} init complete, classname is {1}!", instance.InstanceName, instance.ClassFullName), Log.PelveNoTypeEnum.None);
                 }
             }
         }

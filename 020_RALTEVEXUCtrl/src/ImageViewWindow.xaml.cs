@@ -114,7 +114,7 @@ namespace RALTEVEX.UCtrl
                 if (Visibility == System.Windows.Visibility.Visible && tryCount < 5)
                 {
                     ShowImage(imageUrl);
-                    PelveNo.Instance.WriteLog(string.Format("加载图片失败，重新加载第{0}次", tryCount += 1), PelveNoTypeEnum.ErrorLog);
+                    PelveNo.Instance.WriteLog(string.Format("加载图片失败，重新加载第{0}次", tryCount += 1), PelveNoTypeEnum.None);
                 }
                 else
                 {

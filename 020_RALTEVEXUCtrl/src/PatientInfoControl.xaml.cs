@@ -39,7 +39,7 @@ namespace RALTEVEX.UCtrl
             {
                 DispatcherHelper.CheckBeginInvokeOnUI(() =>
                 {
-                    PelveNo.Instance.WriteLog("NewTask 年龄颜色 set Foreground black!", PelveNoTypeEnum.DEBUG);
+                    PelveNo.Instance.WriteLog("NewTask 年龄颜色 set Foreground black!", PelveNoTypeEnum.None);
                     // Each new task resets the age colour, because red set by the previous
                     // patient's limit checks would otherwise remain.
                     AgeTextBox.Foreground = new SolidColorBrush(Color.FromRgb(21, 41, 62));
@@ -105,10 +105,10 @@ namespace RALTEVEX.UCtrl
                             {
                                 PelveNo.Instance.WriteLog(
                                     string.Format("PatientInfoDmn age={0}, weight={1}", PatientInfoDmn.Instance.Age, PatientInfoDmn.Instance.Weight), 
-                                    PelveNoTypeEnum.DEBUG);
+                                    PelveNoTypeEnum.None);
                                 PelveNo.Instance.WriteLog(
                                     string.Format("CheckAgeAndWeight age={0}, weight={1}", this.AgeTextBox?.Text, this.WeightTextBox?.Text),
-                                    PelveNoTypeEnum.DEBUG);
+                                    PelveNoTypeEnum.None);
                             }
                             else
                             {
@@ -164,7 +164,7 @@ namespace RALTEVEX.UCtrl
                         {
                             CaseBaseInfo caseBaseInfo = new CaseBaseInfo();
                             caseBaseInfo.caseInfo = caseInfo;
-                            PelveNo.Instance.WriteLog(string.Format("PreCheckCaseInfo GetCaseInfoByIDCard调用成功,id:{0}",caseInfo.id), PelveNoTypeEnum.DEBUG);
+                            PelveNo.Instance.WriteLog(string.Format("PreCheckCaseInfo GetCaseInfoByIDCard调用成功,id:{0}",caseInfo.id), PelveNoTypeEnum.None);
                             PatientInfoDmn.Instance.FromCaseInfo(caseBaseInfo);//此时应该刷新病人信息
                         }
                     }
@@ -446,7 +446,7 @@ namespace RALTEVEX.UCtrl
                 {
                     PelveNo.Instance.WriteLog(
                             string.Format("AgeTextBox_LostFocus ageMonth={0}, set Foreground red!", ageMonth),
-                            PelveNoTypeEnum.DEBUG);
+                            PelveNoTypeEnum.None);
                     tb.Foreground = new SolidColorBrush(Color.FromRgb(255, 0, 0));
                     if (StoreDmn.Instance.NearStoreSpecial.ageMin != -1 && StoreDmn.Instance.NearStoreSpecial.ageMax != -1)
                     {
@@ -489,7 +489,7 @@ namespace RALTEVEX.UCtrl
             {
                 PelveNo.Instance.WriteLog(
                         string.Format("AgeTextBox_TextChanged ageMonth={0}, set Foreground red!", ageMonth),
-                        PelveNoTypeEnum.DEBUG);
+                        PelveNoTypeEnum.None);
                 tb.Foreground = new SolidColorBrush(Color.FromRgb(255, 0, 0));//真挚处方提示下方，不建议在标题框里增多提示，信息窗体那里提示一下病人信息
                 return;
             }
@@ -504,7 +504,7 @@ namespace RALTEVEX.UCtrl
             //正常恢复，有可能默认提示文字变为红色
             PelveNo.Instance.WriteLog(
                 string.Format("AgeTextBox_TextChanged ageMonth={0}, set Foreground black!", ageMonth),
-                PelveNoTypeEnum.DEBUG);
+                PelveNoTypeEnum.None);
             // Same dark colour as the NewTask reset, restoring normal text after an earlier red
             // mark.
             tb.Foreground = new SolidColorBrush(Color.FromRgb(21, 41, 62));

@@ -202,7 +202,7 @@ namespace RALTEVEX.Busi.Manager
                             //11:横屏home键在右               
                             talkreq.talkangle = para.videoOrientation;
 
-                            PelveNo.Instance.WriteLog(string.Format("PE_AV_CONTROL talkreq.talkangle={0}", talkreq.talkangle), PelveNoTypeEnum.Debug);
+                            PelveNo.Instance.WriteLog(string.Format("PE_AV_CONTROL talkreq.talkangle={0}", talkreq.talkangle), PelveNoTypeEnum.None);
                             talkreq.havevideo = para.video;
                             // The request is stored before the readiness check. If UDP is not
                             // ready yet, the PE_BUSINESS_UDP_SEND_OK branch starts the talk later
@@ -351,7 +351,7 @@ namespace RALTEVEX.Busi.Manager
                         break;
                     case PharmacistCallbackEvent.PE_CUSTOM_SEND_CUSTOM_MSG:
                         {
-                            PelveNo.Instance.WriteLog(string.Format("PE_CUSTOM_SEND_CUSTOM_MSG 收到终端发送的选药信息，strvalue={0}", strvalue),PelveNoTypeEnum.Debug);
+                            PelveNo.Instance.WriteLog(string.Format("PE_CUSTOM_SEND_CUSTOM_MSG 收到终端发送的选药信息，strvalue={0}", strvalue),PelveNoTypeEnum.None);
                             CustomMsg msgData = new CustomMsg();
                             try
                             {
@@ -597,7 +597,7 @@ namespace RALTEVEX.Busi.Manager
                     }
                     CommandLog.GetLog().WriteLog("DoWaitToReceive BusinessInfoDmn.Instance.busiType = " + BusinessDmn.Instance.busiType);
                     PelveNo.Instance.WriteLog(string.Format("DoWaitToReceive BusinessInfoDmn.Instance.busiType = {0},jsonvalue:{1}",
-                        BusinessDmn.Instance.busiType, jsonvalue),PelveNoTypeEnum.Debug);
+                        BusinessDmn.Instance.busiType, jsonvalue),PelveNoTypeEnum.None);
                     BusinessDmn.Instance.startType = 0;
                     BusinessDmn.Instance.measureId = 0;
                     BusinessDmn.Instance.treatId = 0;
@@ -861,7 +861,7 @@ namespace RALTEVEX.Busi.Manager
                                 }
                                 else
                                 {
-                                    PelveNo.Instance.WriteLog("DoWaitToReceive 小程序 解析Json异常，wxParam 设置为空", PelveNoTypeEnum.Debug);
+                                    PelveNo.Instance.WriteLog("DoWaitToReceive 小程序 解析Json异常，wxParam 设置为空", PelveNoTypeEnum.None);
                                     BusinessDmn.Instance.wxParam = null;
                                 }
                             }
@@ -948,7 +948,7 @@ namespace RALTEVEX.Busi.Manager
                 }
                 catch (Exception err)
                 {
-                    PelveNo.Instance.WriteLog(string.Format("DoWaitToReceive 异常：{0}", err.Message), PelveNoTypeEnum.Debug);
+                    PelveNo.Instance.WriteLog(string.Format("DoWaitToReceive 异常：{0}", err.Message), PelveNoTypeEnum.None);
                     // Any parsing failure ends the business with code 2, so a broken assignment is
                     // not left open.
                     CommandWorker.Instance.EndBusiness(2);
@@ -1026,12 +1026,12 @@ namespace RALTEVEX.Busi.Manager
                     if (BusinessDmn.Instance.IsWxCModePres())
                     {
                         StoreDmn.Instance.ID = wxPresInfo.storeId;
-                        PelveNo.Instance.WriteLog($"set storeId C模式小程序审方 ,storeId={wxPresInfo.storeId}",PelveNoTypeEnum.Debug);
+                        PelveNo.Instance.WriteLog($"set storeId C模式小程序审方 ,storeId={wxPresInfo.storeId}",PelveNoTypeEnum.None);
                         StoreDmn.Instance.storeName = wxPresInfo.storeName;//小程序发起的时候已经带有门店名称，审方确认的时候，需要展示，但PC发起的门店名称为空 需要获取
                     }
                     else if (BusinessDmn.Instance.IsGalvaRexPres())
                     {
-                        PelveNo.Instance.WriteLog($"药房网小程序审方 ,BusiId={BusinessDmn.Instance.originBusiId}", PelveNoTypeEnum.Debug);
+                        PelveNo.Instance.WriteLog($"药房网小程序审方 ,BusiId={BusinessDmn.Instance.originBusiId}", PelveNoTypeEnum.None);
                     }
                     BusinessDmn.Instance.presUrl = wxPresInfo.presUrl;
                 }
@@ -1102,7 +1102,7 @@ namespace RALTEVEX.Busi.Manager
                         }
                         else
                         {
-                            PelveNo.Instance.WriteLog("DoWaitToReceive 小程序 解析Json异常，wxParam 设置为空", PelveNoTypeEnum.Debug);
+                            PelveNo.Instance.WriteLog("DoWaitToReceive 小程序 解析Json异常，wxParam 设置为空", PelveNoTypeEnum.None);
                             BusinessDmn.Instance.wxParam = null;
                         }
                     }                    
@@ -1185,7 +1185,7 @@ namespace RALTEVEX.Busi.Manager
                 if (iStatus == 1 || iStatus == 2)
                 {
                     EarlyEndBusiness(1);//业务已经被审核通过
-                    PelveNo.Instance.WriteLog($"DoWaitToReceive busiId:{BusinessDmn.Instance.originBusiId}, 处方已被审核不处理此业务", PelveNoTypeEnum.Debug);
+                    PelveNo.Instance.WriteLog($"DoWaitToReceive busiId:{BusinessDmn.Instance.originBusiId}, 处方已被审核不处理此业务", PelveNoTypeEnum.None);
                     return true;
                 }
             }
@@ -1226,7 +1226,7 @@ namespace RALTEVEX.Busi.Manager
             {
                 StoreDmn.Instance.ID = -1;
             }
-            PelveNo.Instance.WriteLog($"set storeId GetPCStoreInfo ,storeId={storeId}, id={result}",PelveNoTypeEnum.Debug);
+            PelveNo.Instance.WriteLog($"set storeId GetPCStoreInfo ,storeId={storeId}, id={result}",PelveNoTypeEnum.None);
             OldDataOperator.Instance.WebGetPcStoreInfo(result.ToString());
         }
 
@@ -1274,7 +1274,7 @@ namespace RALTEVEX.Busi.Manager
                 {
                     cParam = JsonHelper.NewtonsoftDeserialize<ConsultJsonReq<Object>>(parajsonvalue);
 
-                    PelveNo.Instance.WriteLog("utf8 DeserializeConsultJson:"+ parajsonvalue, PelveNoTypeEnum.Debug);
+                    PelveNo.Instance.WriteLog("utf8 DeserializeConsultJson:"+ parajsonvalue, PelveNoTypeEnum.None);
                 }
             }
             catch
@@ -1291,19 +1291,19 @@ namespace RALTEVEX.Busi.Manager
                 {
                     cParam = JsonHelper.NewtonsoftDeserialize<ConsultJsonReq<Object>>(parajsonvalue);
                     bResult = true;
-                    PelveNo.Instance.WriteLog("utf-8 DeserializeConsultJson:" + parajsonvalue, PelveNoTypeEnum.Debug);
+                    PelveNo.Instance.WriteLog("utf-8 DeserializeConsultJson:" + parajsonvalue, PelveNoTypeEnum.None);
                 }
                 catch(Exception e3)
                 {
                     bResult = false;
-                    PelveNo.Instance.WriteLog("DeserializeConsultJson utf-8 异常:" + e3.Message, PelveNoTypeEnum.Debug);
+                    PelveNo.Instance.WriteLog("DeserializeConsultJson utf-8 异常:" + e3.Message, PelveNoTypeEnum.None);
                 }
 
                 if (!bResult)
                 {
                     try
                     {
-                        PelveNo.Instance.WriteLog("utf8 DeserializeConsultJson:" + parajsonvalue, PelveNoTypeEnum.Debug);
+                        PelveNo.Instance.WriteLog("utf8 DeserializeConsultJson:" + parajsonvalue, PelveNoTypeEnum.None);
                         bResult = JsonHelper.ReadObjectFromString<ConsultJsonReq<Object>>(parajsonvalue, ref cParam);                        
                     }
                     catch 
@@ -1318,18 +1318,18 @@ namespace RALTEVEX.Busi.Manager
                     {
                         cParam = JsonHelper.NewtonsoftDeserialize<ConsultJsonReq<Object>>(jsonvalue);
                         bResult = true;
-                        PelveNo.Instance.WriteLog("gb2312 DeserializeConsultJson:" + jsonvalue, PelveNoTypeEnum.Debug);
+                        PelveNo.Instance.WriteLog("gb2312 DeserializeConsultJson:" + jsonvalue, PelveNoTypeEnum.None);
                     }
                     catch (Exception e2)
                     {                        
-                        PelveNo.Instance.WriteLog("DeserializeConsultJson gb2312 异常:" + e2.Message, PelveNoTypeEnum.Debug);
+                        PelveNo.Instance.WriteLog("DeserializeConsultJson gb2312 异常:" + e2.Message, PelveNoTypeEnum.None);
                         bResult = false;
                     }
                 }
             }
             else
             {
-                PelveNo.Instance.WriteLog("gb2312 DeserializeConsultJson:" + jsonvalue, PelveNoTypeEnum.Debug);
+                PelveNo.Instance.WriteLog("gb2312 DeserializeConsultJson:" + jsonvalue, PelveNoTypeEnum.None);
                 try
                 {
                     cParam = JsonHelper.NewtonsoftDeserialize<ConsultJsonReq<Object>>(jsonvalue);

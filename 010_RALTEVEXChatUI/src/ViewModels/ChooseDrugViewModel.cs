@@ -264,7 +264,7 @@ namespace RALTEVEX.ChatUI.ViewModels
 
                     Messenger.Default.Send<String>(errMsg, "ShowError");
 
-                    PelveNo.Instance.WriteLog(String.Format("ChooseDrugViewModel.cs  GetDrugs failure, error={0}", errMsg), PelveNoTypeEnum.ERROR);
+                    PelveNo.Instance.WriteLog(String.Format("ChooseDrugViewModel.cs  GetDrugs failure, error={0}", errMsg), PelveNoTypeEnum.None);
                 }
 
                 // A failed or empty load clears the list; the page count is zeroed only for page 1
@@ -330,7 +330,7 @@ namespace RALTEVEX.ChatUI.ViewModels
 
                     Messenger.Default.Send<String>(errMsg, "ShowError");
 
-                    PelveNo.Instance.WriteLog(String.Format("ChooseDrugViewModel.cs  GetDrugs failure, error={0}", errMsg), PelveNoTypeEnum.ERROR);
+                    PelveNo.Instance.WriteLog(String.Format("ChooseDrugViewModel.cs  GetDrugs failure, error={0}", errMsg), PelveNoTypeEnum.None);
                 }
 
                 this.CurrentDrugs = null;
@@ -391,7 +391,7 @@ namespace RALTEVEX.ChatUI.ViewModels
 
                             Messenger.Default.Send<String>(errMsg, "ShowError");
 
-                            PelveNo.Instance.WriteLog(String.Format("ChooseDrugViewModel.cs  GetCategorys failure, {0}", errMsg), PelveNoTypeEnum.ERROR);
+                            PelveNo.Instance.WriteLog(String.Format("ChooseDrugViewModel.cs  GetCategorys failure, {0}", errMsg), PelveNoTypeEnum.None);
                         }
                     };
 
@@ -402,7 +402,7 @@ namespace RALTEVEX.ChatUI.ViewModels
             }
             catch (Exception ex)
             {
-                PelveNo.Instance.WriteLog(ex, PelveNoTypeEnum.ERROR);
+                PelveNo.Instance.WriteLog(ex, PelveNoTypeEnum.None);
             }
         }
 

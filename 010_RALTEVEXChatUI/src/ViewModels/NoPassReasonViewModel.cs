@@ -243,7 +243,7 @@ namespace RALTEVEX.ChatUI.ViewModels
                     }
                     else
                     {
-                        PelveNo.Instance.WriteLog("NoPassReasonViewModel OnSubmit (LevelNodes.ContainsKey(1) && LevelNodes[1] != null)==false", PelveNoTypeEnum.Debug);
+                        PelveNo.Instance.WriteLog("NoPassReasonViewModel OnSubmit (LevelNodes.ContainsKey(1) && LevelNodes[1] != null)==false", PelveNoTypeEnum.None);
                     }
 
                 }

@@ -316,7 +316,7 @@ namespace RALTEVEX.ChatUI.ViewModels
             Messenger.Default.Send(message, "ShowError");
             PelveNo.Instance.WriteLog(
                 $"SearchDrugViewModel.cs  GetDrugs failure, error={message}",
-                PelveNoTypeEnum.Error);
+                PelveNoTypeEnum.None);
         }
 
         private void SetPageInfo(int pageIndex, string searchStr, int iNum)

@@ -1748,7 +1748,7 @@ namespace RALTEVEX.ChatUI.ViewModels
                     {
                         UILog.GetLog().WriteLog("暂离操作执行失败", error?.Message);
                         Messenger.Default.Send<string>(error?.Message, "ShowError");
-                        PelveNo.Instance.WriteLog(error?.ToString(), PelveNoTypeEnum.ERROR);
+                        PelveNo.Instance.WriteLog(error?.ToString(), PelveNoTypeEnum.None);
                         return;
                     }
                     UILog.GetLog().WriteLog("暂离操作执行成功");
@@ -1767,7 +1767,7 @@ namespace RALTEVEX.ChatUI.ViewModels
                         {
                             UILog.GetLog().WriteLog("暂停恢复失败", error?.Message);
                             Messenger.Default.Send<string>(error?.Message, "ShowError");
-                            PelveNo.Instance.WriteLog(error?.ToString(), PelveNoTypeEnum.ERROR);
+                            PelveNo.Instance.WriteLog(error?.ToString(), PelveNoTypeEnum.None);
                         }
                         else
                         {
@@ -1785,7 +1785,7 @@ namespace RALTEVEX.ChatUI.ViewModels
                                 {
                                     UILog.GetLog().WriteLog("恢复在线操作失败", error1?.Message);
                                     Messenger.Default.Send<string>(error1?.Message, "ShowError");
-                                    PelveNo.Instance.WriteLog(error1?.ToString(), PelveNoTypeEnum.ERROR);
+                                    PelveNo.Instance.WriteLog(error1?.ToString(), PelveNoTypeEnum.None);
                                     return;
                                 }
                                 UILog.GetLog().WriteLog("暂停在线成功");
@@ -1848,7 +1848,7 @@ namespace RALTEVEX.ChatUI.ViewModels
                                     else
                                     {
                                         Messenger.Default.Send<string>(error.Message, "ShowError");
-                                        PelveNo.Instance.WriteLog(error.ToString(), PelveNoTypeEnum.ERROR);
+                                        PelveNo.Instance.WriteLog(error.ToString(), PelveNoTypeEnum.None);
                                     }
                                 });
                             }

@@ -151,7 +151,7 @@ namespace RALTEVEX.ChatUI.Views
                         // Thread.Sleep blocks the calling thread for the whole 1 to 3 seconds. The
                         // adopt below then runs on that same thread.
                         int delayMilliseconds = new Random().Next(1000, 3000);
-                        PelveNo.Instance.WriteLog($@"OutPresWindow AutoDealWxCModePres 延迟 {delayMilliseconds} 毫秒!", PelveNoTypeEnum.TYPE_BUSI);
+                        PelveNo.Instance.WriteLog($@"OutPresWindow AutoDealWxCModePres 延迟 {delayMilliseconds} 毫秒!", PelveNoTypeEnum.businessLog);
                         Thread.Sleep(delayMilliseconds);
 
                         // Null sender and args are fine because BtnAdopt_Click reads neither. With
@@ -232,7 +232,7 @@ namespace RALTEVEX.ChatUI.Views
         }
         private void BtnClose_Click(object sender, RoutedEventArgs e)
         {
-            PelveNo.Instance.WriteLog($@"OutPresWindow BtnClose_Click 关闭界面按钮触发", PelveNoTypeEnum.TYPE_BUSI);
+            PelveNo.Instance.WriteLog($@"OutPresWindow BtnClose_Click 关闭界面按钮触发", PelveNoTypeEnum.businessLog);
             // A still open business is ended with the Exception code. The callbacks call
             // HandleEndBusiness with End first, so this fires only if the business still reports
             // as open.
@@ -363,7 +363,7 @@ namespace RALTEVEX.ChatUI.Views
                 else
                 {
                     trycount = 0;
-                    PelveNo.Instance.WriteLog("OutPresWindow_ShowTalkResult StopTalk", PelveNoTypeEnum.TYPE_BUSI);
+                    PelveNo.Instance.WriteLog("OutPresWindow_ShowTalkResult StopTalk", PelveNoTypeEnum.businessLog);
                     business.StopTalk((int)StopTalkReason.HARDWARENOTRESPONSE);
                     bTalk = false;
                     this.Dispatcher.BeginInvoke(new Action(() =>
@@ -385,7 +385,7 @@ namespace RALTEVEX.ChatUI.Views
             if (bTalk)
             {
                 bTalk = false;
-                PelveNo.Instance.WriteLog("OutPresWindow_HandleEndBusiness StopTalk", PelveNoTypeEnum.TYPE_BUSI);
+                PelveNo.Instance.WriteLog("OutPresWindow_HandleEndBusiness StopTalk", PelveNoTypeEnum.businessLog);
                 business.StopTalk((int)StopTalkReason.HARDWARENOTRESPONSE);
             }
             Reset();
@@ -498,7 +498,7 @@ namespace RALTEVEX.ChatUI.Views
                     request.data = (int)StopTalkReason.HARDWARENOTRESPONSE;
                     BusinessWrapper.SyncExecute("EndTalk", request, (rsp, result, error) =>
                     {
-                        PelveNo.Instance.WriteLog($@"OutPresWindow business.businessdata.doctorInfo.loginType == 2 SyncExecute EndTalk end", PelveNoTypeEnum.TYPE_BUSI);
+                        PelveNo.Instance.WriteLog($@"OutPresWindow business.businessdata.doctorInfo.loginType == 2 SyncExecute EndTalk end", PelveNoTypeEnum.businessLog);
                         EndTalk();
                     });
                     System.Threading.Thread.Sleep(200);
@@ -521,7 +521,7 @@ namespace RALTEVEX.ChatUI.Views
                     request.data = (int)StopTalkReason.HARDWARENOTRESPONSE;
                     BusinessWrapper.SyncExecute("EndTalk", request, (rsp, result, error) =>
                     {
-                        PelveNo.Instance.WriteLog($@"OutPresWindow business.businessdata.doctorInfo.loginType == 2 SyncExecute EndTalk end", PelveNoTypeEnum.TYPE_BUSI);
+                        PelveNo.Instance.WriteLog($@"OutPresWindow business.businessdata.doctorInfo.loginType == 2 SyncExecute EndTalk end", PelveNoTypeEnum.businessLog);
                         EndTalk();
                     });
                     System.Threading.Thread.Sleep(200);
@@ -592,12 +592,12 @@ namespace RALTEVEX.ChatUI.Views
                     if (autoRetryCount < 1)
                     {
                         autoRetryCount++;
-                        PelveNo.Instance.WriteLog("OutPresWindow BtnAdopt_Click UpdateOutPresStatus接口调用失败，重试一次", PelveNoTypeEnum.TYPE_BUSI);
+                        PelveNo.Instance.WriteLog("OutPresWindow BtnAdopt_Click UpdateOutPresStatus接口调用失败，重试一次", PelveNoTypeEnum.businessLog);
                         BtnAdopt_Click(null, null);
                     }
                     else
                     {
-                        PelveNo.Instance.WriteLog("OutPresWindow BtnAdopt_Click UpdateOutPresStatus接口重试调用失败，关闭界面，此业务后续走补审处理。", PelveNoTypeEnum.TYPE_BUSI);
+                        PelveNo.Instance.WriteLog("OutPresWindow BtnAdopt_Click UpdateOutPresStatus接口重试调用失败，关闭界面，此业务后续走补审处理。", PelveNoTypeEnum.businessLog);
                         autoRetryCount = 0;
 
                         HandleEndBusiness((int)ApplicationStatus.End);
@@ -668,7 +668,7 @@ namespace RALTEVEX.ChatUI.Views
                 }
             }
 
-            PelveNo.Instance.WriteLog($@"{windowName.Text} BtnUnAdopt_Click 不通过按钮 进入", PelveNoTypeEnum.TYPE_BUSI);
+            PelveNo.Instance.WriteLog($@"{windowName.Text} BtnUnAdopt_Click 不通过按钮 进入", PelveNoTypeEnum.businessLog);
             // The dialog is kept in the field while open so Reset can close it, which makes
             // ShowDialog return here. The reason is read before the reference is dropped.
             unadoptReason = new PrescriptionNoPassReasonWindow();
@@ -683,7 +683,7 @@ namespace RALTEVEX.ChatUI.Views
                 {
                     return;
                 }
-                PelveNo.Instance.WriteLog($@"{windowName.Text} BtnUnAdopt_Click 指纹人脸等验证通过", PelveNoTypeEnum.TYPE_BUSI);
+                PelveNo.Instance.WriteLog($@"{windowName.Text} BtnUnAdopt_Click 指纹人脸等验证通过", PelveNoTypeEnum.businessLog);
 
                 // 判断药房网处方和外来处方
                 if (BusinessDmn.Instance.IsGalvaRexPres())
@@ -700,7 +700,7 @@ namespace RALTEVEX.ChatUI.Views
             }
             else
             {
-                PelveNo.Instance.WriteLog($@"{windowName.Text} BtnUnAdopt_Click 没有输入拒方理由，退出", PelveNoTypeEnum.TYPE_BUSI);
+                PelveNo.Instance.WriteLog($@"{windowName.Text} BtnUnAdopt_Click 没有输入拒方理由，退出", PelveNoTypeEnum.businessLog);
             }
         }
 
@@ -726,7 +726,7 @@ namespace RALTEVEX.ChatUI.Views
             if (systemDmn.Instance.AutoDealWxCModePres == true && BusinessDmn.Instance.IsWxCModePres() == true)
             {
                 // 自动处理微信C模式处方时，无需进入验证流程。
-                PelveNo.Instance.WriteLog($@"OutPresWindow AutoDealWxCModePres 开始自动审核!", PelveNoTypeEnum.TYPE_BUSI);
+                PelveNo.Instance.WriteLog($@"OutPresWindow AutoDealWxCModePres 开始自动审核!", PelveNoTypeEnum.businessLog);
             }
             else
             {
@@ -737,7 +737,7 @@ namespace RALTEVEX.ChatUI.Views
                     return;
                 }
             }
-            PelveNo.Instance.WriteLog($@"{windowName.Text} BtnAdopt_Click 指纹人脸等验证通过", PelveNoTypeEnum.TYPE_BUSI);
+            PelveNo.Instance.WriteLog($@"{windowName.Text} BtnAdopt_Click 指纹人脸等验证通过", PelveNoTypeEnum.businessLog);
 
             // 判断药房网处方和外来处方
             if (BusinessDmn.Instance.IsGalvaRexPres())

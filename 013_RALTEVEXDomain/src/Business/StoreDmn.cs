@@ -361,7 +361,7 @@ namespace RALTEVEX.Domain.Business
             storeRegionRouting = "";
             NearStoreSpecial = null;
             // Runs after ID has been reset, so the log always records storeId=-1.
-            PelveNo.Instance.WriteLog(string.Format("set storeId StoreDmn.Clear ,storeId={0}", this.ID), PelveNoTypeEnum.Info);
+            PelveNo.Instance.WriteLog(string.Format("set storeId StoreDmn.Clear ,storeId={0}", this.ID), PelveNoTypeEnum.None);
         }
 
         /// <summary>
@@ -373,7 +373,7 @@ namespace RALTEVEX.Domain.Business
             Clear();
             SupportCfgList.Clear();
             VirtChainId = 0;
-            PelveNo.Instance.WriteLog(string.Format("set storeId StoreDmn.ClearEx ,storeId={0}", this.ID), PelveNoTypeEnum.Info);
+            PelveNo.Instance.WriteLog(string.Format("set storeId StoreDmn.ClearEx ,storeId={0}", this.ID), PelveNoTypeEnum.None);
         }
     }
 }

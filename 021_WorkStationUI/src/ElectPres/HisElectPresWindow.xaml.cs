@@ -119,7 +119,7 @@ namespace WorkStation.UI.ElectPres
         public  void OnLeave() {
             Dispatcher.BeginInvoke(new Action(() => {
                 SetFreeAndHideWnd();
-                PelveNo.Instance.WriteLog("OnLeave HisElectPresWindow close!", PelveNoTypeEnum.Normal);
+                PelveNo.Instance.WriteLog("OnLeave HisElectPresWindow close!", PelveNoTypeEnum.None);
 
             }));
         }
@@ -128,7 +128,7 @@ namespace WorkStation.UI.ElectPres
          {
             DispatcherHelper.CheckBeginInvokeOnUI(new Action(() => {
                 SetFreeAndHideWnd();
-                PelveNo.Instance.WriteLog("OnDisconnect HisElectPresWindow close!", PelveNoTypeEnum.Normal);
+                PelveNo.Instance.WriteLog("OnDisconnect HisElectPresWindow close!", PelveNoTypeEnum.None);
             }));
         }
         /// <summary>
@@ -339,12 +339,12 @@ namespace WorkStation.UI.ElectPres
                     else
                     {
                         isHandling = false;
-                        RALTEVEX.Log.PelveNo.Instance.WriteLog("HisElectPresWindow Adopt_MouseUp SaveImage==false", PelveNoTypeEnum.Normal);
+                        RALTEVEX.Log.PelveNo.Instance.WriteLog("HisElectPresWindow Adopt_MouseUp SaveImage==false", PelveNoTypeEnum.None);
                     }
                 }
                 else
                 {
-                    RALTEVEX.Log.PelveNo.Instance.WriteLog("HisElectPresWindow  Adopt_MouseUp IsHaveContent==false||jpegBitmapEncoder==null", PelveNoTypeEnum.Normal);
+                    RALTEVEX.Log.PelveNo.Instance.WriteLog("HisElectPresWindow  Adopt_MouseUp IsHaveContent==false||jpegBitmapEncoder==null", PelveNoTypeEnum.None);
                 }
             }
             finally
@@ -369,7 +369,7 @@ namespace WorkStation.UI.ElectPres
             }
             else
             {
-                RALTEVEX.Log.PelveNo.Instance.WriteLog("HisElectPresWindow  AuthElectPresResultCallBack 可能是因为超时等原因 没有创建返回对象，提示用户", PelveNoTypeEnum.Normal);
+                RALTEVEX.Log.PelveNo.Instance.WriteLog("HisElectPresWindow  AuthElectPresResultCallBack 可能是因为超时等原因 没有创建返回对象，提示用户", PelveNoTypeEnum.None);
 
                 response = new AuthPictureResponse();
                 // error may be null here, which makes ShowAuthResult throw and only log inside its
@@ -470,12 +470,12 @@ namespace WorkStation.UI.ElectPres
                         }
                         else
                         {
-                            RALTEVEX.Log.PelveNo.Instance.WriteLog("HisElectPresWindow UnAdopt_MouseUp SaveImage==false", PelveNoTypeEnum.Normal);
+                            RALTEVEX.Log.PelveNo.Instance.WriteLog("HisElectPresWindow UnAdopt_MouseUp SaveImage==false", PelveNoTypeEnum.None);
                         }
                     }
                     else
                     {
-                        RALTEVEX.Log.PelveNo.Instance.WriteLog("HisElectPresWindow  UnAdopt_MouseUp IsHaveContent==false||jpegBitmapEncoder==null", PelveNoTypeEnum.Normal);
+                        RALTEVEX.Log.PelveNo.Instance.WriteLog("HisElectPresWindow  UnAdopt_MouseUp IsHaveContent==false||jpegBitmapEncoder==null", PelveNoTypeEnum.None);
                     }
                 }
                 finally

@@ -564,7 +564,7 @@ namespace WorkStation.UI.SelnoTo
 
             if (disabled)
             {
-                PelveNo.Instance.WriteLog("阿里开方业务，DisableSendHtmlPresFunc 设置开方按钮不可用", PelveNoTypeEnum.OperUI);
+                PelveNo.Instance.WriteLog("阿里开方业务，DisableSendHtmlPresFunc 设置开方按钮不可用", PelveNoTypeEnum.None);
             }
 
             try
@@ -580,17 +580,17 @@ namespace WorkStation.UI.SelnoTo
                     // is logged.
                     if ("success" != scriptResult?.Result?.ToString())
                     {
-                        PelveNo.Instance.WriteLog($"阿里开方业务，DisableSendHtmlPresFunc scriptResult.result={scriptResult?.Result}", PelveNoTypeEnum.OperUI);
+                        PelveNo.Instance.WriteLog($"阿里开方业务，DisableSendHtmlPresFunc scriptResult.result={scriptResult?.Result}", PelveNoTypeEnum.None);
                     }
                 }
                 else
                 {
-                    PelveNo.Instance.WriteLog($"阿里开方业务，DisableSendHtmlPresFunc scriptResult.Message={scriptResult?.Message}", PelveNoTypeEnum.OperUI);
+                    PelveNo.Instance.WriteLog($"阿里开方业务，DisableSendHtmlPresFunc scriptResult.Message={scriptResult?.Message}", PelveNoTypeEnum.None);
                 }
             }
             catch (Exception e)
             {
-                PelveNo.Instance.WriteLog($"阿里开方业务，DisableSendHtmlPresFunc exce.message={e.Message}", PelveNoTypeEnum.OperUI);
+                PelveNo.Instance.WriteLog($"阿里开方业务，DisableSendHtmlPresFunc exce.message={e.Message}", PelveNoTypeEnum.None);
             }
         }
 

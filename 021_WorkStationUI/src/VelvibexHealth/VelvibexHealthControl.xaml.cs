@@ -499,7 +499,7 @@ namespace WorkStation.UI.VelvibexHealth
             }
             catch(Exception ex)
             {
-                PelveNo.Instance.WriteLog("VelvibexHealthControl.caml.cs InitHtmlPresCheckDataContext", ex, PelveNoTypeEnum.Info);
+                PelveNo.Instance.WriteLog("VelvibexHealthControl.caml.cs InitHtmlPresCheckDataContext", ex, PelveNoTypeEnum.None);
             }
         }
 
@@ -557,13 +557,13 @@ namespace WorkStation.UI.VelvibexHealth
             var temp = e as UsageAndDosageSelectedEventArgs;
             if (temp == null)
             {
-                PelveNo.Instance.WriteLog("拼多多 PresCheckControl_OnUsageAndDosageSelected args=null", PelveNoTypeEnum.Info);
+                PelveNo.Instance.WriteLog("拼多多 PresCheckControl_OnUsageAndDosageSelected args=null", PelveNoTypeEnum.None);
                 return;
             }
             var selItem = temp.SelectedItem as DrugContainUsage;
             if (selItem == null)
             {
-                PelveNo.Instance.WriteLog("拼多多 PresCheckControl_OnUsageAndDosageSelected selectedItem=null", PelveNoTypeEnum.Info);
+                PelveNo.Instance.WriteLog("拼多多 PresCheckControl_OnUsageAndDosageSelected selectedItem=null", PelveNoTypeEnum.None);
                 return;
             }
             SetDosageToHtml(selItem.drugUsage);
@@ -620,16 +620,16 @@ namespace WorkStation.UI.VelvibexHealth
                 if (!isWebLoaded)
                 {
                     htmlPresCheckData.PromptString = "网页还没有加载完";
-                    PelveNo.Instance.WriteLog($"拼多多 PresCheckControl_GetUsageButtonClick isWebLoaded={this.isWebLoaded}", PelveNoTypeEnum.Info);
+                    PelveNo.Instance.WriteLog($"拼多多 PresCheckControl_GetUsageButtonClick isWebLoaded={this.isWebLoaded}", PelveNoTypeEnum.None);
                     return;
                 }
                 string rawData = GetRawDrugInfoFromHtml();
-                PelveNo.Instance.WriteLog($"拼多多 PresCheckControl_GetUsageButtonClick rawData={rawData}", PelveNoTypeEnum.Info);
+                PelveNo.Instance.WriteLog($"拼多多 PresCheckControl_GetUsageButtonClick rawData={rawData}", PelveNoTypeEnum.None);
                 HandleData(rawData);
                 if (StringHelper.IsEmpty(htmlPresCheckData.DrugName))
                 {
                     htmlPresCheckData.PromptString = "没有获取到药品名";
-                    PelveNo.Instance.WriteLog($"拼多多 PresCheckControl_GetUsageButtonClick drugName={htmlPresCheckData.DrugName}，spec={htmlPresCheckData.Specification}", PelveNoTypeEnum.Info);
+                    PelveNo.Instance.WriteLog($"拼多多 PresCheckControl_GetUsageButtonClick drugName={htmlPresCheckData.DrugName}，spec={htmlPresCheckData.Specification}", PelveNoTypeEnum.None);
                     return;
                 }
                 htmlPresCheckData.UsagesAndDosages?.Clear();
@@ -639,7 +639,7 @@ namespace WorkStation.UI.VelvibexHealth
             }
             catch (Exception ex)
             {
-                PelveNo.Instance.WriteLog($"拼多多 PresCheckControl_GetUsageButtonClick ", ex, PelveNoTypeEnum.Info);
+                PelveNo.Instance.WriteLog($"拼多多 PresCheckControl_GetUsageButtonClick ", ex, PelveNoTypeEnum.None);
             }
 
         }
@@ -653,7 +653,7 @@ namespace WorkStation.UI.VelvibexHealth
                 // On a failed script, null is returned and the caller's HandleData finds nothing.
                 if (!script?.Success == true)
                 {
-                    PelveNo.Instance.WriteLog($"GetRawDrugInfoFromHtml script.message={script.Message}", PelveNoTypeEnum.Info);
+                    PelveNo.Instance.WriteLog($"GetRawDrugInfoFromHtml script.message={script.Message}", PelveNoTypeEnum.None);
                     return rawdata;
                 }
                 else
@@ -663,7 +663,7 @@ namespace WorkStation.UI.VelvibexHealth
             }
             catch (Exception ex)
             {
-                PelveNo.Instance.WriteLog("拼多多抓取药品名和规格失败", ex, PelveNoTypeEnum.Info);
+                PelveNo.Instance.WriteLog("拼多多抓取药品名和规格失败", ex, PelveNoTypeEnum.None);
             }
             return rawdata;
 
@@ -687,7 +687,7 @@ namespace WorkStation.UI.VelvibexHealth
             var dataItems = rawData.Split(new[] { ' ' });
             if (dataItems == null)
             {
-                PelveNo.Instance.WriteLog("拼多多 HandleData dataItems == null", PelveNoTypeEnum.Info);
+                PelveNo.Instance.WriteLog("拼多多 HandleData dataItems == null", PelveNoTypeEnum.None);
                 return;
             }
 
@@ -715,7 +715,7 @@ namespace WorkStation.UI.VelvibexHealth
         {
             if (string.IsNullOrEmpty(dosage))
             {
-                PelveNo.Instance.WriteLog($"拼多多 SetDosageToHtml dosage 为空", PelveNoTypeEnum.Info);
+                PelveNo.Instance.WriteLog($"拼多多 SetDosageToHtml dosage 为空", PelveNoTypeEnum.None);
                 return;
             }
             if (htmlPresCheckData.IsPopupPrompt && IsFirstSelectUsage)
@@ -725,7 +725,7 @@ namespace WorkStation.UI.VelvibexHealth
                 IsFirstSelectUsage = false;//需求号：144941，当用户选择第一个用法用量的时候，判断自动设置用法用量的时候是否要弹窗提醒，设置为false
                 if(!ConfirmSetUsage())
                 {
-                    PelveNo.Instance.WriteLog($"拼多多 SetDosageToHtml ConfirmSetUsage()==false", PelveNoTypeEnum.Info);
+                    PelveNo.Instance.WriteLog($"拼多多 SetDosageToHtml ConfirmSetUsage()==false", PelveNoTypeEnum.None);
                     return;
                 }
             }
@@ -738,7 +738,7 @@ namespace WorkStation.UI.VelvibexHealth
             }
             catch (Exception ex)
             {
-                PelveNo.Instance.WriteLog($"拼多多 SetDosageToHtml", ex, PelveNoTypeEnum.Info);
+                PelveNo.Instance.WriteLog($"拼多多 SetDosageToHtml", ex, PelveNoTypeEnum.None);
 
             }
         }
@@ -786,7 +786,7 @@ namespace WorkStation.UI.VelvibexHealth
         {
             // Blocks until the script finishes. The result is only logged.
             var script = frame.EvaluateScriptAsync(js).GetAwaiter().GetResult();
-            PelveNo.Instance.WriteLog($"拼多多 ExecutingJS script.success={script?.Success},script.message={ script.Message}", PelveNoTypeEnum.Info);
+            PelveNo.Instance.WriteLog($"拼多多 ExecutingJS script.success={script?.Success},script.message={ script.Message}", PelveNoTypeEnum.None);
         }
 
         private void PresCheckControl_OnIsPromptChanged(object sender, RoutedEventArgs e)
@@ -807,7 +807,7 @@ namespace WorkStation.UI.VelvibexHealth
             if (!result)
             {
                 htmlPresCheckData.PromptString = $"获取失败：{error.Message}";
-                PelveNo.Instance.WriteLog($"HtmlPresCheckDataContext OnGetDrugUsages 获取失败", error, PelveNoTypeEnum.Info);
+                PelveNo.Instance.WriteLog($"HtmlPresCheckDataContext OnGetDrugUsages 获取失败", error, PelveNoTypeEnum.None);
                 return;
             }
             try
@@ -818,7 +818,7 @@ namespace WorkStation.UI.VelvibexHealth
                 if (usagesResult?.data == null || usagesResult?.data.Count == 0)
                 {
                     htmlPresCheckData.PromptString = $"未获取到用法用量";
-                    PelveNo.Instance.WriteLog($"HtmlPresCheckDataContext OnGetDrugUsages usagesResult?.data == null|| usagesResult?.data.Count==0", PelveNoTypeEnum.Info);
+                    PelveNo.Instance.WriteLog($"HtmlPresCheckDataContext OnGetDrugUsages usagesResult?.data == null|| usagesResult?.data.Count==0", PelveNoTypeEnum.None);
                     return;
                 }
                 htmlPresCheckData.UsagesAndDosages = usagesResult?.data;
@@ -829,7 +829,7 @@ namespace WorkStation.UI.VelvibexHealth
             }
             catch (Exception ex)
             {
-                PelveNo.Instance.WriteLog($"HtmlPresCheckDataContext OnGetDrugUsages 获取失败", ex, PelveNoTypeEnum.Info);
+                PelveNo.Instance.WriteLog($"HtmlPresCheckDataContext OnGetDrugUsages 获取失败", ex, PelveNoTypeEnum.None);
             }
 
 

@@ -859,9 +859,9 @@ namespace WorkStation
                 // GC.Collect is followed by WaitForPendingFinalizers so that finalizers run before
                 // the timer returns.
                 GC.Collect();
-                RALTEVEX.Log.PelveNo.Instance.WriteLog("GCTimerFunc GC.Collect", RALTEVEX.Log.PelveNoTypeEnum.Info);
+                RALTEVEX.Log.PelveNo.Instance.WriteLog("GCTimerFunc GC.Collect", RALTEVEX.Log.PelveNoTypeEnum.None);
                 GC.WaitForPendingFinalizers();
-                RALTEVEX.Log.PelveNo.Instance.WriteLog("GCTimerFunc GC.WaitForPendingFinalizers", RALTEVEX.Log.PelveNoTypeEnum.Info);
+                RALTEVEX.Log.PelveNo.Instance.WriteLog("GCTimerFunc GC.WaitForPendingFinalizers", RALTEVEX.Log.PelveNoTypeEnum.None);
             }
             catch (Exception ex)
             {

@@ -74,7 +74,7 @@ namespace RALTEVEX.ChatUI.Views.DrugControls
 				catch (Exception ex)
 				{
 					// Config or url errors are logged and the window stays as it was.
-					RALTEVEX.Log.PelveNo.Instance.WriteLog("DrugDetailWindow.xaml.cs ShowDrugInfo", ex,  Log.PelveNoTypeEnum.Error);
+					RALTEVEX.Log.PelveNo.Instance.WriteLog("DrugDetailWindow.xaml.cs ShowDrugInfo", ex,  Log.PelveNoTypeEnum.None);
 				}
 			}));
 		}
@@ -93,7 +93,7 @@ namespace RALTEVEX.ChatUI.Views.DrugControls
                 }
                 catch (Exception ex)
                 {
-                    RALTEVEX.Log.PelveNo.Instance.WriteLog(string.Format("DrugDetailWindow.xaml.cs ShowDrugInfo {0}",url), ex, Log.PelveNoTypeEnum.Error);
+                    RALTEVEX.Log.PelveNo.Instance.WriteLog(string.Format("DrugDetailWindow.xaml.cs ShowDrugInfo {0}",url), ex, Log.PelveNoTypeEnum.None);
                 }
             }));
         }

@@ -99,7 +99,7 @@ namespace RALTEVEX.CommonUI.Views.PromptWnd
             // window.
             if (!isUploadFinish)//上传已经结束的话就没必要接收了吧
             {
-                PelveNo.Instance.WriteLog(" VideoPromptWindow 接收 LogoutEvent!", PelveNoTypeEnum.Info);
+                PelveNo.Instance.WriteLog(" VideoPromptWindow 接收 LogoutEvent!", PelveNoTypeEnum.None);
                 isUploadFinish = true;
                 rateResetEvent.Set();
             }
@@ -111,7 +111,7 @@ namespace RALTEVEX.CommonUI.Views.PromptWnd
             {
                 if (this.Visibility != Visibility.Visible)
                     return;
-                PelveNo.Instance.WriteLog(string.Format("VideoPromptWindow EndBusinessStatus state={0}!", state), PelveNoTypeEnum.Info);
+                PelveNo.Instance.WriteLog(string.Format("VideoPromptWindow EndBusinessStatus state={0}!", state), PelveNoTypeEnum.None);
                 // The payload must be a boxed int; any other type throws here.
                 int iState = (int)state;
                 promptMode.MainInfo = GetStringByStatus(iState);
@@ -224,7 +224,7 @@ namespace RALTEVEX.CommonUI.Views.PromptWnd
         /// <param name="wndType"></param>
         private void LoadVideoPrompt(int wndType)
         {
-            PelveNo.Instance.WriteLog(string.Format("LoadVideoPrompt BusinessDmn.Instance.endStatus:{0}", BusinessDmn.Instance.endStatus), PelveNoTypeEnum.Info);
+            PelveNo.Instance.WriteLog(string.Format("LoadVideoPrompt BusinessDmn.Instance.endStatus:{0}", BusinessDmn.Instance.endStatus), PelveNoTypeEnum.None);
 
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
@@ -260,7 +260,7 @@ namespace RALTEVEX.CommonUI.Views.PromptWnd
         private void HideVideoPrompt(object obj)
         {
             PelveNo.Instance.WriteLog(string.Format("HideVideoPrompt BusinessDmn.Instance.endStatus:{0}",
-                BusinessDmn.Instance.endStatus), PelveNoTypeEnum.Info);
+                BusinessDmn.Instance.endStatus), PelveNoTypeEnum.None);
 
             // Stopped before hiding so the timer does not keep queuing further hides.
             watchTimer.Stop();

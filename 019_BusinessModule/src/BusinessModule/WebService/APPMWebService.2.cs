@@ -174,7 +174,7 @@ namespace BusinessModule.WebService
                 // here, before the -9 check and before any network call.
                 if (request != null)
                 {
-                    PelveNo.Instance.WriteLog(String.Format("phar!pcAddRcmdDrugSafe3  busiId={0}; 诊断syptmFlag ={1}; details.count:{2}", request.busiId, request.syptmFlag, request.drugs.Count), PelveNoTypeEnum.Info);
+                    PelveNo.Instance.WriteLog(String.Format("phar!pcAddRcmdDrugSafe3  busiId={0}; 诊断syptmFlag ={1}; details.count:{2}", request.busiId, request.syptmFlag, request.drugs.Count), PelveNoTypeEnum.None);
                 }
                 
                 CommandLog.GetLog().WriteLog("Call Appm PcUploadRecommandInfo");

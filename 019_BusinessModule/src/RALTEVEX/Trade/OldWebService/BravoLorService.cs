@@ -94,7 +94,7 @@ namespace RALTEVEX.Trade.OldWebService
         /// <returns></returns>
         public bool GetBusiDetail(long busiId, ref BravoLorPresInfo detail)
         {
-            PelveNo.Instance.WriteLog(string.Format("药房网 调用 queryBusiInfo busiId:{0}", busiId.ToString()), PelveNoTypeEnum.MODE_INFO);
+            PelveNo.Instance.WriteLog(string.Format("药房网 调用 queryBusiInfo busiId:{0}", busiId.ToString()), PelveNoTypeEnum.None);
             CommandLog.GetLog().WriteLog("Call BravoLorService queryBusiInfo");
             // The id is sent both in the query string and in the posted body.
             string sUrl = sBaseUrl + string.Format("extern/queryBusiInfo?id={0}", busiId);
@@ -169,7 +169,7 @@ namespace RALTEVEX.Trade.OldWebService
         /// <returns>返回药房网的结果码，0为成功</returns>
         public int AddDoctorPres(WxYaoFangPresReq doctorPresInfo, ref YaoFangAddPresRes yaoFangAddPres, ref string strErr)
         {
-            PelveNo.Instance.WriteLog(string.Format("药房网 调用 addVideoBusi 三方订单bizID:{0}", doctorPresInfo?.bizID), PelveNoTypeEnum.MODE_INFO);
+            PelveNo.Instance.WriteLog(string.Format("药房网 调用 addVideoBusi 三方订单bizID:{0}", doctorPresInfo?.bizID), PelveNoTypeEnum.None);
             string sUrl = sBaseUrl + "extern/addVideoBusi";//药房网新建处方接口
             // doctorPresInfo must not be null, since it is dereferenced here. A missing dose count
             // is sent as "0", and that value is written into the caller's object.
@@ -191,7 +191,7 @@ namespace RALTEVEX.Trade.OldWebService
         /// <returns></returns>
         public bool UpdateDoctorPres(BravoLorDoctorPres doctorPresInfo)
         {
-            PelveNo.Instance.WriteLog(string.Format("药房网 调用 doctorAuditPres 业务id:{0}", doctorPresInfo?.id), PelveNoTypeEnum.MODE_INFO);
+            PelveNo.Instance.WriteLog(string.Format("药房网 调用 doctorAuditPres 业务id:{0}", doctorPresInfo?.id), PelveNoTypeEnum.None);
             CommandLog.GetLog().WriteLog("Call BravoLorService doctorAuditPres");
             string sUrl = sBaseUrl + "extern/doctorAuditPres";//药房网医生审方后处方
             GalvaRexResult<object> oRes = null;
@@ -206,7 +206,7 @@ namespace RALTEVEX.Trade.OldWebService
         /// <returns></returns>
         public bool UpdatePharPres(BravoLorPharAuditPres pharPresInfo)
         {
-            PelveNo.Instance.WriteLog(string.Format("药房网 调用 pharmAuditPres 业务id:{0}", pharPresInfo?.id), PelveNoTypeEnum.MODE_INFO);
+            PelveNo.Instance.WriteLog(string.Format("药房网 调用 pharmAuditPres 业务id:{0}", pharPresInfo?.id), PelveNoTypeEnum.None);
             CommandLog.GetLog().WriteLog("Call BravoLorService pharmAuditPres");
             string sUrl = sBaseUrl + "extern/pharmAuditPres";//药房网相应的请求接口
             GalvaRexResult<object> oRes = null;

@@ -1,0 +1,18 @@
+#!/usr/bin/env bash
+# Builds the solution; with "test", also runs the tests (net48 under Mono on Linux).
+set -euo pipefail
+cd "$(dirname "$0")"
+export MONO_IOMAP=all
+
+# Native stand-ins (stubs/native/*.c) become lib<name>.so beside the test assembly.
+mkdir -p tests/bin/Debug
+for src in stubs/native/*.c; do
+  [ -e "$src" ] || continue
+  gcc -shared -fPIC -o "tests/bin/Debug/lib$(basename "$src" .c).so" "$src"
+done
+
+if [ "${1:-}" = "test" ]; then
+  dotnet test ServiceTerminal.sln
+else
+  dotnet build ServiceTerminal.sln
+fi

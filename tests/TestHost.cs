@@ -1,0 +1,31 @@
+using System;
+using System.Reflection;
+
+namespace System.Runtime.CompilerServices
+{
+    [AttributeUsage(AttributeTargets.Method)]
+    internal sealed class ModuleInitializerAttribute : Attribute { }
+}
+
+namespace RALTEVEX.Tests
+{
+    /// <summary>
+    /// The program reads its files as BaseDirectory + name, and on Windows BaseDirectory ends with
+    /// a separator. The test domain's does not, so the separator is added before any test runs.
+    /// </summary>
+    internal static class TestHost
+    {
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void Init()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            if (dir.EndsWith("/") || dir.EndsWith("\\"))
+            {
+                return;
+            }
+            PropertyInfo setupProperty = typeof(AppDomain).GetProperty("SetupInformationNoCopy", BindingFlags.NonPublic | BindingFlags.Instance);
+            AppDomainSetup setup = (AppDomainSetup)setupProperty.GetValue(AppDomain.CurrentDomain, null);
+            setup.ApplicationBase = dir + "/";
+        }
+    }
+}
