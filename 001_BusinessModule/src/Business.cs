@@ -158,7 +158,7 @@ namespace BusinessModule
             String result = "";
             switch (type)
             {
-                case ParamType.name:
+                case ParamType.Name:
                     if (!String.IsNullOrEmpty(str))
                     {
                         result = str;
@@ -168,7 +168,7 @@ namespace BusinessModule
                         result = "未知姓名";
                     }
                     break;
-                case ParamType.sex:
+                case ParamType.Sex:
                     if (!String.IsNullOrEmpty(str))
                     {
                         result = str;
@@ -178,7 +178,7 @@ namespace BusinessModule
                         result = "未知性别";
                     }
                     break;
-                case ParamType.age:
+                case ParamType.Age:
                     if (!String.IsNullOrEmpty(str))
                     {
                         result = str;
@@ -188,7 +188,7 @@ namespace BusinessModule
                         result = "未知年龄";
                     }
                     break;
-                case ParamType.weigth:
+                case ParamType.Weight:
                     // Only the exact text "0.0" counts as an unknown weight, along with null or
                     // empty. Any other text gets " kg" appended, for example "55.5" becomes "55.5
                     // kg".
@@ -201,7 +201,7 @@ namespace BusinessModule
                         result = "未知体重";
                     }
                     break;
-                case ParamType.phone:
+                case ParamType.Phone:
                     if (!String.IsNullOrEmpty(str))
                     {
                         result = str;
@@ -211,7 +211,7 @@ namespace BusinessModule
                         result = "未知手机";
                     }
                     break;
-                case ParamType.relation:
+                case ParamType.Relate:
                     if (!String.IsNullOrEmpty(str))
                     {
                         result = GetRelation(str);
@@ -570,10 +570,10 @@ namespace BusinessModule
         {
             InitPrepareWork();
 
-            // INIT is queued only after InitPrepareWork, because that method is what starts the
+            // Init is queued only after InitPrepareWork, because that method is what starts the
             // worker on the first call.
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.INIT;
+            cmd.type = OpCommandType.Init;
             worker.AddCommand(cmd);
         }
 
@@ -673,7 +673,7 @@ namespace BusinessModule
             try
             {
                 // This throws, rather than returning a code, when the class is not initialized. A
-                // return of true only means the LOGIN command was queued, not that the login
+                // return of true only means the Login command was queued, not that the login
                 // succeeded.
                 if (Business.instance == null || !IsInit())
                 {
@@ -689,7 +689,7 @@ namespace BusinessModule
                 request.netName = systemDmn.Instance.netname;
 
                 OldCommand cmd = new OldCommand();
-                cmd.type = OpCommandType.LOGIN;
+                cmd.type = OpCommandType.Login;
                 cmd.data = request;
                 worker.AddCommand(cmd);
                 return true;
@@ -710,7 +710,7 @@ namespace BusinessModule
                 {
                     throw new Exception("尚未初始化");
                 }
-                // The fingerprint login sends the same LOGIN command as Login. It fills fingerCode
+                // The fingerprint login sends the same Login command as Login. It fills fingerCode
                 // and leaves password unset.
                 PharmacistLoginRequest request = new PharmacistLoginRequest();
                 request.account = account;
@@ -721,7 +721,7 @@ namespace BusinessModule
                 request.netName = systemDmn.Instance.netname;
 
                 OldCommand cmd = new OldCommand();
-                cmd.type = OpCommandType.LOGIN;
+                cmd.type = OpCommandType.Login;
                 cmd.data = request;
                 worker.AddCommand(cmd);
                 return true;
@@ -740,7 +740,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.RECEIVETASK;
+            cmd.type = OpCommandType.ReceiveTask;
             // The command gets the busicount value current at call time, so it stays linked to the
             // business that was active when it was queued.
             cmd.busicount = BusinessDmn.Instance.busicount;
@@ -757,7 +757,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.RECEIVETALK;
+            cmd.type = OpCommandType.ReceiveTalk;
             cmd.busicount = BusinessDmn.Instance.busicount;
             if (BusinessDmn.Instance.talkparam == null)
             {
@@ -783,7 +783,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.OPENVIDEO;
+            cmd.type = OpCommandType.OpenVideo;
             cmd.data = notify;
             if (BusinessDmn.Instance.talkparam == null)
             {
@@ -805,7 +805,7 @@ namespace BusinessModule
                 return 1;
             }
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.CLOSEVIDEO;
+            cmd.type = OpCommandType.CloseVideo;
             worker.AddCommand(cmd);
             return 0;
         }
@@ -819,10 +819,10 @@ namespace BusinessModule
 
             OldCommand cmd = new OldCommand();
             cmd.data = endtype;
-            cmd.type = OpCommandType.ENDBUSS;
+            cmd.type = OpCommandType.EndBusiness;
             cmd.busicount = BusinessDmn.Instance.busicount;
-            // ENDBUSS is queued through the two-argument form of AddCommand with true. AUTHPIC,
-            // AUTHELECTPRES and REFRESHUDP are queued the same way.
+            // EndBusiness is queued through the two-argument form of AddCommand with true. AuthPicture,
+            // AuthElectPres and RefreshUDP are queued the same way.
             worker.AddCommand(cmd, true);
             // After the end request has been queued, the last-input time held by WindowsApi is
             // updated. FinallyEndImp does the same.
@@ -839,7 +839,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.SAVEOFFILEBUSINESS;
+            cmd.type = OpCommandType.WebUploadOfflineBusiness;
             // busiId is the first parameter but sits in the last slot, index 5, after the drug
             // list.
             object[] arr = new object[6];
@@ -865,7 +865,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.UPLOADOFFILEBUSINESSDRUGS;
+            cmd.type = OpCommandType.WebUPloadBusinessDrugs;
             // The slots are busiId, storeId, storeName, drugs, busiType. busiType is the second
             // parameter but sits in the last slot.
             object[] arr = new object[5];
@@ -890,14 +890,14 @@ namespace BusinessModule
 
             OldCommand cmd = new OldCommand();
             cmd.data = endtype;
-            cmd.type = OpCommandType.STOPTALK;
+            cmd.type = OpCommandType.EndTalk;
             cmd.busicount = BusinessDmn.Instance.busicount;
             worker.AddCommand(cmd);
 
             // For every end type except a pharmacist transfer, this method ends the whole business
-            // as well as the talk. It resets endStatus, queues UPLOADRMMD, and then queues ENDBUSS
-            // through EndBusiness, so the commands are added in the order STOPTALK, UPLOADRMMD,
-            // ENDBUSS. On a transfer, only STOPTALK is queued and the business stays open.
+            // as well as the talk. It resets endStatus, queues UploadRecommandResult, and then queues EndBusiness
+            // through EndBusiness, so the commands are added in the order EndTalk, UploadRecommandResult,
+            // EndBusiness. On a transfer, only EndTalk is queued and the business stays open.
             if (endtype != (int)ConstParam.PharEndTalkType.pharTransfer)
             {
                 BusinessDmn.Instance.endStatus = 0;
@@ -914,10 +914,10 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.LOGOUT;
-            cmd.type = OpCommandType.LOGOUT;
+            cmd.type = OpCommandType.Logout;
+            cmd.type = OpCommandType.Logout;
             worker.AddCommand(cmd);
-            // Both checker stop messages are sent right after LOGOUT is queued, without waiting
+            // Both checker stop messages are sent right after Logout is queued, without waiting
             // for the logout to finish.
             GalaSoft.MvvmLight.Messaging.Messenger.Default.Send<object>(null, "StopHisPresChecker");
             GalaSoft.MvvmLight.Messaging.Messenger.Default.Send<object>(null, "StopDYReportChecker");
@@ -931,7 +931,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.DRUGRECOMMAND;
+            cmd.type = OpCommandType.RecommandDurg;
             cmd.data = drugs;
             cmd.sender = sender;
             worker.AddCommand(cmd);
@@ -954,7 +954,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.REALTIMESENDPRESINFO;
+            cmd.type = OpCommandType.RealTimeSendPresInfo;
             cmd.sender = sender;
             worker.AddCommand(cmd);
             return 0;
@@ -968,7 +968,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.UPLOADRMMD;
+            cmd.type = OpCommandType.UploadRecommandResult;
             worker.AddCommand(cmd);
             return 0;
         }
@@ -989,7 +989,7 @@ namespace BusinessModule
             request.location = saveLoc;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.DOWNLOADPIC;
+            cmd.type = OpCommandType.WebDownloadPicture;
             cmd.data = request;
             oldOperator.DataOperate(cmd, true);
             return 0;
@@ -1003,7 +1003,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.UPLOADPIC;
+            cmd.type = OpCommandType.UploadPictures;
             worker.AddCommand(cmd);
             return 0;
         }
@@ -1016,7 +1016,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.UPLOADRECORDFILE;
+            cmd.type = OpCommandType.UploadRecord;
             worker.AddCommand(cmd);
             return 0;
         }
@@ -1034,7 +1034,7 @@ namespace BusinessModule
             request.reason = reason;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.AUTHPIC;
+            cmd.type = OpCommandType.AuthPicture;
             cmd.data = request;
             worker.AddCommand(cmd, true);
             return 0;
@@ -1056,7 +1056,7 @@ namespace BusinessModule
             request.reason = reason;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.AUTHELECTPRES;
+            cmd.type = OpCommandType.AuthElectPres;
             cmd.data = request;
             worker.AddCommand(cmd, true);
             return 0;
@@ -1070,7 +1070,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.NOUSER;
+            cmd.type = OpCommandType.MaskUser;
             cmd.data = userId;
             worker.AddCommand(cmd);
 
@@ -1085,7 +1085,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.SENDHB;
+            cmd.type = OpCommandType.Heart;
             cmd.data = status;
             worker.AddCommand(cmd);
             return 0;
@@ -1099,7 +1099,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.ALEAVE;
+            cmd.type = OpCommandType.Leave;
             cmd.data = type;
             worker.AddCommand(cmd);
             return 0;
@@ -1107,7 +1107,7 @@ namespace BusinessModule
 
         public int Back(Object sender = null)
         {
-            // Back only queues BCK. The leave and pause flags in StatusInfoDmn are not touched
+            // Back only queues Back. The leave and pause flags in StatusInfoDmn are not touched
             // here.
             if (Business.instance == null || !IsInit())
             {
@@ -1115,7 +1115,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.BCK;
+            cmd.type = OpCommandType.Back;
             cmd.sender = sender;
             worker.AddCommand(cmd);
             return 0;
@@ -1129,7 +1129,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.PAUSE;
+            cmd.type = OpCommandType.Pause;
             cmd.sender = sender;
             worker.AddCommand(cmd);
             return 0;
@@ -1143,7 +1143,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.RESUME;
+            cmd.type = OpCommandType.Resume;
             cmd.sender = sender;
             worker.AddCommand(cmd);
             return 0;
@@ -1183,7 +1183,7 @@ namespace BusinessModule
         }
 
         /// <summary>
-        /// Reconnecting only queues RECONNECT. The flags stay as they are until the worker handles
+        /// Reconnecting only queues Reconnect. The flags stay as they are until the worker handles
         /// it.
         /// </summary>
         public void ReConnect()
@@ -1194,14 +1194,14 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.RECONNECT;
+            cmd.type = OpCommandType.Reconnect;
             worker.AddCommand(cmd);
         }
 
         public int FinallyEnd()
         {
             int ret = FinallyEndImp();
-            // The window type is computed from the current business state after FINALLYEND has
+            // The window type is computed from the current business state after FinallyEnd has
             // been queued, not from the result of that command.
             var wndType = RALTEVEX.IocFactory.ConsultWndFactory.Instance.GetWndType(BusinessDmn.Instance.busiType.ToString(),
                                 BusinessDmn.Instance.secBusinessType.ToString(),
@@ -1227,7 +1227,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.FINALLYEND;
+            cmd.type = OpCommandType.FinallyEnd;
             worker.AddCommand(cmd);
             Common.Tools.WindowsApi.SetLastInputTime();
             return 0;
@@ -1241,7 +1241,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.REFRESHUDP;
+            cmd.type = OpCommandType.RefreshUDP;
             worker.AddCommand(cmd, true);
             return 0;
         }
@@ -1255,7 +1255,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.TOBGETMOBILEUSER;
+            cmd.type = OpCommandType.WebGetMobileUserInfo;
             cmd.data = userId;
             oldOperator.DataOperate(cmd);
 
@@ -1271,7 +1271,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.ADDMOBILEUSER;
+            cmd.type = OpCommandType.WebUploadMobileUserInfo;
             cmd.data = user;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -1288,7 +1288,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.TOBEDITMOBILEUSERINFO;
+            cmd.type = OpCommandType.WebModifyMobileUserInfo;
             cmd.data = user;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -1307,7 +1307,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.GETMOBILEPURERUSERINFOBYIDOP;
+            cmd.type = OpCommandType.WebGetMobileUserInfoById;
             // The user id is passed as a plain long, not wrapped in an array.
             cmd.data = userId;
             cmd.sender = sender;
@@ -1326,7 +1326,7 @@ namespace BusinessModule
             arr[1] = rows;
             arr[2] = phone;
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.GETUSERSBYPHONEOP;
+            cmd.type = OpCommandType.WebGetUsersByPhone;
             cmd.sender = sender;
             cmd.data = arr;
             oldOperator.DataOperate(cmd);
@@ -1343,7 +1343,7 @@ namespace BusinessModule
             arr[0] = startTime;
             arr[1] = endTime;
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.GETSCHEDULINGLISTOP;
+            cmd.type = OpCommandType.WebGetSchedulingList;
             cmd.data = arr;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd, true);
@@ -1356,7 +1356,7 @@ namespace BusinessModule
             arr[0] = startTime;
             arr[1] = endTime;
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.QUERYOVERTIMELISTOP;
+            cmd.type = OpCommandType.WebGetQueryOverTimeList;
             cmd.data = arr;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd, true);
@@ -1372,7 +1372,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.GETSIGNUSERINFOBYIDOP;
+            cmd.type = OpCommandType.WebGetSignUserInfoById;
             cmd.data = userId;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd, true);
@@ -1392,7 +1392,7 @@ namespace BusinessModule
             arr[2] = type;
             arr[3] = contractCode;
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.GETSIGNEDMOBILEUSERINFOOP;
+            cmd.type = OpCommandType.WebGetSignUserInfo;
             cmd.sender = sender;
             cmd.data = arr;
             oldOperator.DataOperate(cmd);
@@ -1411,7 +1411,7 @@ namespace BusinessModule
             arr[1] = rows;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.GETMYFANSOP;
+            cmd.type = OpCommandType.WebGetMyFans;
             cmd.sender = sender;
             cmd.data = arr;
             oldOperator.DataOperate(cmd);
@@ -1428,7 +1428,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.TOBGETPCSTOREINFO;
+            cmd.type = OpCommandType.WebGetPcStoreInfo;
             cmd.data = storeId;
             oldOperator.DataOperate(cmd, true);
 
@@ -1444,7 +1444,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.TOBGETNEARBYSTOREINFO;
+            cmd.type = OpCommandType.WebGetNearByStores;
             oldOperator.DataOperate(cmd);
 
             return 0;
@@ -1458,7 +1458,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.TOBGETPHONEUSERSTORE;
+            cmd.type = OpCommandType.WebGetPhoneUserStore;
             cmd.data = appKey;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -1475,7 +1475,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.TOBGETALLDRUGCATEGORY;
+            cmd.type = OpCommandType.DBGetCategorys;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
             return 0;
@@ -1512,7 +1512,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.TOBGETDRUGS;
+            cmd.type = OpCommandType.DBGetDrugs;
             cmd.data = request;
             cmd.sender = sender;
             // Here a refusal from DataOperate is reported as -1, while 1 still means not
@@ -1539,7 +1539,7 @@ namespace BusinessModule
             objs[3] = store;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.TOBGETCOMMONHERBS;
+            cmd.type = OpCommandType.DBGetCommonHerb;
             cmd.data = objs;
             cmd.sender = sender;
             if (!oldOperator.DataOperate(cmd))
@@ -1561,7 +1561,7 @@ namespace BusinessModule
             arr[1] = limit;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.TOBGETMATCHEDDRUGS;
+            cmd.type = OpCommandType.DBGetMatchDrugCommonNames;
             cmd.data = arr;
             cmd.sender = sender;
             // The keyword is also attached as userdata. A null keyword throws
@@ -1597,7 +1597,7 @@ namespace BusinessModule
             arr[7] = operateType;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.TOBGETHISTORYBUSINESS;
+            cmd.type = OpCommandType.WebGetHistoryBusiness;
             cmd.data = arr;
             oldOperator.DataOperate(cmd);
 
@@ -1617,7 +1617,7 @@ namespace BusinessModule
             arr[3] = countPerPage;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.TOBGETAUDITPRESES;
+            cmd.type = OpCommandType.WebGetAuditPreses;
             cmd.data = arr;
             oldOperator.DataOperate(cmd);
 
@@ -1637,7 +1637,7 @@ namespace BusinessModule
             arr[1] = code;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.TOBGETPCHISTORYBUSINESSDETAIL;
+            cmd.type = OpCommandType.WebGetPcBusinessDetail;
             cmd.data = arr;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd, true);
@@ -1654,7 +1654,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.TOBGETHISTORYBUSINESSDETAIL;
+            cmd.type = OpCommandType.WebGetHistoryBusinessDetail;
             cmd.data = busiId;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd, true);
@@ -1670,7 +1670,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.TOBGETBUSINESSDRUGS;
+            cmd.type = OpCommandType.WebGetBusinessDrugs;
             cmd.data = busiId;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd, true);
@@ -1686,7 +1686,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.TOBGETPCBUSIDRUGS;
+            cmd.type = OpCommandType.WebGetPcBusinessDrugs;
             cmd.data = busiId;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd, true);
@@ -1702,7 +1702,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.TOBGETMEASUREDETAIL;
+            cmd.type = OpCommandType.WebGetMeasureDetail;
             cmd.data = measureId;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -1717,7 +1717,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.TOBGETMANUALMEASUREDETAIL;
+            cmd.type = OpCommandType.WebGetMeasureDetail2;
             cmd.data = measureId;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -1733,7 +1733,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.TOBGETCASEDETAIL;
+            cmd.type = OpCommandType.WebGetCaseDetail;
             cmd.data = caseId;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -1750,7 +1750,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.TOBHISCONSULTDETAIL;
+            cmd.type = OpCommandType.WebGetConsultRecordDetail;
             cmd.data = busiId;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -1774,7 +1774,7 @@ namespace BusinessModule
             arr[4] = page;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.TOBGETHEALTHRECORD;
+            cmd.type = OpCommandType.WebGetHealthRecord;
             cmd.data = arr;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -1791,7 +1791,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.TOBGETUSERFLAG;
+            cmd.type = OpCommandType.WebGetUserFlags;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
 
@@ -1807,7 +1807,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.TOBGETDIAGNOSIS;
+            cmd.type = OpCommandType.WebGetDiagnosises;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
 
@@ -1828,7 +1828,7 @@ namespace BusinessModule
             arr[2] = rows;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.TOBGETUSERHEALTHASSESS;
+            cmd.type = OpCommandType.WebGetUserHealthAssess;
             cmd.data = arr;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -1850,7 +1850,7 @@ namespace BusinessModule
             arr[2] = rows;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.TOBGETDOCTORRECOMMAND;
+            cmd.type = OpCommandType.WebGetDoctorRecommand;
             cmd.data = arr;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -1874,7 +1874,7 @@ namespace BusinessModule
             arr[2] = rows;
             arr[3] = type;
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.INTGETPENDINGMESSAGE;
+            cmd.type = OpCommandType.INTGetUnreadMessages;
             cmd.data = arr;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd, true);
@@ -1896,7 +1896,7 @@ namespace BusinessModule
             arr[2] = rows;
             arr[3] = type;
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.INTGETENDMESSAGES;
+            cmd.type = OpCommandType.INTGetEndedMessages;
             cmd.data = arr;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -1917,7 +1917,7 @@ namespace BusinessModule
             arr[1] = busiId;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.INTGETINTQUESTION;
+            cmd.type = OpCommandType.INTGetQuestion;
             cmd.data = arr;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd, true);
@@ -1940,7 +1940,7 @@ namespace BusinessModule
             arr[3] = rows;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.INTGETHISTORYMESSAGE;
+            cmd.type = OpCommandType.INTGetHistoryMsgs;
             cmd.data = arr;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd, true);
@@ -1961,7 +1961,7 @@ namespace BusinessModule
             arr[1] = account;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.TOBGETUSERREMARKINFO;
+            cmd.type = OpCommandType.WebGetUserRemark;
             cmd.data = arr;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -1984,7 +1984,7 @@ namespace BusinessModule
             arr[4] = rows;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.INTGETUSERDOCTORVISITINFOS;
+            cmd.type = OpCommandType.WebGetUserDocVisitInfos;
             cmd.data = arr;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -2001,7 +2001,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.TOBGETDRUGCONFLICTS;
+            cmd.type = OpCommandType.WebGetDrugConflicts;
             cmd.data = drugArrays;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -2025,7 +2025,7 @@ namespace BusinessModule
             arr[4] = ftId;
             arr[5] = diagId;
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.TOBGETDRUGDOSAGE;
+            cmd.type = OpCommandType.WebGetDrugDosage;
             cmd.data = arr;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd, true);
@@ -2042,7 +2042,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.GETPCUSERCASEINFO;
+            cmd.type = OpCommandType.WebGetPcUserCaseInfo;
             cmd.data = ftId;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -2059,7 +2059,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.GETNEWTRAININGCOUNT;
+            cmd.type = OpCommandType.WebGetNewTrainingCount;
             cmd.data = account;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd, true);
@@ -2081,7 +2081,7 @@ namespace BusinessModule
             request.rvQuality = rvQuality;
             request.serviceType = serviceType;
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.UPLOADBUSIEVALUATION;
+            cmd.type = OpCommandType.WebUploadBusiEvaluation;
             cmd.data = request;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -2108,7 +2108,7 @@ namespace BusinessModule
             request.duringTime = duringTime;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.UPLOADATVIDEODEBUGBINFO;
+            cmd.type = OpCommandType.WebUploadAvDebugInfo;
             cmd.data = request;
             oldOperator.DataOperate(cmd);
 
@@ -2127,7 +2127,7 @@ namespace BusinessModule
             request.reply = reply;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.UPLOADBUSIREPLY;
+            cmd.type = OpCommandType.WebUploadBusiReply;
             cmd.data = request;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -2147,7 +2147,7 @@ namespace BusinessModule
             request.busiType = busiType;
             request.advice = advice;
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.UPLOADBUSIADVICE;
+            cmd.type = OpCommandType.WebUploadBusiAdvice;
             cmd.data = request;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -2172,7 +2172,7 @@ namespace BusinessModule
             // call time, so a later SetRemark does not change this request.
             request.remark = PatientDmn.Instance.inquiryDmnData.Remark;
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.UPLOADBUSISYMPTON;
+            cmd.type = OpCommandType.WebUploadBusiSympton;
             cmd.data = request;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -2191,7 +2191,7 @@ namespace BusinessModule
             arr[0] = userId;
             arr[1] = tagInfo;
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.UPLOADUSERFLAG;
+            cmd.type = OpCommandType.WebUploadUserTagInfo;
             cmd.data = arr;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -2212,7 +2212,7 @@ namespace BusinessModule
             arr[2] = remark;
             arr[3] = isOpen;
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.UPLOADUSERREMARKINFO;
+            cmd.type = OpCommandType.WebUploadUserRemark;
             cmd.data = arr;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -2240,7 +2240,7 @@ namespace BusinessModule
             request.custWeight = custWeight;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.UPLOADPHARUSER;
+            cmd.type = OpCommandType.WebUploadUserInfo;
             cmd.data = request;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -2271,7 +2271,7 @@ namespace BusinessModule
             request.limitPass = limitPass;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.UPLOADBUSIUSERINFO;
+            cmd.type = OpCommandType.WebUploadPcUserInfo;
             cmd.data = request;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -2297,7 +2297,7 @@ namespace BusinessModule
             request.queueNumber = queueNumber;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.UPLOADBUSIPCLOGINFO;
+            cmd.type = OpCommandType.WebUploadPcLogInfo;
             cmd.data = request;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -2320,7 +2320,7 @@ namespace BusinessModule
             request.couponCode = couponCode;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.UPDATEWXCOUPON;
+            cmd.type = OpCommandType.WebUpdateWxCoupon;
             cmd.data = request;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -2342,7 +2342,7 @@ namespace BusinessModule
             arr[3] = pharName;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.SAVEPRESAPPEAL;
+            cmd.type = OpCommandType.WebSaveAppeal;
             cmd.data = arr;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -2376,7 +2376,7 @@ namespace BusinessModule
             request.asmtName = asmtName;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.UPLOADUSERHEALTHASSESS;
+            cmd.type = OpCommandType.WebUploadUserHealthAssess;
             cmd.data = request;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -2401,7 +2401,7 @@ namespace BusinessModule
             request.articleTag = articleTag;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.UPLOADDOCTORRECOMMAND;
+            cmd.type = OpCommandType.WebUploadDoctorRecommand;
             cmd.data = request;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -2427,7 +2427,7 @@ namespace BusinessModule
             request.planBrief = planBrief;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.UPLOADHEALTHPLAN;
+            cmd.type = OpCommandType.WebUploadHealthPlan;
             cmd.data = request;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -2442,7 +2442,7 @@ namespace BusinessModule
                 return 1;
             }
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.UPLOADTASKINFO;
+            cmd.type = OpCommandType.WebUploadTaskInfo;
             cmd.data = request;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd, true);
@@ -2473,7 +2473,7 @@ namespace BusinessModule
             arr[8] = intStore;
             arr[9] = channel;
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.SENDINTMESSAGE;
+            cmd.type = OpCommandType.INTSendMessage;
             cmd.data = arr;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd, true);
@@ -2499,7 +2499,7 @@ namespace BusinessModule
             arr[5] = flegId;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.DELETEINTMESSAGE;
+            cmd.type = OpCommandType.INTDeleteDocMessage;
             cmd.data = arr;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd, true);
@@ -2526,7 +2526,7 @@ namespace BusinessModule
             arr[5] = channel;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.ENDINTCONSULT;
+            cmd.type = OpCommandType.INTEndConsult;
             cmd.data = arr;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd, true);
@@ -2551,7 +2551,7 @@ namespace BusinessModule
             arr[5] = flegId;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.REPLYINTEVALUATION;
+            cmd.type = OpCommandType.INTReplyEvaluation;
             cmd.data = arr;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd, true);
@@ -2565,7 +2565,7 @@ namespace BusinessModule
                 return 1;
             }
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.GETDOCTORCOLLECTINFO;
+            cmd.type = OpCommandType.WebGetDruggistInfo;
             oldOperator.DataOperate(cmd);
             return 0;
         }
@@ -2578,7 +2578,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.INTREPLY;
+            cmd.type = OpCommandType.ReturnVisit;
             cmd.data = rvParam;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -2597,7 +2597,7 @@ namespace BusinessModule
             arr[0] = id;
             arr[1] = type;
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.INTHASRETURNVISIT;
+            cmd.type = OpCommandType.HasReturnVisit;
             // The same array layout, id and then type, is what the consumer reads by position.
             cmd.data = arr; ;
             cmd.sender = sender;
@@ -2619,7 +2619,7 @@ namespace BusinessModule
             arr[1] = userId;
             arr[2] = type;
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.INTGETREVISITID;
+            cmd.type = OpCommandType.GetReVisitId;
             cmd.data = arr; ;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd, true);
@@ -2640,7 +2640,7 @@ namespace BusinessModule
             arr[1] = userId;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.INTHASRVSIGNUSER;
+            cmd.type = OpCommandType.HasRVFromSignUserId;
             cmd.data = arr;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd, true);
@@ -2659,7 +2659,7 @@ namespace BusinessModule
             arr[0] = longitude;
             arr[1] = latitude;
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.INTGETNEARHOS;
+            cmd.type = OpCommandType.INTGetNearHos;
             cmd.data = arr;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd, true);
@@ -2674,7 +2674,7 @@ namespace BusinessModule
                 return 1;
             }
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.INTADDRVPLAN;
+            cmd.type = OpCommandType.AddRVPlan;
             cmd.data = req;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd, true);
@@ -2689,7 +2689,7 @@ namespace BusinessModule
                 return 1;
             }
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.INTGETRVPLAN;
+            cmd.type = OpCommandType.GetRVPlan;
             cmd.data = req;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd, true);
@@ -2710,7 +2710,7 @@ namespace BusinessModule
             arr[1] = account;
             arr[2] = content;
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.INTSAVEDIAGNOSE;
+            cmd.type = OpCommandType.INTSaveDiagnose;
             cmd.data = arr;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -2730,7 +2730,7 @@ namespace BusinessModule
             arr[0] = account;
             arr[1] = userId;
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.INTGETREVISEINFO;
+            cmd.type = OpCommandType.GetUserRevise;
             cmd.data = arr;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -2746,7 +2746,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.INTGETDOCCONSULTDRUGS;
+            cmd.type = OpCommandType.GetConsultRcmdDrugs;
             cmd.data = busiId;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -2765,7 +2765,7 @@ namespace BusinessModule
             arr[0] = userId;
             arr[1] = visit;
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.INTADDDOCVISITINFO;
+            cmd.type = OpCommandType.WebUploadDocVisitInfo;
             cmd.data = arr;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -2793,7 +2793,7 @@ namespace BusinessModule
             arr[1] = userId;
             arr[2] = visit;
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.INTEDITDOCVISITINFO;
+            cmd.type = OpCommandType.WebModifyDocVisitInfo;
             cmd.data = arr;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -2811,7 +2811,7 @@ namespace BusinessModule
             arr[0] = apotId;
             arr[1] = advice;
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.INTADDDOCVISITADVICE;
+            cmd.type = OpCommandType.WebUploadDocVisitAdvice;
             cmd.data = arr;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -2829,7 +2829,7 @@ namespace BusinessModule
             arr[0] = id;
             arr[1] = advice;
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.INTDOCVISITREPLYEVAL;
+            cmd.type = OpCommandType.DocVisitReplyEval;
             cmd.data = arr;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -2845,7 +2845,7 @@ namespace BusinessModule
                 return 1;
             }
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.GETCONTRACTSOP;
+            cmd.type = OpCommandType.WebGetContracts;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
 
@@ -2860,7 +2860,7 @@ namespace BusinessModule
                 return 1;
             }
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.QUERYARTICLETYPEOP;
+            cmd.type = OpCommandType.WebGetArticleTypes;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
 
@@ -2880,7 +2880,7 @@ namespace BusinessModule
             arr[2] = page;
             arr[3] = rows;
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.QUERYARTICLEOP;
+            cmd.type = OpCommandType.WebGetArticles;
             cmd.sender = sender;
             cmd.data = arr;
             oldOperator.DataOperate(cmd);
@@ -2902,7 +2902,7 @@ namespace BusinessModule
             arr[1] = keywords;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.PICGETDRUGKEYWORD;
+            cmd.type = OpCommandType.WebGetKeywordDrugs;
             cmd.sender = sender;
             cmd.userdata = userdata;
             cmd.data = arr;
@@ -2924,7 +2924,7 @@ namespace BusinessModule
             arr[1] = keywords;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.PICGETFIRSTDRUGKEYWORD;
+            cmd.type = OpCommandType.WebGetFirstKeywordDrugs;
             cmd.sender = sender;
             cmd.userdata = userdata;
             cmd.data = arr;
@@ -2946,7 +2946,7 @@ namespace BusinessModule
             arr[1] = initId;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.GETCODRUGSOP;
+            cmd.type = OpCommandType.WebGetCoDrugs;
             cmd.sender = sender;
             cmd.data = arr;
             oldOperator.DataOperate(cmd);
@@ -2962,7 +2962,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.QUERYPRESTEMPLATEOP;
+            cmd.type = OpCommandType.WebGetPresTemplates;
             cmd.sender = sender;
             // The verify argument travels as userdata, and the template id goes in data.
             cmd.userdata = verify;
@@ -2984,7 +2984,7 @@ namespace BusinessModule
             arr[0] = checkDate;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.QUERYSCHEDULEINFOP;
+            cmd.type = OpCommandType.WebGetSchedules;
             cmd.sender = sender;
             cmd.data = arr;
             oldOperator.DataOperate(cmd,true);
@@ -3007,7 +3007,7 @@ namespace BusinessModule
             arr[3] = drugIds;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.QUERYTHIRDDRUGSOP;
+            cmd.type = OpCommandType.WebGetDrugInfoForThird;
             cmd.sender = sender;
             cmd.data = arr;
             oldOperator.DataOperate(cmd, true);
@@ -3027,7 +3027,7 @@ namespace BusinessModule
             arr[0] = account;
             arr[1] = schedules;
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.ADDSCHEDULEINFOP;
+            cmd.type = OpCommandType.WebAddSchedule;
             cmd.sender = sender;
             cmd.data = arr;
             oldOperator.DataOperate(cmd);
@@ -3049,7 +3049,7 @@ namespace BusinessModule
             arr[1] = newPass;
             arr[2] = account;
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.CHANGEPWDOP;
+            cmd.type = OpCommandType.WebUpdatePassword;
             cmd.sender = sender;
             cmd.data = arr;
             oldOperator.DataOperate(cmd);
@@ -3065,7 +3065,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.APPLYSIGNOP;
+            cmd.type = OpCommandType.WebApplyForSign;
             cmd.sender = sender;
             cmd.data = busiIds;
             oldOperator.DataOperate(cmd);
@@ -3081,7 +3081,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.SETBLACKLIST;
+            cmd.type = OpCommandType.WebSaveBlackList;
             cmd.sender = sender;
             cmd.data = userFlag;
             oldOperator.DataOperate(cmd);
@@ -3107,7 +3107,7 @@ namespace BusinessModule
             arr[4] = sourceType;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.QUERYAPPOINTMENTOP;
+            cmd.type = OpCommandType.WebGetAppointments;
             cmd.sender = sender;
             cmd.data = arr;
             oldOperator.DataOperate(cmd, true);
@@ -3130,7 +3130,7 @@ namespace BusinessModule
             arr[4] = rows;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.QUERYREALCONSULTOP;
+            cmd.type = OpCommandType.WebGetRealConsults;
             cmd.sender = sender;
             cmd.data = arr;
             oldOperator.DataOperate(cmd, true);
@@ -3147,7 +3147,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.GETPHARFINGERSOP;
+            cmd.type = OpCommandType.WebGetPharFingers;
             cmd.sender = sender;
             cmd.data = account;
             oldOperator.DataOperate(cmd, true);
@@ -3169,7 +3169,7 @@ namespace BusinessModule
             arr[2] = rows;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.GETDRUGPARTNEROP;
+            cmd.type = OpCommandType.WebGetDrugPartners;
             cmd.sender = sender;
             cmd.data = arr;
             oldOperator.DataOperate(cmd, true);
@@ -3191,7 +3191,7 @@ namespace BusinessModule
             arr[2] = rows;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.UNPARSEDREPORTOP;
+            cmd.type = OpCommandType.WebGetUnAnalyzedReports;
             cmd.sender = sender;
             cmd.data = arr;
             oldOperator.DataOperate(cmd, true);
@@ -3213,7 +3213,7 @@ namespace BusinessModule
             arr[2] = rows;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.QUERYSIGNCONSUTLTOP;
+            cmd.type = OpCommandType.WebGetSignBusinesses;
             cmd.sender = sender;
             cmd.data = arr;
             oldOperator.DataOperate(cmd, true);
@@ -3229,7 +3229,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.GETSTOREEXTRAINFOOP;
+            cmd.type = OpCommandType.WebGetStoreExtraInfos;
             cmd.sender = sender;
             cmd.data = storeId;
             if (!oldOperator.DataOperate(cmd))
@@ -3251,7 +3251,7 @@ namespace BusinessModule
             arr[1] = endTime;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.DOCOTORINCOMEINFOOP;
+            cmd.type = OpCommandType.WebGetDoctorIncomeInfo;
             cmd.sender = sender;
             cmd.data = arr;
 
@@ -3275,7 +3275,7 @@ namespace BusinessModule
             Object[] arr = new Object[1];
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.PRESTATOP;
+            cmd.type = OpCommandType.WebGetDoctorCurrentMonthPresCount;
             cmd.sender = sender;
             cmd.data = arr;
 
@@ -3299,7 +3299,7 @@ namespace BusinessModule
             arr[2] = textMessage;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.SENDGROUPCONSULT;
+            cmd.type = OpCommandType.SendGroupMessage;
             cmd.sender = sender;
             cmd.data = arr;
 
@@ -3336,7 +3336,7 @@ namespace BusinessModule
             arr[5] = code;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.CONFIRMPAYOP;
+            cmd.type = OpCommandType.WebConfirmPay;
             cmd.sender = sender;
             cmd.data = arr;
 
@@ -3362,7 +3362,7 @@ namespace BusinessModule
             arr[4] = type;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.PUSHUSERMESSAGEOP;
+            cmd.type = OpCommandType.WebPushUserMessage;
             cmd.sender = sender;
             cmd.data = arr;
 
@@ -3384,7 +3384,7 @@ namespace BusinessModule
             arr[1] = drugs;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.CHECKDRUGSOP;
+            cmd.type = OpCommandType.WebCheckIsDrugsExiest;
             cmd.sender = sender;
             cmd.data = arr;
 
@@ -3402,7 +3402,7 @@ namespace BusinessModule
             }
             
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.INTGETDAILYMESSAGES;
+            cmd.type = OpCommandType.INTGetDailyMessages;
             cmd.sender = sender;
             // The account is taken from the logged-in doctor, not from a parameter.
             cmd.data = DoctorDmn.Instance.account;
@@ -3420,7 +3420,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.INTADDDAILYMESSAGES;
+            cmd.type = OpCommandType.INTAddDailyMessage;
             cmd.sender = sender;
             cmd.data = message;
 
@@ -3439,7 +3439,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.INTEDITDAILYMESSAGES;
+            cmd.type = OpCommandType.INTEditDailyMessage;
             cmd.sender = sender;
             cmd.data = message;
 
@@ -3458,7 +3458,7 @@ namespace BusinessModule
             }
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.INTDELETEDAILYMESSAGES;
+            cmd.type = OpCommandType.INTDeleteDailyMessage;
             cmd.sender = sender;
             cmd.data = message;
 
@@ -3494,7 +3494,7 @@ namespace BusinessModule
                 return 1;
             }
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.GWD_OVERTIME;
+            cmd.type = OpCommandType.WebAddOvertime;
             cmd.data = overTimeList;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -3514,7 +3514,7 @@ namespace BusinessModule
             arr[1] = overtimeDate;
             arr[2] = overtime;
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.GWD_UPOVERTIME;
+            cmd.type = OpCommandType.WebUpdateOvertime;
             cmd.data = arr;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -3530,7 +3530,7 @@ namespace BusinessModule
                 return 1;
             }
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.GWD_DOVERTIME;
+            cmd.type = OpCommandType.WebDeleteOvertime;
             cmd.data = overTimeList;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);
@@ -3552,7 +3552,7 @@ namespace BusinessModule
             arr[3] = remark;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.CONFIRMPCUSERCASEPIC;
+            cmd.type = OpCommandType.WebConfirmPcUserCasePic;
             cmd.data = arr;
             cmd.sender = sender;
             oldOperator.DataOperate(cmd);

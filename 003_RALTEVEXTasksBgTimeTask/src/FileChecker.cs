@@ -192,7 +192,7 @@ namespace RALTEVEX.Tasks.BgTimeTask
                     // An empty last time asks for the full list. Only that case allows the prune
                     // loop below, because a partial list would wrongly drop local entries.
                     string strLastTime = "";
-                    int iRet = appm.GetDiagnosises(strLastTime, ref diags);
+                    int iRet = appm.GetDiagnosises(strLastTime, out diags);
 
                     if (diags != null && diags.Count > 0)
                     {

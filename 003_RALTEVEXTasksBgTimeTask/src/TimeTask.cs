@@ -14,7 +14,7 @@ namespace RALTEVEX.Tasks.BgTimeTask
 {
     /// <summary>
     /// Runs a one-second loop thread that sends heartbeats, reconnects, ends stale sessions and
-    /// posts PharLeave after idle time.
+    /// posts NotHere after idle time.
     /// </summary>
     public class Heartor
     {
@@ -134,7 +134,7 @@ namespace RALTEVEX.Tasks.BgTimeTask
                         if ((DateTime.Now - BusinessDmn.Instance.busiEndTime).TotalSeconds > 300)
                         {
                             //执行终结操作
-                            CommandPoster.Instance.PostCommand(CbCommandType.ReInitService, null);
+                            CommandPoster.Instance.PostCommand(CbCommandType.SaveCurrentInfo, null);
                             // The command is posted before FinallyEnd runs.
                             CommandWorker.Instance.FinallyEnd();
                         }
@@ -150,19 +150,19 @@ namespace RALTEVEX.Tasks.BgTimeTask
                                 && !StatusInfoDmn.Instance.isWaitToEnd
                                 && (WindowsApi.GetLastInputTime() > nOut * 60 * 1000))
                             {
-                                // While a prescription pre-review is open, PharLeave is wrapped in
+                                // While a prescription pre-review is open, NotHere is wrapped in
                                 // an action sent on "EndHisBusiness" so the receiver can close
                                 // that review before the leave is posted.
                                 if (StatusInfoDmn.Instance.isInHisBusiness) //在处方预审核状态
                                 {
                                     Messenger.Default.Send<Action>(() =>
                                     {
-                                        CommandPoster.Instance.PostCommand(CbCommandType.PharLeave, null);
+                                        CommandPoster.Instance.PostCommand(CbCommandType.NotHere, null);
                                     }, "EndHisBusiness");
                                 }
                                 else
                                 {
-                                    CommandPoster.Instance.PostCommand(CbCommandType.PharLeave, null);
+                                    CommandPoster.Instance.PostCommand(CbCommandType.NotHere, null);
                                 }
                             }
                         }
@@ -421,7 +421,7 @@ namespace RALTEVEX.Tasks.BgTimeTask
                         UserDmn.Instance.PhoneSpecialData.Latitude = "";
                         UserDmn.Instance.PhoneSpecialData.Longitude = "";
                         //直接赋值经纬度为默认值
-                        CommandPoster.Instance.PostCommand(CbCommandType.ChangeLocation, null);
+                        CommandPoster.Instance.PostCommand(CbCommandType.UserPositonTimeOut, null);
                         //查询得到配置文件默认药店。
                         OldDataOperator.Instance.GetNearByStore();
 

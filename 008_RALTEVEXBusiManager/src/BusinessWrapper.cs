@@ -4,7 +4,6 @@ using RALTEVEX.Domain.Command;
 using RALTEVEX.IocFactory;
 using RALTEVEX.Log;
 using RALTEVEX.Tools;
-using RALTEVEX.Tools.Msg;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
 using System;

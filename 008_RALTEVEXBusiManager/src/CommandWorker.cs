@@ -261,7 +261,7 @@ namespace RALTEVEX.Busi.Manager
             }
 
             RALTEVEX.Domain.Command.OldCommand cmd = new RALTEVEX.Domain.Command.OldCommand();
-            cmd.type = RALTEVEX.Domain.Command.OpCommandType.EnumUploadRecordFile;
+            cmd.type = RALTEVEX.Domain.Command.OpCommandType.UploadRecord;
             AddCommand(cmd); // Busniness Manager's Commandwork do the operation
             return 0;
         }
@@ -293,7 +293,7 @@ namespace RALTEVEX.Busi.Manager
             }
 
             RALTEVEX.Domain.Command.OldCommand cmd = new RALTEVEX.Domain.Command.OldCommand();
-            cmd.type = RALTEVEX.Domain.Command.OpCommandType.EnumFinallyEnd;
+            cmd.type = RALTEVEX.Domain.Command.OpCommandType.FinallyEnd;
             AddCommand(cmd); // Busniness Manager's Commandwork do the operation
 
             // 设置离开时间为当前时间
@@ -312,7 +312,7 @@ namespace RALTEVEX.Busi.Manager
 
             // A status of -1 is the default value passed along with the heartbeat.
             RALTEVEX.Domain.Command.OldCommand cmd = new RALTEVEX.Domain.Command.OldCommand();
-            cmd.type = RALTEVEX.Domain.Command.OpCommandType.EnumSendHeart;
+            cmd.type = RALTEVEX.Domain.Command.OpCommandType.Heart;
             cmd.data = status;
             AddCommand(cmd); // Busniness Manager's Commandwork do the operation
             return 0;
@@ -368,7 +368,7 @@ namespace RALTEVEX.Busi.Manager
             }
 
             RALTEVEX.Domain.Command.OldCommand cmd = new RALTEVEX.Domain.Command.OldCommand();
-            cmd.type = RALTEVEX.Domain.Command.OpCommandType.EnumReConnect;
+            cmd.type = RALTEVEX.Domain.Command.OpCommandType.Reconnect;
             AddCommand(cmd);
         }
 
@@ -382,7 +382,7 @@ namespace RALTEVEX.Busi.Manager
 
             RALTEVEX.Domain.Command.OldCommand cmd = new RALTEVEX.Domain.Command.OldCommand();
             cmd.data = endtype;
-            cmd.type = RALTEVEX.Domain.Command.OpCommandType.EnumStopTalk;
+            cmd.type = RALTEVEX.Domain.Command.OpCommandType.EndTalk;
             cmd.busicount = BusinessDmn.Instance.busicount;
             AddCommand(cmd);
 
@@ -411,7 +411,7 @@ namespace RALTEVEX.Busi.Manager
             }
 
             RALTEVEX.Domain.Command.OldCommand cmd = new RALTEVEX.Domain.Command.OldCommand();
-            cmd.type = RALTEVEX.Domain.Command.OpCommandType.EnumUploadRecommand;
+            cmd.type = RALTEVEX.Domain.Command.OpCommandType.UploadRecommandResult;
             AddCommand(cmd); // Busniness Manager's Commandwork do the operation
             return 0;
         }
@@ -426,7 +426,7 @@ namespace RALTEVEX.Busi.Manager
 
             RALTEVEX.Domain.Command.OldCommand cmd = new RALTEVEX.Domain.Command.OldCommand();
             cmd.data = endtype;
-            cmd.type = RALTEVEX.Domain.Command.OpCommandType.EnumEndConsult;
+            cmd.type = RALTEVEX.Domain.Command.OpCommandType.EndBusiness;
             cmd.busicount = BusinessDmn.Instance.busicount;
             // bRepeat is true, so end-consult is queued even when an identical one is already
             // pending. This matters because StopTalk and DisConnect can both reach this point.
@@ -445,7 +445,7 @@ namespace RALTEVEX.Busi.Manager
             }
 
             RALTEVEX.Domain.Command.OldCommand cmd = new RALTEVEX.Domain.Command.OldCommand();
-            cmd.type = RALTEVEX.Domain.Command.OpCommandType.EnumLeave;
+            cmd.type = RALTEVEX.Domain.Command.OpCommandType.Leave;
             cmd.data = type;
             AddCommand(cmd); // Busniness Manager's Commandwork do the operation
             return 0;

@@ -518,7 +518,7 @@ namespace RALTEVEX.Busi.Manager
                 StoreDmn.Instance.ClearEx();
 
                 PelveNo.Instance.WriteLog("Set BusinessDmn.Instance.endStatus = 6", PelveNoTypeEnum.None);
-                // endStatus 6 and the ChangeDoctorStatus value 6 are set together at the end of
+                // endStatus 6 and the EndBusinessStatus value 6 are set together at the end of
                 // cleanup; keep them in step.
                 BusinessDmn.Instance.endStatus = 6;
                 BusinessDmn.Instance.presType = 1;
@@ -543,7 +543,7 @@ namespace RALTEVEX.Busi.Manager
                 PatientInfoDmn.Instance.Clear();
                 PresInfoChecker.Instance.Clear();
 
-                CommandPoster.Instance.PostCommand(CbCommandType.ChangeDoctorStatus, 6);
+                CommandPoster.Instance.PostCommand(CbCommandType.EndBusinessStatus, 6);
 
             }
 

@@ -8,14 +8,11 @@ using RALTEVEX.Domain;
 using RALTEVEX.Domain.Business;
 using RALTEVEX.Domain.Command;
 using RALTEVEX.Domain.Common;
-using RALTEVEX.Domain.DrugSynergy;
-using RALTEVEX.Domain.Navigate;
-using RALTEVEX.Domain.Settlement;
 using RALTEVEX.Domain.WebService;
 using RALTEVEX.Log;
 using RALTEVEX.Utility;
 using Newtonsoft.Json;
-using BusinessModule = RALTEVEX.Trade.OldWebService;
+using RALTEVEX.Trade.OldWebService;
 #pragma warning disable CS8632
 
 namespace RALTEVEX.Busi.Manager
@@ -666,7 +663,7 @@ namespace RALTEVEX.Busi.Manager
                 {
                     switch ((BusinessModule.AgoraNotice)code)
                     {
-                        case BusinessModule.AgoraNotice.EID_JOIN_CHANNEL_SUCCESS:
+                        case BusinessModule.AgoraNotice.EID_JOINCHANNEL_SUCCESS:
                             // The wait handle is released before the cancel check, so a waiter
                             // wakes up even when the join is about to be undone.
                             agChannelEvent.Set();

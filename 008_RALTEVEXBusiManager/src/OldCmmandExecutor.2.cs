@@ -86,7 +86,7 @@ namespace RALTEVEX.Busi.Manager
                 {
                     try
                     {
-                        confRst = appm.GetServerConfigs(ref configs);
+                        confRst = appm.GetServerConfigs(out configs);
                         break;
                     }
                     catch
@@ -219,7 +219,7 @@ namespace RALTEVEX.Busi.Manager
                 PelveNo.Instance.WriteLog($"ConsultSDK.PharmacistLogin Type：{DispatherType}");
                 if (ConsultSDK.PharmacistLogin(dispatchIP, dispatchPort,
                     DoctorDmn.Instance.fullName, "", DoctorDmn.Instance.account, DispatherType,
-                    DoctorDmn.Instance.SignableServerType, logParam, servercall) != 0)
+                    DoctorDmn.Instance.SignableServerType, logParam, servercall, IntPtr.Zero) != 0)
                 {
                     throw new Exception("调度服务异常");
                 }
@@ -227,7 +227,7 @@ namespace RALTEVEX.Busi.Manager
                 //初始化
                 appm.Heart(2);
 
-                ConsultSDK.PharmacistSetCMSCallback(cmscall);
+                ConsultSDK.PharmacistSetCMSCallback(cmscall, IntPtr.Zero);
                 StatusInfoDmn.Instance.isLogin = true;
                 PelveNo.Instance.WriteLog("HandleLogin set ispharpause true");
                 StatusInfoDmn.Instance.isPharPause = true;

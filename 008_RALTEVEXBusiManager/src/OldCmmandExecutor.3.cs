@@ -43,20 +43,20 @@ namespace RALTEVEX.Busi.Manager
                 {
                     returnVal = appm.Login(DoctorDmn.Instance.account, DoctorDmn.Instance.password,
                         NetHelper.GetIpAddress(), systemDmn.Instance.version,
-                        systemDmn.Instance.netip, systemDmn.Instance.netaddr, systemDmn.Instance.netname, out doct);
+                        systemDmn.Instance.netip, systemDmn.Instance.netaddr, systemDmn.Instance.netname, ref doct);
                 }
                 else if (DoctorDmn.Instance.IsFingerCodeValid)
                 {
                     returnVal = appm.LoginByFinger(DoctorDmn.Instance.account, DoctorDmn.Instance.fingerCode,
                         NetHelper.GetIpAddress(), systemDmn.Instance.version,
-                        systemDmn.Instance.netip, systemDmn.Instance.netaddr, systemDmn.Instance.netname, out doct);
+                        systemDmn.Instance.netip, systemDmn.Instance.netaddr, systemDmn.Instance.netname, ref doct);
                 }
 
                 else
                 {
                     string loginResult = "";
 
-                    var ret = FTFaceImp.ReFaceComparison(out loginResult);
+                    var ret = FTFaceImp.ReFaceComparison(ref loginResult);
 
                     if (ret)
                     {
@@ -179,7 +179,7 @@ namespace RALTEVEX.Busi.Manager
 
                 PelveNo.Instance.WriteLog($"HandleReconnect 7");
                 //每次都取一次浏览器窗口信息
-                CommandPoster.Instance.PostCommand(CbCommandType.SetBrowserCheck, null);
+                CommandPoster.Instance.PostCommand(CbCommandType.ReConnect, null);
                 Messenger.Default.Send<object>(null, "Reconnect");
                 RegulatorLog.GetLog().WriteLog(string.Format("账号\"{0}\"断线重连成功。", DoctorDmn.Instance.account));
                 return true;

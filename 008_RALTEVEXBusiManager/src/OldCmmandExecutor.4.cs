@@ -11,7 +11,6 @@ using RALTEVEX.Domain.Common;
 using RALTEVEX.Domain.WebService;
 using RALTEVEX.Trade.OldWebService;
 using Model.Delivery;
-using Model.OldEnumDic;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -90,7 +89,7 @@ namespace RALTEVEX.Busi.Manager
                         BusinessDmn.Instance.videoPayId,
                         BusinessDmn.Instance.videoApptId,
                         doc.fullName,
-                        out busiId,
+                        ref busiId,
                         startType,
                         orderId,
                         UserDmn.Instance.PhoneSpecialData.Status);
@@ -116,18 +115,18 @@ namespace RALTEVEX.Busi.Manager
                     if (BusinessDmn.Instance.IsPcQuickPres())
                     {
                         result = appm.PcStartBusinessSafe(StoreDmn.Instance.ID.ToString(), doc.fullName,
-                        BusinessDmn.Instance.hospitalId, 5, BusinessDmn.Instance.videoPayId, out busiResult);
+                        BusinessDmn.Instance.hospitalId, 5, BusinessDmn.Instance.videoPayId, ref busiResult);
 
                     }
                     else if (BusinessDmn.Instance.IsPCOutPres())
                     {
                         result = appm.PcStartBusinessSafe(StoreDmn.Instance.ID.ToString(), doc.fullName,
-                        BusinessDmn.Instance.hospitalId, (int)(PCBusiType.ViewPresOut), BusinessDmn.Instance.videoPayId, out busiResult);
+                        BusinessDmn.Instance.hospitalId, (int)(PCBusiType.ViewPresOut), BusinessDmn.Instance.videoPayId, ref busiResult);
                     }
                     else if (BusinessDmn.Instance.IsShanDongSBBusiness())
                     {
                         result = appm.PcStartBusinessSafe(StoreDmn.Instance.ID.ToString(), doc.fullName,
-                        BusinessDmn.Instance.hospitalId, (int)(PCBusiType.ViewPres), BusinessDmn.Instance.videoPayId, out busiResult);
+                        BusinessDmn.Instance.hospitalId, (int)(PCBusiType.ViewPres), BusinessDmn.Instance.videoPayId, ref busiResult);
 
                         // Binding the insurance flowId needs both the insurance data and a start
                         // result. If either is missing only a log line is written and the business
@@ -146,7 +145,7 @@ namespace RALTEVEX.Busi.Manager
                     else
                     {
                         result = appm.PcStartBusinessSafe(StoreDmn.Instance.ID.ToString(), doc.fullName,
-                        BusinessDmn.Instance.hospitalId, (int)(BusinessDmn.Instance.busiType == (int)(PCBusiType.OperateLog)? PCBusiType.ViewPrint : PCBusiType.ViewPres), BusinessDmn.Instance.videoPayId, out busiResult);
+                        BusinessDmn.Instance.hospitalId, (int)(BusinessDmn.Instance.busiType == (int)(PCBusiType.OperateLog)? PCBusiType.ViewPrint : PCBusiType.ViewPres), BusinessDmn.Instance.videoPayId, ref busiResult);
 
                     }
 
@@ -168,7 +167,7 @@ namespace RALTEVEX.Busi.Manager
                         if (param != null)
                         {
                             string message = "";
-                            result = BravoLorService.GetInstance().AddDoctorPres(param, out data, out message);
+                            result = BravoLorService.GetInstance().AddDoctorPres(param, ref data, ref message);
                             if (result != (int)Result.Suc) throw new Exception("启动业务失败," + message);
 
                             // A busiId that is missing or not numeric parses to 0, which is not
@@ -196,14 +195,14 @@ namespace RALTEVEX.Busi.Manager
                         {
                             PCStartBusiResult pcBusiResult = null;
                             result = appm.PcStartBusinessSafe(BusinessDmn.Instance.wxParam.storeId.ToString(), doc.fullName,
-                               BusinessDmn.Instance.hospitalId, (int)PCBusiType.WxQuickPres, 0, out pcBusiResult);
+                               BusinessDmn.Instance.hospitalId, (int)PCBusiType.WxQuickPres, 0, ref pcBusiResult);
                             busiId = pcBusiResult.busiId;
                             BusinessDmn.Instance.code = pcBusiResult.code;
                         }
                         else
                         {
                             result = appm.StartBusiness(
-                            UserDmn.Instance.UserFlag, BusinessDmn.Instance.videoPayId, BusinessDmn.Instance.videoApptId, doc?.fullName, out busiId, 0, 0, 0, 0,
+                            UserDmn.Instance.UserFlag, BusinessDmn.Instance.videoPayId, BusinessDmn.Instance.videoApptId, doc?.fullName, ref busiId, 0, 0, 0, 0,
                             BusinessDmn.Instance.wxParam?.actCouponId,
                             BusinessDmn.Instance.wxParam?.couponCode,
                             BusinessDmn.Instance.wxParam?.consultType);
@@ -240,7 +239,7 @@ namespace RALTEVEX.Busi.Manager
                     PCStartBusiResult busiResult = null;
                     DateTime startBusinessBegin = DateTime.Now;
                     result = appm.PcStartBusinessSafe(BusinessDmn.Instance.wxParam.storeId.ToString(), doc.fullName,
-                        BusinessDmn.Instance.hospitalId, (int)(PCBusiType.WxQuickPres), 0, out busiResult);
+                        BusinessDmn.Instance.hospitalId, (int)(PCBusiType.WxQuickPres), 0, ref busiResult);
                     CommandLog.GetLog().WriteLog(String.Format("appm.PcStartBusinessSafe finished time used {0}", (DateTime.Now - startBusinessBegin).TotalMilliseconds));
                     if (result != (int)Result.Suc) throw new Exception("启动业务失败," + GetWebServiceErr(result, ""));
                     // 调度参数
@@ -259,7 +258,7 @@ namespace RALTEVEX.Busi.Manager
                     {
                         PCStartBusiResult busiResult = null;
                         result = appm.PcStartBusinessSafe(BusinessDmn.Instance.picBusinessInfo.storeId.ToString(), doc.fullName,
-                        BusinessDmn.Instance.hospitalId, 2, 0, out busiResult);
+                        BusinessDmn.Instance.hospitalId, 2, 0, ref busiResult);
                         busiId = busiResult.busiId;
                         BusinessDmn.Instance.code = busiResult.code;
 
@@ -269,7 +268,7 @@ namespace RALTEVEX.Busi.Manager
                     {
                         PCStartBusiResult pcBusiResult = null;
                         result = appm.PcStartBusinessSafe(StoreDmn.Instance.ID.ToString(), doc.fullName,
-                        BusinessDmn.Instance.hospitalId, 6, 0, out pcBusiResult);
+                        BusinessDmn.Instance.hospitalId, 6, 0, ref pcBusiResult);
                         busiId = pcBusiResult.busiId;
                         BusinessDmn.Instance.code = pcBusiResult.code;
 
@@ -279,7 +278,7 @@ namespace RALTEVEX.Busi.Manager
                     {
                         PCStartBusiResult busiResult = null;
                         result = appm.PcStartBusinessSafe(BusinessDmn.Instance.wxParam.storeId.ToString(), doc.fullName,
-                        BusinessDmn.Instance.hospitalId, (int)PCBusiType.ViewPres, 0, out busiResult);
+                        BusinessDmn.Instance.hospitalId, (int)PCBusiType.ViewPres, 0, ref busiResult);
                         busiId = busiResult.busiId;
                         BusinessDmn.Instance.code = busiResult.code;
 
@@ -306,7 +305,7 @@ namespace RALTEVEX.Busi.Manager
                         {
                             PCStartBusiResult pcBusiResult = null;
                             result = appm.PcStartBusinessSafe(BusinessDmn.Instance.wxParam.storeId.ToString(), doc.fullName,
-                               BusinessDmn.Instance.hospitalId, (int)PCBusiType.ViewPres, 0, out pcBusiResult);
+                               BusinessDmn.Instance.hospitalId, (int)PCBusiType.ViewPres, 0, ref pcBusiResult);
                             busiId = pcBusiResult.busiId;
                             BusinessDmn.Instance.code = pcBusiResult.code;
                             CommandLog.GetLog().WriteLog(String.Format("appm.PcStartBusinessSafe finished time used {0}", (DateTime.Now - startBusinessBegin).TotalMilliseconds));
@@ -314,7 +313,7 @@ namespace RALTEVEX.Busi.Manager
                         else
                         {
                             result = appm.StartBusiness(
-                           UserDmn.Instance.UserFlag, -1, -1, doc?.fullName, out busiId, 0, 0, 0, 0);
+                           UserDmn.Instance.UserFlag, -1, -1, doc?.fullName, ref busiId, 0, 0, 0, 0);
                             CommandLog.GetLog().WriteLog(String.Format("appm.StartBusiness finished time used {0}", (DateTime.Now - startBusinessBegin).TotalMilliseconds));
                             // 第三方订单参数
                             if (!string.IsNullOrEmpty(BusinessDmn.Instance.wxParam.source))

@@ -1,5 +1,4 @@
 using BusinessModule.WebService;
-using BusinessModule.Worker;
 using Common;
 using Common.Tools;
 using RALTEVEX.Busi.Poster;
@@ -39,7 +38,7 @@ namespace RALTEVEX.Busi.Manager
                 // the service calls below fail.
                 BusinessDmn.Instance.endStatus = 3;
 
-                CommandPoster.Instance.PostCommand(CbCommandType.SendEndStatus, 3);
+                CommandPoster.Instance.PostCommand(CbCommandType.EndBusinessStatus, 3);
 
                 // isAssign is cleared first, so a repeated end command falls through to the
                 // data-value branches near the bottom.

@@ -342,7 +342,7 @@ namespace RALTEVEX.Busi.Manager
                             BusinessDmn.Instance.endStatus = (int)EndStatus.USERHANDEND;
                         }
                         // The end-business callback is posted before the talk is torn down below.
-                        CommandPoster.Instance.PostCommand(CbCommandType.Cb_OnEndBusi_Command, 1);
+                        CommandPoster.Instance.PostCommand(CbCommandType.EndBusinessStatus, 1);
                     }
                     StatusInfoDmn.Instance.isInTalk = false;
                     StatusInfoDmn.Instance.talkEndTime = DateTime.Now;

@@ -1,7 +1,6 @@
 using BusinessModule;
 using Common.Tools;
 using RALTEVEX.Busi.Poster;
-using RALTEVEX.Busi.Poster.Tools;
 using RALTEVEX.Domain;
 using RALTEVEX.Domain.Business;
 using RALTEVEX.Domain.Command;
@@ -9,7 +8,6 @@ using RALTEVEX.Domain.Common;
 using RALTEVEX.Domain.WebService;
 using RALTEVEX.Log;
 using RALTEVEX.Tools;
-using RALTEVEX.Utility.Tools;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -32,7 +32,7 @@ namespace RALTEVEX.Busi.Manager
 			PelveNo.Instance.WriteLog("Set BusinessInfoDmn.Instance.endStatus = 2", PelveNoTypeEnum.None);
 			BusinessDmn.Instance.endStatus = 2;
 			PelveNo.Instance.WriteLog($"HandleUploadRecommandResult busiId={BusinessDmn.Instance.busiId}", PelveNoTypeEnum.None);
-			CommandPoster.Instance.PostCommand(CbCommandType.PostMessage, 2);
+			CommandPoster.Instance.PostCommand(CbCommandType.EndBusinessStatus, 2);
 			try
 			{
 				if (!StatusInfoDmn.Instance.isInit)
@@ -414,7 +414,7 @@ namespace RALTEVEX.Busi.Manager
 				}
 				PelveNo.Instance.WriteLog("Set BusinessDmn.Instance.endStatus = 4", PelveNoTypeEnum.None);
 				BusinessDmn.Instance.endStatus = 4;
-				CommandPoster.Instance.PostCommand(CbCommandType.PostMessage, 4);
+				CommandPoster.Instance.PostCommand(CbCommandType.EndBusinessStatus, 4);
 				CommandLog.GetLog().WriteLog("HandleUploadRecord origin BusinessDmn.Instance.recordFile = ", BusinessDmn.Instance.recordFile);
 				// For business type 9, the file name may still be set by another thread. This
 				// polls every 100 ms for up to 15 seconds before giving up.
@@ -543,7 +543,7 @@ namespace RALTEVEX.Busi.Manager
 				CommandLog.GetLog().WriteLog($"HandleUploadRecord File.Delete {BusinessDmn.Instance.recordFile}");
 				PelveNo.Instance.WriteLog("Set BusinessInfoDmn.Instance.endStatus = 5", PelveNoTypeEnum.None);
 				BusinessDmn.Instance.endStatus = 5;
-				CommandPoster.Instance.PostCommand(CbCommandType.PostMessage, 5);
+				CommandPoster.Instance.PostCommand(CbCommandType.EndBusinessStatus, 5);
 				return true;
 			}
 			catch (Exception ex2)

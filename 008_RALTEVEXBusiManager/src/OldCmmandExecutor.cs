@@ -5,37 +5,20 @@ using System.Windows.Threading;
 using RALTEVEX.Domain;
 using RALTEVEX.Domain.Command;
 using RALTEVEX.Domain.Common;
-using RALTEVEX.Domain.DataModel;
-using RALTEVEX.Domain.Exceptions;
 using RALTEVEX.Domain.WebService;
 using Common.Tools;
 using RALTEVEX.Busi.Manager.Command;
 using RALTEVEX.Tools;
 using BusinessModule;
-using RALTEVEX.Domain.ExtDpdTradeModel;
 using Newtonsoft.Json;
-using RALTEVEX.Loger;
-using RALTEVEX.Busi.Manager.WebServiceAccess;
-using AgoraTestCSharp;
 using RALTEVEX.Busi.Poster;
-using RALTEVEX.Busi.Posters.DataModels;
-using RALTEVEX.Busi.Poster.Commands;
-using RALTEVEX.Busi.Poster.Handlers;
-using RALTEVEX.Busi.Manager.ViewModel;
 using System.IO.Compression;
 using Microsoft.Win32;
 using System.Net;
 using System.Drawing.Imaging;
 using RALTEVEX.Busi.Manager.Exceptions;
-using RALTEVEX.Domain.WebService.Diffusion;
 using GalaSoft.MvvmLight.Messaging;
-using global::RALTEVEX.Busi.Manager.ViewModel;
 using System.Diagnostics;
-using RALTEVEX.Busi.Manager.Handlers;
-using RALTEVEX.Domain.WebService.Response;
-using ThoughtWorks.QRCode.Codec;
-using RALTEVEX.Busi.Manager.Biz;
-using RALTEVEX.Busi.Manager.Diffusion;
 using System.Windows;
 
 namespace RALTEVEX.Busi.Manager
@@ -69,151 +52,151 @@ namespace RALTEVEX.Busi.Manager
 
 					switch (cmd.type)
 					{
-						case OpCommandType.OP_INIT:
+						case OpCommandType.Init:
 							{
 								result = HandleInit(cmd, ref response);
 								break;
 							}
-						case OpCommandType.OP_LOGIN:
+						case OpCommandType.Login:
 							{
 								result = HandleLogin(cmd, ref response);
 								break;
 							}
-						case OpCommandType.OP_Reconnect:
+						case OpCommandType.Reconnect:
 							{
 								result = HandleReconnect(cmd, ref response);
 								break;
 							}
-						case OpCommandType.OP_LOGOUT:
+						case OpCommandType.Logout:
 							{
 								result = HandleLogout(cmd, ref response);
 								break;
 							}
-						case OpCommandType.OP_HEARTBEAT:
+						case OpCommandType.Heart:
 							{
 								result = HandleHeart(cmd, ref response);
 								break;
 							}
-						case OpCommandType.OP_LEAVE:
+						case OpCommandType.Leave:
 							{
 								result = HandleLeave(cmd, ref response);
 								break;
 							}
-						case OpCommandType.OP_BACK:
+						case OpCommandType.Back:
 							{
 								result = HandleBack(cmd, ref response);
 								break;
 							}
-						case OpCommandType.OP_PAUSE:
+						case OpCommandType.Pause:
 							{
 								result = HandlePause(cmd, ref response);
 								break;
 							}
-						case OpCommandType.OP_RESUME:
+						case OpCommandType.Resume:
 							{
 								result = HandleResume(cmd, ref response);
 								break;
 							}
-						case OpCommandType.OP_RECVTASK:
+						case OpCommandType.ReceiveTask:
 							{
 								result = HandleReceiveTask(cmd, ref response);
 								break;
 							}
-						case OpCommandType.OP_ENDBUSINESS:
+						case OpCommandType.EndBusiness:
 							{
 								result = HandleEndBusiness(cmd, ref response);
 								break;
 							}
-						case OpCommandType.OP_RECVTALK:
+						case OpCommandType.ReceiveTalk:
 							{
 								result = HandleReceiveTalk(cmd, ref response);
 								break;
 							}
-						case OpCommandType.OP_OPENVIDEO:
+						case OpCommandType.OpenVideo:
 							{
 								result = HandleOpenVideo(cmd, ref response);
 								break;
 							}
-						case OpCommandType.OP_CLOSEVIDEO:
+						case OpCommandType.CloseVideo:
 							{
 								result = HandleCloseVideo(cmd, ref response);
 								break;
 							}
-						case OpCommandType.OP_ENDTALK:
+						case OpCommandType.EndTalk:
 							{
 								result = HandleEndTalk(cmd, ref response);
 								break;
 							}
-						case OpCommandType.OP_RECOMMANDDRUG:
+						case OpCommandType.RecommandDurg:
 							{
 								result = HandleRecommandDrug(cmd, ref response);
 								break;
 							}
-						case OpCommandType.OP_ElectPresInfo:
+						case OpCommandType.RealTimeSendPresInfo:
 							{
 								result = HandleRealTimePresInfo(cmd, ref response);
 								break;
 							}
-						case OpCommandType.OP_UPLOADRECOMMANDRET:
+						case OpCommandType.UploadRecommandResult:
 							{
 								result = HandleUploadRecommandResult(cmd, ref response);
 								break;
 							}
-						case OpCommandType.OP_UPLOADPHOTO:
+						case OpCommandType.UploadPictures:
 							{
 								result = HandleUploadPictures(cmd, ref response);
 								break;
 							}
-						case OpCommandType.OP_UPLOADRECORD:
+						case OpCommandType.UploadRecord:
 							{
 								result = HandleUploadRecord();
 								break;
 							}
-						case OpCommandType.OP_AUTHPHOTO:
+						case OpCommandType.AuthPicture:
 							{
 								result = HandleAuthPicture(cmd, ref response);
 								break;
 							}
-						case OpCommandType.OP_MASKUSER:
+						case OpCommandType.MaskUser:
 							{
 								result = HandleMaskUser(cmd, ref response);
 								break;
 							}
-						case OpCommandType.OP_CMP_ELECT_PRES:
+						case OpCommandType.AuthElectPres:
 							{
 								result = HandleAuthElectPres(cmd, ref response);
 								break;
 							}
-						case OpCommandType.OP_NOTICE_AUTH_RESULT:
+						case OpCommandType.NoticeAuthResult:
 							{
 								result = HandleNoticeAuthResult(cmd, ref response);
 								break;
 							}
-						case OpCommandType.OP_FINALLY:
+						case OpCommandType.FinallyEnd:
 							{
 								result = HandleFinallyEnd(cmd, ref response);
 								break;
 							}
-						case OpCommandType.CLITOPSER_SaveOfflineBusiness:
+						case OpCommandType.WebUploadOfflineBusiness:
 							{
 								result = HandleSaveOfflineBusiness(cmd, ref response);
 								break;
 							}
-						case OpCommandType.CLITOPSER_UploadBusinessDrugs:
+						case OpCommandType.WebUPloadBusinessDrugs:
 							{
 								result = HandleUploadBusinessDrugs(cmd, ref response);
 								break;
 							}
-						case OpCommandType.SENT_GROUP_MESSAGE:
+						case OpCommandType.SendGroupMessage:
 							{
 								result = HandleSendGroupMessage(cmd, ref response);
 								break;
 							}
-						case OpCommandType.OP_NextDoc:
+						case OpCommandType.NextDoc:
 							{
 								break;
 							}
-						case OpCommandType.OP_REFRESHUDP:
+						case OpCommandType.RefreshUDP:
 							{
 								result = HandleRefreshUDP(cmd, ref response);
 								break;

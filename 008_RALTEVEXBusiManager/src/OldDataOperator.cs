@@ -13,7 +13,7 @@ using RALTEVEX.Log;
 using Newtonsoft.Json;
 using RALTEVEX.Busi.Poster;
 using RALTEVEX.Domain.Business;
-using BusinessModule.WebService.INTConsultWebService;
+using static BusinessModule.WebService.INTConsultWebService;
 using System.Runtime.InteropServices;
 using BusinessModule.WebService;
 
@@ -262,7 +262,7 @@ namespace RALTEVEX.Busi.Manager
 
 			switch (cmdType)
 			{
-				case OpCommandType.WebModifyPhoneUserInfo:
+				case OpCommandType.WebModifyMobileUserInfo:
 					{
 						PhoneUser user = (PhoneUser)cmd.data;
 						int res = appm.EditPhoneUserInfo(user);
@@ -343,7 +343,7 @@ namespace RALTEVEX.Busi.Manager
 
 					}
 					break;
-				case OpCommandType.WebGetPhoneUserList:
+				case OpCommandType.WebGetUsersByPhone:
 					{
 						object[] values = (object[])cmd.data;
 						int offset = (int)values[0];
@@ -366,7 +366,7 @@ namespace RALTEVEX.Busi.Manager
 
 					}
 					break;
-				case OpCommandType.WebGetOvertimeList: //查看加班列表
+				case OpCommandType.WebGetQueryOverTimeList: //查看加班列表
 					{
 						object[] values = (object[])cmd.data;
 						string start = (string)values[0];
@@ -408,7 +408,7 @@ namespace RALTEVEX.Busi.Manager
 						}
 						// Store configs already present are set aside here and written back after
 						// FromPcStore, so this refresh keeps the configs from an earlier
-						// PC_WebGetStoreConfigInfo.
+						// WebGetStoreConfigInfo.
 						List<RALTEVEX.Domain.WebService.StoreConfigRsp> configs = new List<StoreConfigRsp>();
 						if (StoreDmn.Instance.PcStoreSpecial.configs != null && StoreDmn.Instance.PcStoreSpecial.configs.Count > 0)
 						{
@@ -420,17 +420,17 @@ namespace RALTEVEX.Busi.Manager
 						StoreDmn.Instance.serviceStatus = 1;
 						StoreDmn.Instance.type = (int)StoreType.WHOLE;
 						StoreDmn.Instance.PcStoreSpecial.configs = configs;
-						// Also posts a WebGetNearByStore success with no content, so handlers
+						// Also posts a WebGetNearByStores success with no content, so handlers
 						// listening for the near-store result run after a PC store load as well.
-						ResultPoster.Instance.PostResult(OpCommandType.WebGetNearByStore, true, null, null, null, null);
+						ResultPoster.Instance.PostResult(OpCommandType.WebGetNearByStores, true, null, null, null, null);
 					}
 					break;
-				case OpCommandType.WebGetPCStoreName:
+				case OpCommandType.WebGetPcStoreName:
 					{
 						OnGetPCStoreName(cmd);
 					}
 					break;
-				case OpCommandType.WebGetSignPhoneUserInfo:
+				case OpCommandType.WebGetSignUserInfo:
 					{
 						RALTEVEX.Domain.WebService.PhoneUserList phonuserList = new PhoneUserList();
 						object[] values = (object[])cmd.data;
@@ -442,7 +442,7 @@ namespace RALTEVEX.Busi.Manager
 						content = phonuserList;
 					}
 					break;
-				case OpCommandType.WebGetSignPhoneUserInfoById:
+				case OpCommandType.WebGetSignUserInfoById:
 					{
 						long uid = (long)cmd.data;
 						RALTEVEX.Domain.WebService.PhoneUser phoneuser = null;
@@ -460,7 +460,7 @@ namespace RALTEVEX.Busi.Manager
 						content = myFansList;
 					}
 					break;
-				case OpCommandType.WebGetNearByStore:
+				case OpCommandType.WebGetNearByStores:
 					{
 						RALTEVEX.Domain.WebService.Store storeInfo = null;
 						// The near store is cleared first, so a failed lookup leaves it empty
@@ -502,7 +502,7 @@ namespace RALTEVEX.Busi.Manager
 						}
 					}
 					break;
-				case OpCommandType.WebGetStoreInfoById:
+				case OpCommandType.WebGetPhoneUserStore:
 					{
 						string storeId = (string)cmd.data;
 						RALTEVEX.Domain.WebService.Store storeInfo = new Store();
@@ -523,7 +523,7 @@ namespace RALTEVEX.Busi.Manager
 						content = storeInfo;
 					}
 					break;
-				case OpCommandType.WebGetInfoList:
+				case OpCommandType.WebGetHistoryBusiness:
 					{
 						// Any failure here, including a bad cast of args, is swallowed. The
 						// command then posts success with null content.
@@ -540,12 +540,12 @@ namespace RALTEVEX.Busi.Manager
 							{
 								int nPreType = (int)args[5];
 								int nBusinessChannelType = (int)args[6];
-								if (enHitoryOprateType == enumHitoryOprateType.EnBeDeduct)
+								if (enHitoryOprateType == enumHitoryOprateType.扣费状态)
 								{
 									appm.GetPCHistoryBusinessListByDeductType((string)args[0], (string)args[1],
 										(int)args[2], (int)args[3], nBusinessChannelType, ref pHistoryBusinessList);
 								}
-								else if (enHitoryOprateType == enumHitoryOprateType.EnBePres)
+								else if (enHitoryOprateType == enumHitoryOprateType.处方状态)
 								{
 									appm.GetPCHistoryBusinessListByPresType((string)args[0], (string)args[1],
 										(int)args[2], (int)args[3], nPreType, ref pHistoryBusinessList);
@@ -567,7 +567,7 @@ namespace RALTEVEX.Busi.Manager
 						catch { }
 					}
 					break;
-				case OpCommandType.WebGetHisotryWaitAuditPresList:
+				case OpCommandType.WebGetAuditPreses:
 					{
 						object[] args = (object[])cmd.data;
 						HistoryBusinessList pList = new HistoryBusinessList();
@@ -576,7 +576,7 @@ namespace RALTEVEX.Busi.Manager
 						content = pList;
 					}
 					break;
-				case OpCommandType.WebGetPcHistoryBusinessDetail:
+				case OpCommandType.WebGetPcBusinessDetail:
 					{
 						object[] param = (object[])cmd.data;
 						HistoryBusiness pBusiness = null;
@@ -603,7 +603,7 @@ namespace RALTEVEX.Busi.Manager
 					{
 						long busiId = (long)cmd.data;
 						List<BusinessDrug> drugs = new List<BusinessDrug>();
-						appm.GetBusinessDrugs(busiId, out drugs);
+						appm.GetBusinessDrugs(busiId, ref drugs);
 						content = drugs;
 					}
 					break;
@@ -612,7 +612,7 @@ namespace RALTEVEX.Busi.Manager
 						//外网用这个接口获取药品，避免出模拟数据
 						long busiId = (long)cmd.data;
 						List<BusinessDrug> drugs = new List<BusinessDrug>();
-						appm.GetPcBusinessDrugs(busiId, out drugs);
+						appm.GetPcBusinessDrugs(busiId, ref drugs);
 						content = drugs;
 					}
 					break;
@@ -624,7 +624,7 @@ namespace RALTEVEX.Busi.Manager
 						content = pDetail;
 					}
 					break;
-				case OpCommandType.WebGetManualMeasureDetail:
+				case OpCommandType.WebGetMeasureDetail2:
 					{
 						long measureId = (long)cmd.data;
 						RALTEVEX.Domain.WebService.MeasureDetail pDetail = new MeasureDetail();
@@ -640,7 +640,7 @@ namespace RALTEVEX.Busi.Manager
 						content = pDetail;
 					}
 					break;
-				case OpCommandType.WebGetConsultDetail:
+				case OpCommandType.WebGetConsultRecordDetail:
 					{
 						long consultid = (long)cmd.data;
 						RALTEVEX.Domain.WebService.HistoryBusiness pBusiness = new HistoryBusiness();
@@ -648,7 +648,7 @@ namespace RALTEVEX.Busi.Manager
 						content = pBusiness;
 					}
 					break;
-				case OpCommandType.WebGetUserHealthRecord:
+				case OpCommandType.WebGetHealthRecord:
 					{
 						object[] param = (object[])(cmd.data);
 						long userId = (long)param[0];
@@ -658,7 +658,7 @@ namespace RALTEVEX.Busi.Manager
 						int fetch = (int)param[4];
 						List<RALTEVEX.Domain.WebService.HealthRecord> records
 							= new List<HealthRecord>();
-						appm.GetUserHealthRecord(userId, userFlag, guardianFlag, startRecord, fetch, out records);
+						appm.GetUserHealthRecord(userId, userFlag, guardianFlag, startRecord, fetch, ref records);
 						content = records;
 
 					}
@@ -691,7 +691,7 @@ namespace RALTEVEX.Busi.Manager
 						content = assesses;
 					}
 					break;
-				case OpCommandType.WebGetDoctorRecommands:
+				case OpCommandType.WebGetDoctorRecommand:
 					{
 						object[] param = (object[])cmd.data;
 						List<JSDoctorRecommand> recommands = null;
@@ -702,43 +702,43 @@ namespace RALTEVEX.Busi.Manager
 						content = recommands;
 					}
 					break;
-				case OpCommandType.PC_WebGetNewTrainingCount:
+				case OpCommandType.WebGetNewTrainingCount:
 					{
 						string PharmacistId = (string)cmd.data;
 
 						content = trainingService.GetNewTrainingCount(PharmacistId);
 					}
 					break;
-				case OpCommandType.PC_WebGetDiagTips:
+				case OpCommandType.WebGetInitDiagTips:
 					{
 						List<string> diags = (List<string>)cmd.data;
 						List<DiagTip> tips = new List<DiagTip>();
-						if (appm.GetInitDiagTips(diags, out tips) != 0)
+						if (appm.GetInitDiagTips(diags, ref tips) != 0)
 						{
 							throw new Exception("获取诊断高危提示数据失败");
 						}
 						content = tips;
 					}
 					break;
-				case OpCommandType.PC_WebGetDiagAndDrugTips:
+				case OpCommandType.WebGetInitDiagDrugTips:
 					{
 						object[] param = (object[])cmd.data;
 
 						List<string> drugs = (List<string>)param[0];
 						List<string> diags = (List<string>)param[1];
 						List<DiagDrugTip> tips = new List<DiagDrugTip>();
-						if (appm.GetInitDiagAndDrugTips(drugs, diags, out tips) != 0)
+						if (appm.GetInitDiagAndDrugTips(drugs, diags, ref tips) != 0)
 						{
 							throw new Exception("获取诊断高危提示数据失败");
 						}
 						content = tips;
 					}
 					break;
-				case OpCommandType.PC_WebGetPresUrl:
+				case OpCommandType.WebGetPresUrl:
 					{
 						long tempId = (long)cmd.data;
 						PresUrlVo info = null;
-						if (appm.GetPresUrl(tempId, out info) != 0)
+						if (appm.GetPresUrl(tempId, ref info) != 0)
 						{
 							throw new Exception("获取诊断高危提示数据失败");
 						}
@@ -748,10 +748,10 @@ namespace RALTEVEX.Busi.Manager
 						}
 					}
 					break;
-				case OpCommandType.WebGetDrugCategory:
+				case OpCommandType.DBGetCategorys:
 					{
 						List<DrugCategoryInfo> categories = new List<DrugCategoryInfo>();
-						if (dbService.GetAllDrugCategory(out categories) != 0)
+						if (dbService.GetAllDrugCategory(ref categories) != 0)
 						{
 							throw new Exception("获取药品分类数据失败");
 						}
@@ -759,7 +759,7 @@ namespace RALTEVEX.Busi.Manager
 						content = categories.ToArray();
 					}
 					break;
-				case OpCommandType.WebGetSellDrug:
+				case OpCommandType.DBGetDrugs:
 					{
 						GetDrugsRequest req = cmd.data as GetDrugsRequest;
 						RALTEVEX.Domain.WebService.Store tStore = null;
@@ -802,7 +802,7 @@ namespace RALTEVEX.Busi.Manager
 								if (dbService.GetSellDrug(tStore.saleFlag,
 									req.click, tStore.saleFlag == 0 ? tStore.chainId : tStore.storeid,
 									req.cateId, req.searchText,
-									req.page, req.countPerPage, out appContent, req.IsGroupByNS) != 0)
+									req.page, req.countPerPage, ref appContent, req.IsGroupByNS) != 0)
 								{
 									throw new Exception("获取药品详细数据失败");
 								}
@@ -814,7 +814,7 @@ namespace RALTEVEX.Busi.Manager
 									if (dbService.PcGetSellDrug(tStore.saleFlag,
 								   req.click, tStore.storeid, tStore.chainId,
 								   req.cateId, req.searchText,
-								   req.page, req.countPerPage, out appContent, req.IsGroupByNS) != 0)
+								   req.page, req.countPerPage, ref appContent, req.IsGroupByNS) != 0)
 									{
 										throw new Exception("获取药品详细数据失败");
 									}
@@ -824,7 +824,7 @@ namespace RALTEVEX.Busi.Manager
 									if (dbService.GetSellDrug(tStore.saleFlag,
 										req.click, tStore.saleFlag == 0 ? tStore.chainId : tStore.storeid,
 										req.cateId, req.searchText,
-										req.page, req.countPerPage, out appContent, req.IsGroupByNS) != 0)
+										req.page, req.countPerPage, ref appContent, req.IsGroupByNS) != 0)
 									{
 										throw new Exception("获取药品详细数据失败");
 									}
@@ -835,7 +835,7 @@ namespace RALTEVEX.Busi.Manager
 								if (dbService.PcGetSellDrug(tStore.saleFlag,
 							   req.click, tStore.storeid, tStore.chainId,
 							   req.cateId, req.searchText,
-							   req.page, req.countPerPage, out appContent, req.IsGroupByNS) != 0)
+							   req.page, req.countPerPage, ref appContent, req.IsGroupByNS) != 0)
 								{
 									throw new Exception("获取药品详细数据失败");
 								}
@@ -850,7 +850,7 @@ namespace RALTEVEX.Busi.Manager
 								if (dbService.PcGetSellDrug(tStore.saleFlag,
 								   req.click, tStore.storeid, tStore.chainId,
 								   req.cateId, req.searchText,
-								   req.page, req.countPerPage, out appContent, req.IsGroupByNS) != 0)
+								   req.page, req.countPerPage, ref appContent, req.IsGroupByNS) != 0)
 								{
 									throw new Exception("获取药品详细数据失败");
 								}
@@ -860,7 +860,7 @@ namespace RALTEVEX.Busi.Manager
 								if (dbService.GetSellDrug(tStore.saleFlag,
 							   req.click, tStore.saleFlag == 0 ? tStore.chainId : tStore.storeId,
 							   req.cateId, req.searchText,
-							   req.page, req.countPerPage, out appContent, req.IsGroupByNS) != 0)
+							   req.page, req.countPerPage, ref appContent, req.IsGroupByNS) != 0)
 								{
 									throw new Exception("获取药品详细数据失败");
 								}
@@ -870,7 +870,7 @@ namespace RALTEVEX.Busi.Manager
 						content = appContent.ToArray();
 					}
 					break;
-				case OpCommandType.WebGetCommonDrug:
+				case OpCommandType.DBGetCommonHerb:
 					{
 						object[] param = (object[])cmd.data;
 						int bDefault = (int)param[0];
@@ -894,7 +894,7 @@ namespace RALTEVEX.Busi.Manager
 						}
 
 						List<DrugInfo> appContent = new List<DrugInfo>();
-						if (dbService.GetCommonHerb(tStore.saleFlag, tStore.storeid, tStore.chainId, bDefault, page, out appContent) != 0)
+						if (dbService.GetCommonHerb(tStore.saleFlag, tStore.storeid, tStore.chainId, bDefault, page, ref appContent) != 0)
 						{
 							throw new Exception("获取药品详细数据失败");
 						}
@@ -902,12 +902,12 @@ namespace RALTEVEX.Busi.Manager
 						content = appContent.ToArray();
 					}
 					break;
-				case OpCommandType.WEBGetCommonDrugWithNS:
+				case OpCommandType.DBGetBaseDrugs:
 					{
 						GetDrugsRequest req = cmd.data as GetDrugsRequest;
 
 						List<DrugInfo> appContent = new List<DrugInfo>();
-						if (dbService.GetBaseDrug(req.searchText, req.page, req.countPerPage, out appContent) != 0)
+						if (dbService.GetBaseDrug(req.searchText, req.page, req.countPerPage, ref appContent) != 0)
 						{
 							throw new Exception("获取基础药品数据失败");
 						}
@@ -924,8 +924,8 @@ namespace RALTEVEX.Busi.Manager
 							throw new Exception("尚未初始化");
 						}
 
-						List<UserRemarkVo> userRemarks;
-						if (appm.GetUserRemark((long)param[0], (string)param[1], out userRemarks) != 0)
+						List<UserRemarkVo> userRemarks = null;
+						if (appm.GetUserRemark((long)param[0], (string)param[1], ref userRemarks) != 0)
 						{
 							throw new Exception("获取用户备注失败");
 						}
@@ -933,14 +933,14 @@ namespace RALTEVEX.Busi.Manager
 
 					}
 					break;
-				case OpCommandType.WEBGetMatchedDrugCommonNames:
+				case OpCommandType.DBGetMatchDrugCommonNames:
 					{
 						object[] param = (object[])cmd.data;
 						List<string> nameList = new List<string>();
 
 						//fix:加延时防卡顿
 						System.Threading.Thread.Sleep(300);
-						if (dbService.GetMatchedDrugCommonNames((string)param[0], (int)param[1], out nameList) != 0)
+						if (dbService.GetMatchedDrugCommonNames((string)param[0], (int)param[1], ref nameList) != 0)
 						{
 							throw new Exception("获取联想通用名失败");
 						}
@@ -948,7 +948,7 @@ namespace RALTEVEX.Busi.Manager
 						content = nameList;
 					}
 					break;
-				case OpCommandType.MSG_APP_GET_DRUG_BANNED_SYNERGY:
+				case OpCommandType.WebGetDrugConflicts:
 					{
 						if (!StatusInfoDmn.Instance.isInit)
 						{
@@ -967,7 +967,7 @@ namespace RALTEVEX.Busi.Manager
 					}
 					break;
 
-				case OpCommandType.MSG_APP_GET_DRUG_DOSAGE:
+				case OpCommandType.WebGetDrugDosage:
 					{
 						if (!StatusInfoDmn.Instance.isInit)
 						{
@@ -978,7 +978,7 @@ namespace RALTEVEX.Busi.Manager
 						DrugDosage dosage = null;
 						string res;
 						res = aps.GetDrugDosage((long)param[0], (int)param[1], (int)param[2],
-							 (int)param[3], (string)param[4], (long)param[5], out dosage);
+							 (int)param[3], (string)param[4], (long)param[5], ref dosage);
 						if (res != "success")
 							throw new Exception(string.Format("获取药品用法用量失败,{0}", res));
 
@@ -986,7 +986,7 @@ namespace RALTEVEX.Busi.Manager
 					}
 					break;
 
-				case OpCommandType.MSG_APP_GET_USER_CASE:
+				case OpCommandType.WebGetPcUserCaseInfo:
 					{
 						if (!StatusInfoDmn.Instance.isInit)
 						{
@@ -1004,7 +1004,7 @@ namespace RALTEVEX.Busi.Manager
 						content = vos;
 					}
 					break;
-				case OpCommandType.PC_WebGetStoreConfigInfo:
+				case OpCommandType.WebGetStoreConfigInfo:
 					{
 						string storeId = (string)cmd.data;
 						var result = new List<StoreConfigRsp>();
@@ -1015,7 +1015,7 @@ namespace RALTEVEX.Busi.Manager
 						{
 							try
 							{
-								int ret = appm.GetStoreConfig(Convert.ToInt64(storeId), out result);
+								int ret = appm.GetStoreConfig(Convert.ToInt64(storeId), ref result);
 								if (ret == 0)
 								{
 									CommandLog.GetLog().WriteLog("GetStoreConfig success");
@@ -1124,7 +1124,7 @@ namespace RALTEVEX.Busi.Manager
 						}
 					}
 					break;
-				case OpCommandType.MSG_APP_UPLOAD_AV_DEBUG_INFO:
+				case OpCommandType.WebUploadAvDebugInfo:
 					{
 						AVDebugInfoRequest req = (AVDebugInfoRequest)cmd.data;
 						try
@@ -1295,7 +1295,7 @@ namespace RALTEVEX.Busi.Manager
 
 					}
 					break;
-				case OpCommandType.WebSavePcBusiUserInfo:
+				case OpCommandType.WebUploadPcUserInfo:
 					{
 						BusiSymptonRequest req = (BusiSymptonRequest)cmd.data;
 
@@ -1354,7 +1354,7 @@ namespace RALTEVEX.Busi.Manager
 
 					}
 					break;
-				case OpCommandType.MSG_APP_WEB_SAVEUSERINFO:
+				case OpCommandType.WebUploadUserInfo:
 					{
 						BusiSymptonRequest req = (BusiSymptonRequest)cmd.data;
 						if (!StatusInfoDmn.Instance.isInit)
@@ -1399,7 +1399,7 @@ namespace RALTEVEX.Busi.Manager
 						}
 					}
 					break;
-				case OpCommandType.WebUpdateTagInfo:
+				case OpCommandType.WebUploadUserTagInfo:
 					{
 						object[] param = (object[])cmd.data;
 
@@ -1414,7 +1414,7 @@ namespace RALTEVEX.Busi.Manager
 						content = param[1];
 					}
 					break;
-				case OpCommandType.WebUpdateUserRemark:
+				case OpCommandType.WebUploadUserRemark:
 					{
 						object[] param = (object[])cmd.data;
 
@@ -1430,7 +1430,7 @@ namespace RALTEVEX.Busi.Manager
 						content = param[1];
 					}
 					break;
-				case OpCommandType.WebUploadHealthAssess:
+				case OpCommandType.WebUploadUserHealthAssess:
 					{
 						JSHealthAssess assess = (JSHealthAssess)cmd.data;
 						if (appm.UploadUserHealthAssess(assess) != 0)
@@ -1468,7 +1468,7 @@ namespace RALTEVEX.Busi.Manager
 						}
 					}
 					break;
-				case OpCommandType.WebSavePcBusiLog:
+				case OpCommandType.WebUploadPcLogInfo:
 					{
 						if (!StatusInfoDmn.Instance.isInit)
 						{
@@ -1503,7 +1503,7 @@ namespace RALTEVEX.Busi.Manager
 						}
 					}
 					break;
-				case OpCommandType.WebUpdateWxCoupons:
+				case OpCommandType.WebUpdateWxCoupon:
 					{
 						if (!StatusInfoDmn.Instance.isInit)
 						{
@@ -1539,7 +1539,7 @@ namespace RALTEVEX.Busi.Manager
 						}
 					}
 					break;
-				case OpCommandType.WebSavePresAppeal:
+				case OpCommandType.WebSaveAppeal:
 					{
 						if (!StatusInfoDmn.Instance.isInit)
 						{
@@ -1557,7 +1557,7 @@ namespace RALTEVEX.Busi.Manager
 						content = param[1];
 					}
 					break;
-			    case OpCommandType.WebGetUnreadMessages:
+			    case OpCommandType.INTGetUnreadMessages:
 			        {
 			            object[] param = (object[])cmd.data;
 
@@ -1566,7 +1566,7 @@ namespace RALTEVEX.Busi.Manager
 			            int first = (int)param[2];
 			            int fetch = (int)param[3];
 			            INTSessionList sessions = new INTSessionList();
-			            if (intService.GetUnreadMessages(PharmacistId, fetch, lastTagId, first, out sessions) != 0)
+			            if (intService.GetUnreadMessages(PharmacistId, fetch, lastTagId, first, ref sessions) != 0)
 			            {
 			                throw new Exception("获取未读信息失败");
 			            }
@@ -1574,7 +1574,7 @@ namespace RALTEVEX.Busi.Manager
 			            content = sessions;
 			        }
 			        break;
-			    case OpCommandType.WebGetEndMessages:
+			    case OpCommandType.INTGetEndedMessages:
 			        {
 			            object[] param = (object[])cmd.data;
 
@@ -1583,7 +1583,7 @@ namespace RALTEVEX.Busi.Manager
 			            int first = (int)param[2];
 			            int fetch = (int)param[3];
 			            INTSessionList sessions = new INTSessionList();
-			            if (intService.GetEndMessages(PharmacistId, fetch, lastTagId, first, out sessions) != 0)
+			            if (intService.GetEndMessages(PharmacistId, fetch, lastTagId, first, ref sessions) != 0)
 			            {
 			                throw new Exception("获取结束信息失败");
 			            }
@@ -1592,14 +1592,14 @@ namespace RALTEVEX.Busi.Manager
 			        }
 			        break;
 
-			    case OpCommandType.WebGetConsultQuestion:
+			    case OpCommandType.INTGetQuestion:
 			        {
 			            object[] param = (object[])cmd.data;
 
 			            string PharmacistId = (string)param[0];
 			            long busiId = (long)param[1];
 			            INTQuestion question = new INTQuestion();
-			            if (intService.GetConsultQuestion(PharmacistId, busiId, out question) != 0)
+			            if (intService.GetConsultQuestion(PharmacistId, busiId, ref question) != 0)
 			            {
 			                throw new Exception("获取消息详情失败");
 			            }
@@ -1607,7 +1607,7 @@ namespace RALTEVEX.Busi.Manager
 			            content = question;
 			        }
 			        break;
-			    case OpCommandType.WebGetConsultHistorys:
+			    case OpCommandType.INTGetHistoryMsgs:
 			        {
 			            object[] param = (object[])cmd.data;
 
@@ -1617,7 +1617,7 @@ namespace RALTEVEX.Busi.Manager
 			            int nCount = (int)param[3];
 
 			            List<INTMessage> messages = new List<INTMessage>();
-			            if (intService.GetConsultHistorys(PharmacistId, messageId, userFlag, nCount, out messages) != 0)
+			            if (intService.GetConsultHistorys(PharmacistId, messageId, userFlag, nCount, ref messages) != 0)
 			            {
 			                throw new Exception("获取历史消息失败");
 			            }
@@ -1627,7 +1627,7 @@ namespace RALTEVEX.Busi.Manager
 			        break;
 
 
-				case OpCommandType.WebSendINTMessage:
+				case OpCommandType.INTSendMessage:
 					{
 						object[] param = (object[])cmd.data;
 
@@ -1711,7 +1711,7 @@ namespace RALTEVEX.Busi.Manager
 												storeType = store == null ? 0 : store.storeType,
 												payType = store == null ? 3 : store.payType,
 												drugInfos = simpInfos
-											}, out strParam2))
+											}, ref strParam2))
 									{
 										throw new Exception("发送图文消息失败,json转换失败");
 									}
@@ -1768,10 +1768,10 @@ namespace RALTEVEX.Busi.Manager
 						item.busiId = nBusiId;
 						item.type = nType;
 
-						CommandPoster.Instance.PostCommand(CbCommandType.CB_WebSendMessage, item);
+						CommandPoster.Instance.PostCommand(CbCommandType.PushMessage, item);
 					}
 					break;
-				case OpCommandType.WebDeleteINTMessage:
+				case OpCommandType.INTDeleteDocMessage:
 					{
 						object[] param = (object[])cmd.data;
 
@@ -1794,10 +1794,10 @@ namespace RALTEVEX.Busi.Manager
 						item.id = nId;
 						item.type = (int)MessageType.REVOKE;
 
-						CommandPoster.Instance.PostCommand(CbCommandType.CB_WebSendMessage, item);
+						CommandPoster.Instance.PostCommand(CbCommandType.PushMessage, item);
 					}
 					break;
-				case OpCommandType.WebEndINTConsult:
+				case OpCommandType.INTEndConsult:
 					{
 						object[] param = (object[])cmd.data;
 
@@ -1831,7 +1831,7 @@ namespace RALTEVEX.Busi.Manager
 						content = nBusiId;
 					}
 					break;
-				case OpCommandType.WebReplyEvaluation:
+				case OpCommandType.INTReplyEvaluation:
 					{
 						object[] param = (object[])cmd.data;
 
@@ -1853,15 +1853,15 @@ namespace RALTEVEX.Busi.Manager
 						item.busiId = busiId;
 						item.type = (int)MessageType.reply;
 
-						CommandPoster.Instance.PostCommand(CbCommandType.CB_WebSendMessage, item);
+						CommandPoster.Instance.PostCommand(CbCommandType.PushMessage, item);
 					}
 					break;
-				case OpCommandType.WebReVisit:
+				case OpCommandType.ReturnVisit:
 					{
 						ReVisitParam param = (ReVisitParam)cmd.data;
 
 						int rev = -1;
-						if (intService.ReVisit(param, out rev) != 0)
+						if (intService.ReVisit(param, ref rev) != 0)
 						{
 							throw new Exception("回访调用失败");
 						}
@@ -1869,7 +1869,7 @@ namespace RALTEVEX.Busi.Manager
 						content = rev;
 					}
 					break;
-				case OpCommandType.WebHasReVisit:
+				case OpCommandType.HasReturnVisit:
 					{
 						object[] param = (object[])cmd.data;
 
@@ -1877,7 +1877,7 @@ namespace RALTEVEX.Busi.Manager
 						int reType = (int)param[1];
 
 						object rev = null;
-						if (intService.HasReVisit(busiId, reType, out rev) != 0)
+						if (intService.HasReVisit(busiId, reType, ref rev) != 0)
 						{
 							throw new Exception("含有回访接口调用失败");
 						}
@@ -1885,7 +1885,7 @@ namespace RALTEVEX.Busi.Manager
 						content = rev;
 					}
 					break;
-				case OpCommandType.WebGetReVisitId:
+				case OpCommandType.GetReVisitId:
 					{
 						object[] param = (object[])cmd.data;
 
@@ -1893,26 +1893,26 @@ namespace RALTEVEX.Busi.Manager
 						long busiId = (long)param[1];
 						int reType = (int)param[2];
 
-						if (intService.GetReVisitId(phone, busiId, reType, out content) != 0)
+						if (intService.GetReVisitId(phone, busiId, reType, ref content) != 0)
 						{
 							throw new Exception("获取回访ID接口调用失败");
 						}
 					}
 					break;
-				case OpCommandType.WebHasRVFromSignUSer:
+				case OpCommandType.HasRVFromSignUserId:
 					{
 						object[] param = (object[])cmd.data;
 						string mobilephone = (string)param[0];
 						long custId = (long)param[1];
 						object list = null;
-						if (intService.HasRVFromSignUSer(mobilephone, custId, out list) != 0)
+						if (intService.HasRVFromSignUSer(mobilephone, custId, ref list) != 0)
 						{
 							throw new Exception("签约用户是否有回访接口调用失败");
 						}
 						content = list;
 					}
 					break;
-				case OpCommandType.WebGetCollectInfo:
+				case OpCommandType.WebGetDruggistInfo:
 					{
 						int err = appm.DoctorCollectInfo(out CollectInfoVo collectInfoVo);
 						// Retried only when the call failed and returned nothing. This gives up to
@@ -1934,7 +1934,7 @@ namespace RALTEVEX.Busi.Manager
 						content = collectInfoVo;
 					}
 					break;
-				case OpCommandType.WebUploadDiagnose:
+				case OpCommandType.INTSaveDiagnose:
 					{
 						object[] param = (object[])cmd.data;
 						if (intService.UploadDiagnose((long)param[0], (string)param[1], (string)param[2]) != 0)
@@ -1943,20 +1943,20 @@ namespace RALTEVEX.Busi.Manager
 						}
 					}
 					break;
-				case OpCommandType.WebGetNearHos:
+				case OpCommandType.INTGetNearHos:
 					{
 						object[] param = (object[])cmd.data;
 						double latitude = (double)param[0];
 						double longitude = (double)param[1];
 						List<INTNearHos> hList = new List<INTNearHos>();
-						if (appm.GetNearHos(latitude, longitude, out hList) != 0)
+						if (appm.GetNearHos(latitude, longitude, ref hList) != 0)
 						{
 							throw new Exception("获取附近医院失败");
 						}
 						content = hList;
 					}
 					break;
-				case OpCommandType.WebAddRVPlan:
+				case OpCommandType.AddRVPlan:
 					{
 						AddRVPlanReq rq = (AddRVPlanReq)cmd.data;
 						// A failed add is not thrown. Content becomes "0" for plan type 0 and "-1"
@@ -1973,42 +1973,42 @@ namespace RALTEVEX.Busi.Manager
 							content = rq;
 					}
 					break;
-				case OpCommandType.WebGetRVPlan:
+				case OpCommandType.GetRVPlan:
 					{
 						getRVPlanReq ret = (getRVPlanReq)cmd.data;
 						getRVPlanRspList getlist = null;
-						if (intService.GetRVPlan(ret, out getlist) != 0)
+						if (intService.GetRVPlan(ret, ref getlist) != 0)
 						{
 							throw new Exception("获取回访计划失败");
 						}
 						content = getlist;
 					}
 					break;
-				case OpCommandType.WebGetUserReVisit:
+				case OpCommandType.GetUserRevise:
 					{
 						List<UserRvResult> userReVisits = null;
 						object[] param = (object[])cmd.data;
 						string PharmacistId = (string)param[0];
 						long area = (long)param[1];
-						if (intService.GetUserRevise(PharmacistId, area, out userReVisits) != 0)
+						if (intService.GetUserRevise(PharmacistId, area, ref userReVisits) != 0)
 						{
 							throw new Exception("获取关注用户回访失败");
 						}
 						content = userReVisits;
 					}
 					break;
-				case OpCommandType.WebGetConsultDrugs:
+				case OpCommandType.GetConsultRcmdDrugs:
 					{
 						List<RcmdDrugsList> cList = null;
 						long busiId = (long)cmd.data;
-						if (intService.GetConsultDrugs(busiId, out cList) != 0)
+						if (intService.GetConsultDrugs(busiId, ref cList) != 0)
 						{
 							throw new Exception("获取图文推药信息失败");
 						}
 						content = cList;
 					}
 					break;
-				case OpCommandType.WebGetUserDoctorVisitInfos:
+				case OpCommandType.WebGetUserDocVisitInfos:
 					{
 						DoctorVisitList visits = null;
 						object[] param = (object[])cmd.data;
@@ -2020,7 +2020,7 @@ namespace RALTEVEX.Busi.Manager
 
 						//未分页数，0待分配、1已分配、2已上门、3最近一周
 						if (appm.GetUserDoctorVisitInfos(pageElements, storeId, userFlag,
-							page, allListNum, out visits) != 0)
+							page, allListNum, ref visits) != 0)
 						{
 							throw new Exception("获取上门服务信息失败");
 						}
@@ -2030,7 +2030,7 @@ namespace RALTEVEX.Busi.Manager
 				case OpCommandType.WebGetContracts:
 					{
 						List<ContractVo> list = null;
-						if (appm.GetContracts(out list) != 0)
+						if (appm.GetContracts(ref list) != 0)
 						{
 							throw new Exception("获取合约列表失败");
 						}
@@ -2040,7 +2040,7 @@ namespace RALTEVEX.Busi.Manager
 				case OpCommandType.WebGetArticleTypes:
 					{
 						List<ArticleTypeVo> types = null;
-						if (appm.GetArticleTypes(out types) != 0)
+						if (appm.GetArticleTypes(ref types) != 0)
 						{
 							throw new Exception("获取文章类型失败");
 						}
@@ -2055,33 +2055,33 @@ namespace RALTEVEX.Busi.Manager
 						string searchText = (string)param[1];
 						int page = (int)param[2];
 						int pageNum = (int)param[3];
-						if (appm.GetArticles(typeId, searchText, page, pageNum, out articles) != 0)
+						if (appm.GetArticles(typeId, searchText, page, pageNum, ref articles) != 0)
 						{
 							throw new Exception("获取文章列表失败");
 						}
 						content = articles;
 					}
 					break;
-				case OpCommandType.WebGetKeyWordDrugs:
+				case OpCommandType.WebGetKeywordDrugs:
 					{
 						object[] param = (object[])cmd.data;
 						string keyWord = (string)param[0];
 						List<string> drugNames = (List<string>)param[1];
 						List<KeywordDrug> keywordDrugs = new List<KeywordDrug>();
-						if (appm.GetKeyWordDrugs(keyWord, drugNames, out keywordDrugs) != 0)
+						if (appm.GetKeyWordDrugs(keyWord, drugNames, ref keywordDrugs) != 0)
 						{
 							throw new Exception("获取关键字药品失败");
 						}
 						content = keywordDrugs;
 					}
 					break;
-				case OpCommandType.Mr_WebGetCooperateDrugs:
+				case OpCommandType.WebGetCoDrugs:
 					{
 						object[] param = (object[])cmd.data;
 						long drugid = (long)param[0];
 						long bussId = (long)param[1];
 						List<DBDrugInfo> drugs = new List<DBDrugInfo>();
-						if (appm.GetCooperateDrugs(drugid, bussId, out drugs) != 0)
+						if (appm.GetCooperateDrugs(drugid, bussId, ref drugs) != 0)
 						{
 							throw new Exception("获取关键字药品失败");
 						}
@@ -2092,26 +2092,26 @@ namespace RALTEVEX.Busi.Manager
 					{
 						long relationId = (long)cmd.data;
 						List<PresTemplateVo> templates = new List<PresTemplateVo>();
-						if (appm.GetPresTemplates(relationId, out templates) != 0)
+						if (appm.GetPresTemplates(relationId, ref templates) != 0)
 						{
 							throw new Exception("获取处方模板失败");
 						}
 						content = templates;
 					}
 					break;
-				case OpCommandType.WebGetScheduleList:
+				case OpCommandType.WebGetSchedules:
 					{
 						List<Schedule> schedules = new List<Schedule>();
 						string phoneNum = (string)(((object[])cmd.data)[0]);
 
-						if (appm.GetScheduleList(phoneNum, out schedules) != 0)
+						if (appm.GetScheduleList(phoneNum, ref schedules) != 0)
 						{
 							throw new Exception("获取排班列表失败");
 						}
 						content = schedules;
 					}
 					break;
-				case OpCommandType.Mr_WebGetDrugInfoForThird:
+				case OpCommandType.WebGetDrugInfoForThird:
 					{
 						object[] param = (object[])cmd.data;
 						long storeId = (long)param[0];
@@ -2120,7 +2120,7 @@ namespace RALTEVEX.Busi.Manager
 						List<long> drugIds = (List<long>)param[3];
 						System.Diagnostics.Trace.WriteLine("WebGetDrugInfoForThird step1");
 						List<DBDrugInfo> drugInfos = new List<DBDrugInfo>();
-						if (appm.QueryDrugInfoForThird(storeId, chainId, nSaleFlag, drugIds, out drugInfos) != 0)
+						if (appm.QueryDrugInfoForThird(storeId, chainId, nSaleFlag, drugIds, ref drugInfos) != 0)
 						{
 							throw new Exception("获取关键字药品失败");
 						}
@@ -2128,7 +2128,7 @@ namespace RALTEVEX.Busi.Manager
 						content = drugInfos;
 					}
 					break;
-				case OpCommandType.WebGetthirdPartyStock:
+				case OpCommandType.WebGetDrugStockForThird:
 					{
 						object[] param = (object[])cmd.data;
 						long drugstore = (long)param[0];
@@ -2143,7 +2143,7 @@ namespace RALTEVEX.Busi.Manager
 						// as success.
 						if ((approvalNumbers != null && approvalNumbers.Count > 0) || presId > 0)
 						{
-							string ret = thirdPartyService.GetDrugStock(presId, approvalNumbers, drugs, drugstore, authorization, out results);
+							string ret = thirdPartyService.GetDrugStock(presId, approvalNumbers, drugs, drugstore, authorization, ref results);
 							if (ret != "C00010000")
 							{
 								throw new Exception($"查询第三方库存失败，错误码：{ret}");
@@ -2153,7 +2153,7 @@ namespace RALTEVEX.Busi.Manager
 						content = results;
 					}
 					break;
-				case OpCommandType.DDB_WebGetDoctorLoginType:
+				case OpCommandType.WebGetDoctorLoginType:
 					{
 						object[] param = (object[])cmd.data;
 						string hisId = param[0] as string;
@@ -2162,7 +2162,7 @@ namespace RALTEVEX.Busi.Manager
 						// An empty hisId skips the call and returns type -1.
 						if (!string.IsNullOrEmpty(hisId))
 						{
-							int nres = appm.GetDoctorLoginType(hisId, out type);
+							int nres = appm.GetDoctorLoginType(hisId, ref type);
 							if (nres != 0)
 							{
 								throw new Exception($"查询医生登录方式失败，错误码：{GetWebServiceErr(nres)}");
@@ -2172,7 +2172,7 @@ namespace RALTEVEX.Busi.Manager
 						content = type;
 					}
 					break;
-				case OpCommandType.WebAddOrUpdateSchedule:
+				case OpCommandType.WebAddSchedule:
 					{
 						object[] param = (object[])cmd.data;
 						string phoneNum = (string)param[0];
@@ -2184,7 +2184,7 @@ namespace RALTEVEX.Busi.Manager
 						}
 					}
 					break;
-				case OpCommandType.WebEditPassword:
+				case OpCommandType.WebUpdatePassword:
 					{
 						object[] param = (object[])cmd.data;
 						string oldPassword = (string)param[0];
@@ -2198,7 +2198,7 @@ namespace RALTEVEX.Busi.Manager
 						}
 					}
 					break;
-				case OpCommandType.WebApplySign:
+				case OpCommandType.WebApplyForSign:
 					{
 						List<long> customerIds = (List<long>)cmd.data;
 
@@ -2219,7 +2219,7 @@ namespace RALTEVEX.Busi.Manager
 						}
 					}
 					break;
-				case OpCommandType.WebGetAppointmentList:
+				case OpCommandType.WebGetAppointments:
 					{
 						ApptOrderList list = new ApptOrderList();
 						object[] param = (object[])cmd.data;
@@ -2230,14 +2230,14 @@ namespace RALTEVEX.Busi.Manager
 						int nOffset = (int)param[4];
 						int nFetch = (int)param[2];
 						int banId = (int)param[3];
-						if (appm.GetAppointmentList(PharmacistId, date, nOffset, nFetch, banId, out list) != 0)
+						if (appm.GetAppointmentList(PharmacistId, date, nOffset, nFetch, banId, ref list) != 0)
 						{
 							throw new Exception("获取预约列表失败");
 						}
 						content = list;
 					}
 					break;
-				case OpCommandType.WebGetRealConsultList:
+				case OpCommandType.WebGetRealConsults:
 					{
 						ApptOrderList list = new ApptOrderList();
 						object[] param = (object[])cmd.data;
@@ -2246,18 +2246,18 @@ namespace RALTEVEX.Busi.Manager
 						string date = (string)param[2];
 						int offset = (int)param[3];
 						int fetch = (int)param[4];
-						if (appm.GetRealConsultList(storeId, PharmacistId, date, offset, fetch, out list) != 0)
+						if (appm.GetRealConsultList(storeId, PharmacistId, date, offset, fetch, ref list) != 0)
 						{
 							throw new Exception("获取排班列表失败");
 						}
 						content = list;
 					}
 					break;
-				case OpCommandType.WebGetCooperateFinger:
+				case OpCommandType.WebGetPharFingers:
 					{
 						List<FingerVO> fList = new List<FingerVO>();
 						string date = (string)cmd.data;
-						if (appm.GetPharFingers(date, out fList) != 0)
+						if (appm.GetPharFingers(date, ref fList) != 0)
 						{
 							throw new Exception("获取排班列表失败");
 						}
@@ -2271,7 +2271,7 @@ namespace RALTEVEX.Busi.Manager
 						string PharmacistId = (string)param[0];
 						int offset = (int)param[1];
 						int fetch = (int)param[2];
-						if (appm.GetDrugPartners(PharmacistId, offset, fetch, out dpList) != 0)
+						if (appm.GetDrugPartners(PharmacistId, offset, fetch, ref dpList) != 0)
 						{
 							throw new Exception("获取用药搭档列表失败");
 						}
@@ -2285,21 +2285,21 @@ namespace RALTEVEX.Busi.Manager
 						string storeId = (string)param[0];
 						int start = (int)param[1];
 						int fetch = (int)param[2];
-						if (appm.GetUnAnalyzedReports(storeId, start, fetch, out dyList) != 0)
+						if (appm.GetUnAnalyzedReports(storeId, start, fetch, ref dyList) != 0)
 						{
 							throw new Exception("获取未出报告列表失败");
 						}
 						content = dyList;
 					}
 					break;
-				case OpCommandType.WebGetBusiSignList:
+				case OpCommandType.WebGetSignBusinesses:
 					{
 						HistoryBusinessList pList = new HistoryBusinessList();
 						object[] param = (object[])cmd.data;
 						string PharmacistId = (string)param[0];
 						int start = (int)param[1];
 						int fetch = (int)param[2];
-						int ret = appm.GetBusiSignList(PharmacistId, start, fetch, out pList);
+						int ret = appm.GetBusiSignList(PharmacistId, start, fetch, ref pList);
 						if (ret != 0)
 						{
 							throw new Exception($"获取签名业务列表失败：{GetWebServiceErr(ret)}");
@@ -2307,7 +2307,7 @@ namespace RALTEVEX.Busi.Manager
 						content = pList;
 					}
 					break;
-				case OpCommandType.WebGetStoreAgeCondition:
+				case OpCommandType.WebGetStoreExtraInfos:
 					{
 						AgeCondition condition = new AgeCondition();
 						long storeId = (long)cmd.data;
@@ -2315,7 +2315,7 @@ namespace RALTEVEX.Busi.Manager
 						// in one does not stop the other, and neither failure reaches the sender.
 						try
 						{
-							int ret = appm.GetAgeCondition(storeId, out condition);
+							int ret = appm.GetAgeCondition(storeId, ref condition);
 							if (ret == 0)
 							{
 
@@ -2339,7 +2339,7 @@ namespace RALTEVEX.Busi.Manager
 						try
 						{
 							string regionTips = "";
-							int res = appm.GetRegionTips(storeId, out regionTips);
+							int res = appm.GetRegionTips(storeId, ref regionTips);
 							if (res == 0)
 							{
 								PelveNo.Instance.WriteLog($"GetRegionTips success regionTips:{regionTips}");
@@ -2374,14 +2374,14 @@ namespace RALTEVEX.Busi.Manager
 
 					}
 					break;
-				case OpCommandType.WebGetCurrentMonthExpectedIncome:
+				case OpCommandType.WebGetDoctorIncomeInfo:
 					{
 						object[] param = (object[])cmd.data;
 						string pharmacistId = (string)param[0];
 						string time = (string)param[1];
 
 						IncomeSumaryInfo pIncomeInfo = new IncomeSumaryInfo();
-						int ret = appm.GetCurrentMonthExpectedIncome(pharmacistId, time, out pIncomeInfo);
+						int ret = appm.GetCurrentMonthExpectedIncome(pharmacistId, time, ref pIncomeInfo);
 						if (ret != 0)
 						{
 							throw new Exception(string.Format("获取医生收入信息失败:{0}", GetWebServiceErr(ret)));
@@ -2391,12 +2391,12 @@ namespace RALTEVEX.Busi.Manager
 
 					}
 					break;
-				case OpCommandType.WebGetCurrentMonthPresCount:
+				case OpCommandType.WebGetDoctorCurrentMonthPresCount:
 					{
 						object[] param = (object[])cmd.data;
 
 						CurrentMonthPresInfo pPresInfo = new CurrentMonthPresInfo();
-						int ret = appm.GetCurrentMonthPresCount(out pPresInfo);
+						int ret = appm.GetCurrentMonthPresCount(ref pPresInfo);
 						if (ret != 0)
 						{
 							throw new Exception(string.Format("获取医生当月处方数量信息失败:{0}", GetWebServiceErr(ret)));
@@ -2404,7 +2404,7 @@ namespace RALTEVEX.Busi.Manager
 						content = pPresInfo;
 					}
 					break;
-				case OpCommandType.WebAddDoctorVisitInfo:
+				case OpCommandType.WebUploadDocVisitInfo:
 					{
 						object[] param = (object[])cmd.data;
 						long storeId = (long)param[0];
@@ -2416,7 +2416,7 @@ namespace RALTEVEX.Busi.Manager
 						}
 					}
 					break;
-				case OpCommandType.WebAEditDoctorVisitInfo:
+				case OpCommandType.WebModifyDocVisitInfo:
 					{
 						object[] param = (object[])cmd.data;
 						long storeId = (long)param[0];
@@ -2429,7 +2429,7 @@ namespace RALTEVEX.Busi.Manager
 						}
 					}
 					break;
-				case OpCommandType.WebAddDoctorVisitAdvice:
+				case OpCommandType.WebUploadDocVisitAdvice:
 					{
 						object[] param = (object[])cmd.data;
 						long visitId = (long)param[0];
@@ -2453,7 +2453,7 @@ namespace RALTEVEX.Busi.Manager
 						}
 					}
 					break;
-				case OpCommandType.WebConfirmPaySafe:
+				case OpCommandType.WebConfirmPay:
 					{
 						object[] param = (object[])cmd.data;
 						long busiId = (long)param[0];
@@ -2519,32 +2519,32 @@ namespace RALTEVEX.Busi.Manager
 						}
 					}
 					break;
-				case OpCommandType.WebGetDrugValidStatus:
+				case OpCommandType.WebCheckIsDrugsExiest:
 					{
 						object[] param = (object[])cmd.data;
 						long busiId = (long)param[0];
 						List<BusinessDrug> drugs = (List<BusinessDrug>)param[1];
 
 						List<BusinessDrug> invalidDrugs = new List<BusinessDrug>();
-						if (appm.CheckIsDrugsExist(busiId, drugs, out invalidDrugs) != 0)
+						if (appm.CheckIsDrugsExist(busiId, drugs, ref invalidDrugs) != 0)
 						{
 							throw new Exception($"验证药品是否有效失败");
 						}
 						content = invalidDrugs;
 					}
 					break;
-				case OpCommandType.WebGetDailyMessages:
+				case OpCommandType.INTGetDailyMessages:
 					{
 						List<DailyMessageVo> messages = null;
 						string PharmacistId = (string)cmd.data;
-						if (intService.GetDailyMessages(PharmacistId, out messages) != 0)
+						if (intService.GetDailyMessages(PharmacistId, ref messages) != 0)
 						{
 							throw new Exception($"获取日常用语失败");
 						}
 						content = messages;
 					}
 					break;
-				case OpCommandType.WebAddDailyMessage:
+				case OpCommandType.INTAddDailyMessage:
 					{
 						DailyMessageVo info = (DailyMessageVo)cmd.data;
 						if (intService.AddDailyMessage(info) != 0)
@@ -2554,7 +2554,7 @@ namespace RALTEVEX.Busi.Manager
 						content = null;
 					}
 					break;
-				case OpCommandType.WebEditDailyMessage:
+				case OpCommandType.INTEditDailyMessage:
 					{
 						DailyMessageVo info = (DailyMessageVo)cmd.data;
 						if (intService.EditDailyMessage(info) != 0)
@@ -2564,7 +2564,7 @@ namespace RALTEVEX.Busi.Manager
 						content = null;
 					}
 					break;
-				case OpCommandType.WebDeleteDailyMessage:
+				case OpCommandType.INTDeleteDailyMessage:
 					{
 						DailyMessageVo info = (DailyMessageVo)cmd.data;
 						if (intService.DeleteDailyMessage(info) != 0)
@@ -2607,7 +2607,7 @@ namespace RALTEVEX.Busi.Manager
 						content = list;
 					}
 					break;
-				case OpCommandType.WebConfirmPic:
+				case OpCommandType.WebConfirmPcUserCasePic:
 					{
 						object[] param = (object[])cmd.data;
 						long id = (long)param[0];
@@ -2624,11 +2624,11 @@ namespace RALTEVEX.Busi.Manager
 					}
 					break;
 
-				case OpCommandType.WebGetDoctorPermissionList:
+				case OpCommandType.GetDoctorPermissionList:
 					{
 						string hisId = (string)cmd.data;
 						List<int> list = new List<int>();
-						int ret = appm.GetDoctorPermissionList(hisId, out list);
+						int ret = appm.GetDoctorPermissionList(hisId, ref list);
 						if (ret != 0)
 						{
 							throw new Exception("获取医生平台权限失败 res==" + ret);
@@ -2636,10 +2636,10 @@ namespace RALTEVEX.Busi.Manager
 						content = list;
 					}
 					break;
-				case OpCommandType.WebGetAliPlatformUrl:
+				case OpCommandType.GetAliPlatformUrl:
 					{
 						string platformUrl = null;
-						int ret = appm.GetAliPlatformUrl(out platformUrl);
+						int ret = appm.GetAliPlatformUrl(ref platformUrl);
 						if (ret != 0)
 						{
 							throw new Exception("获取阿里平台地址失败 res==" + ret);
@@ -2647,11 +2647,11 @@ namespace RALTEVEX.Busi.Manager
 						content = platformUrl;
 					}
 					break;
-				case OpCommandType.WebTmallPresCheck:
+				case OpCommandType.GetTmallPresLimit:
 					{
 						TmallPresCheckParam param = cmd.data as TmallPresCheckParam;
 						List<HtmlRiskInfo> results = null;
-						int ret = appm.GetTmallPresLimit(param, out results);
+						int ret = appm.GetTmallPresLimit(param, ref results);
 						if (ret != 0)
 						{
 							throw new Exception("获取阿里处方风险数据失败 res==" + ret);
@@ -2864,7 +2864,7 @@ namespace RALTEVEX.Busi.Manager
 			}
 
 			OldCommand cmd = new OldCommand();
-			cmd.type = OpCommandType.WebGetStoreAgeCondition;
+			cmd.type = OpCommandType.WebGetStoreExtraInfos;
 			cmd.sender = sender;
 			cmd.data = storeId;
 			if (!DataOperate(cmd))
@@ -2883,7 +2883,7 @@ namespace RALTEVEX.Busi.Manager
 				return (int)ErrorCode.ERROR_SYSTEM;
 			}
 			OldCommand cmd = new OldCommand();
-			cmd.type = OpCommandType.WebGetNearByStore;
+			cmd.type = OpCommandType.WebGetNearByStores;
 			DataOperate(cmd);
 
 			return 0;
@@ -2927,7 +2927,7 @@ namespace RALTEVEX.Busi.Manager
 				return (int)ErrorCode.ERROR_SYSTEM;
 			}
 			OldCommand cmd = new OldCommand();
-			cmd.type = OpCommandType.WebGetPCStoreName;
+			cmd.type = OpCommandType.WebGetPcStoreName;
 			cmd.data = storeId;
 			DataOperate(cmd, true);
 
@@ -2941,7 +2941,7 @@ namespace RALTEVEX.Busi.Manager
 				return (int)ErrorCode.ERROR_SYSTEM;
 			}
 			OldCommand cmd = new OldCommand();
-			cmd.type = OpCommandType.PC_WebGetStoreConfigInfo;
+			cmd.type = OpCommandType.WebGetStoreConfigInfo;
 			cmd.data = storeId;
 			DataOperate(cmd, true);
 

@@ -3,6 +3,7 @@ using RALTEVEX.CommonUI.Views;
 using RALTEVEX.Domain.WebService;
 using RALTEVEX.Log;
 using RALTEVEX.Tools;
+using Common.Tools;
 using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Globalization;

@@ -57,7 +57,7 @@ namespace RALTEVEX.CommonUI
         private void ShowYiWangXinQrcode(object obj)
         {
             bool rtv = GetQrcodeAndAuthorizationStatus();
-            ShowFlag = rtv ? YiWangXinShowEnum.ShowAdress : YiWangXinShowEnum.ShowError;
+            ShowFlag = rtv ? YiWangXinShowEnum.GetSuccess : YiWangXinShowEnum.GetFailed;
 
             if (DoctorDmn.Instance.IsYiWangXinAuthorization)
             {
@@ -169,7 +169,7 @@ namespace RALTEVEX.CommonUI
             this.ShowFlag = YiWangXinShowEnum.None;
             Task.Factory.StartNew(() =>
             {
-                this.ShowFlag = GetQrcodeAndAuthorizationStatus() ? YiWangXinShowEnum.ShowAdress : YiWangXinShowEnum.ShowError;
+                this.ShowFlag = GetQrcodeAndAuthorizationStatus() ? YiWangXinShowEnum.GetSuccess : YiWangXinShowEnum.GetFailed;
             });
         }
 

@@ -26,7 +26,7 @@ namespace RALTEVEX.DataCommand
             int zoneId = (int)(((request as SimpleRequest).paras)["zoneId"]);
 
             string tips = "";
-            int iRet = APPMWebService.GetInstance().GetAslkTips(zoneId, out tips);
+            int iRet = APPMWebService.GetInstance().GetAslkTips(zoneId, ref tips);
             SimpleRespone rsp = new SimpleRespone();
             // The response is set before the check, so it still holds the tips after a failure
             // exception.

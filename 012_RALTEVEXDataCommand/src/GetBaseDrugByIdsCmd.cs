@@ -34,7 +34,7 @@ namespace RALTEVEX.DataCommand
             // The remote call is skipped for an empty or absent list.
             if (drugids!=null && drugids.Count>0)
             {
-                int iRet = RemoteDBService.GetInstance().GetBaseDrugByIds(drugids, out lstDrugsInfo);
+                int iRet = RemoteDBService.GetInstance().GetBaseDrugByIds(drugids, ref lstDrugsInfo);
                 if (iRet != 0)
                 {
                     throw new Exception("获取业务签名状态失败," + iRet);

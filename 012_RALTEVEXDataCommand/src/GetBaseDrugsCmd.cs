@@ -27,7 +27,7 @@ namespace RALTEVEX.DataCommand
             SimpleRespone simpleRespone = new SimpleRespone();
             OldCommand cmd = new OldCommand()
             {
-                type = OpCommandType.GetBaseDrugs,
+                type = OpCommandType.DBGetBaseDrugs,
                 data = getDrugRequest
             };
             simpleRespone.data = OldDataOperator.Instance.DoDataOperate(cmd);

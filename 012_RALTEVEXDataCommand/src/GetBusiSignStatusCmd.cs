@@ -30,7 +30,7 @@ namespace RALTEVEX.DataCommand
             //取出请求参数
             long busiId = (long)simpleRequest.paras["busiId"];
             BusiSignVo busiSign = new BusiSignVo();
-            int iRet = APPMWebService.GetInstance().GetBusiSignStatus(busiId, out busiSign);
+            int iRet = APPMWebService.GetInstance().GetBusiSignStatus(busiId, ref busiSign);
 
             // A non-zero code throws, so no response is set on failure.
             if (iRet != 0)

@@ -31,7 +31,7 @@ namespace RALTEVEX.DataCommand
             long busiId = (long)simpleRequest.paras["busiId"];
             CaseBaseInfo info = new CaseBaseInfo();
 
-            int iRet = APPMWebService.GetInstance().GetCaseInfoByBusiId(busiId,out info);
+            int iRet = APPMWebService.GetInstance().GetCaseInfoByBusiId(busiId,ref info);
 
             // Any non-zero code throws with the code appended and leaves the response unset.
             if (iRet != 0)

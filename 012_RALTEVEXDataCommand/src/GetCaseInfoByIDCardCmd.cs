@@ -36,7 +36,7 @@ namespace RALTEVEX.DataCommand
             string identity = simpleRequest.paras["identity"] as string;
             CaseInfo info = new CaseInfo();
 
-            int iRet = APPMWebService.GetInstance().GetCaseInfoByIdentity(identity, out info);
+            int iRet = APPMWebService.GetInstance().GetCaseInfoByIdentity(identity, ref info);
 
             // A non-zero return code throws with the code appended, so the response is set only on
             // success.

@@ -43,7 +43,7 @@ namespace RALTEVEX.DataCommand
             }
 
             // Both values are passed even when one is null or empty.
-            int iRet = APPMWebService.GetInstance().GetCaseInfoByIdentityOrPhone(identity, phone, out info);
+            int iRet = APPMWebService.GetInstance().GetCaseInfoByIdentityOrPhone(identity, phone, ref info);
 
             // Any non-zero return code throws with the code appended, so callers never get a
             // partial CaseInfo.

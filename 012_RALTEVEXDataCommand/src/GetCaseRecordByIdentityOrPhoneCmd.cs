@@ -36,7 +36,7 @@ namespace RALTEVEX.DataCommand
             PhoneParam phone = simpleRequest.data as PhoneParam;
 
             List<CaseRecordItem> rsp = null;
-            int iRet = APPMWebService.GetInstance().GetCaseRecordByIdentityOrPhone(phone, out rsp);
+            int iRet = APPMWebService.GetInstance().GetCaseRecordByIdentityOrPhone(phone, ref rsp);
 
             // A non-zero code throws, so the response is only set when the call succeeds.
             if (iRet != 0)

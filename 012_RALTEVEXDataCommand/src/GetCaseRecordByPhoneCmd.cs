@@ -34,8 +34,8 @@ namespace RALTEVEX.DataCommand
             // Data that is not a PhoneParam becomes null and is still sent to the service.
             PhoneParam phone = simpleRequest.data as PhoneParam;
 
-            List<CaseRecordItem> rsp;
-            int iRet = APPMWebService.GetInstance().GetCaseRecordByPhone(phone, out rsp);
+            List<CaseRecordItem> rsp = null;
+            int iRet = APPMWebService.GetInstance().GetCaseRecordByPhone(phone, ref rsp);
 
             // Any non-zero code throws, and the response stays unset.
             if (iRet != 0)

@@ -24,7 +24,7 @@ namespace RALTEVEX.DataCommand
             SimpleRespone simpleRespone = new SimpleRespone();
             OldCommand cmd = new OldCommand()
             {
-                type = OpCommandType.GetCategoryDrug,
+                type = OpCommandType.DBGetCategorys,
                 data = null
             };
             // The operator's result is returned as is.

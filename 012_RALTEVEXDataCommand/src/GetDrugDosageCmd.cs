@@ -40,7 +40,7 @@ namespace RALTEVEX.DataCommand
 
             OldCommand cmd = new OldCommand()
             {
-                type = OpCommandType.GetDrugDosage,
+                type = OpCommandType.WebGetDrugDosage,
                 data = obj
             };
 

@@ -32,7 +32,7 @@ namespace RALTEVEX.DataCommand
             param.drugSpec = simpleRequest.paras["drugSpecification"]?.ToString();
 
             RecipeCheckServiceResult<List<DrugContainUsage>> data = null;
-            RecipeCheckService.GetInstance().GetDrugUsage(param, out data);
+            RecipeCheckService.GetInstance().GetDrugUsage(param, ref data);
 
             SimpleRespone simpleRespone = new SimpleRespone();
             // The whole service result is returned, unlike the usage-element command, which

@@ -26,7 +26,7 @@ namespace RALTEVEX.DataCommand
             List<DrugUsageElemParam> param = ((request as SimpleRequest).paras["param"]) as List<DrugUsageElemParam>;
 
             RecipeCheckServiceResult<List<DrugUsageElemData>> result = null;
-            RecipeCheckService.GetInstance().DrugUsageElem(param,out result);
+            RecipeCheckService.GetInstance().DrugUsageElem(param,ref result);
 
             SimpleRespone simpleRespone = new SimpleRespone();
             // Only the inner data is passed on, so a null result from the service throws here.

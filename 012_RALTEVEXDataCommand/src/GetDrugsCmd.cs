@@ -26,7 +26,7 @@ namespace RALTEVEX.DataCommand
             SimpleRespone simpleRespone = new SimpleRespone();
             OldCommand cmd = new OldCommand()
             {
-                type = OpCommandType.GetDrug,
+                type = OpCommandType.DBGetDrugs,
                 data = getDrugRequest
             };
             simpleRespone.data = OldDataOperator.Instance.DoDataOperate(cmd);

@@ -34,7 +34,7 @@ namespace RALTEVEX.DataCommand
             SimpleRespone simpleRespone = new SimpleRespone();
             OldCommand cmd = new OldCommand()
             {
-                type = OpCommandType.GetInitDiagDrugTips,
+                type = OpCommandType.WebGetInitDiagDrugTips,
                 data = obj
             };
             simpleRespone.data = OldDataOperator.Instance.DoDataOperate(cmd);

@@ -27,7 +27,7 @@ namespace RALTEVEX.DataCommand
             SimpleRespone simpleRespone = new SimpleRespone();
             OldCommand cmd = new OldCommand()
             {
-                type = OpCommandType.GetInitDiagTips,
+                type = OpCommandType.WebGetInitDiagTips,
                 data = simpleRequest.paras["initNames"]
             };
             // The operator's result becomes the response data.

@@ -25,7 +25,7 @@ namespace RALTEVEX.DataCommand
 
             StoreNoticeRsp storeNotice = new StoreNoticeRsp();
 
-            int iRet = APPMWebService.GetInstance().GetStoreNotice(storeId, out storeNotice);
+            int iRet = APPMWebService.GetInstance().GetStoreNotice(storeId, ref storeNotice);
             SimpleRespone rsp = new SimpleRespone();
             // The response is set before the code is checked, so it still holds the notice object
             // after a failure exception.

@@ -29,7 +29,7 @@ namespace RALTEVEX.DataCommand
             TmallPresCheckParam resultParam = simpleRequest.data as TmallPresCheckParam;
             List<HtmlCheckInfo> htmlInfo = null;
 
-            int iret= APPMWebService.GetInstance().GetTmallPresLimitNew(resultParam, out htmlInfo);
+            int iret= APPMWebService.GetInstance().GetTmallPresLimitNew(resultParam, ref htmlInfo);
 
             if (iret!=0)
             {

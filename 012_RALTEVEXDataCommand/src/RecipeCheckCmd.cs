@@ -30,7 +30,7 @@ namespace RALTEVEX.DataCommand
             List<RecipeCheckInfo> recipeInfo = null;
             // The service result is not checked; recipeInfo may still be null and is returned as
             // is.
-            RecipeCheckService.GetInstance().RecipeCheck(resultParam, out recipeInfo);
+            RecipeCheckService.GetInstance().RecipeCheck(resultParam, ref recipeInfo);
             rsp.data = recipeInfo;
             respone = rsp;
 

@@ -26,7 +26,7 @@ namespace RALTEVEX.DataCommand
             RecipeCheckResult recipeInfo = null;
             // Overload resolution on the out type picks a different service call than in
             // RecipeCheckCmd.
-            RecipeCheckService.GetInstance().RecipeCheck(resultParam, out recipeInfo);
+            RecipeCheckService.GetInstance().RecipeCheck(resultParam, ref recipeInfo);
             // A result that was never set stays null in the response.
             rsp.data = recipeInfo;
             respone = rsp;

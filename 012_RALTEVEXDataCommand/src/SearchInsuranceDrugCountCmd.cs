@@ -34,7 +34,7 @@ namespace RALTEVEX.DataCommand
             SearchInsurDrugCountReq param = simpleRequest.data as SearchInsurDrugCountReq;
 
             // The count stays 0 unless the service sets it.
-            int iRet = APPMWebService.GetInstance().SearchInsuranceDrugCount(param, out count);
+            int iRet = APPMWebService.GetInstance().SearchInsuranceDrugCount(param, ref count);
 
             // Any failure throws a fixed message without the return code.
             if (iRet != 0)

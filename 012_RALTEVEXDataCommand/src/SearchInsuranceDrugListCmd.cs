@@ -34,7 +34,7 @@ namespace RALTEVEX.DataCommand
             // Data of another type is passed as null.
             SearchInsurDrugsReq param = simpleRequest.data as SearchInsurDrugsReq;
 
-            int iRet = APPMWebService.GetInstance().SearchInsuranceDrugList(param, out lstDrugId);
+            int iRet = APPMWebService.GetInstance().SearchInsuranceDrugList(param, ref lstDrugId);
 
             // Failure throws without the code, so callers cannot tell causes apart.
             if (iRet != 0)

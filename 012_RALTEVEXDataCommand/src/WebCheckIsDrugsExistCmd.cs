@@ -6,7 +6,7 @@ using RALTEVEX.Domain.Command;
 namespace RALTEVEX.DataCommand
 {
     /// <summary>
-    /// Asks whether the listed drugs can be sold at a store, through the CHECK_CAN_SALE operation.
+    /// Asks whether the listed drugs can be sold at a store, through the WebCheckIsDrugsExiest operation.
     /// </summary>
     class WebCheckIsDrugsExistCmd : Command.AbstractCommand
     {
@@ -32,7 +32,7 @@ namespace RALTEVEX.DataCommand
             };
 
             OldCommand oldParas = new OldCommand();
-            oldParas.type = OpCommandType.CHECK_CAN_SALE;
+            oldParas.type = OpCommandType.WebCheckIsDrugsExiest;
             oldParas.data = objArray;
             simpleRespone.data = OldDataOperator.Instance.DoDataOperate(oldParas);
 

@@ -23,14 +23,14 @@ namespace RALTEVEX.DataCommand
                 return false;
             }
             // Six positional values: busiId, ticketId, apptId, pay flag, source type, code. Their
-            // order must match what CONFIRM_PAY_SUCC reads.
+            // order must match what WebConfirmPay reads.
             object[] objArray =
             {
                 paras.paras["busiId"],paras.paras["ticketId"],paras.paras["apptId"],
                 paras.paras["bPay"],paras.paras["sourceType"],paras.paras["code"]
             };
             OldCommand oldParas = new OldCommand();
-            oldParas.type = OpCommandType.CONFIRM_PAY_SUCC;
+            oldParas.type = OpCommandType.WebConfirmPay;
             oldParas.data = objArray;
             simpleRespone.data = OldDataOperator.Instance.DoDataOperate(oldParas);
 

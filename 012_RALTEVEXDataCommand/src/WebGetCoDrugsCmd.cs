@@ -32,7 +32,7 @@ namespace RALTEVEX.DataCommand
             };
 
             OldCommand oldParas = new OldCommand();
-            oldParas.type = OpCommandType.GET_CO_DRUGS;
+            oldParas.type = OpCommandType.WebGetCoDrugs;
             oldParas.data = objArray;
             simpleRespone.data = OldDataOperator.Instance.DoDataOperate(oldParas);
 

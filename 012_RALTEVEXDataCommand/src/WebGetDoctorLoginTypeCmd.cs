@@ -34,7 +34,7 @@ namespace RALTEVEX.DataCommand
             };
 
             OldCommand oldParas = new OldCommand();
-            oldParas.type = OpCommandType.GET_DOCTOR_LOGIN_TYPE;
+            oldParas.type = OpCommandType.WebGetDoctorLoginType;
             oldParas.data = objArray;
             // The operator's result is returned as-is, without checking it here.
             simpleRespone.data = OldDataOperator.Instance.DoDataOperate(oldParas);

@@ -7,7 +7,7 @@ namespace RALTEVEX.DataCommand
 {
     /// <summary>
     /// Checks for drug conflicts. The request's data is passed on unchanged, so its shape is set by
-    /// the caller and by the GET_CONFLICTS operation.
+    /// the caller and by the WebGetDrugConflicts operation.
     /// </summary>
     public class WebGetDrugConflictsCmd : Command.AbstractCommand
     {
@@ -24,7 +24,7 @@ namespace RALTEVEX.DataCommand
             }
             SimpleRespone simpleRespone = new SimpleRespone();
             OldCommand oldParas = new OldCommand();
-            oldParas.type = OpCommandType.GET_CONFLICTS;
+            oldParas.type = OpCommandType.WebGetDrugConflicts;
             oldParas.data = paras.data;
             simpleRespone.data = OldDataOperator.Instance.DoDataOperate(oldParas);
 

@@ -36,7 +36,7 @@ namespace RALTEVEX.DataCommand
             };
 
             OldCommand oldParas = new OldCommand();
-            oldParas.type = OpCommandType.GET_DRUGINFO_BY_STOREID_MULTI;
+            oldParas.type = OpCommandType.WebGetDrugInfoForThird;
             oldParas.data = objArray;
 
             // Tracing is wrapped so that a failing trace listener cannot stop the lookup.

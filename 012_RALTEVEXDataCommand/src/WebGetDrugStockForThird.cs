@@ -38,7 +38,7 @@ namespace RALTEVEX.DataCommand
             };
 
             OldCommand oldParas = new OldCommand();
-            oldParas.type = OpCommandType.GET_STOCK_FOR_THIRD;
+            oldParas.type = OpCommandType.WebGetDrugStockForThird;
             oldParas.data = objArray;
             simpleRespone.data = OldDataOperator.Instance.DoDataOperate(oldParas);
 

@@ -23,11 +23,11 @@ namespace RALTEVEX.DataCommand
             }
 
             // Passed as a single object, not an array, unlike most handlers here. The
-            // GET_USER_BY_DEVICEID operation reads the value directly.
+            // WebGetMobileUserInfo operation reads the value directly.
             object objArray = paras.paras["deviceId"];
 
             OldCommand oldParas = new OldCommand();
-            oldParas.type = OpCommandType.GET_USER_BY_DEVICEID;
+            oldParas.type = OpCommandType.WebGetMobileUserInfo;
             oldParas.data = objArray;
             simpleRespone.data = OldDataOperator.Instance.DoDataOperate(oldParas);
 

@@ -31,7 +31,7 @@ namespace RALTEVEX.DataCommand
             };
 
             OldCommand oldParas = new OldCommand();
-            oldParas.type = OpCommandType.GET_BUSINESS_BY_ID;
+            oldParas.type = OpCommandType.WebGetPcBusinessDetail;
             oldParas.data = objArray;
             simpleRespone.data = OldDataOperator.Instance.DoDataOperate(oldParas);
 

@@ -23,12 +23,12 @@ namespace RALTEVEX.DataCommand
                 return false;
             }
 
-            // Passed as a single object, not an array; GET_PC_STORE_NAME_BY_PSID reads the value
+            // Passed as a single object, not an array; WebGetPcStoreName reads the value
             // directly.
             object objArray = paras.paras["storeId"];
 
             OldCommand oldParas = new OldCommand();
-            oldParas.type = OpCommandType.GET_PC_STORE_NAME_BY_PSID;
+            oldParas.type = OpCommandType.WebGetPcStoreName;
             oldParas.data = objArray;
             simpleRespone.data = OldDataOperator.Instance.DoDataOperate(oldParas);
 

@@ -6,7 +6,7 @@ using RALTEVEX.Domain.Command;
 namespace RALTEVEX.DataCommand
 {
     /// <summary>
-    /// Fetches pharmacist fingerprint data. The request's data goes to GET_PHAR_FINGERS untouched.
+    /// Fetches pharmacist fingerprint data. The request's data goes to WebGetPharFingers untouched.
     /// </summary>
     public class WebGetPharFingersCmd : Command.AbstractCommand
     {
@@ -25,7 +25,7 @@ namespace RALTEVEX.DataCommand
             // leaves respone as it was.
             SimpleRespone simpleRespone = new SimpleRespone();
             OldCommand oldParas = new OldCommand();
-            oldParas.type = OpCommandType.GET_PHAR_FINGERS;
+            oldParas.type = OpCommandType.WebGetPharFingers;
             oldParas.data = paras.data;
             simpleRespone.data = OldDataOperator.Instance.DoDataOperate(oldParas);
 

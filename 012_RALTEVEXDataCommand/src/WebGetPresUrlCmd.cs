@@ -19,7 +19,7 @@ namespace RALTEVEX.DataCommand
             SimpleRequest paras = request as SimpleRequest;
             SimpleRespone simpleRespone = new SimpleRespone();
             OldCommand oldParas = new OldCommand();
-            oldParas.type = OpCommandType.GET_PRE_URL;
+            oldParas.type = OpCommandType.WebGetPresUrl;
             // The unboxing cast needs the request data to be a boxed long. A boxed int or any
             // other type throws InvalidCastException.
             oldParas.data = (long)paras.data;

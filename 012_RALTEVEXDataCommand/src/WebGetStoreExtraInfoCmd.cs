@@ -19,7 +19,7 @@ namespace RALTEVEX.DataCommand
             SimpleRequest paras = request as SimpleRequest;
             SimpleRespone simpleRespone = new SimpleRespone();
             OldCommand oldParas = new OldCommand();
-            oldParas.type = OpCommandType.GET_STORE_EXTRA_INFO;
+            oldParas.type = OpCommandType.WebGetStoreExtraInfos;
             // The request data must be a boxed long. Unboxing a boxed int here throws
             // InvalidCastException.
             oldParas.data = (long)paras.data;

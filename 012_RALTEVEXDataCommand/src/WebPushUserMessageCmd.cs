@@ -23,7 +23,7 @@ namespace RALTEVEX.DataCommand
                 return false;
             }
             // Five positional values: phone, user id, ticket id, appointment id, message type. Any
-            // added or reordered field must match what PUSH_USER_MESSAGE reads.
+            // added or reordered field must match what WebPushUserMessage reads.
             object[] objArray =
             {
                paras.paras["phoneNum"],
@@ -33,7 +33,7 @@ namespace RALTEVEX.DataCommand
                paras.paras["type"]
             };
             OldCommand oldParas = new OldCommand();
-            oldParas.type = OpCommandType.PUSH_USER_MESSAGE;
+            oldParas.type = OpCommandType.WebPushUserMessage;
             oldParas.data = objArray;
             simpleRespone.data = OldDataOperator.Instance.DoDataOperate(oldParas);
 

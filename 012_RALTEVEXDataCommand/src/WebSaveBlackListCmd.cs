@@ -6,7 +6,7 @@ using RALTEVEX.Domain.Command;
 namespace RALTEVEX.DataCommand
 {
     /// <summary>
-    /// Adds a customer to the blacklist. The request data goes to SAVE_CUST_BLACK as given.
+    /// Adds a customer to the blacklist. The request data goes to WebSaveBlackList as given.
     /// </summary>
     public class WebSaveBlackListCmd : Command.AbstractCommand
     {
@@ -23,7 +23,7 @@ namespace RALTEVEX.DataCommand
             }
             SimpleRespone simpleRespone = new SimpleRespone();
             OldCommand oldParas = new OldCommand();
-            oldParas.type = OpCommandType.SAVE_CUST_BLACK;
+            oldParas.type = OpCommandType.WebSaveBlackList;
             oldParas.data = paras.data;
             // The operator's return value becomes the response data unchecked, so callers read the
             // outcome from it.

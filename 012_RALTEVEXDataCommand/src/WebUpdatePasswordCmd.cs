@@ -31,7 +31,7 @@ namespace RALTEVEX.DataCommand
                 paras.paras["account"],
             };
             OldCommand oldParas = new OldCommand();
-            oldParas.type = OpCommandType.UPDATE_PASSWORD;
+            oldParas.type = OpCommandType.WebUpdatePassword;
             oldParas.data = objArray;
             simpleRespone.data = OldDataOperator.Instance.DoDataOperate(oldParas);
             respone = simpleRespone;

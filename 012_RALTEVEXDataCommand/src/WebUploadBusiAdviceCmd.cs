@@ -36,7 +36,7 @@ namespace RALTEVEX.DataCommand
             request1.busiType = BusinessDmn.Instance.busiType;
             request1.advice = PatientDmn.Instance.inquiryDmnData.Advice;
             OldCommand oldParas = new OldCommand();
-            oldParas.type = OpCommandType.UPLOAD_BUSI_ADVICE;
+            oldParas.type = OpCommandType.WebUploadBusiAdvice;
             oldParas.data = request1;
             simpleRespone.data = OldDataOperator.Instance.DoDataOperate(oldParas);
 

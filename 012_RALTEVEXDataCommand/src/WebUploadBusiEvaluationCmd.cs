@@ -35,7 +35,7 @@ namespace RALTEVEX.DataCommand
             busiEvaluationRequest.serviceType = paras.paras["serviceType"] as string;
 
             OldCommand oldParas = new OldCommand();
-            oldParas.type = OpCommandType.GET_REMOTE_VIDEO_EVALUATION;
+            oldParas.type = OpCommandType.WebUploadBusiEvaluation;
             oldParas.data = busiEvaluationRequest;
             simpleRespone.data = OldDataOperator.Instance.DoDataOperate(oldParas);
             respone = simpleRespone;

@@ -29,7 +29,7 @@ namespace RALTEVEX.DataCommand
             bsrq.remark = PatientDmn.Instance.inquiryDmnData.Remark;
 
             OldCommand oldc = new OldCommand();
-            oldc.type = OpCommandType.busiSympton_cmd;
+            oldc.type = OpCommandType.WebUploadBusiSympton;
             oldc.data = bsrq;
             // Whatever the legacy operator returns is passed back unchanged as the response data.
             txrp.data = OldDataOperator.Instance.DoDataOperate(oldc);

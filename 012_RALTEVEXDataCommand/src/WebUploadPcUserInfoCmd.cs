@@ -54,7 +54,7 @@ namespace RALTEVEX.DataCommand
             busiSymptonRequest.isOwner = PatientDmn.Instance.inquiryDmnData.IsOwner; //1:本人，0：非本人
             busiSymptonRequest.limitPass = limitPass;
             OldCommand oldParas = new OldCommand();
-            oldParas.type = OpCommandType.UPLOAD_PC_BUSI_USER_INFO;
+            oldParas.type = OpCommandType.WebUploadPcUserInfo;
             oldParas.data = busiSymptonRequest;
             simpleRespone.data = OldDataOperator.Instance.DoDataOperate(oldParas);
             respone = simpleRespone;

@@ -30,7 +30,7 @@ namespace RALTEVEX.DataCommand
             busiSymptonRequest.custAgeMonth = PatientDmn.Instance.AgeObj.AgeMonth;
             busiSymptonRequest.custWeight = PatientDmn.Instance.Weight;
             OldCommand oldParas = new OldCommand();
-            oldParas.type = OpCommandType.UPLOAD_BUSI_USER_INFO;
+            oldParas.type = OpCommandType.WebUploadUserInfo;
             oldParas.data = busiSymptonRequest;
             simpleRespone.data = OldDataOperator.Instance.DoDataOperate(oldParas);
 

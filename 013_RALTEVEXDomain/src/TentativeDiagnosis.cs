@@ -45,13 +45,13 @@ namespace RALTEVEX.Domain
         public DiagnosisType dsType { get; set; }
 
         /// <summary>
-        /// Serialized form used by TentativeDiagnosisString. Normal gives "name" or "name:remark".
+        /// Serialized form used by TentativeDiagnosisString. MicroInquiry gives "name" or "name:remark".
         /// ShandongMedicalInsurance gives "id|name" and drops the remark. Any other type gives "".
         /// </summary>
         public override string ToString()
         {
             StringBuilder sb = new StringBuilder("");
-            if (dsType == DiagnosisType.Normal)
+            if (dsType == DiagnosisType.MicroInquiry)
             {
                 sb.Append(_tDiagnosisName);
                 if (!string.IsNullOrEmpty(_tdRemark))

@@ -203,6 +203,11 @@ namespace RALTEVEX.Domain
         public string MISoundMsgFile { get; set; }
 
         /// <summary>
+        /// 重连调度服务(PharmacistLogin)时的open_heart参数; 缺省为true, 与首次登录时SDK参数的缺省值相同
+        /// </summary>
+        public bool IsManSign { get; set; } = true;
+
+        /// <summary>
         /// The first id in the list that has an entry wins, and later ids are ignored. The list
         /// held in the cache is returned directly, so changes made by the caller change the cache.
         /// No list, or no match, gives a new empty list.

@@ -9,7 +9,6 @@ using RALTEVEX.Log;
 using RALTEVEX.Busi.Manager;
 
 using Common.Tools;
-using RALTEVEX.Busi.Utils;
 
 namespace RALTEVEX.HandleCommand
 {
@@ -40,7 +39,7 @@ namespace RALTEVEX.HandleCommand
             auth.reason = simpleReq.paras["reason"] as string;
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.C_AUTHEN_ELECT_PRES;
+            cmd.type = OpCommandType.AuthElectPres;
             cmd.data = auth;
 
             object _respone = null;

@@ -9,7 +9,6 @@ using RALTEVEX.Log;
 using RALTEVEX.Busi.Manager;
 
 using Common.Tools;
-using RALTEVEX.Busi.Utils;
 
 namespace RALTEVEX.HandleCommand
 {
@@ -45,7 +44,7 @@ namespace RALTEVEX.HandleCommand
                                                     auth.origPic, auth.localFile), PelveNoTypeEnum.None);
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.C_AUTHEN_PICTURE;
+            cmd.type = OpCommandType.AuthPicture;
             cmd.data = auth;
 
             object _respone = null;
@@ -99,7 +98,7 @@ namespace RALTEVEX.HandleCommand
                                                     auth.origPic, auth.picId), PelveNoTypeEnum.None);
 
             var cmd = new OldCommand();
-            cmd.type = OpCommandType.C_AUTHEN_PICTURE;
+            cmd.type = OpCommandType.AuthPicture;
             cmd.data = auth;
 
             object _respone = null;

@@ -18,7 +18,7 @@ namespace RALTEVEX.HandleCommand
         override protected bool DoWork(ICommandRequest request, ref ICommandRespone respone)
         {
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.C_BACK;
+            cmd.type = OpCommandType.Back;
 
             object _respone = null;
             return OldCmmandExecutor.Instance.HandleBack(cmd, ref _respone);

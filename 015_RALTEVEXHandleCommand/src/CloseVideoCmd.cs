@@ -19,7 +19,7 @@ namespace RALTEVEX.HandleCommand
         override protected bool DoWork(RALTEVEX.Domain.Command.ICommandRequest request, ref RALTEVEX.Domain.Command.ICommandRespone respone)
         {
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.C_B_CLOSE_VIDEO;
+            cmd.type = OpCommandType.CloseVideo;
 
             object _respone = null;
             return OldCmmandExecutor.Instance.HandleCloseVideo(cmd, ref _respone);

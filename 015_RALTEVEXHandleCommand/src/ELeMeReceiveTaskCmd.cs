@@ -11,9 +11,6 @@ using RALTEVEX.Log;
 using RALTEVEX.Busi.Manager;
 
 using Common.Tools;
-using RALTEVEX.Busi.Utils;
-using LightPrg;
-using DispatchNet;
 using RALTEVEX.Domain.Common;
 
 namespace RALTEVEX.HandleCommand

@@ -20,7 +20,7 @@ namespace RALTEVEX.HandleCommand
         override protected bool DoWork(ICommandRequest request, ref ICommandRespone respone)
         {
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.C_ENDTALK;
+            cmd.type = OpCommandType.EndTalk;
 
             object _respone = null;
             return OldCmmandExecutor.Instance.HandleEndTalk(cmd, ref _respone);

@@ -13,7 +13,7 @@ namespace RALTEVEX.HandleCommand
         override protected bool DoWork(ICommandRequest request, ref ICommandRespone respone)
         {
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.C_ENDBUSINESS;
+            cmd.type = OpCommandType.EndBusiness;
 
             SimpleRequest simpleReq = request as SimpleRequest;
             cmd.data = (simpleReq == null ? null : simpleReq.data);

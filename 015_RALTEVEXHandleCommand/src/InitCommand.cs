@@ -18,9 +18,9 @@ namespace RALTEVEX.HandleCommand
     {
         public void InitPrepareWork()
         {
-            // Runs synchronously on the UI thread, so the isPreInit check and set do not race with
-            // other UI-thread callers.
-            DispatcherHelper.UIDispatcher.Invoke(() =>
+            // Runs on the UI thread, so the isPreInit check and set do not race with other UI-thread
+            // callers. DoWork calls this on the UI thread already, where it runs inline.
+            DispatcherHelper.CheckBeginInvokeOnUI(() =>
             {
                 if (!StatusInfoDmn.Instance.isPreInit)
                 {
@@ -87,7 +87,7 @@ namespace RALTEVEX.HandleCommand
             waitEvent.WaitOne();
 
             OldCommand cmd = new OldCommand();
-            cmd.type = OpCommandType.C_INIT;
+            cmd.type = OpCommandType.Init;
 
             object _respone = null;
             return OldCmmandExecutor.Instance.HandleInit(cmd, ref _respone);

@@ -32,7 +32,7 @@ namespace RALTEVEX.HandleCommand
             // Wraps the request into the older command form that OldCmmandExecutor understands.
             OldCommand oldCmd = new Domain.Command.OldCommand();
             oldCmd.data = req;
-            oldCmd.type = Domain.Command.OpCommandType.COMMAND_LOGIN;
+            oldCmd.type = Domain.Command.OpCommandType.Login;
             object rp = null;
             return OldCmmandExecutor.Instance.HandleLogin(oldCmd, ref rp);
         }

@@ -11,7 +11,6 @@ using RALTEVEX.Log;
 using RALTEVEX.Busi.Manager;
 
 using Common.Tools;
-using RALTEVEX.Busi.Utils;
 
 namespace RALTEVEX.HandleCommand
 {

@@ -17,7 +17,7 @@ namespace RALTEVEX.HandleCommand
             // The data is set to false for this open-video request; the executor decides what that
             // flag means.
             OldCommand oldCmd = new Domain.Command.OldCommand();
-            oldCmd.type = Domain.Command.OpCommandType.COMMAND_OPENVIDEO;
+            oldCmd.type = Domain.Command.OpCommandType.OpenVideo;
             oldCmd.data = false;
             object rp = null;
             return OldCmmandExecutor.Instance.HandleOpenVideo(oldCmd, ref rp);

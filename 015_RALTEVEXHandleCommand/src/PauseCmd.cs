@@ -21,7 +21,7 @@ namespace RALTEVEX.HandleCommand
             // Pause carries no data, only the command type, and returns whatever the executor
             // reports.
             OldCommand oldCmd = new OldCommand();
-            oldCmd.type = Domain.Command.OpCommandType.COMMAND_PAUSE;
+            oldCmd.type = Domain.Command.OpCommandType.Pause;
             object rp = null;
             return OldCmmandExecutor.Instance.HandlePause(oldCmd, ref rp);
         }

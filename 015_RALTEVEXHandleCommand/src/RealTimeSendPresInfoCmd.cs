@@ -24,7 +24,7 @@ namespace RALTEVEX.HandleCommand
                 return false;
             }
             OldCommand oldCmd = new OldCommand();
-            oldCmd.type = OpCommandType.COMMAND_REALTIME_SENDPRESINFO;
+            oldCmd.type = OpCommandType.RealTimeSendPresInfo;
             SimpleRespone spr = new Domain.Command.SimpleRespone();
             object o = null;
             // Whatever the executor writes into o is handed back through a new SimpleRespone, even

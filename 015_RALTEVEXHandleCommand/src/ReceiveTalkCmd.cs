@@ -19,7 +19,7 @@ namespace RALTEVEX.HandleCommand
         protected override bool DoWork(ICommandRequest request, ref ICommandRespone respone)
         {
             OldCommand oldCmd = new OldCommand();
-            oldCmd.type = OpCommandType.COMMAND_RECEIVETALK_INVOKE;
+            oldCmd.type = OpCommandType.ReceiveTalk;
             // This value is overwritten two lines down by talkparam, so the request object is not
             // what reaches the executor.
             oldCmd.data = request as ReceiveTalkRequest;

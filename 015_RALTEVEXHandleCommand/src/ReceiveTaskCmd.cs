@@ -21,7 +21,7 @@ namespace RALTEVEX.HandleCommand
             // A task notice carries no data, only the command type, and returns the executor's
             // result.
             OldCommand oldCmd = new OldCommand();
-            oldCmd.type = Domain.Command.OpCommandType.COMMAND_RECEIVETASK;
+            oldCmd.type = Domain.Command.OpCommandType.ReceiveTask;
             object rp = null;
             return OldCmmandExecutor.Instance.HandleReceiveTask(oldCmd, ref rp);
         }

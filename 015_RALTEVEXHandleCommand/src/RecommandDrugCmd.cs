@@ -18,7 +18,7 @@ namespace RALTEVEX.HandleCommand
         protected override bool DoWork(ICommandRequest request, ref ICommandRespone respone)
         {
             OldCommand oldCmd = new OldCommand();
-            oldCmd.type = OpCommandType.COMMAND_SENDDRUG_INFORM;
+            oldCmd.type = OpCommandType.RecommandDurg;
             // A request that is not a SimpleRequest sends null data instead of failing.
             oldCmd.data = (request as SimpleRequest)?.data;
             object o = null;

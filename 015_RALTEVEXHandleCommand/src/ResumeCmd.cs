@@ -20,7 +20,7 @@ namespace RALTEVEX.HandleCommand
         {
             // Resume carries no data, only the command type, and returns the executor's result.
             OldCommand oldCmd = new OldCommand();
-            oldCmd.type = Domain.Command.OpCommandType.COMMAND_RESUME;
+            oldCmd.type = Domain.Command.OpCommandType.Resume;
             object rp = null;
             return OldCmmandExecutor.Instance.HandleResume(oldCmd, ref rp);
         }

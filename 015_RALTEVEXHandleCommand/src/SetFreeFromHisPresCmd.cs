@@ -8,7 +8,6 @@ using Common.Tools;
 
 using RALTEVEX.Domain;
 
-using RALTEVEX.Busi.Utils;
 
 using BusinessModule;
 

@@ -17,7 +17,7 @@ namespace RALTEVEX.HandleCommand
             // Sends no request data; the executor's output is always returned in a new
             // SimpleRespone, whatever the result.
             OldCommand oldCmd = new OldCommand();
-            oldCmd.type = OpCommandType.COMMAND_SENDDRUG_RESPONSE;
+            oldCmd.type = OpCommandType.UploadRecommandResult;
             object o = null;
             bool bRet = OldCmmandExecutor.Instance.HandleUploadRecommandResult(oldCmd, ref o);
             SimpleRespone spr = new Domain.Command.SimpleRespone();

@@ -34,7 +34,7 @@ namespace RALTEVEX.HandleCommand
             paras[4] = srq.paras["busiType"];
             PelveNo.Instance.WriteLog(string.Format("WebUPloadBusinessDrugsCmd  busiId={0};", paras[0]), PelveNoTypeEnum.None);
             OldCommand oldCmd = new OldCommand();
-            oldCmd.type = OpCommandType.COMMAND_WEBSERVERVICE_REPORT_DRUGS;
+            oldCmd.type = OpCommandType.WebUPloadBusinessDrugs;
             oldCmd.data = paras;
             object rp = null;
             return OldCmmandExecutor.Instance.HandleUploadBusinessDrugs(oldCmd, ref rp);

@@ -1,4 +1,4 @@
-using Common;
+using Common.Tools;
 using RALTEVEX.Domain;
 using RALTEVEX.Tools;
 using RALTEVEX.Utility;

@@ -13,12 +13,8 @@ using RALTEVEX.Domain.Business;
 using RALTEVEX.Busi.Poster;
 using BusinessModule;
 using BusinessModule.WebService;
-using RALTEVEX.Domain.Response;
 using GalaSoft.MvvmLight.Messaging;
-using RALTEVEX.Domain.SuperviseRegulator;
-using RALTEVEX.Domain.Request;
 using Newtonsoft.Json;
-using RALTEVEX.Domain.DTP;
 using RALTEVEX.IocFactory;
 using RALTEVEX.Busi.Manager;
 
@@ -142,7 +138,7 @@ namespace RALTEVEX.Busi.Manager
                         if (StatusInfoDmn.Instance.isRefreshingUdp)
                         {
                             StatusInfoDmn.Instance.isRefreshingUdp = false;
-                            CommandPoster.Instance.PostCommand(CbCommandType.CbCommandType_RefreshUdp, intvalue);
+                            CommandPoster.Instance.PostCommand(CbCommandType.RefreshUDPFinish, intvalue);
                         }
                         else
                         {
@@ -159,14 +155,14 @@ namespace RALTEVEX.Busi.Manager
                                 // PE_AV_CONTROL. Prescription audits never start a talk here.
                                 if (BusinessDmn.Instance.talkparam != null && !BusinessDmn.Instance.IsPresAudit())
                                 {
-                                    CommandPoster.Instance.PostCommand(CbCommandType.CbCommandType_StartTalk, false);
+                                    CommandPoster.Instance.PostCommand(CbCommandType.RequestTalk, false);
                                 }
                             }
                             else if (BusinessDmn.Instance.IsBModeAppBusiness())
                             {
                                 if (BusinessDmn.Instance.talkparam != null && !BusinessDmn.Instance.IsPresAudit())
                                 {
-                                    CommandPoster.Instance.PostCommand(CbCommandType.CbCommandType_StartTalk, true);
+                                    CommandPoster.Instance.PostCommand(CbCommandType.RequestTalk, true);
                                 }
                             }
                             else
@@ -176,7 +172,7 @@ namespace RALTEVEX.Busi.Manager
                                 if (BusinessDmn.Instance.talkparam == null)
                                     BusinessDmn.Instance.talkparam = new ReceiveTalkRequest();
                                 BusinessDmn.Instance.talkparam.havevideo = true;
-                                CommandPoster.Instance.PostCommand(CbCommandType.CbCommandType_StartTalk, false);
+                                CommandPoster.Instance.PostCommand(CbCommandType.RequestTalk, false);
                             }
                             #endregion
                         }                       
@@ -210,7 +206,7 @@ namespace RALTEVEX.Busi.Manager
                             BusinessDmn.Instance.talkparam = talkreq;
                             if (StatusInfoDmn.Instance.isUdpReady)
                             {
-                                CommandPoster.Instance.PostCommand(CbCommandType.CbCommandType_StartTalk, para.video);
+                                CommandPoster.Instance.PostCommand(CbCommandType.RequestTalk, para.video);
                             }
                         }
                         #endregion
@@ -232,7 +228,7 @@ namespace RALTEVEX.Busi.Manager
 
                         OldDataOperator.Instance.GetNearByStore();
 
-                        CommandPoster.Instance.PostCommand(CbCommandType.CbCommandType_UpdateSelfPosition, location.address);
+                        CommandPoster.Instance.PostCommand(CbCommandType.UserPositon, location.address);
                         break;
                         #endregion
                    
@@ -251,7 +247,7 @@ namespace RALTEVEX.Busi.Manager
                                 // history prescription.
                                 if (BusinessDmn.Instance.originBusiId <= 0)
                                 {
-                                    CommandPoster.Instance.PostCommand(CbCommandType.CbCommandType_HisPrescription, strvalue);
+                                    CommandPoster.Instance.PostCommand(CbCommandType.ElecPres, strvalue);
                                 }
                                 //处方审核开启业务不需要保存图片
                                 break;
@@ -273,7 +269,7 @@ namespace RALTEVEX.Busi.Manager
                                 paras[0] = 0L;
                                 paras[1] = strvalue;
                             }
-                            CommandPoster.Instance.PostCommand(CbCommandType.CbCommandType_RecvPres, paras);
+                            CommandPoster.Instance.PostCommand(CbCommandType.RecvPicFinish, paras);
                         }
                         break;
                         #endregion
@@ -289,7 +285,7 @@ namespace RALTEVEX.Busi.Manager
                         {
                             StatusInfoDmn.Instance.isConnect = false;
                             CommandWorker.Instance.DisConnect();
-                            CommandPoster.Instance.PostCommand(CbCommandType.CbCommandType_Connecte_OK, null);
+                            CommandPoster.Instance.PostCommand(CbCommandType.DisConnect, null);
                             Messenger.Default.Send<object>(null, "Disconnect");
                             string log = String.Format("账号\"{0}\"当前已断线。", DoctorDmn.Instance?.account);
                             RegulatorLog.GetLog().WriteLog(log);
@@ -302,7 +298,7 @@ namespace RALTEVEX.Busi.Manager
                             CommandWorker.Instance.FinallyEnd();
                         }
                         CommandWorker.Instance.Leave(0);
-                        CommandPoster.Instance.PostCommand(CbCommandType.CbCommandType_CenterDispatcherNotConnnect, null);
+                        CommandPoster.Instance.PostCommand(CbCommandType.DisServerLoginFailed, null);
                         {
                             string log = String.Format("账号\"{0}\"当前已离线。", DoctorDmn.Instance?.account);
                             RegulatorLog.GetLog().WriteLog(log);
@@ -323,13 +319,13 @@ namespace RALTEVEX.Busi.Manager
                             msg.account = temp[3];
                             msg.type = Convert.ToInt32(temp[5]);
                         }
-                        CommandPoster.Instance.PostCommand(CbCommandType.CbCommandType_RecvPushMessage, msg);                        
+                        CommandPoster.Instance.PostCommand(CbCommandType.PushMessage, msg);                        
                         break;
                         #endregion
 
                     case PharmacistCallbackEvent.PE_WAIT_BUSI_CNT://排队数变更
                          BusinessDmn.Instance.waitNum = intvalue;
-                        CommandPoster.Instance.PostCommand(CbCommandType.CbCommandType_ReportWaitCount, intvalue);
+                        CommandPoster.Instance.PostCommand(CbCommandType.WaitNum, intvalue);
                         break;
                     
                     case PharmacistCallbackEvent.PE_SDK_STAT_INFO:
@@ -338,7 +334,7 @@ namespace RALTEVEX.Busi.Manager
                         // Both statistics are divided by 1024.0. For example, intvalue 2048
                         // becomes 2.0 and strlen 512 becomes 0.5.
                         pa[1] = strlen / 1024.0;
-                        CommandPoster.Instance.PostCommand(CbCommandType.CbCommandType_BusiSdkStatInfo, pa);
+                        CommandPoster.Instance.PostCommand(CbCommandType.AVBitrats, pa);
 
                         break;
                     case PharmacistCallbackEvent.PE_BUSINESS_SHOW_IMAGE: //显示图像采集窗口
@@ -346,7 +342,7 @@ namespace RALTEVEX.Busi.Manager
                         // workstation has neither an assignment nor a business running.
                         if (intvalue == 1 && StatusInfoDmn.Instance.isInBusiness == false && StatusInfoDmn.Instance.isAssign == false)
                         {
-                            CommandPoster.Instance.PostCommand(CbCommandType.CbCommandType_ForwordTodoTask, null);
+                            CommandPoster.Instance.PostCommand(CbCommandType.ShowPic, null);
                         }
                         break;
                     case PharmacistCallbackEvent.PE_CUSTOM_SEND_CUSTOM_MSG:
@@ -450,7 +446,7 @@ namespace RALTEVEX.Busi.Manager
                 }
                 else if (StatusInfoDmn.Instance.isAssign)
                 {
-                    CommandPoster.Instance.PostCommand(CbCommandType.CbCommandType_AgJoinFail, null);
+                    CommandPoster.Instance.PostCommand(CbCommandType.UserCancel, null);
                     if (BusinessDmn.Instance.isAgJoining)
                     {
                         // This flag marks a join that was in progress as cancelled, so the join
@@ -508,7 +504,7 @@ namespace RALTEVEX.Busi.Manager
                 // the talk state here, and it ends with code 2 instead of 3.
                 if (StatusInfoDmn.Instance.isAssign && !StatusInfoDmn.Instance.isInBusiness)
                 {
-                    CommandPoster.Instance.PostCommand(CbCommandType.CbCommandType_AgJoinFail, null);
+                    CommandPoster.Instance.PostCommand(CbCommandType.UserCancel, null);
                     if (BusinessDmn.Instance.isAgJoining)
                     {
                         BusinessDmn.Instance.isAgCancelJoin = true;
@@ -555,7 +551,7 @@ namespace RALTEVEX.Busi.Manager
                     BusinessDmn.Instance.Clear();
                     StoreDmn.Instance.ClearEx();
                     StatusInfoDmn.Instance.isAssign = true;
-                    // busicount identifies this assignment. It is passed on with OP_PUSH_BUSINESS
+                    // busicount identifies this assignment. It is passed on with ReceiveTask
                     // further down.
                     BusinessDmn.Instance.busicount++;
 
@@ -914,14 +910,14 @@ namespace RALTEVEX.Busi.Manager
                         {
                             #region 直接处理任务
                             var cmd = new OldCommand();
-                            cmd.type = OpCommandType.OP_PUSH_BUSINESS;
+                            cmd.type = OpCommandType.ReceiveTask;
                             cmd.busicount = BusinessDmn.Instance.busicount;                                               
                             CommandWorker.Instance.AddCommand(cmd, false);                                         
                             #endregion
                         }
                         else
                         {
-                            CommandPoster.Instance.PostCommand(CbCommandType.CbCommandType_TODOLIST, null);
+                            CommandPoster.Instance.PostCommand(CbCommandType.NewTask, null);
                             // Type 2 shows the picture list parsed from the JSON. Paper
                             // prescriptions without video show ids and URLs instead.
                             if (BusinessDmn.Instance.onlyPictureType == "2")
@@ -938,7 +934,7 @@ namespace RALTEVEX.Busi.Manager
                     {
                         if (wndType == 0)
                         {
-                            CommandPoster.Instance.PostCommand(CbCommandType.CbCommandType_TODOLIST, null);
+                            CommandPoster.Instance.PostCommand(CbCommandType.NewTask, null);
                         }
                         else
                         {
@@ -1526,16 +1522,16 @@ namespace RALTEVEX.Busi.Manager
                 // account. Only another seat's action reports a status change.
                 if (pushtype.IndexOf("consult_cancel") != -1 && pushtype.IndexOf(DoctorDmn.Instance.account) != 0)
                 {
-                    CommandPoster.Instance.PostCommand(CbCommandType.CbCommandType_RecvBusinessStatusChaned, 0);//本坐席任务被抢
+                    CommandPoster.Instance.PostCommand(CbCommandType.UserCancel, 0);//本坐席任务被抢
                 }
                 else if (pushtype.IndexOf("consult_ busy") != -1 && pushtype.IndexOf(DoctorDmn.Instance.account) != 0)
                 {
                     string p = arr[2] ;
-                    CommandPoster.Instance.PostCommand(CbCommandType.CbCommandType_RecvBusinessStatusChaned, 1); //本坐席任务被抢
+                    CommandPoster.Instance.PostCommand(CbCommandType.UserCancel, 1); //本坐席任务被抢
                 }
                 else if (pushtype.IndexOf("consult_busy") != -1 && pushtype.IndexOf(DoctorDmn.Instance.account) != 0)
                 {
-                    CommandPoster.Instance.PostCommand(CbCommandType.CbCommandType_RecvBusinessStatusChaned, 1); //本坐席任务被抢
+                    CommandPoster.Instance.PostCommand(CbCommandType.UserCancel, 1); //本坐席任务被抢
                 }
                 else if (pushtype == "business_record")//业务完成推送
                 {
@@ -1553,7 +1549,7 @@ namespace RALTEVEX.Busi.Manager
                             BusinessDmn.Instance.onlyPictureType == "2" || 
                             BusinessDmn.Instance.IsPCPaperNoVideoPres())
                         {
-                            CommandPoster.Instance.PostCommand(CbCommandType.CbCommandType_SavePcLog, pcLogVo);//保存业务日志
+                            CommandPoster.Instance.PostCommand(CbCommandType.PCBusiLogInfo, pcLogVo);//保存业务日志
                         }
                         else
                         {
@@ -1580,7 +1576,7 @@ namespace RALTEVEX.Busi.Manager
                 msgJson.pushtitle = arr[1];
                 msgJson.pushcontent = arr[2];
                 msgJson.account = arr[0];
-                CommandPoster.Instance.PostCommand(CbCommandType.CbCommandType_RecvPushMessage, msgJson);
+                CommandPoster.Instance.PostCommand(CbCommandType.PushMessage, msgJson);
                 
                 // The light is started only after the message has been posted.
                 LightSdk.GetInstance().StartLight(3);
@@ -1589,7 +1585,7 @@ namespace RALTEVEX.Busi.Manager
             {
                 // Any failure still posts an empty push message.
                 PushMessage msgJson = new PushMessage();
-                CommandPoster.Instance.PostCommand(CbCommandType.CbCommandType_RecvPushMessage, msgJson);               
+                CommandPoster.Instance.PostCommand(CbCommandType.PushMessage, msgJson);               
             }
         }
     }

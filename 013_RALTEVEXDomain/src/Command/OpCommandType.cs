@@ -118,6 +118,10 @@ namespace RALTEVEX.Domain.Command
         ///远程会诊审核
         /// </summary>
         NoticeAuthResult = 0x0001B,
+        /// <summary>
+        ///下一位医生
+        /// </summary>
+        NextDoc = 0x0001C,
 
         #region Web命令 2w开始
         ///药师信息

@@ -3,7 +3,7 @@ namespace RALTEVEX.Domain.WebService
     using System;
     using System.IO;
     using System.Runtime.Serialization;
-    using Common.Tools;
+    using global::Common.Tools;
 
     /// <summary>
     /// 症状诊断

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using Common.Tools;
-using Common.Classes;
 
 namespace BusinessModule
 {

@@ -1,4 +1,3 @@
-using Common.Classes;
 using Common.Tools;
 using System;
 using System.Collections.Generic;

@@ -39,12 +39,12 @@ namespace WorkStation.UI.Consult
                     }
                     else if (!string.IsNullOrEmpty(appt.userName) || !string.IsNullOrEmpty(appt.sex) || !string.IsNullOrEmpty(appt.age))
                     {
-                        UserTextInfo.Text = business.FormatParam(appt.userName, RALTEVEX.Domain.Common.ParamType.NAME) + "，" + business.FormatParam(business.GetSexStr(appt.sex), RALTEVEX.Domain.Common.ParamType.SEX) + "，" + business.FormatParam(appt.age, RALTEVEX.Domain.Common.ParamType.AGE);
+                        UserTextInfo.Text = business.FormatParam(appt.userName, RALTEVEX.Domain.Common.ParamType.Name) + "，" + business.FormatParam(business.GetSexStr(appt.sex), RALTEVEX.Domain.Common.ParamType.Sex) + "，" + business.FormatParam(appt.age, RALTEVEX.Domain.Common.ParamType.Age);
                     }
                 }
                 else
                 {
-                    UserTextInfo.Text = business.FormatParam(appt.userName, RALTEVEX.Domain.Common.ParamType.NAME) + "，" + business.FormatParam(business.GetSexStr(appt.sex), RALTEVEX.Domain.Common.ParamType.SEX) + "，" + business.FormatParam(appt.age, RALTEVEX.Domain.Common.ParamType.AGE);
+                    UserTextInfo.Text = business.FormatParam(appt.userName, RALTEVEX.Domain.Common.ParamType.Name) + "，" + business.FormatParam(business.GetSexStr(appt.sex), RALTEVEX.Domain.Common.ParamType.Sex) + "，" + business.FormatParam(appt.age, RALTEVEX.Domain.Common.ParamType.Age);
                 }
                 PhoneNum.Text = appt.phone;
                 Amount.Text = appt.orderPrice.ToString();

@@ -16,7 +16,7 @@ using WorkStation.UI.DrugSearch;
 using RALTEVEX.Tools;
 using RALTEVEX.Log;
 using RALTEVEX.Busi.Poster.Service;
-using BusinessModule.WebService.INTConsultWebService;
+using static BusinessModule.WebService.INTConsultWebService;
 using RALTEVEX.Busi.Poster.Model;
 using RALTEVEX.ChatUI.Views;
 using GalaSoft.MvvmLight.Messaging;
@@ -320,12 +320,12 @@ namespace WorkStation.UI.Consult
             Advice.Text = advice;
             // The comma separators are mixed on purpose: the first joins use the full-width "，"
             // and the last two use ",". Keep them as they are if the output must stay unchanged.
-            Customer.Content = business.FormatParam(UserName, ParamType.name) + "，" +
-                                            business.FormatParam(business.GetSexStr(userSex), ParamType.sex) + "，" +
-                                            business.FormatParam(UserAge, ParamType.age) + "，" +
-                                            business.FormatParam(userWeight, ParamType.weight) + "," +
-                                            business.FormatParam(userPhone, ParamType.phone) + "," +
-                                            business.FormatParam(userRelate, ParamType.relate);
+            Customer.Content = business.FormatParam(UserName, ParamType.Name) + "，" +
+                                            business.FormatParam(business.GetSexStr(userSex), ParamType.Sex) + "，" +
+                                            business.FormatParam(UserAge, ParamType.Age) + "，" +
+                                            business.FormatParam(userWeight, ParamType.Weight) + "," +
+                                            business.FormatParam(userPhone, ParamType.Phone) + "," +
+                                            business.FormatParam(userRelate, ParamType.Relate);
 
             // The edited values are written back into m_busi so that reopening the editor starts
             // from them. Weight and phone are shown but not stored.
@@ -389,15 +389,15 @@ namespace WorkStation.UI.Consult
                 if (m_busi.phoneNum != null)
                     BusinessModule.Business.GetInstance().HasReturnVisit(m_busi.busiId, 1, this);
             }
-            UserName.Text = business.FormatParam(m_busi.userName, ParamType.name);
-            UserName.ToolTip = business.FormatParam(m_busi.userName, ParamType.name);
+            UserName.Text = business.FormatParam(m_busi.userName, ParamType.Name);
+            UserName.ToolTip = business.FormatParam(m_busi.userName, ParamType.Name);
             Customer.Content = string.Format("{0}，{1}，{2}，{3}，{4}，{5}",
-                                    business.FormatParam(m_busi.custName, ParamType.name),
-                                    business.FormatParam(business.GetSexStr(m_busi.custSex), ParamType.sex),
-                                    business.FormatParam(m_busi.custAge, ParamType.age),
-                                    business.FormatParam(string.Format("{0:0.0}", m_busi.weight), ParamType.weight),
-                                    business.FormatParam(String.IsNullOrEmpty(m_busi.custPhone) ? m_busi.phoneNum : m_busi.custPhone, ParamType.phone),
-                                    bAudit == true ? "" : business.FormatParam(m_busi.isOwner.ToString(), ParamType.relate));
+                                    business.FormatParam(m_busi.custName, ParamType.Name),
+                                    business.FormatParam(business.GetSexStr(m_busi.custSex), ParamType.Sex),
+                                    business.FormatParam(m_busi.custAge, ParamType.Age),
+                                    business.FormatParam(string.Format("{0:0.0}", m_busi.weight), ParamType.Weight),
+                                    business.FormatParam(String.IsNullOrEmpty(m_busi.custPhone) ? m_busi.phoneNum : m_busi.custPhone, ParamType.Phone),
+                                    bAudit == true ? "" : business.FormatParam(m_busi.isOwner.ToString(), ParamType.Relate));
 
             BusiTime.Content = m_busi.startTime;
             String[] data = m_busi.symptom?.Split('\n');

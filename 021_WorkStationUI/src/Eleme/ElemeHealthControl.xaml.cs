@@ -2,7 +2,7 @@ namespace WorkStation.UI.Eleme
 {
     using CefSharp;
     using CefSharp.Wpf;
-    using Common.Tools;
+    using global::Common.Tools;
     using RALTEVEX.Domain;
     using RALTEVEX.Log;
     using RALTEVEX.Trade.OldWebService;

@@ -1,5 +1,5 @@
 using BusinessModule;
-using BusinessModule.WebService.INTConsultWebService;
+using static BusinessModule.WebService.INTConsultWebService;
 using System;
 using System.Collections.Generic;
 using System.Windows;

@@ -9,7 +9,7 @@ using RALTEVEX.Domain;
 using BusinessModule;
 using RALTEVEX.IocFactory;
 using RALTEVEX.Poster;
-using BusinessModule.WebService.INTConsultWebService;
+using static BusinessModule.WebService.INTConsultWebService;
 namespace WorkStation.UI.INTConsult
 {
 	/// <summary> 

@@ -1,5 +1,5 @@
 using BusinessModule;
-using BusinessModule.WebService.INTConsultWebService;
+using static BusinessModule.WebService.INTConsultWebService;
 using RALTEVEX.Busi.Manager.Common;
 using RALTEVEX.Domain;
 using RALTEVEX.Domain.Business;

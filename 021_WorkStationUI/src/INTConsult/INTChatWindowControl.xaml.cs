@@ -1,5 +1,5 @@
 using BusinessModule;
-using BusinessModule.WebService.INTConsultWebService;
+using static BusinessModule.WebService.INTConsultWebService;
 using RALTEVEX.Domain;
 using RALTEVEX.Domain.Common;
 using RALTEVEX.Domain.WebService;

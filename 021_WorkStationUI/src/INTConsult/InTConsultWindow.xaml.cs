@@ -1,5 +1,5 @@
 using BusinessModule;
-using BusinessModule.WebService.INTConsultWebService;
+using static BusinessModule.WebService.INTConsultWebService;
 using ChatControlUI;
 using RALTEVEX.Busi.Manager;
 using RALTEVEX.Domain;

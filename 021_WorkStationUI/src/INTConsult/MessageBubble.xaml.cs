@@ -1,4 +1,4 @@
-using BusinessModule.WebService.INTConsultWebService;
+using static BusinessModule.WebService.INTConsultWebService;
 using Common.Tools;
 using RALTEVEX.Domain;
 using System;

@@ -4,6 +4,7 @@ using RALTEVEX.Domain.WebService;
 using RALTEVEX.ExtDpd;
 using RALTEVEX.Log;
 using RALTEVEX.Tools;
+using Common.Tools;
 using RALTEVEX.Utility;
 using System;
 using System.Collections.Generic;
@@ -659,7 +660,7 @@ namespace WorkStation.UI.Sympton
         {
             if (e.DataObject.GetDataPresent(typeof(String)))
             {
-                if (!IsNumberic(RALTEVEX.Tools.ConvertHelper. NarrowToSmall((string)e.DataObject.GetData(typeof(String)))))
+                if (!IsNumberic(global::Common.Tools.ConvertHelper. NarrowToSmall((string)e.DataObject.GetData(typeof(String)))))
                     e.CancelCommand();
             }
             else

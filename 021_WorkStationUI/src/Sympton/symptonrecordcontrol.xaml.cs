@@ -12,7 +12,7 @@ namespace WorkStation.UI.Sympton
     using System.Windows.Media;
     using BusinessModule;
     using Common.Services;
-    using Common.Tools;
+    using global::Common.Tools;
     using RALTEVEX.Busi.Manager;
     using RALTEVEX.Domain;
     using RALTEVEX.Domain.Business;

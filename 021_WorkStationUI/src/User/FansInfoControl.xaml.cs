@@ -9,7 +9,7 @@ using System;
 using BusinessModule.WebService.ExtDpdWebService;
 using RALTEVEX.Domain.Common;
 using WorkStation.UI.Chat;
-using BusinessModule.WebService.INTConsultWebService;
+using static BusinessModule.WebService.INTConsultWebService;
 using BusinessModule.WebService.NoticeWebService;
 
 namespace WorkStation.UI.User

@@ -16,7 +16,7 @@ using System.Windows.Media.Imaging;
 using WorkStation.UI.INTConsult;
 using WorkStation.UI.DrugSearch;
 using WorkStation.UI.Util;
-using BusinessModule.WebService.INTConsultWebService;
+using static BusinessModule.WebService.INTConsultWebService;
 using Common.Tools;
 
 namespace WorkStation.UI.User

@@ -1,7 +1,7 @@
 namespace WorkStation.UI.User
 {
     using BusinessModule;
-    using Common.Tools;
+    using global::Common.Tools;
     using RALTEVEX.Domain.WebService;
     using System;
     using System.CodeDom.Compiler;

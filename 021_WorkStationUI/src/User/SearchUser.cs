@@ -1,6 +1,6 @@
 namespace WorkStation.UI.User
 {
-    using Common.Tools;
+    using global::Common.Tools;
     using RALTEVEX.Domain.WebService;
     using System;
     using System.CodeDom.Compiler;

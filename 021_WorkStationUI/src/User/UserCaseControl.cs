@@ -1,7 +1,7 @@
 namespace WorkStation.UI.User
 {
     using BusinessModule.WebService;
-    using Common.Tools;
+    using global::Common.Tools;
     using System;
     using System.CodeDom.Compiler;
     using System.Collections.Generic;

@@ -16,7 +16,7 @@ using RALTEVEX.Domain.WebService;
 using RALTEVEX.Domain.Common;
 using RALTEVEX.Domain.Command;
 using RALTEVEX.ChatUI.Views;
-using BusinessModule.WebService.INTConsultWebService;
+using static BusinessModule.WebService.INTConsultWebService;
 using RALTEVEX.IocFactory;
 using WorkStation.UI.RvPlan;
 using RALTEVEX.Log;
@@ -186,8 +186,8 @@ namespace WorkStation
         }
 
         /// <summary>
-        /// Same control type as PresListControl but built with 0. DB_GetHistoryConsult results go
-        /// to this instance, and DB_GetDAndTHistory results to the one built with 1.
+        /// Same control type as PresListControl but built with 0. WebGetHistoryBusiness results go
+        /// to this instance, and WebGetAuditPreses results to the one built with 1.
         /// </summary>
         public WorkStation.UI.Consult.ConsultListControl ConsultListControl
         {
@@ -260,7 +260,7 @@ namespace WorkStation
             }
         }
         /// <summary>
-        /// Separate from SignUserListControl: DB_GetSignUsers fills this one, while DB_GetMyFans
+        /// Separate from SignUserListControl: WebGetSignUserInfo fills this one, while WebGetMyFans
         /// fills the first.
         /// </summary>
         public WorkStation.UI.SignUser.SignUserListControl SignUserListControl2
@@ -666,7 +666,7 @@ namespace WorkStation
             }
         }
         /// <summary>
-        /// The login window must be registered before DB_Init or DB_Login results arrive.
+        /// The login window must be registered before Init or Login results arrive.
         /// HandleInitResult and HandleLoginResult call it directly, and a null reference there is
         /// only logged.
         /// </summary>
@@ -2308,7 +2308,7 @@ namespace WorkStation
         /// <summary>
         /// Runs on whatever thread raises the result. Failures are logged first. Each listed type
         /// is then queued to this object's Dispatcher at Normal priority. A type not listed is
-        /// dropped unless its numeric value is above 10000 (10000 itself is dropped); those go to
+        /// dropped unless its numeric value is 10000 or above, as for DataOperate; those go to
         /// HandleDataOperateResult.
         /// </summary>
         private void OperateResultCall(object sender, ResultEventArgs e)
@@ -2328,71 +2328,70 @@ namespace WorkStation
                 }
                 switch (e.type)
                 {
-                    case OpCommandType.DB_Init:
+                    case OpCommandType.Init:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new HandleOperateResult(HandleInitResult), e);
                         break;
-                    case OpCommandType.DB_Login:
+                    case OpCommandType.Login:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new HandleOperateResult(HandleLoginResult), e);
                         break;
-                    case OpCommandType.DB_Logout:
+                    case OpCommandType.Logout:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new HandleOperateResult(HandleLogoutResult), e);
                         break;
-                    case OpCommandType.DB_ReceiveTask:
+                    case OpCommandType.ReceiveTask:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new HandleOperateResult(HandleReceiveTaskResult), e);
                         break;
-                    case OpCommandType.DB_ReceiveTalk:
+                    case OpCommandType.ReceiveTalk:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new HandleOperateResult(HandleReceiveTalkResult), e);
                         break;
-                    case OpCommandType.DB_EndTalk:
+                    case OpCommandType.EndTalk:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new HandleOperateResult(HandleEndTalkResult), e);
                         break;
-                    case OpCommandType.DB_EndUpRecommand:
+                    case OpCommandType.UploadRecommandResult:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new HandleOperateResult(HandleEndUpRecommandResult), e);
                         break;
-                    case OpCommandType.DB_EndUpPic:
+                    case OpCommandType.UploadPictures:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new HandleOperateResult(HandleEndUpPicResult), e);
                         break;
-                    case OpCommandType.DB_EndUpRecord:
+                    case OpCommandType.UploadRecord:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new HandleOperateResult(HandleEndUpRecordResult), e);
                         break;
-                    case OpCommandType.DB_EndBussiness:
+                    case OpCommandType.EndBusiness:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new HandleOperateResult(HandleEndBusinessResult), e);
                         break;
-                    case OpCommandType.DB_RecommandDrug:
+                    case OpCommandType.RecommandDurg:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new HandleOperateResult(HandleRecommandDrugResult), e);
                         break;
-                    case OpCommandType.DB_ConfirmPicture:
+                    case OpCommandType.AuthPicture:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new HandleOperateResult(HandleConfirmPicture), e);
                         break;
-                    case OpCommandType.DB_ConfirmElectPres:
+                    case OpCommandType.AuthElectPres:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new HandleOperateResult(HandleConfirmElectPres), e);
                         break;
-                    case OpCommandType.DB_Leave:
+                    case OpCommandType.Back:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new HandleOperateResult(HandleBack), e);
                         break;
-                    case OpCommandType.DB_Pause:
+                    case OpCommandType.Pause:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new HandleOperateResult(HandlePause), e);
                         break;
-                    case OpCommandType.DB_Resume:
+                    case OpCommandType.Resume:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new HandleOperateResult(HandleResume), e);
                         break;
-                    case OpCommandType.DB_FinallyEnd:
+                    case OpCommandType.FinallyEnd:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new HandleOperateResult(HandleFinallyEnd), e);
                         break;
-                    case OpCommandType.DB_SendGroupMessage:
+                    case OpCommandType.SendGroupMessage:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new HandleOperateResult(HandleSendGroupMessage), e);
                         break;
-                    // Both confirm types share the payment handler; the sender decides who gets
-                    // the result.
-                    case OpCommandType.DB_ConfirmTask:
-                    case OpCommandType.DB_ConfirmPresTask:
+                    // The confirm-pay result goes to the payment handler; the sender decides who
+                    // gets the result.
+                    case OpCommandType.WebConfirmPay:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new HandleOperateResult(HandleConfirmPay), e);
                         break;
-                    case OpCommandType.DB_Seekdruglist:
+                    case OpCommandType.WebCheckIsDrugsExiest:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new HandleOperateResult(HandleDrugExist), e);
                         break;
                     default:
-                        if ((int)e.type > 10000)
+                        if ((int)e.type >= 10000)
                         {
                             this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new HandleOperateResult(HandleDataOperateResult), e);
                         }
@@ -2694,7 +2693,7 @@ namespace WorkStation
         }
 
         /// <summary>
-        /// Handles DB_Leave results. A DoctorInfo sender is touched only on failure, which marks
+        /// Handles Back results. A DoctorInfo sender is touched only on failure, which marks
         /// the doctor offline. Any other sender is treated as the leave dialog, so leaveMessage
         /// must still be set from ShowLeave.
         /// </summary>
@@ -2889,13 +2888,13 @@ namespace WorkStation
                 RALTEVEX.Domain.Command.OpCommandType rep = args.type;
                 switch (rep)
                 {
-                    case OpCommandType.DB_AddUser:
+                    case OpCommandType.WebUploadMobileUserInfo:
                         if (args.sender is WorkStation.User.AddUser)
                         {
                             (args.sender as WorkStation.User.AddUser).ShowAddResult(args.result, args.error,args.data as PhoneUser);
                         }
                         break;
-                    case OpCommandType.DB_RecommandDrugToNonContractUser:
+                    case OpCommandType.WebUPloadBusinessDrugs:
                         if (args.result)
                         {
                             ShowNotice("推荐药品成功",1.5);
@@ -2905,13 +2904,13 @@ namespace WorkStation
                             ShowNotice(args.error.Message,1.5);
                         }
                         break;
-                    case OpCommandType.DB_UpdateUser:
+                    case OpCommandType.WebModifyMobileUserInfo:
                         if (args.sender is WorkStation.User.AddUser)
                         {
                             (args.sender as WorkStation.User.AddUser).ShowEditResult(args.result, args.error, args.data as PhoneUser);
                         }
                         break;
-                    case OpCommandType.DB_GetStoreInfo:
+                    case OpCommandType.WebGetMobileUserInfo:
                         if (chatControl != null )
                         {
                             if (args.result)
@@ -2927,7 +2926,7 @@ namespace WorkStation
                             }
                         }
                         break;
-                    case OpCommandType.DB_GetUserInfo:
+                    case OpCommandType.WebGetMobileUserInfoById:
                         // A null payload ends handling for this type, including for failed
                         // requests.
                         if (args.data == null) return;
@@ -2964,7 +2963,7 @@ namespace WorkStation
                     // A GroupMessage sender gets the users; otherwise they go to the second
                     // sign-user list. Reading SignUserListControl2 creates the control if needed,
                     // and a freshly created control is not loaded, so the data is then dropped.
-                    case OpCommandType.DB_GetSignUsers:
+                    case OpCommandType.WebGetSignUserInfo:
                         if (args.sender is WorkStation.UI.SignUser.GroupMessage)
                         {
                             (args.sender as WorkStation.UI.SignUser.GroupMessage).SetUsers(args.data as PhoneUserList);
@@ -2974,7 +2973,7 @@ namespace WorkStation
                             SignUserListControl2.ShowSignUsers((PhoneUserList)args.data);
                         }
                         break;
-                    case OpCommandType.DB_SearchUsers:
+                    case OpCommandType.WebGetUsersByPhone:
                         if (searchUserControl != null)
                         {
                             if (args.result)
@@ -2983,7 +2982,7 @@ namespace WorkStation
                             }
                         }
                         break;
-                    case OpCommandType.DB_GetUserInfoByAccount:
+                    case OpCommandType.WebGetSignUserInfoById:
                         if (args.sender is WorkStation.UI.MessageCenter.MessageControl)
                         {
                             (args.sender as WorkStation.UI.MessageCenter.MessageControl).SetSignUserInfo(args.data as PhoneUser);
@@ -2995,7 +2994,7 @@ namespace WorkStation
                             (args.sender as WorkStation.UI.User.FansDetailItem).SetSignUserInfo(args.data as PhoneUser);
                         }
                         break;
-                    case OpCommandType.DB_GetMyFans:
+                    case OpCommandType.WebGetMyFans:
                         if (SignUserListControl != null && SignUserListControl.IsLoaded)
                         {
                             if (args.result)
@@ -3004,7 +3003,7 @@ namespace WorkStation
                             }
                         }
                         break;
-                    case OpCommandType.DB_UpdateParameter:
+                    case OpCommandType.WebGetPcStoreInfo:
                         if (args.result)
                         {
                             if (misson != null)
@@ -3017,7 +3016,7 @@ namespace WorkStation
                             }
                         }
                         break;
-                    case OpCommandType.DB_NearbyStoreInfo:
+                    case OpCommandType.WebGetNearByStores:
                         if (args.sender is WorkStation.UI.INTConsult.INTDrugList)
                         {
                             (args.sender as WorkStation.UI.INTConsult.INTDrugList).ShowNearByStore(args.data as Store);
@@ -3027,13 +3026,13 @@ namespace WorkStation
                             chatControl.SetNearByStore();
                         }
                         break;
-                    case OpCommandType.DB_GetSelectUsersStore:
+                    case OpCommandType.WebGetPhoneUserStore:
                         if (args.sender is WorkStation.UI.INTConsult.INTChatControl)
                         {
                             (args.sender as WorkStation.UI.INTConsult.INTChatControl).ShowUserStore(args.data as Store);
                         }
                         break;
-                    case OpCommandType.DB_GetHistoryConsult:
+                    case OpCommandType.WebGetHistoryBusiness:
                         // A failure shows the error whether or not a list exists; a success
                         // reaches only a loaded history list.
                         if (consultListControl != null && consultListControl.IsLoaded && args.result)
@@ -3047,7 +3046,7 @@ namespace WorkStation
                         break;
                     // Here a failure returns early, so the presListControl branch below only ever
                     // sees a success.
-                    case OpCommandType.DB_GetDAndTHistory:
+                    case OpCommandType.WebGetAuditPreses:
                         if (!args.result)
                         {
                             ShowError(args.error.Message, 1.5);
@@ -3062,7 +3061,7 @@ namespace WorkStation
                             }
                         }
                         break;
-                    case OpCommandType.DB_ShowOriginBusiness:
+                    case OpCommandType.WebGetPcBusinessDetail:
                         if (args.data == null) return;
                         if (args.sender is WorkStation.UI.Chat.ChatControl)
                         {
@@ -3076,7 +3075,7 @@ namespace WorkStation
                             (args.sender as WorkStation.UI.DrugSearch.TradPresPrevewWindow).ShowBusiness(args.data as HistoryBusiness);
                         }
                         break;
-                    case OpCommandType.DB_GetBusinessDetail:
+                    case OpCommandType.WebGetHistoryBusinessDetail:
                         if (args.data == null) return;
                         if(args.sender is WorkStation.UI.SignUser.MyFansControl)
                         {
@@ -3092,8 +3091,8 @@ namespace WorkStation
                             (args.sender as WorkStation.UI.User.FansDetailItem).SetHistoryBusi(args.data as HistoryBusiness);
                         }
                         break;
-                    case OpCommandType.DB_SeekConsultdrug:
-                    case OpCommandType.DB_GetBusinessDrugs:
+                    case OpCommandType.WebGetPcBusinessDrugs:
+                    case OpCommandType.WebGetBusinessDrugs:
                         if (args.data == null) return;
                         if (args.sender is WorkStation.UI.Consult.ConsultControl)
                         {
@@ -3112,15 +3111,15 @@ namespace WorkStation
                             (args.sender as WorkStation.UI.SignBusiness.SignBusinessControl).ShowBusinessDrugs(args.data as List<BusinessDrug>);
                         }
                         break;
-                    case OpCommandType.DB_GetConsultBusinessDetail:
+                    case OpCommandType.WebGetConsultRecordDetail:
                         if (args.data == null) return;
                         if (args.sender is WorkStation.UI.Chat.ConsultInfo)
                         {
                             (args.sender as WorkStation.UI.Chat.ConsultInfo).ShowConsultRecord(args.data as HistoryBusiness);
                         }
                         break;
-                    case OpCommandType.DB_GetMeasureDrugs:
-                    case OpCommandType.DB_GetBusySuggest:
+                    case OpCommandType.WebGetMeasureDetail:
+                    case OpCommandType.WebGetMeasureDetail2:
                         if (args.data == null) return;
                         if (args.sender != null && args.sender is WorkStation.UI.Chat.MeasureInfo)
                         {
@@ -3138,7 +3137,7 @@ namespace WorkStation
                             }
                         }
                         break;
-                    case OpCommandType.DB_GetTreatDrugs:
+                    case OpCommandType.WebGetCaseDetail:
                         if (args.data == null) return;
                         if (args.sender != null && args.sender is WorkStation.UI.Chat.TreatInfo)
                         {
@@ -3156,7 +3155,7 @@ namespace WorkStation
                             }
                         }
                         break;
-                    case OpCommandType.DB_GetHealihArchives:
+                    case OpCommandType.WebGetHealthRecord:
                         if (args.sender is WorkStation.UI.User.HealthRecord)
                         {
                             var info = (args.sender as WorkStation.UI.User.HealthRecord);
@@ -3166,7 +3165,7 @@ namespace WorkStation
                             }
                         }
                         break;
-                    case OpCommandType.DB_GetUserTags:
+                    case OpCommandType.WebGetUserFlags:
                         if (args.sender is WorkStation.UI.User.UserSign)
                         {
                             var  sender = args.sender as WorkStation.UI.User.UserSign;
@@ -3176,9 +3175,9 @@ namespace WorkStation
                             }
                         }
                         break;
-                    case OpCommandType.DB_GetDiagnosisItems:
+                    case OpCommandType.WebGetDiagnosises:
                         break;
-                    case OpCommandType.DB_GetHealthAssess:
+                    case OpCommandType.WebGetUserHealthAssess:
                         if(args.sender is WorkStation.UI.User.HealthManagement)
                         {
                             var sender = args.sender as WorkStation.UI.User.HealthManagement;
@@ -3188,7 +3187,7 @@ namespace WorkStation
                             }
                         }
                         break;
-                    case OpCommandType.DB_GetDocAdvice:
+                    case OpCommandType.WebGetDoctorRecommand:
                         if (args.sender is WorkStation.UI.User.HealthManagement)
                         {
                             var sender = args.sender as WorkStation.UI.User.HealthManagement;
@@ -3198,7 +3197,7 @@ namespace WorkStation
                             }
                         }
                         break;
-                    case OpCommandType.DB_GetContracts:
+                    case OpCommandType.WebGetContracts:
                         if(args.sender is WorkStation.UI.SignUser.SignUserListControl)
                         {
                             var sender = args.sender as WorkStation.UI.SignUser.SignUserListControl;
@@ -3208,7 +3207,7 @@ namespace WorkStation
                             }
                         }
                         break;
-                    case OpCommandType.DB_ArticleTypes:
+                    case OpCommandType.WebGetArticleTypes:
                         if(args.sender is WorkStation.UI.SignUser.ArticleSelect)
                         {
                             var sender = args.sender as WorkStation.UI.SignUser.ArticleSelect;
@@ -3218,7 +3217,7 @@ namespace WorkStation
                             }
                         }
                         break;
-                    case OpCommandType.DB_Articles:
+                    case OpCommandType.WebGetArticles:
                         if (args.sender is WorkStation.UI.SignUser.ArticleSelect)
                         {
                             var sender = args.sender as WorkStation.UI.SignUser.ArticleSelect;
@@ -3228,7 +3227,7 @@ namespace WorkStation
                             }
                         }
                         break;
-                    case OpCommandType.DB_KeywordsDrugs:
+                    case OpCommandType.WebGetKeywordDrugs:
                         if (args.sender is WorkStation.UI.Sympton.QuickPres)
                         {
                             var sender = args.sender as WorkStation.UI.Sympton.QuickPres;
@@ -3238,7 +3237,7 @@ namespace WorkStation
                             }
                         }
                         break;
-                    case OpCommandType.DB_KeywordFirstDrugs:
+                    case OpCommandType.WebGetFirstKeywordDrugs:
                         if (args.sender is WorkStation.UI.Sympton.QuickPres)
                         {
                             var sender = args.sender as WorkStation.UI.Sympton.QuickPres;
@@ -3253,14 +3252,14 @@ namespace WorkStation
                             sender.ShowFirstKeyWordDrugs(args.result, args.error, args.data as DBDrugInfo);
                         }
                         break;
-                    case OpCommandType.DB_KeywordCoDrugs:
+                    case OpCommandType.WebGetCoDrugs:
                         if (args.sender is WorkStation.UI.Sympton.SymptonItem)
                         {
                             var sender = args.sender as WorkStation.UI.Sympton.SymptonItem;
                             sender.ShowCoDrugs(args.result, args.error, args.data as List<DBDrugInfo>);
                         }
                         break;
-                    case OpCommandType.DB_StorePresTemplates:
+                    case OpCommandType.WebGetPresTemplates:
                         if (args.sender is WorkStation.UI.Sympton.QuickPres)
                         {
                             var sender = args.sender as WorkStation.UI.Sympton.QuickPres;
@@ -3275,7 +3274,7 @@ namespace WorkStation
                             sender?.ShowPresTemplates(args.data as List<PresTemplateVo>);
                         }
                         break;
-                    case OpCommandType.DB_StoreSchedules:
+                    case OpCommandType.WebGetSchedules:
                         if (args.sender is WorkStation.UI.ScheduleOld.ScheduleControl)
                         {
                             var sender = args.sender as WorkStation.UI.ScheduleOld.ScheduleControl;
@@ -3285,7 +3284,7 @@ namespace WorkStation
                             }
                         }
                         break;
-                    case OpCommandType.DB_QueryAppointMent:
+                    case OpCommandType.WebGetAppointments:
                         if (args.sender is WorkStation.UI.Consult.ApptConsultList)
                         {
                             var sender = args.sender as WorkStation.UI.Consult.ApptConsultList;
@@ -3298,7 +3297,7 @@ namespace WorkStation
                             }
                         }
                         break;
-                    case OpCommandType.DB_QueryRealOrder:
+                    case OpCommandType.WebGetRealConsults:
                         if(args.sender is WorkStation.UI.Consult.RealConsultList)
                         {
                             var sender = args.sender as WorkStation.UI.Consult.RealConsultList;
@@ -3308,7 +3307,7 @@ namespace WorkStation
                             }
                         }
                         break;
-                    case OpCommandType.DB_GetOtherLoginInfo:
+                    case OpCommandType.WebGetPharFingers:
                         if(args.sender is WorkStation.UI.Login)
                         {
                             var sender = args.sender as WorkStation.UI.Login;
@@ -3325,7 +3324,7 @@ namespace WorkStation
                             }
                         }
                         break;
-                    case OpCommandType.DB_GetDrugPartnerList:
+                    case OpCommandType.WebGetDrugPartners:
                         if(args.sender is WorkStation.UI.DrugPartner.DrugPartnerList)
                         {
                             var sender = args.sender as WorkStation.UI.DrugPartner.DrugPartnerList;
@@ -3335,7 +3334,7 @@ namespace WorkStation
                             }
                         }
                         break;
-                    case OpCommandType.DB_GetDYReportList:
+                    case OpCommandType.WebGetUnAnalyzedReports:
                         if (!args.result)
                         {
                             ShowError(args.error.Message, 1.5);
@@ -3350,7 +3349,7 @@ namespace WorkStation
                             }
                         }
                         break;
-                    case OpCommandType.DB_GetSignBusinessList:
+                    case OpCommandType.WebGetSignBusinesses:
                         if (args.sender is WorkStation.UI.SignBusiness.SignBuinessListControl)
                         {
                             var sender = args.sender as WorkStation.UI.SignBusiness.SignBuinessListControl;
@@ -3360,7 +3359,7 @@ namespace WorkStation
                             }
                         }
                         break;
-                    case OpCommandType.DB_SearchOverTimes:
+                    case OpCommandType.WebGetSchedulingList:
                         if(args.sender is WorkStation.UI.Schedule.ScheduleControl)
                         {
                             var sender = args.sender as WorkStation.UI.Schedule.ScheduleControl;
@@ -3370,7 +3369,7 @@ namespace WorkStation
                             }
                         }
                         break;
-                    case OpCommandType.DB_GetOverTimes:
+                    case OpCommandType.WebGetQueryOverTimeList:
                         if(args.sender is WorkStation.UI.Schedule.ScheduleControl)
                         {
                             var sender = args.sender as WorkStation.UI.Schedule.ScheduleControl;
@@ -3380,7 +3379,7 @@ namespace WorkStation
                             }
                         }
                         break;
-                    case OpCommandType.DB_UploadTrainingActivity:
+                    case OpCommandType.WebGetDoctorIncomeInfo:
                         if (args.sender is WorkStation.UI.Consult.ConsultListControl)
                         {
                             var sender = args.sender as WorkStation.UI.Consult.ConsultListControl;
@@ -3390,7 +3389,7 @@ namespace WorkStation
                             }
                         }
                         break;
-                    case OpCommandType.DB_GetCurrentMonthPresInfo:
+                    case OpCommandType.WebGetDoctorCurrentMonthPresCount:
                         if(args.sender is WorkStation.UI.Main.DoctorIncomeControl)
                         {
                             var sender = args.sender as WorkStation.UI.Main.DoctorIncomeControl;
@@ -3400,7 +3399,7 @@ namespace WorkStation
                             }
                         }
                         break;
-                    case OpCommandType.DB_AddOvertime:
+                    case OpCommandType.WebAddOvertime:
                         if (args.sender is WorkStation.UI.Schedule.ScheduleControl)
                         {
                             var sender = args.sender as WorkStation.UI.Schedule.ScheduleControl;
@@ -3410,7 +3409,7 @@ namespace WorkStation
                             }
                         }
                         break;
-                    case OpCommandType.DB_DeleteOvertime:
+                    case OpCommandType.WebDeleteOvertime:
                         if (args.sender is WorkStation.UI.Schedule.ScheduleControl)
                         {
                             var sender = args.sender as WorkStation.UI.Schedule.ScheduleControl;
@@ -3420,7 +3419,7 @@ namespace WorkStation
                             }
                         }
                         break;
-                    case OpCommandType.DB_GetAllDrugs:
+                    case OpCommandType.WebGetDrugInfoForThird:
                         if (args.sender is WorkStation.UI.Chat.ChatControl)
                         {
                             var sender = args.sender as WorkStation.UI.Chat.ChatControl;
@@ -3430,14 +3429,14 @@ namespace WorkStation
                             }
                         }
                         break;
-                    case OpCommandType.DB_AddSchedules:
+                    case OpCommandType.WebAddSchedule:
                         if (args.sender is WorkStation.UI.ScheduleOld.ScheduleControl)
                         {
                             var sender = args.sender as WorkStation.UI.ScheduleOld.ScheduleControl;
                             sender?.ShowAddScheduleResult(args.result, args.error);
                         }
                         break;
-                    case OpCommandType.DB_UpdatePassword:
+                    case OpCommandType.WebUpdatePassword:
                         if (args.sender is UpdatePassword)
                         {
                             var sender = args.sender as UpdatePassword;
@@ -3447,7 +3446,7 @@ namespace WorkStation
                             }
                         }
                         break;
-                    case OpCommandType.DB_SignServiceDoc:
+                    case OpCommandType.WebApplyForSign:
                         if(args.sender is WorkStation.UI.SignBusiness.SignBuinessListControl)
                         {
                             var sender = args.sender as WorkStation.UI.SignBusiness.SignBuinessListControl;
@@ -3461,7 +3460,7 @@ namespace WorkStation
                             }
                         }
                         break;
-                    case OpCommandType.DB_CallUser:
+                    case OpCommandType.WebPushUserMessage:
                         if (args.sender is WorkStation.UI.Consult.ApptConsultItem)
                         {
                             var sender = args.sender as WorkStation.UI.Consult.ApptConsultItem;
@@ -3474,7 +3473,7 @@ namespace WorkStation
                     // The same category array goes to every loaded drug list, even after a
                     // failure, and each loaded list shows its own error. With all four lists open,
                     // one failure shows four errors.
-                    case OpCommandType.DB_InitDrugLib:
+                    case OpCommandType.DBGetCategorys:
                         if (drugWindow != null && drugWindow.IsLoaded)
                         {
                             if (!args.result)
@@ -3511,8 +3510,8 @@ namespace WorkStation
                     // Both types are handled the same way. An INTDrugList sender gets the drugs
                     // directly; otherwise the loaded drug window and the loaded chat drug list
                     // both get them.
-                    case OpCommandType.DB_InitBusinessDmn:
-                    case OpCommandType.DB_GetMatchDrugs:
+                    case OpCommandType.DBGetCommonHerb:
+                    case OpCommandType.DBGetDrugs:
                         if (args.sender is WorkStation.UI.INTConsult.INTDrugList)
                         {
                             var sender = args.sender as WorkStation.UI.INTConsult.INTDrugList;
@@ -3541,7 +3540,7 @@ namespace WorkStation
                             }
                         }
                         break;
-                    case OpCommandType.DB_GetMatchDrugOtherName:
+                    case OpCommandType.DBGetMatchDrugCommonNames:
                         if (args.sender is WorkStation.UI.Chat.ChatDrugList)
                         {
                             if (args.result)
@@ -3565,13 +3564,13 @@ namespace WorkStation
                             }
                         }
                         break;
-                    case OpCommandType.DB_GetEvalInfo:
+                    case OpCommandType.WebUploadBusiEvaluation:
                         if (args.sender is WorkStation.UI.Evaluation.EvalControl)
                         {
                             (args.sender as WorkStation.UI.Evaluation.EvalControl).ShowSubmmitResult(args.result, args.error);
                         }
                         break;
-                    case OpCommandType.DB_ReplyEvaluation:
+                    case OpCommandType.WebUploadBusiReply:
                         if (!args.result)
                         {
                             ShowNotice("提交回复失败，"+args.error.Message, 1.5);
@@ -3582,7 +3581,7 @@ namespace WorkStation
                             (args.sender as WorkStation.UI.Consult.ConsultControl).ShowReply(args.data as string);
                         }
                         break;
-                    case OpCommandType.DB_AppealConsultPrice:
+                    case OpCommandType.WebSaveAppeal:
                         if (!args.result)
                         {
                             ShowNotice("提交回复失败，" + args.error.Message, 1.5);
@@ -3593,7 +3592,7 @@ namespace WorkStation
                             (args.sender as WorkStation.UI.Consult.ConsultControl).ShowAppeal(args.data as string);
                         }
                         break;
-                    case OpCommandType.DB_SaveSympton:
+                    case OpCommandType.WebUploadBusiSympton:
                         if (args.sender is WorkStation.UI.Sympton.SymptonRecord)
                         {
                             (args.sender as WorkStation.UI.Sympton.SymptonRecord).ShowResult(args.result, args.error);
@@ -3602,7 +3601,7 @@ namespace WorkStation
                             (args.sender as WorkStation.UI.Sympton.SymptonRecordControl).ShowResult(args.result, args.error);
                         }
                         break;
-                    case OpCommandType.DB_SaveUserTags:
+                    case OpCommandType.WebUploadUserTagInfo:
                         if (args.sender is WorkStation.UI.User.UserSign)
                         {
                             (args.sender as WorkStation.UI.User.UserSign).ShowResult(args.result, args.error);
@@ -3617,7 +3616,7 @@ namespace WorkStation
 
                         }
                         break;
-                    case OpCommandType.DB_SaveHealthAssess:
+                    case OpCommandType.WebUploadUserHealthAssess:
                         if (args.sender is WorkStation.UI.User.HealthAssess)
                         {
                             (args.sender as WorkStation.UI.User.HealthAssess).ShowResult(args.result, args.error);
@@ -3628,18 +3627,18 @@ namespace WorkStation
                         break;
                     // There is no type test here: the sender must be a DoctorRecommand, and
                     // anything else throws into the catch.
-                    case OpCommandType.DB_SaveDocAdvice:
+                    case OpCommandType.WebUploadDoctorRecommand:
                         (args.sender as WorkStation.UI.User.DoctorRecommand).ShowResult(args.result, args.error);
                         break;
                     // Same rule with a HealthPlan sender; args.data must be a boxed long.
-                    case OpCommandType.DB_SavePlan:
+                    case OpCommandType.WebUploadHealthPlan:
                         (args.sender as WorkStation.UI.User.HealthPlan).ShowResult(args.result, args.error, (long)args.data);
                         break;
                     // Same rule with a UserCaseWindow sender; args.data must be a boxed int.
-                    case OpCommandType.DB_ConfirmUserCase:
+                    case OpCommandType.WebConfirmPcUserCasePic:
                         (args.sender as WorkStation.UI.User.UserCaseWindow).ShowConfirmResult(args.result, args.error, (int)args.data);
                         break;
-                    case OpCommandType.INT_Questions:
+                    case OpCommandType.INTGetUnreadMessages:
                         // Routed to the consult list only when the home page's MainMenuItemTag is
                         // 4. In other menu states the result is used only if the sender is the
                         // message list.
@@ -3653,7 +3652,7 @@ namespace WorkStation
                             if (sender != null) sender.ShowConsults(args.data as INTSessionList, winMain);
                         }
                         break;
-                    case OpCommandType.INT_EndQuestions:
+                    case OpCommandType.INTGetEndedMessages:
                         // Same rule for ended consults, with MainMenuItemTag 5.
                         if (args.sender is WorkStation.UI.INTConsult.INTConsultListControl && HomePage.MainMenuItemTag == 5)
                         {
@@ -3665,7 +3664,7 @@ namespace WorkStation
                             if (sender != null && sender.IsLoaded) sender.ShowEndConsults(args.data as INTSessionList, winMain);
                         }
                         break;
-                    case OpCommandType.INT_QuestionDetail:
+                    case OpCommandType.INTGetQuestion:
                         if (args.data == null) return;
                         if (args.sender is WorkStation.UI.INTConsult.INTConsultControl)
                         {
@@ -3691,7 +3690,7 @@ namespace WorkStation
                             (args.sender as WorkStation.UI.User.FansDetailItem).ShowQuestion(args.data as INTQuestion);
                         }
                         break;
-                    case OpCommandType.INT_GetTalkHistory:
+                    case OpCommandType.INTGetHistoryMsgs:
                         if (args.data == null) return;
                         if (args.sender != null && args.sender is WorkStation.UI.INTConsult.INTChatWindowControl)
                         {
@@ -3707,31 +3706,31 @@ namespace WorkStation
                             (args.sender as WorkStation.UI.User.FansDetailItem).ShowMessage(args.data as List<INTMessage>);
                         }
                         break;
-                    case OpCommandType.INT_InitDailyMessages:
+                    case OpCommandType.INTGetDailyMessages:
                         if (args.sender is WorkStation.UI.INTConsult.DailyMessageWindow)
                         {
                             (args.sender as WorkStation.UI.INTConsult.DailyMessageWindow).ShowDailyMessages(args.data as List<DailyMessageVo>);
                         }
                         break;
-                    case OpCommandType.INT_AddDailyMessages:
+                    case OpCommandType.INTAddDailyMessage:
                         if (args.sender is WorkStation.UI.INTConsult.EditDailyMessageWindow)
                         {
                             (args.sender as WorkStation.UI.INTConsult.EditDailyMessageWindow).ShowAddResult(args.result, args.error);
                         }
                         break;
-                    case OpCommandType.INT_EditDailyMessages:
+                    case OpCommandType.INTEditDailyMessage:
                         if (args.sender is WorkStation.UI.INTConsult.EditDailyMessageWindow)
                         {
                             (args.sender as WorkStation.UI.INTConsult.EditDailyMessageWindow).ShowEditResult(args.result, args.error);
                         }
                         break;
-                    case OpCommandType.INT_DelDailyMessage:
+                    case OpCommandType.INTDeleteDailyMessage:
                         if (args.sender is WorkStation.UI.INTConsult.DailyMessageItem)
                         {
                             (args.sender as WorkStation.UI.INTConsult.DailyMessageItem).ShowDeleteResult(args.result, args.error);
                         }
                         break;
-                    case OpCommandType.INT_SendMessage:
+                    case OpCommandType.INTSendMessage:
                         if (args.sender is WorkStation.UI.INTConsult.INTChatWindowControl)
                         {
                             (args.sender as WorkStation.UI.INTConsult.INTChatWindowControl).ShowResult(args.result, args.data, args.error);
@@ -3741,7 +3740,7 @@ namespace WorkStation
                             (args.sender as WorkStation.UI.User.HealthChatControl).ShowResult(args.result, args.error);
                         }
                         break;
-                    case OpCommandType.INT_DeleteMessage:
+                    case OpCommandType.INTDeleteDocMessage:
                         if (args.sender is WorkStation.UI.INTConsult.INTChatWindowControl)
                         {
                             (args.sender as WorkStation.UI.INTConsult.INTChatWindowControl).ShowDeleteResult(args.result, args.data, args.error);
@@ -3751,13 +3750,13 @@ namespace WorkStation
                             (args.sender as WorkStation.UI.User.HealthChatControl).ShowResult(args.result, args.error);
                         }
                         break;
-                    case OpCommandType.INT_EndConsult:
+                    case OpCommandType.INTEndConsult:
                         if (args.sender is WorkStation.UI.INTConsult.INTChatWindowControl)
                         {
                             (args.sender as WorkStation.UI.INTConsult.INTChatWindowControl).EndIntConsult();
                         }
                         break;
-                    case OpCommandType.INT_CreateRevisit:
+                    case OpCommandType.ReturnVisit:
                         if(args.sender is WorkStation.UI.INTConsult.INTConsultControl)
                         {
                             var sender =args.sender as WorkStation.UI.INTConsult.INTConsultControl;
@@ -3786,7 +3785,7 @@ namespace WorkStation
                             if(args.data != null) sender.RVResult((int)args.data);
                         }
                         break;
-                    case OpCommandType.INT_HasRevisit:
+                    case OpCommandType.HasReturnVisit:
                         if(args.sender is WorkStation.UI.INTConsult.INTConsultControl)
                         {
                             (args.sender as WorkStation.UI.INTConsult.INTConsultControl).SetHasRevisit(args.data);
@@ -3799,19 +3798,19 @@ namespace WorkStation
                             (args.sender as WorkStation.UI.RvPlan.RvPlanControl).SetHasRvBusiId(args.data as HasReVisitRsp);
                         }
                         break;
-                    case OpCommandType.INT_CreateRevisitRsp:
+                    case OpCommandType.GetReVisitId:
                         if (args.sender is WorkStation.UI.RvPlan.RvPlanControl)
                         {
                             (args.sender as WorkStation.UI.RvPlan.RvPlanControl).SetReVisitId(args.data);
                         }
                         break;
-                    case OpCommandType.INT_HasRevisitRsp:
+                    case OpCommandType.HasRVFromSignUserId:
                         if(args.sender is WorkStation.UI.User.HealthChatControl)
                         {
                             (args.sender as WorkStation.UI.User.HealthChatControl).SetRVBusiId(args.data as HasReVisitRsp);
                         }
                         break;
-                    case OpCommandType.INT_NearByHospitals:
+                    case OpCommandType.INTGetNearHos:
                         if(args.sender is WorkStation.UI.INTConsult.INTNearHospital)
                         {
                             (args.sender as WorkStation.UI.INTConsult.INTNearHospital).ShowNearHos(args.data as List<INTNearHos>);
@@ -3819,7 +3818,7 @@ namespace WorkStation
                         break;
                     // The raw payload goes to the home page in every case; the online-time summary
                     // updates only when the payload is a CollectInfoVo.
-                    case OpCommandType.DB_ShowDoctorBusinessDetail:
+                    case OpCommandType.WebGetDruggistInfo:
                         {
                             var detail = args.data as CollectInfoVo;
                             HomePage.ShowDoctorBusinessDetail(args.data);
@@ -3827,44 +3826,44 @@ namespace WorkStation
                                 winMain.ShowOnlineTime(detail.totalTime, detail.aveTime, detail.consultCount, detail.auditCount);
                         }
                         break;
-                    case OpCommandType.DB_GetUserRemarks:
+                    case OpCommandType.WebGetUserRemark:
                         if (args.sender is WorkStation.UI.User.UserDetail)
                         {
                             (args.sender as WorkStation.UI.User.UserDetail).SetUserRemark(args.data as List<UserRemarkVo>);
                         }
                         break;
-                    case OpCommandType.DB_DrugConflict:
+                    case OpCommandType.WebGetDrugConflicts:
                         if(args.sender is WorkStation.UI.DrugSearch.SelectDrugs)
                         {
                             (args.sender as WorkStation.UI.DrugSearch.SelectDrugs).ShowDrugConflicts(args.data as List<DrugConflict>);
                         }
                         break;
-                    case OpCommandType.DB_CostPrice:
+                    case OpCommandType.WebGetDrugDosage:
                         if(args.sender is WorkStation.UI.DrugSearch.DrugItemSelected)
                         {
                             (args.sender as WorkStation.UI.DrugSearch.DrugItemSelected).ShowDrugDosage(args.result, args.error, args.data as DrugDosage);
                         }
                         break;
                     // A null payload is passed on as -1.
-                    case OpCommandType.DB_GetTraingCount:
+                    case OpCommandType.WebGetNewTrainingCount:
                         if(args.sender is WorkStation.UI.Main.HomePageControl)
                         {
                             (args.sender as WorkStation.UI.Main.HomePageControl).ShowTrainingCount(args.result, args.error, args.data==null?-1:(int)args.data);
                         }
                         break;
-                    case OpCommandType.DB_UserCase:
+                    case OpCommandType.WebGetPcUserCaseInfo:
                         if(args.sender is WorkStation.UI.User.UserCaseControl)
                         {
                             (args.sender as WorkStation.UI.User.UserCaseControl).ShowCase(args.result, args.error, args.data as List<UserCaseVo>);
                         }
                         break;
-                    case OpCommandType.DB_AddUserRemark:
+                    case OpCommandType.WebUploadUserRemark:
                         if (args.sender is WorkStation.UI.User.AddUserRemarkWindow)
                         {
                             (args.sender as WorkStation.UI.User.AddUserRemarkWindow).Refresh();
                         }
                         break;
-                    case OpCommandType.INT_AddRvPlan:
+                    case OpCommandType.AddRVPlan:
                         // The payload is either an AddRVPlanReq or a string. The string "0" shows
                         // the already-exists notice, and any other string ends silently. A request
                         // with type 0 shows the success notice; other types go back to the
@@ -3888,7 +3887,7 @@ namespace WorkStation
                             }
                         }
                         break;
-                    case OpCommandType.INT_GetRvPlan:
+                    case OpCommandType.GetRVPlan:
                         if(args.sender is WorkStation.UI.RvPlan.RvPlanListControl)
                         {
                             var control = args.sender as WorkStation.UI.RvPlan.RvPlanListControl;
@@ -3896,7 +3895,7 @@ namespace WorkStation
                                 control.ShowPlans((BusinessModule.WebService.INTConsultWebService.getRVPlanRspList)args.data);
                         }
                         break;
-                    case OpCommandType.INT_GetDocConsulDrugs:
+                    case OpCommandType.GetConsultRcmdDrugs:
                         if (args.sender is WorkStation.UI.INTConsult.INTChatControl)
                         {
                             var control = args.sender as WorkStation.UI.INTConsult.INTChatControl;
@@ -3904,7 +3903,7 @@ namespace WorkStation
                                 control.ShowDocConusltDrugs(args.data as List<RcmdDrugsList>);
                         }
                         break;
-                    case OpCommandType.INT_GetRvIdByUserId:
+                    case OpCommandType.GetUserRevise:
                         if (args.data == null) return;
                         if (args.sender is WorkStation.UI.User.FansInfoControl)
                         {
@@ -3916,7 +3915,7 @@ namespace WorkStation
                             (args.sender as WorkStation.UI.User.HealthManagement).ShowUserRevise(args.data as List<UserRvResult>);
                         }
                         break;
-                    case OpCommandType.DB_GetHomeServices:
+                    case OpCommandType.WebGetUserDocVisitInfos:
                         if (args.data == null) break;
                         if(args.sender is WorkStation.UI.User.HealthManagement)
                         {
@@ -3924,15 +3923,15 @@ namespace WorkStation
                             if (args.data != null) sender.ShowDoctorVisit(args.data as DoctorVisitList);
                         }
                         break;
-                    case OpCommandType.DB_AddHomeService:
-                    case OpCommandType.DB_UpdateHomeService:
-                    case OpCommandType.DB_DeleteHomeService:
+                    case OpCommandType.WebUploadDocVisitInfo:
+                    case OpCommandType.WebModifyDocVisitInfo:
+                    case OpCommandType.WebUploadDocVisitAdvice:
                         if (args.sender is WorkStation.UI.User.HomeServiceWindow)
                         {
                             (args.sender as WorkStation.UI.User.HomeServiceWindow).ShowResult(args.result, args.error);
                         }
                         break;
-                    case OpCommandType.INT_ReComment:
+                    case OpCommandType.DocVisitReplyEval:
                         if(args.sender is WorkStation.UI.User.HomeServiceItem)
                         {
                             if (args.result)
@@ -3943,7 +3942,7 @@ namespace WorkStation
                         }
                         break;
                     // A null payload becomes -1; otherwise it must be a boxed long.
-                    case OpCommandType.DB_OfflinePres:
+                    case OpCommandType.WebUploadOfflineBusiness:
                         if(args.sender is WorkStation.UI.Chat.OfflineChantControl)
                         {
                             (args.sender as WorkStation.UI.Chat.OfflineChantControl).ShowSubmmitResult(args.result, args.error,(args.data == null)? -1:(long)args.data);
@@ -3987,19 +3986,19 @@ namespace WorkStation
                     case CbCommandType.RequestTalk:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new HandleServerCommand(HandleRequestTalkCommand), e);
                         break;
-                    case CbCommandType.UserPosition:
+                    case CbCommandType.UserPositon:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new HandleServerCommand(HandleUserPositionCommand), e);
                         break;
                     case CbCommandType.UserCancel:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new HandleServerCommand(HandleUserCancelCommand), e);
                         break;
-                    case CbCommandType.PicStart:
+                    case CbCommandType.RecvPicStart:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new HandleServerCommand(HandlePicStartCommand), e);
                         break;
-                    case CbCommandType.PicPercent:
+                    case CbCommandType.RecvPicPercent:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new HandleServerCommand(HandleShowPercentCommand), e);
                         break;
-                    case CbCommandType.PicFinish:
+                    case CbCommandType.RecvPicFinish:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new HandleServerCommand(HandlePicFinishCommand), e);
                         break;
                     case CbCommandType.CloseVideo:
@@ -4008,19 +4007,19 @@ namespace WorkStation
                     case CbCommandType.OpenVideo:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new HandleServerCommand(HandleOpenVideoCommand), e);
                         break;
-                    case CbCommandType.Leave:
+                    case CbCommandType.PharmacistLeave:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new HandleServerCommand(HandleLeaveCommand), e);
                         break;
-                    case CbCommandType.Diconnect:
+                    case CbCommandType.DisConnect:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new HandleServerCommand(HandleDisConnectCommand), e);
                         break;
                     case CbCommandType.ReConnect:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new HandleServerCommand(HandleReConnectCommand), e);
                         break;
-                    case CbCommandType.PositionTimeOut:
+                    case CbCommandType.UserPositonTimeOut:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new HandleServerCommand(HandlePositionTimeOutCommand), e);
                         break;
-                    case CbCommandType.AVDebugInfo:
+                    case CbCommandType.AvDebugInfo:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new HandleServerCommand(HandleAvDebugInfoCommand), e);
                         break;
                     case CbCommandType.PushMessage:
@@ -4032,13 +4031,13 @@ namespace WorkStation
                     case CbCommandType.NotHere:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new HandleServerCommand(HandleNotHereCommand), e);
                         break;
-                    case CbCommandType.Waitnum:
+                    case CbCommandType.WaitNum:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new HandleServerCommand(HandleWaitNumCommand), e);
                         break;
                     case CbCommandType.RefuseApptCall:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new HandleServerCommand(HandleRefuseApptCall), e);
                         break;
-                    case CbCommandType.SaveInfo:
+                    case CbCommandType.SaveCurrentInfo:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new HandleServerCommand(HandleSaveInfo), e);
                         break;
                     case CbCommandType.ReportNum:
@@ -4050,13 +4049,13 @@ namespace WorkStation
                     case CbCommandType.EndBusinessStatus:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new HandleServerCommand(HandleEndBusinessStatus), e);
                         break;
-                    case CbCommandType.DisconnectServerLoginFaild:
+                    case CbCommandType.DisServerLoginFailed:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new HandleServerCommand(HandleDisServerLoginFaild), e);
                         break;
-                    case CbCommandType.MessageOnTalk:
+                    case CbCommandType.PCBusiLogInfo:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new HandleServerCommand(HandlePcLogInfo), e);
                         break;
-                    case CbCommandType.RtcRoomStatus:
+                    case CbCommandType.CreateRtcRoomStatus:
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new HandleServerCommand(HandleRtcRoomStatus), e);
                         break;
                     default:

@@ -19,7 +19,7 @@ using WorkStation.UI.Chat;
 using WorkStation.UI.INTConsult;
 using WorkStation.UI.Main;
 using WorkStation.UI.User;
-using BusinessModule.WebService.INTConsultWebService;
+using static BusinessModule.WebService.INTConsultWebService;
 
 #endregion using
 

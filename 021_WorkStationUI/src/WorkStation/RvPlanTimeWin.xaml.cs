@@ -5,7 +5,7 @@ namespace WorkStation {
     using System.Windows.Controls;
     using System.Windows.Controls.Primitives;
     using System.Windows.Input;
-    using BusinessModule.WebService.INTConsultWebService;
+    using static BusinessModule.WebService.INTConsultWebService;
     using System.Collections.ObjectModel;
 
     public partial class RvPlanTimeWin : Window

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using RALTEVEX.Domain;
 using RALTEVEX.Domain.WebService;
-using RALTEVEX.Domain.RequestData;
-using RALTEVEX.Interface.Common.BaseData;
 using Common.Tools;
 using RALTEVEX.Tools;
 using RALTEVEX.Log;

@@ -34,7 +34,7 @@ namespace BusinessModule.WebService
                 Result<object> result = null;
                 // The timeout is 15000, the same value used by every call in this class; change it
                 // here and in the other methods together if the intent is a uniform limit.
-                web.PostHttpData(requestUrl, param, out result, 15000);
+                web.PostHttpData(requestUrl, param, ref result, 15000);
 
                 // If PostHttpData leaves result null, this line throws a NullReferenceException,
                 // which the catch below wraps, so callers only ever see an Exception with the
@@ -73,7 +73,7 @@ namespace BusinessModule.WebService
                 param.pharmAdvice = pharmAdvice;
 
                 Result<object> result = null;
-                web.PostHttpData(requestUrl, param, out result, 15000);
+                web.PostHttpData(requestUrl, param, ref result, 15000);
 
                 return Convert.ToInt32(result.resultCode);
             }
@@ -103,7 +103,7 @@ namespace BusinessModule.WebService
                 param.symptom = symptom;
 
                 Result<object> result = null;
-                web.PostHttpData(requestUrl, param, out result, 15000);
+                web.PostHttpData(requestUrl, param, ref result, 15000);
 
                 return Convert.ToInt32(result.resultCode);
             }
@@ -138,7 +138,7 @@ namespace BusinessModule.WebService
                 param.weight = custWeight;
 
                 Result<object> result = null;
-                web.PostHttpData(requestUrl, param, out result, 15000);
+                web.PostHttpData(requestUrl, param, ref result, 15000);
 
                 return Convert.ToInt32(result.resultCode);
             }
@@ -177,7 +177,7 @@ namespace BusinessModule.WebService
                 param.limitPass = limitPass;
 
                 Result<object> result = null;
-                web.PostHttpData(requestUrl, param, out result, 15000);
+                web.PostHttpData(requestUrl, param, ref result, 15000);
 
                 return Convert.ToInt32(result.resultCode);
             }
@@ -217,7 +217,7 @@ namespace BusinessModule.WebService
                 param.limitPass = limitPass;
 
                 Result<object> result = null;
-                web.PostHttpData(requestUrl, param, out result, 15000);
+                web.PostHttpData(requestUrl, param, ref result, 15000);
 
                 return Convert.ToInt32(result.resultCode);
             }
@@ -246,7 +246,7 @@ namespace BusinessModule.WebService
                 param.symptom = symptom;
 
                 Result<object> result = null;
-                web.PostHttpData(requestUrl, param, out result, 15000);
+                web.PostHttpData(requestUrl, param, ref result, 15000);
 
                 return Convert.ToInt32(result.resultCode);
             }
@@ -278,7 +278,7 @@ namespace BusinessModule.WebService
                 param.remark = remark;
 
                 Result<object> result = null;
-                web.PostHttpData(requestUrl, param, out result, 15000);
+                web.PostHttpData(requestUrl, param, ref result, 15000);
 
                 return Convert.ToInt32(result.resultCode);
             }
@@ -311,7 +311,7 @@ namespace BusinessModule.WebService
                 param.pharBusiDuration = pharBusiDuration;
 
                 Result<object> result = null;
-                web.PostHttpData(requestUrl, param, out result, 15000);
+                web.PostHttpData(requestUrl, param, ref result, 15000);
 
                 return Convert.ToInt32(result.resultCode);
             }
@@ -340,7 +340,7 @@ namespace BusinessModule.WebService
                 param.type = Convert.ToInt32(programType);
 
                 Result<RALTEVEX.Domain.WebService.Version> result = null;
-                web.PostHttpData(requestUrl, param, out result, 15000);
+                web.PostHttpData(requestUrl, param, ref result, 15000);
 
                 // version is assigned the server object even when resultCode signals failure, so
                 // callers should check the return code before trusting version, which may be null.
@@ -376,7 +376,7 @@ namespace BusinessModule.WebService
                 param.pharmAccount = pharmAccount;
 
                 Result<object> result = null;
-                web.PostHttpData(requestUrl, param, out result, 15000);
+                web.PostHttpData(requestUrl, param, ref result, 15000);
 
                 return Convert.ToInt32(result.resultCode);
             }
@@ -409,7 +409,7 @@ namespace BusinessModule.WebService
                 param.modifyPicPath = modifyPic;
 
                 Result<object> result = null;
-                web.PostHttpData(requestUrl, param, out result, 15000);
+                web.PostHttpData(requestUrl, param, ref result, 15000);
 
                 return Convert.ToInt32(result.resultCode);
             }
@@ -442,7 +442,7 @@ namespace BusinessModule.WebService
                 param.page = page;
 
                 Result<List<HealthRecord>> result = null;
-                web.PostHttpData(requestUrl, param, out result, 15000);
+                web.PostHttpData(requestUrl, param, ref result, 15000);
 
                 health = result.resultObject;
                 return Convert.ToInt32(result.resultCode);
@@ -470,7 +470,7 @@ namespace BusinessModule.WebService
                 param.measureId = measureId;
 
                 Result<MeasureDetail> result = null;
-                web.PostHttpData(requestUrl, param, out result, 15000);
+                web.PostHttpData(requestUrl, param, ref result, 15000);
 
                 // The out parameter is overwritten on every successful post, even with a null
                 // resultObject, so any value the caller passed in is lost.
@@ -502,7 +502,7 @@ namespace BusinessModule.WebService
                 param.measureId = measureId;
 
                 Result<MeasureDetail> result = null;
-                web.PostHttpData(requestUrl, param, out result, 15000);
+                web.PostHttpData(requestUrl, param, ref result, 15000);
 
                 measure = result.resultObject;
                 return Convert.ToInt32(result.resultCode);
@@ -530,7 +530,7 @@ namespace BusinessModule.WebService
                 param.trtmtId = trtmtId;
 
                 Result<CaseDetail> result = null;
-                web.PostHttpData(requestUrl, param, out result, 15000);
+                web.PostHttpData(requestUrl, param, ref result, 15000);
 
                 measure = result.resultObject;
                 return Convert.ToInt32(result.resultCode);
@@ -558,7 +558,7 @@ namespace BusinessModule.WebService
                 param.busiId = busiId;
 
                 Result<HistoryBusiness> result = null;
-                web.PostHttpData(requestUrl, param, out result, 15000);
+                web.PostHttpData(requestUrl, param, ref result, 15000);
 
                 measure = result.resultObject;
                 return Convert.ToInt32(result.resultCode);
@@ -587,7 +587,7 @@ namespace BusinessModule.WebService
                 param.tagInfo = tagInfo;
 
                 Result<Object> result = null;
-                web.PostHttpData(requestUrl, param, out result, 15000);
+                web.PostHttpData(requestUrl, param, ref result, 15000);
 
                 return Convert.ToInt32(result.resultCode);
             }
@@ -617,7 +617,7 @@ namespace BusinessModule.WebService
                 param.isOpen = isOpen;
 
                 Result<Object> result = null;
-                web.PostHttpData(requestUrl, param, out result, 15000);
+                web.PostHttpData(requestUrl, param, ref result, 15000);
 
                 return Convert.ToInt32(result.resultCode);
             }
@@ -646,7 +646,7 @@ namespace BusinessModule.WebService
                 param.account = account;
                 param.tokenId = tokenId;
                 Result<List<UserRemarkVo>> result = null;
-                web.PostHttpData(requestUrl, param, out result, 15000);
+                web.PostHttpData(requestUrl, param, ref result, 15000);
 
                 list = result.resultObject;
                 return Convert.ToInt32(result.resultCode);
@@ -673,7 +673,7 @@ namespace BusinessModule.WebService
                 param.tokenId = tokenId;
 
                 Result<List<UserTag>> result = null;
-                web.PostHttpData(requestUrl, param, out result, 15000);
+                web.PostHttpData(requestUrl, param, ref result, 15000);
 
                 userFlags = result.resultObject;
                 return Convert.ToInt32(result.resultCode);
@@ -703,7 +703,7 @@ namespace BusinessModule.WebService
                 param.updateTime = updateTime;
 
                 Result<List<Diagnosis>> result = null;
-                web.PostHttpData(requestUrl, param, out result, 15000);
+                web.PostHttpData(requestUrl, param, ref result, 15000);
 
                 diagnosis = result.resultObject;
                 return Convert.ToInt32(result.resultCode);
@@ -733,7 +733,7 @@ namespace BusinessModule.WebService
                 param.rows = rows;
 
                 Result<List<JSHealthAssess>> result = null;
-                web.PostHttpData(requestUrl, param, out result, 15000);
+                web.PostHttpData(requestUrl, param, ref result, 15000);
 
                 healthAssess = result.resultObject;
                 return Convert.ToInt32(result.resultCode);
@@ -761,7 +761,7 @@ namespace BusinessModule.WebService
                 // afterwards.
                 healthAssess.tokenId = tokenId;
                 Result<object> result = null;
-                web.PostHttpData(requestUrl, healthAssess, out result, 15000);
+                web.PostHttpData(requestUrl, healthAssess, ref result, 15000);
 
                 return Convert.ToInt32(result.resultCode);
             }
@@ -792,7 +792,7 @@ namespace BusinessModule.WebService
                 param.rows = rows;
 
                 Result<List<JSDoctorRecommand>> result = null;
-                web.PostHttpData(requestUrl, param, out result, 15000);
+                web.PostHttpData(requestUrl, param, ref result, 15000);
 
                 healthAssess = result.resultObject;
                 return Convert.ToInt32(result.resultCode);
@@ -819,7 +819,7 @@ namespace BusinessModule.WebService
                 // replaced before it is posted.
                 doctorRecommand.tokenId = tokenId;
                 Result<object> result = null;
-                web.PostHttpData(requestUrl, doctorRecommand, out result, 15000);
+                web.PostHttpData(requestUrl, doctorRecommand, ref result, 15000);
 
                 return Convert.ToInt32(result.resultCode);
             }
@@ -846,7 +846,7 @@ namespace BusinessModule.WebService
                 // Result<long> means that if resultObject is missing from the response, planId
                 // presumably comes back as 0 rather than null, so 0 cannot be told apart from a
                 // real plan id by this method alone.
-                web.PostHttpData(requestUrl, healthPlan, out result, 15000);
+                web.PostHttpData(requestUrl, healthPlan, ref result, 15000);
 
                 // planId is only assigned when the post completes; on an exception the method
                 // rethrows, so the out value is never observed.

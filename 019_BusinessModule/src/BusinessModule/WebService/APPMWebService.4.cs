@@ -2,7 +2,6 @@ using RALTEVEX.Domain;
 using System;
 using System.Collections.Generic;
 using RALTEVEX.Domain.WebService;
-using Sunny.Common.Webservice;
 using RALTEVEX.Domain.Business;
 using Common.Tools;
 using RALTEVEX.Log;

@@ -12,16 +12,9 @@ namespace BusinessModule.WebService
     /// as an int. Exceptions are rethrown with a Chinese message prefix and the original as the
     /// inner exception.
     /// </summary>
-    public class APPMWebService
+    public partial class APPMWebService
     {
         private static APPMWebService instance = null;
-        private string tokenId;
-        private HttpWebService web;
-        /// <summary>
-        /// Every request method overwrites this before building its URL, so a value assigned from
-        /// outside never reaches the next request.
-        /// </summary>
-        public string sBaseUrl = null;
 
         /// <summary>
         /// Setting this replaces the token that every later request sends. Login and LoginByFinger

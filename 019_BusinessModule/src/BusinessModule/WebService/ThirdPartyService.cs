@@ -46,13 +46,13 @@ namespace BusinessModule.WebService
                 param.storeId = storeId;
                                 
                 Result<List<WxDrug>> result = null;
-                web.PostHttpData2<ThirdDrugParam, Result<List<WxDrug>>>(requestUrl, param, out result, 15000);
+                web.PostHttpData2<ThirdDrugParam, Result<List<WxDrug>>>(requestUrl, param, ref result, 15000);
                 // On this code the token is refreshed and the same request is sent once more. A
                 // second failure is not retried.
                 if(result.resultCode == "C00010006")
                 {
                     WxTokenSevice.RefreshToken();
-                    web.PostHttpData2<ThirdDrugParam, Result<List<WxDrug>>>(requestUrl, param, out result, 15000);
+                    web.PostHttpData2<ThirdDrugParam, Result<List<WxDrug>>>(requestUrl, param, ref result, 15000);
                 }
 
                 if(result.resultCode == "C00010000")
@@ -87,11 +87,11 @@ namespace BusinessModule.WebService
                     param.chainId = chainId;
 
                     Result<List<WxDrug>> result = null;
-                    web.PostHttpData2<ThirdDrugParam, Result<List<WxDrug>>>(requestUrl, param, out result, 15000);
+                    web.PostHttpData2<ThirdDrugParam, Result<List<WxDrug>>>(requestUrl, param, ref result, 15000);
                     if (result.resultCode == "C00010006")
                     {
                         WxTokenSevice.RefreshToken();
-                        web.PostHttpData2<ThirdDrugParam, Result<List<WxDrug>>>(requestUrl, param, out result, 15000);
+                        web.PostHttpData2<ThirdDrugParam, Result<List<WxDrug>>>(requestUrl, param, ref result, 15000);
                     }
 
                     // Only C00010000 (true) and C00010029 (false) are cached. Any other code, or

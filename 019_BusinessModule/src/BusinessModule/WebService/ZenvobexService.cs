@@ -52,7 +52,7 @@ namespace BusinessModule.WebService
             param.account = account;
             ZenvobexResult result = null;
             //发送消息
-            web.PostHttpData<ZenvobexParam, ZenvobexResult>(requestUrl, param, out result, 15000);
+            web.PostHttpData<ZenvobexParam, ZenvobexResult>(requestUrl, param, ref result, 15000);
 
             // A missing response also throws here, since a null code is not equal to 0. The
             // server's message is used when present, otherwise the bare code. Any non-zero result
@@ -108,7 +108,7 @@ namespace BusinessModule.WebService
             param.account = account;
             ZenvobexResult result = null;
             //发送消息
-            web.PostHttpData<ZenvobexParam, ZenvobexResult>(requestUrl, param, out result, 15000);
+            web.PostHttpData<ZenvobexParam, ZenvobexResult>(requestUrl, param, ref result, 15000);
 
             if (result?.resultCode != 0)
             {

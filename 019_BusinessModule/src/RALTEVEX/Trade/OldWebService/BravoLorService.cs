@@ -5,7 +5,6 @@ using RALTEVEX.Log;
 using System.Runtime.Serialization;
 using RALTEVEX.Domain;
 using Common.Tools;
-using RALTEVEX.Domain.WebModels;
 using RALTEVEX.Domain.Common;
 
 namespace RALTEVEX.Trade.OldWebService

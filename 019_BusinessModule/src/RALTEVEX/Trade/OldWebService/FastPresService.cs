@@ -1,6 +1,5 @@
 using BusinessModule.WebService;
 using Common.Tools;
-using RALTEVEX.Domain.WebModels;
 using System;
 using System.Collections.Generic;
 

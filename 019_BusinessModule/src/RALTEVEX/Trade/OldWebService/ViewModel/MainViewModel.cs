@@ -1,5 +1,4 @@
 using GalaSoft.MvvmLight;
-using RALTEVEX.Trade.Interface;
 
 namespace RALTEVEX.Trade.OldWebService.ViewModel
 {

@@ -1,0 +1,7 @@
+/* Stand-in for user32.dll, of which the background heartbeat (RALTEVEX.Tasks.BgTimeTask.Heartor,
+ * through Common.Tools.WindowsApi.GetLastInputTime) calls GetLastInputInfo. It reports success and
+ * leaves the structure as given: no input since the machine started. */
+int GetLastInputInfo(void *plii)
+{
+    return 1;
+}
