@@ -16,7 +16,6 @@ using RALTEVEX.Domain.Command;
 using RALTEVEX.Domain.WebService;
 using RALTEVEX.Busi.Manager;
 using System.Security.Cryptography.X509Certificates;
-using RALTEVEX.Utility.WebService;
 using System.Web.Security;
 using RALTEVEX.Log;
 using RALTEVEX.ExtDpd.SDK;

@@ -1,4 +1,3 @@
-using RALTEVEX.Busi.Manager.Entity.Login;
 using RALTEVEX.CommonUI.Views;
 using RALTEVEX.Domain.WebService;
 using RALTEVEX.Log;

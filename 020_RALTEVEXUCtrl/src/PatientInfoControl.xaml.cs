@@ -2,7 +2,6 @@ using RALTEVEX.Busi.Manager;
 using RALTEVEX.Domain;
 using RALTEVEX.Domain.Business;
 using RALTEVEX.Domain.Command;
-using RALTEVEX.Domain.Enum;
 using RALTEVEX.Domain.WebService;
 using RALTEVEX.Log;
 using RALTEVEX.Tools;

@@ -12,21 +12,16 @@ using Common;
 using RALTEVEX.Domain;
 using RALTEVEX.IocFactory;
 using RALTEVEX.Domain.Command;
-using RALTEVEX.Domain.Models;
 using RALTEVEX.Domain.WebService;
-using RALTEVEX.Domain.LocalService;
 using RALTEVEX.Busi.Manager;
 using RALTEVEX.Log;
 using RALTEVEX.Tools;
 using System.Windows.Controls.Primitives;
 using RALTEVEX.Busi.Manager.Event;
-using RALTEVEX.Domain.LocalService.Request;
 using System.Drawing.Imaging;
 using System.Threading.Tasks;
-using Common.Data;
 using RALTEVEX.Trade.OldWebService;
 using WorkStation.UI.Common;
-using RALTEVEX.Busi.Manager.InterOp;
 using WorkStation.UI.SelnoTo;
 
 

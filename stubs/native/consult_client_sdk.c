@@ -1,6 +1,11 @@
 /* Stand-in for consult_client_sdk.dll, the dispatch-server client (BusinessModule.ConsultSDK).
- * Each call the tests pass through reports success (0) and does nothing else: no connection is
- * made and the callbacks handed in are never called; the tests call them themselves. */
+ * Every call reports success (0) and does nothing else: no connection is made, nothing is
+ * recorded or sent, out-arguments are left as they are, and the callbacks handed in are never
+ * called; the tests play the dispatch server by calling them themselves. */
+int ConsultSdkInit(void) { return 0; }
+int ConsultSdkUnit(void) { return 0; }
+int ConsultSetLogMsgCallback(void *callback, void *userdata) { return 0; }
+
 int PharmacistLogin(const char *server_ip, int server_port, const char *name, const char *company,
                     const char *druggist_id, int druggist_type, int service_type, const char *json_str,
                     void *callback, void *user, int open_heart)
@@ -8,49 +13,52 @@ int PharmacistLogin(const char *server_ip, int server_port, const char *name, co
     return 0;
 }
 
-int PharmacistSetCMSCallback(void *callback, void *user)
+int PharmacistLogout(void) { return 0; }
+int PharmacistReceiveTask(const char *bId, const char *jsonparam) { return 0; }
+int PharmacistEndTask(int errcode) { return 0; }
+int PharmacistHeartbeat(void) { return 0; }
+int PharmacistFree(void) { return 0; }
+int PharmacistCreateUdpConnection(void) { return 0; }
+int PharmacistCloseUdpConnection(void) { return 0; }
+
+int PharmacistStartVideoIntercom(void *local_hwnd, void *remote_hwnd, int width, int height, int frame_rate,
+                                 int video_bitrate, int crop_width, int crop_height, int sample_rate,
+                                 int channels, int audio_bitrate, int angle)
 {
     return 0;
 }
 
-int PharmacistToLeave(void)
+int PharmacistStopVideoIntercom(void) { return 0; }
+int PharmacistVideoStreamControl(int open) { return 0; }
+int PharmacistPushDrug(const unsigned char *drugInfo) { return 0; }
+
+int PharmacistRecordStart(int frame_rate, int video_bitrate, int sample_rate, int channels, int audio_bitrate,
+                          const char *video_file_path, const char *audio_file_path)
 {
     return 0;
 }
 
-int PharmacistLogout(void)
+int PharmacistRecordStop(void) { return 0; }
+int PharmacistSetCMSCallback(void *callback, void *user) { return 0; }
+int PharmacistPrescriptionCheckResult(const char *str) { return 0; }
+int PharmacistToLeave(void) { return 0; }
+int PharmacistReportUser(const char *user_id) { return 0; }
+int PharmacistAudioRecordStart(const char *audio_file_path, void *callback, void *user) { return 0; }
+int PharmacistAudioRecordStop(void) { return 0; }
+int PharmacistPauseService(int pause) { return 0; }
+int PharmacistCallbackPhoneUser(const char *phone_num) { return 0; }
+int PharmacistOpenFCTalker(void) { return 0; }
+int PharmacistOpenAudio(void *remote_hwnd, int sample_rate, int channels, int audio_bitrate) { return 0; }
+
+int PharmacistOpenVideo(void *local_hwnd, void *remote_hwnd, int width, int height, int frame_rate,
+                        int video_bitrate, int crop_width, int crop_height, int angle, int camera_index)
 {
     return 0;
 }
 
-int ConsultSdkInit(void)
-{
-    return 0;
-}
-
-int ConsultSdkUnit(void)
-{
-    return 0;
-}
-
-int ConsultSetLogMsgCallback(void *callback, void *userdata)
-{
-    return 0;
-}
-
-/* SetDealHisPresCmd counts only 1 as success for this call. */
-int PharmacistSetReview(int state)
-{
-    return 1;
-}
-
-/* ReceiveTaskCmd: the task is started at the dispatch server, then its network link. */
-int PharmacistReceiveTask(const char *busi_id, const char *json_param)
-{
-    return 0;
-}
-
-int PharmacistCreateUdpConnection(void)
-{
-    return 0;
-}
+int PharmacistCloseVideo(void) { return 0; }
+int PharmacistCloseUdpConnectionImmediate(void) { return 0; }
+int PharmacistVideoOpenNotification(void) { return 0; }
+int GetTransServers(const char *server_ip, int server_port, char **result) { return 0; }
+int PharmacistSendCustomMsg(const char *msg_block) { return 0; }
+int PharmacistSetReview(int state) { return 0; }

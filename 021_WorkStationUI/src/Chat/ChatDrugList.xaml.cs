@@ -1,9 +1,7 @@
 using Common.Tools;
-using RALTEVEX.Domain.Busi;
 using RALTEVEX.Domain.Business;
 using RALTEVEX.Domain.Common;
 using RALTEVEX.Domain.WebService;
-using PixelLab.Common;
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -12,7 +10,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
-using WorkStation.UI.Base;
 using WorkStation.UI.DrugSearch;
 
 namespace WorkStation.UI.Chat

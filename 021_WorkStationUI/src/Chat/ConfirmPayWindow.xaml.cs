@@ -1,18 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
 using Finger;
-using WKService.Platform.DataAccess;
 using BusinessModule;
 using RALTEVEX.Domain.WebService;
-using RALTEVEX.Busi.Manager.MQClient;
-using RALTEVEX.Busi.Manager.BusiInteractive;
-using RALTEVEX.Busi.Manager.WKSInteractive;
-using RALTEVEX.ExtDpd.SDK.ExtChannel;
-using WKService.Platform.CommHelper;
-using RALTEVEX.Busi.Manager.WKSData;
-using Business.Windows;
-using Find = Business.Windows.Find;
-using TaskbarNotifier = Business.Windows.TaskbarNotifier;
 
 namespace WorkStation.UI.Chat
 {

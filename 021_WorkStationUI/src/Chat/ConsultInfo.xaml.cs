@@ -1,12 +1,6 @@
 using Finger;
 using RALTEVEX.Busi.Manager;
-using RALTEVEX.Busi.Manager.MQClient;
-using RALTEVEX.Busi.Manager.WKSData;
-using RALTEVEX.Busi.Manager.WKSInteractive;
 using RALTEVEX.Busi.Poster;
-using RALTEVEX.ExtDpd.SDK.ExtChannel;
-using RALTEVEX.ExtDpd.SDK.ExtChannel.Interfaces;
-using RALTEVEX.HomeUI;
 using RALTEVEX.Tasks.BgTimeTask;
 using System;
 using System.Collections.Generic;
@@ -19,14 +13,9 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
-using Common.DataUtility;
-using Find = Business.Windows.Find;
 using RALTEVEX.Domain.WebService;
-using Business.Windows;
 using ServiceTerminal.HistoryBusiness;
-using WKService.Platform.CommHelper;
 using System.Diagnostics.Eventing.Reader;
-using TaskbarNotifier = Business.Windows.TaskbarNotifier;
 
 namespace WorkStation.UI.Chat
 {

@@ -1,7 +1,6 @@
 using BusinessModule.WebService;
 using Common.Tools;
 using RALTEVEX.Domain;
-using RALTEVEX.Domain.Utility;
 using System;
 using System.Windows;
 

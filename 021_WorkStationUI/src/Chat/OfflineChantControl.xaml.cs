@@ -11,15 +11,11 @@ using RALTEVEX.Domain.Common; // DrugInfo
 using WorkStation.UI.Sympton;
 using WorkStation.UI.DrugSearch;
 using WorkStation.UI.INTConsult;
-using WorkStation.UI.Drug;
 using RALTEVEX.Log;
 using Common.Tools;
 using WorkStation.UI.User;
-using DataModules;
-using RALTEVEX.Domain.User;
 using BusinessModule;
 using System.Windows.Threading;
-using RALTEVEX.Utility.Windows;
 
 namespace WorkStation.UI.Chat
 {

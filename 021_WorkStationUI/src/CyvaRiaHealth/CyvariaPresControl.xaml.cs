@@ -1,7 +1,6 @@
 using CefSharp;
 using CefSharp.Wpf;
 using Common.Tools;
-using RALTEVEX.ChatUI.Class;
 using RALTEVEX.Domain;
 using RALTEVEX.Tasks.BgTimeTask;
 using GalaSoft.MvvmLight.Messaging;

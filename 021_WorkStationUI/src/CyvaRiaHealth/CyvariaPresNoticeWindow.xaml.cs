@@ -1,5 +1,4 @@
 using RALTEVEX.Domain;
-using RALTEVEX.ExtDpd.SDK.Support;
 using RALTEVEX.Tools;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

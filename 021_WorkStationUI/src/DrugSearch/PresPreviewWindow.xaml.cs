@@ -1,7 +1,6 @@
 using BusinessModule;
 using Common.Tools;
 using RALTEVEX.Domain;
-using RALTEVEX.Domain.BusiFlow.ServiceProcess;
 using RALTEVEX.Domain.Common;
 using RALTEVEX.Domain.WebService;
 using RALTEVEX.Tools;

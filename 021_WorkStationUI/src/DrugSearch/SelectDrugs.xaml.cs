@@ -1,7 +1,6 @@
 using BusinessModule;
 using BusinessModule.WebService;
 using Common.Tools;
-using CommonUI;
 using RALTEVEX.Domain;
 using RALTEVEX.Domain.Business;
 using RALTEVEX.Domain.Common;

@@ -1,10 +1,7 @@
 using BusinessModule;
 using Common.Tools;
 using RALTEVEX.Domain;
-using RALTEVEX.Domain.BusiFlow;
-using RALTEVEX.Domain.BusiFlow.ServiceProcess;
 using RALTEVEX.Domain.Common;
-using RALTEVEX.Domain.Interface;
 using RALTEVEX.Domain.WebService;
 using System;
 using System.Collections.Generic;

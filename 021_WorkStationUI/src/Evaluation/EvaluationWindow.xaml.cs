@@ -1,5 +1,3 @@
-using RALTEVEX.HomeUI.UCManager;
-using RALTEVEX.HomeUI.ViewModels;
 using RALTEVEX.IocFactory;
 using RALTEVEX.Log;
 using RALTEVEX.Utility;
@@ -7,7 +5,6 @@ using MahApps.Metro.Controls;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using RALTEVEX.HomeUI.ViewModels.Logic;
 using System.Windows.Input;
 
 namespace WorkStation.UI.Evaluation

@@ -4,11 +4,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using RALTEVEX.Tools;
-using BusinessModule.Constant;
 using RALTEVEX.Domain;
 using BusinessModule;
 using RALTEVEX.IocFactory;
-using RALTEVEX.Poster;
 using static BusinessModule.WebService.INTConsultWebService;
 namespace WorkStation.UI.INTConsult
 {

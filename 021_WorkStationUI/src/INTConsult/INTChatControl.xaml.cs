@@ -1,6 +1,5 @@
 using BusinessModule;
 using static BusinessModule.WebService.INTConsultWebService;
-using RALTEVEX.Busi.Manager.Common;
 using RALTEVEX.Domain;
 using RALTEVEX.Domain.Business;
 using RALTEVEX.Domain.Common;

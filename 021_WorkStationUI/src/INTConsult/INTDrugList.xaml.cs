@@ -10,10 +10,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using BusinessModule;
 using WorkStation.UI.DrugSearch;
-using ManagerModule;
-using RALTEVEX.Busi.Manager.Constant;
 using Common;
-using RALTEVEX.Busi.RPSRules;
 using System.Linq.Expressions;
 
 namespace WorkStation.UI.INTConsult

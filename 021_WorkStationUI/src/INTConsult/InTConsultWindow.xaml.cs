@@ -1,6 +1,5 @@
 using BusinessModule;
 using static BusinessModule.WebService.INTConsultWebService;
-using ChatControlUI;
 using RALTEVEX.Busi.Manager;
 using RALTEVEX.Domain;
 using RALTEVEX.Domain.Common;

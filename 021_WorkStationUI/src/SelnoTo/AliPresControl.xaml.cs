@@ -1,13 +1,8 @@
 using CefSharp;
 using CefSharp.Wpf;
 using Common.Tools;
-using RALTEVEX.Busi.BaseData;
-using RALTEVEX.CommonUI.UploadImageControl;
 using RALTEVEX.Domain;
 using RALTEVEX.Log;
-using RALTEVEX.Trade.BLL.OldBll;
-using RALTEVEX.Trade.BLL.YaotuenBll;
-using RALTEVEX.Trade.ModelEntities.YaotuenEntity;
 using RALTEVEX.Utility;
 using Newtonsoft.Json;
 using System;
@@ -16,8 +11,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
 using WorkStation.Model;
-using WorkStation.UI.CommonUserControl;
-using WorkStation.UI.PrintTicket;
 
 namespace WorkStation.UI.SelnoTo
 {

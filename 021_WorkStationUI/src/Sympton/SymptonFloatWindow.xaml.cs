@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using RALTEVEX.Domain.WebService;
-using WorkStation.UI.FirstQuestion;
 
 namespace WorkStation.UI.Sympton
 {

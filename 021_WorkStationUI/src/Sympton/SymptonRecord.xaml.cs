@@ -1,5 +1,4 @@
 using RALTEVEX.Domain;
-using RALTEVEX.Domain.Events;
 using RALTEVEX.Domain.WebService;
 using RALTEVEX.ExtDpd;
 using RALTEVEX.Log;

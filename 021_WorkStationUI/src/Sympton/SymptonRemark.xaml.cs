@@ -1,15 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
-using RALTEVEX.Busi.Poster.MessageEntity;
-using RALTEVEX.Busi.Poster.Msg;
-using RALTEVEX.CommonUI.ChooseItem;
 using RALTEVEX.Domain;
 using RALTEVEX.Domain.WebService;
 using RALTEVEX.Log;
 using RALTEVEX.Trade.OldWebService;
-using WorkStation.UI.BgReminder;
-using WorkStation.UI.Presenter;
-using WorkStation.UI.Sympton.Model;
 
 namespace WorkStation.UI.Sympton
 {

@@ -11,7 +11,6 @@ namespace WorkStation.UI.Sympton
     using System.Windows.Input;
     using System.Windows.Media;
     using BusinessModule;
-    using Common.Services;
     using global::Common.Tools;
     using RALTEVEX.Busi.Manager;
     using RALTEVEX.Domain;

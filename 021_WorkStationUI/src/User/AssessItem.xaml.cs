@@ -3,16 +3,12 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 
-using RALTEVEX.Poster;
-using ServiceTerminal.UI.User;
 
 using RALTEVEX.Domain.WebService;
-using WorkStation.Bus.SDK.Concrete;
 using System.Drawing.Imaging;
 using System.Security.Principal;
 using System.Web.UI;
 
-using RALTEVEX.Busi.Manager.TaskManager;
 using RALTEVEX.Tasks.BgTimeTask;
 using System.Windows.Threading;
 namespace WorkStation.UI.User

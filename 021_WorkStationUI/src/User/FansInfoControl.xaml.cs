@@ -6,11 +6,9 @@ using RALTEVEX.Domain;
 using RALTEVEX.Domain.WebService;
 using BusinessModule.WebService;
 using System;
-using BusinessModule.WebService.ExtDpdWebService;
 using RALTEVEX.Domain.Common;
 using WorkStation.UI.Chat;
 using static BusinessModule.WebService.INTConsultWebService;
-using BusinessModule.WebService.NoticeWebService;
 
 namespace WorkStation.UI.User
 {

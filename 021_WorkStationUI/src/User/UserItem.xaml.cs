@@ -5,7 +5,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
-using WorkStation.UI.Trade;
 using HtmlAgilityPack;
 using RALTEVEX.Domain.WebService;
 using System.Windows.Resources;

@@ -1,12 +1,8 @@
 using RALTEVEX.Busi.Manager;
-using RALTEVEX.ChatUI.Controls;
 using RALTEVEX.CommonUI;
-using RALTEVEX.CommonUI.Controls;
 using RALTEVEX.Domain.WebService;
 using RALTEVEX.Log;
-using RALTEVEX.Tools.Manager;
 using RALTEVEX.Utility;
-using RALTEVEX.Utility.Common;
 using System;
 using System.Windows;
 using System.Windows.Controls;

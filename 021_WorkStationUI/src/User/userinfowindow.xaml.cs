@@ -1,11 +1,7 @@
 using RALTEVEX.Busi.Manager;
-using RALTEVEX.ChatUI.Controls;
-using RALTEVEX.CommonUI.Controls;
 using RALTEVEX.Domain.WebService;
 using RALTEVEX.Log;
-using RALTEVEX.Tools.Manager;
 using RALTEVEX.Utility;
-using RALTEVEX.Utility.Common;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Windows;

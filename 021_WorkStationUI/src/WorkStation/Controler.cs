@@ -76,7 +76,7 @@ namespace WorkStation
         private WorkStation.UI.User.HomeServiceWindow homeServ;
         private WorkStation.UI.User.HealthPlan healthPlan;
         private WorkStation.UI.User.PlanTask planTask;
-        private WorkStation.UI.INTConsult.INTReply intReply;
+        private WorkStation.UI.Consult.ReplyWindow intReply;
         private WorkStation.UI.Consult.ReplyWindow replyWindow;
         private WorkStation.UI.Consult.AppealWindow appealWindow;
         private WorkStation.UI.Common.InputWindow inputWindow;
@@ -1545,7 +1545,7 @@ namespace WorkStation
             {
                 if (intReply == null || !intReply.IsLoaded)
                 {
-                    intReply = new WorkStation.UI.INTConsult.INTReply();
+                    intReply = new WorkStation.UI.Consult.ReplyWindow();
                     intReply.Owner = owner;
                     intReply.ShowDialog();
                     flag = intReply.Flag;

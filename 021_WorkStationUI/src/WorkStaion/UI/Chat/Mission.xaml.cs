@@ -5,7 +5,6 @@ namespace WorkStaion.UI.Chat {
     using Common.Tools;
     using System.Windows.Input;
     using System.Windows.Media;
-    using RALTEVEX.Domain.BaseFinger;
     using System.ComponentModel;
 
     /// <summary>
