@@ -111,18 +111,30 @@ namespace RALTEVEX.Tests
         }
 
         /// <summary>
-        /// Sets a key of a config file in the test output (BaseDirectory + file) and gives it back
-        /// on Dispose.
+        /// Sets a key of a config file in the test output (BaseDirectory + file) and gives its
+        /// former value back on Dispose (in any order with other keys).
         /// </summary>
         public static IDisposable SetConfig(string file, string key, string value)
         {
             string path = AppDomain.CurrentDomain.BaseDirectory + file;
-            string old = File.ReadAllText(path);
+            DateTime time = File.GetLastWriteTimeUtc(path); // kept, so the build's PreserveNewest copy still sees the file as old
+            string old = WriteConfig(file, key, value);
+            return new Restore(() => { WriteConfig(file, key, old); File.SetLastWriteTimeUtc(path, time); });
+        }
+
+        /// <summary>Writes one key, gives its former value; the file's other keys stay as they are.</summary>
+        private static string WriteConfig(string file, string key, string value)
+        {
+            string path = AppDomain.CurrentDomain.BaseDirectory + file;
             XmlDocument doc = new XmlDocument();
-            doc.LoadXml(old);
-            doc.DocumentElement.GetElementsByTagName(key)[0].InnerText = value;
-            doc.Save(path);
-            return new Restore(() => File.WriteAllText(path, old));
+            doc.Load(path);
+            XmlNode node = doc.DocumentElement.GetElementsByTagName(key)[0];
+            string old = node.InnerText;
+            node.InnerText = value;
+            // written beside and swapped in, so a reader never sees a half-written file
+            doc.Save(path + ".tmp");
+            File.Replace(path + ".tmp", path, null);
+            return old;
         }
 
         private class Restore : IDisposable

@@ -57,7 +57,7 @@ namespace RALTEVEX.Busi.Manager
         /// The callback can therefore run after this method has returned, and the final log line
         /// can come before the callback's log line.
         /// </summary>
-        public static void SyncExecute(string strType, ICommandRequest request, Action<ICommandRespone, bool, Exception> callback)
+        public static void SyncExecute(string strType, ICommandRequest request = null, Action<ICommandRespone, bool, Exception> callback = null)
         {
             try
             {
@@ -198,7 +198,7 @@ namespace RALTEVEX.Busi.Manager
         /// Queues the command on the single CommandWorker thread, so these commands run one at a
         /// time in the order they were added.
         /// </summary>
-        public static void AsyncSerialExecute(string strType, ICommandRequest request, Action<ICommandRespone, bool, Exception> callback)
+        public static void AsyncSerialExecute(string strType, ICommandRequest request, Action<ICommandRespone, bool, Exception> callback = null)
         {
             try
             {

@@ -6,7 +6,6 @@ using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Command;
 using RALTEVEX.Log;
 using RALTEVEX.ExtDpd.SDK;
-using RALTEVEX.ChatUI.Manager;
 
 namespace RALTEVEX.ChatUI
 {

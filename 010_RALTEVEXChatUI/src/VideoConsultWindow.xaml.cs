@@ -82,7 +82,7 @@ namespace RALTEVEX.ChatUI
             // Invoke blocks the sending thread until the prompt is set up and shown.
             this.Dispatcher.Invoke(() =>
             {
-                ConfirmationPromptWindow.Instance.SetProperty(errorStr, true, Views.ImageType.warn, true,resizeMode:true);
+                ConfirmationPromptWindow.Instance.SetProperty(errorStr, true, Views.ImageType.warn, true);
                 ConfirmationPromptWindow.Instance.Visible();
             });
         }

@@ -166,6 +166,9 @@ namespace RALTEVEX.Domain
         public string presUrl = "";
         //处方审核类型 0：非三方审方 1：三方审方
         public int presAuditType = 0;
+        //合作方业务(结束时询问是否扣费)，是否正常扣费
+        public bool isBramedex = false;
+        public bool bramedexIsNormal = true;
 
         public bool IsWesternPrescription { get; set; } = true;
 

@@ -61,4 +61,6 @@ int PharmacistCloseUdpConnectionImmediate(void) { return 0; }
 int PharmacistVideoOpenNotification(void) { return 0; }
 int GetTransServers(const char *server_ip, int server_port, char **result) { return 0; }
 int PharmacistSendCustomMsg(const char *msg_block) { return 0; }
-int PharmacistSetReview(int state) { return 0; }
+/* Success is the state asked for, given back: 1 after true (SetDealHisPresCmd), 0 after false
+ * (SetFreeFromHisPresCmd). */
+int PharmacistSetReview(int state) { return state ? 1 : 0; }

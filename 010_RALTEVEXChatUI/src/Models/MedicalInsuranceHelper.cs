@@ -1,5 +1,6 @@
 using BusinessModule.WebService;
 using RALTEVEX.Domain;
+using RALTEVEX.Domain.Business;
 using RALTEVEX.Domain.WebService;
 using RALTEVEX.Log;
 using GalaSoft.MvvmLight.Messaging;
@@ -47,7 +48,7 @@ namespace RALTEVEX.ChatUI.Models
 
                     // A non-zero reply adds one failure message and leaves both input lists
                     // untouched.
-                    int reply = APPMWebService.GetInstance().CheckInsuranceDiagAndDrug(reqInsuranceCheck, out checkResult);
+                    int reply = APPMWebService.GetInstance().CheckInsuranceDiagAndDrug(reqInsuranceCheck, ref checkResult);
 
                     if (reply == 0)
                     {
@@ -180,7 +181,7 @@ namespace RALTEVEX.ChatUI.Models
 
                     List<checkInsuranceItem> checkResult = new List<checkInsuranceItem>();
 
-                    int reply = APPMWebService.GetInstance().CheckInsuranceDiagAndDrug(reqInsuranceCheck, out checkResult);
+                    int reply = APPMWebService.GetInstance().CheckInsuranceDiagAndDrug(reqInsuranceCheck, ref checkResult);
 
                     if (reply == 0)
                     {

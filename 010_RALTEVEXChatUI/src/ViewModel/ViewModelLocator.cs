@@ -16,6 +16,17 @@ namespace RALTEVEX.ChatUI.ViewModel
 
             // Registered once; SimpleIoc returns the same instance on each Main read.
             SimpleIoc.Default.Register<MainViewModel>();
+
+            // 问诊界面的视图模型：各窗口经Locator取同一实例，消息只注册一次
+            if (!SimpleIoc.Default.IsRegistered<RALTEVEX.ChatUI.AcceptConsultViewModel>())
+            {
+                SimpleIoc.Default.Register<RALTEVEX.ChatUI.AcceptConsultViewModel>();
+                SimpleIoc.Default.Register<RALTEVEX.ChatUI.ShowBussinessViewModel>();
+                SimpleIoc.Default.Register<RALTEVEX.ChatUI.ViewModels.VideoViewModel>();
+                SimpleIoc.Default.Register<RALTEVEX.ChatUI.ViewModels.VideoConsultViewModel>();
+                SimpleIoc.Default.Register<RALTEVEX.ChatUI.ViewModels.ModeCConsultViewModel>();
+                SimpleIoc.Default.Register<RALTEVEX.ChatUI.ViewModels.RHYaoFangConsultViewModel>();
+            }
         }
 
         public MainViewModel Main
@@ -24,6 +35,26 @@ namespace RALTEVEX.ChatUI.ViewModel
             {
                 return ServiceLocator.Current.GetInstance<MainViewModel>();
             }
+        }
+
+        public RALTEVEX.ChatUI.AcceptConsultViewModel AcceptConsult
+        {
+            get { return ServiceLocator.Current.GetInstance<RALTEVEX.ChatUI.AcceptConsultViewModel>(); }
+        }
+
+        public RALTEVEX.ChatUI.ViewModels.VideoConsultViewModel VideoConsult
+        {
+            get { return ServiceLocator.Current.GetInstance<RALTEVEX.ChatUI.ViewModels.VideoConsultViewModel>(); }
+        }
+
+        public RALTEVEX.ChatUI.ViewModels.ModeCConsultViewModel ModeCConsult
+        {
+            get { return ServiceLocator.Current.GetInstance<RALTEVEX.ChatUI.ViewModels.ModeCConsultViewModel>(); }
+        }
+
+        public RALTEVEX.ChatUI.ViewModels.RHYaoFangConsultViewModel RHYaoFangConsult
+        {
+            get { return ServiceLocator.Current.GetInstance<RALTEVEX.ChatUI.ViewModels.RHYaoFangConsultViewModel>(); }
         }
 
         public static void Cleanup()

@@ -1,5 +1,4 @@
 using RALTEVEX.ChatUI.Models;
-using RALTEVEX.Common;
 using RALTEVEX.Domain;
 using RALTEVEX.Domain.Business;
 using RALTEVEX.Domain.Command;

@@ -1,6 +1,5 @@
 using Common.Tools;
 using RALTEVEX.Busi.Manager;
-using RALTEVEX.Busi.Manager.Commands.WMPlate;
 using RALTEVEX.Domain;
 using RALTEVEX.Domain.Common;
 using RALTEVEX.Domain.Command;

@@ -1,7 +1,5 @@
 using CommonServiceLocator;
 using RALTEVEX.Busi.Manager;
-using RALTEVEX.ChatUI.ClientCenter;
-using RALTEVEX.ChatUI.Controls;
 using RALTEVEX.ChatUI.Models;
 using RALTEVEX.ChatUI.Views;
 using RALTEVEX.Domain;

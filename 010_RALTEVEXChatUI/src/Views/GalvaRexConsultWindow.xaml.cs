@@ -5,8 +5,6 @@ using RALTEVEX.Domain.Command;
 using RALTEVEX.Log;
 using RALTEVEX.Trade.OldWebService;
 using RALTEVEX.UCtrl;
-using RALTEVEX.UCtrl.Controls;
-using RALTEVEX.UCtrl.Windows;
 using System;
 using System.Collections.Generic;
 using System.Text;

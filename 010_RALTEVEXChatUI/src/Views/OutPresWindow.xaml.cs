@@ -5,7 +5,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using BusinessModule;
-using Common.Model;
 using Common.Tools;
 using RALTEVEX.ChatUI.ViewModel;
 using CefSharp;

@@ -1,13 +1,8 @@
 using RALTEVEX.ChatUI.Models;
-using RALTEVEX.ChatUI.Utility;
-using RALTEVEX.CommonUI.WPF;
 using RALTEVEX.Domain;
-using RALTEVEX.Domain.DBModel;
-using RALTEVEX.Domain.Prescription;
 using RALTEVEX.Domain.WebService;
 using RALTEVEX.Log;
 using RALTEVEX.Tools;
-using RALTEVEX.UCtrl.Windows;
 using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Windows;

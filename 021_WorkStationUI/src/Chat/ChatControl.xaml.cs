@@ -100,7 +100,7 @@ namespace WorkStation.UI.Chat
         /// <summary>
         /// 用药搭档相关控件
         /// </summary>
-        DrugPartnerList drugPartnerList = null;
+        WorkStation.UI.DrugPartner.DrugPartnerList drugPartnerList = null;
         /// <summary>
         /// 用户档案。
         /// </summary>

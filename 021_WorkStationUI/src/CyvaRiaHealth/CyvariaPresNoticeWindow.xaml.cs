@@ -74,7 +74,7 @@ namespace WorkStation.UI.CyvaRiaHealth
                     if (HasListChanged(list))   //具有改变
                     {
                         currentPreses = list;
-                        Common.Tools.UserLog.GetLog().WriteLog($"美团处方业务变化，当前业务数量{currentPreses.Count}条，通知界面提示。");
+                        global::Common.Tools.UserLog.GetLog().WriteLog($"美团处方业务变化，当前业务数量{currentPreses.Count}条，通知界面提示。");
 
                         if (!this.IsVisible)
                         {
@@ -97,14 +97,14 @@ namespace WorkStation.UI.CyvaRiaHealth
                 {
                     Reset();
                     this.Hide();
-                    Common.Tools.UserLog.GetLog().WriteLog($"美团处方业务变化，目前已没有处方，通知界面隐藏。");
+                    global::Common.Tools.UserLog.GetLog().WriteLog($"美团处方业务变化，目前已没有处方，通知界面隐藏。");
                 }
             }
             else
             {
                 Reset();
                 this.Hide();
-                Common.Tools.UserLog.GetLog().WriteLog($"美团处方业务变化，目前已没有处方，通知界面隐藏。");
+                global::Common.Tools.UserLog.GetLog().WriteLog($"美团处方业务变化，目前已没有处方，通知界面隐藏。");
             }
         }
 

@@ -88,20 +88,20 @@ namespace WorkStation.UI.CyvaRiaHealth
 
         private void ocx_AgentPanel_OnAgentLoginFailed(object sender, _DAgentPanelOcxEvents_OnAgentLoginFailedEvent e)
         {
-            Common.Tools.CommandLog.GetLog().WriteLog($"infoBird ocx_AgentPanel_OnAgentLoginFailed e.sFailingInfo={e.sFailingInfo}");
+            global::Common.Tools.CommandLog.GetLog().WriteLog($"infoBird ocx_AgentPanel_OnAgentLoginFailed e.sFailingInfo={e.sFailingInfo}");
             // The panel's failure text is forwarded as is.
             loginFaild?.Invoke(e.sFailingInfo);
         }
 
         private void ocx_AgentPanel_OnAgentLoginSucc(object sender, _DAgentPanelOcxEvents_OnAgentLoginSuccEvent e)
         {
-            Common.Tools.CommandLog.GetLog().WriteLog($"infoBird ocx_AgentPanel_OnAgentLoginSucc e.iClientState={e.iClientState}");
+            global::Common.Tools.CommandLog.GetLog().WriteLog($"infoBird ocx_AgentPanel_OnAgentLoginSucc e.iClientState={e.iClientState}");
             loginSuccess?.Invoke(e.iClientState);
         }
 
         private void ocx_AgentPanel_OnCallDelivered(object sender, _DAgentPanelOcxEvents_OnCallDeliveredEvent e)
         {
-            Common.Tools.CommandLog.GetLog().WriteLog($"infoBird ocx_AgentPanel_OnCallDelivered e.sCaller={e.sCaller}，e.sCallee={e.sCallee}");
+            global::Common.Tools.CommandLog.GetLog().WriteLog($"infoBird ocx_AgentPanel_OnCallDelivered e.sCaller={e.sCaller}，e.sCallee={e.sCallee}");
             callDelivered?.Invoke(e.sCaller, e.sCallee);
         }
 
@@ -117,7 +117,7 @@ namespace WorkStation.UI.CyvaRiaHealth
         }
         private void ocx_AgentPanel_OnUserLoginInfo(object sender, _DAgentPanelOcxEvents_OnUserLoginInfoEvent e)
         {
-            Common.Tools.CommandLog.GetLog().WriteLog($"infoBird ocx_AgentPanel_OnUserLoginInfo e.iType={e.iType}");
+            global::Common.Tools.CommandLog.GetLog().WriteLog($"infoBird ocx_AgentPanel_OnUserLoginInfo e.iType={e.iType}");
             switch (e.iType)
             {
                 // Type 4 is reported as a wrong account or password. Other types are only logged.
@@ -136,7 +136,7 @@ namespace WorkStation.UI.CyvaRiaHealth
         /// <returns></returns>
         public void Init()
         {
-            Common.Tools.CommandLog.GetLog().WriteLog("InfoBirdHost Init");
+            global::Common.Tools.CommandLog.GetLog().WriteLog("InfoBirdHost Init");
             ocx_AgentPanel.Initialize(1, "123");
         }
 
@@ -147,7 +147,7 @@ namespace WorkStation.UI.CyvaRiaHealth
         /// <param name="passWord"></param>
         public void Login(string userName, string passWord)
         {
-            Common.Tools.CommandLog.GetLog().WriteLog("InfoBirdHost Login");
+            global::Common.Tools.CommandLog.GetLog().WriteLog("InfoBirdHost Login");
             ocx_AgentPanel.ActionLogon2("", userName, passWord, 0, "");
         }
 
@@ -156,7 +156,7 @@ namespace WorkStation.UI.CyvaRiaHealth
         /// </summary>
         public void LoginOut()
         {
-            Common.Tools.CommandLog.GetLog().WriteLog("InfoBirdHost LoginOut");
+            global::Common.Tools.CommandLog.GetLog().WriteLog("InfoBirdHost LoginOut");
             ocx_AgentPanel.ActionLogout();
         }
 
@@ -165,7 +165,7 @@ namespace WorkStation.UI.CyvaRiaHealth
         /// </summary>
         public void OffHook()
         {
-            Common.Tools.CommandLog.GetLog().WriteLog("InfoBirdHost OffHook");
+            global::Common.Tools.CommandLog.GetLog().WriteLog("InfoBirdHost OffHook");
             ocx_AgentPanel.ActionOffHook();
             // Set only after the panel call returns, so if that call throws, the stored state
             // stays as it was.
@@ -177,7 +177,7 @@ namespace WorkStation.UI.CyvaRiaHealth
         /// </summary>
         public void OnHook()
         {
-            Common.Tools.CommandLog.GetLog().WriteLog("InfoBirdHost OnHook");
+            global::Common.Tools.CommandLog.GetLog().WriteLog("InfoBirdHost OnHook");
             ocx_AgentPanel.ActionOnHook();
             hookState = 0;
         }

@@ -8,7 +8,7 @@ namespace WorkStation.UI.DrugPartner
 {
     /// <summary>
     /// DrugPartnerList.xaml 的交互逻辑
-    /// 按关键字查询药品搭档(WebGetDrugPartners)，双击打开详情页
+    /// 按关键字查询药品搭档(WebGetDrugPartners)，双击选为推荐的搭档(selectPartners)，查看详情打开详情页
     /// </summary>
     public partial class DrugPartnerList : UserControl
     {
@@ -48,6 +48,15 @@ namespace WorkStation.UI.DrugPartner
         }
 
         private void PartnerList_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            RALTEVEX.Domain.WebService.DrugPartner partner = PartnerList.SelectedItem as RALTEVEX.Domain.WebService.DrugPartner;
+            if (partner != null)
+            {
+                selectPartners.AddPartner(partner);
+            }
+        }
+
+        private void BtnDetail_Click(object sender, RoutedEventArgs e)
         {
             RALTEVEX.Domain.WebService.DrugPartner partner = PartnerList.SelectedItem as RALTEVEX.Domain.WebService.DrugPartner;
             if (partner != null && !string.IsNullOrEmpty(partner.url))

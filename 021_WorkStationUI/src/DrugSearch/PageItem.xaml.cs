@@ -5,14 +5,6 @@ using System.Windows.Input;
 
 namespace WorkStation.UI.DrugSearch
 {
-    /// <summary>
-    /// Carries the number of the page item that was clicked.
-    /// </summary>
-    public class PageItemSelectArgs : EventArgs
-	{
-		public int page;
-	}	
-	
 	/// <summary>
     /// PageItem.xaml 的交互逻辑
     /// </summary>

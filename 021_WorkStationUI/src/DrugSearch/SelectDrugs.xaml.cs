@@ -188,7 +188,7 @@ namespace WorkStation.UI.DrugSearch
             return true;
         }
 
-        public bool AddDrug(RALTEVEX.Domain.Common.DrugInfo drug, Int32 busiType, Boolean autoSelct, Boolean userSelect, int value = 1)
+        public bool AddDrug(RALTEVEX.Domain.Common.DrugInfo drug, Int32 busiType, Boolean autoSelct, Boolean userSelect = false, int value = 1)
         {
             
             try
@@ -781,7 +781,7 @@ namespace WorkStation.UI.DrugSearch
             }
             catch (Exception ex)
             {
-                Common.Tools.UILog.GetLog().WriteLog(ex.ToString());
+                global::Common.Tools.UILog.GetLog().WriteLog(ex.ToString());
             }
         }
 

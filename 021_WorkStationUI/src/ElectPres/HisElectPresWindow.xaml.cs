@@ -192,11 +192,11 @@ namespace WorkStation.UI.ElectPres
                 // needed for every later request.
                 var result = APPMWebService.GetInstance().PcStartBusinessSafe(storeId, DoctorDmn.Instance.fullName, LocalMemoryTempData.HospitalID, 0, 0, ref business);
                            
-                    if (result != FTHResultCode.SUCCESS)
+                    if (result != (int)FTHResultCode.SUCCESS)
                         throw new Exception("启动业务失败," + ErrorHandler.GetWebServiceErr(result));
-                    DoctorDmn.Instance.busiType = 2;
+                    BusinessDmn.Instance.busiType = 2;
                     _businessId = business.busiId;
-                    DoctorDmn.Instance.busiId = _businessId;
+                    BusinessDmn.Instance.busiId = _businessId;
                     isHandling = false;
                     PresUrl = string.Format("{0}?code={1}&busiId={2}",
                       (string)paras["presUrl"], hisCode, auditId.ToString());
@@ -507,7 +507,7 @@ namespace WorkStation.UI.ElectPres
             }
             catch (Exception ex)
             {
-                Common.Tools.BusinessLog.GetLog().WriteLog("HisElectPresWindow SaveImage() 保存处方截图失败：" + ex.ToString());
+                global::Common.Tools.BusinessLog.GetLog().WriteLog("HisElectPresWindow SaveImage() 保存处方截图失败：" + ex.ToString());
             }
             finally
             {
@@ -657,7 +657,7 @@ namespace WorkStation.UI.ElectPres
             }
             catch (Exception ex)
             {
-                Common.Tools.BusinessLog.GetLog().WriteLog("保存处方截图失败：" + ex.ToString());
+                global::Common.Tools.BusinessLog.GetLog().WriteLog("保存处方截图失败：" + ex.ToString());
             }
 
         }

@@ -35,6 +35,14 @@ namespace WorkStation.UI.INTConsult
             BtnReply.Visibility = question == null ? Visibility.Collapsed : Visibility.Visible;
         }
 
+        /// <summary>
+        /// 已回复过评价
+        /// </summary>
+        public void DisableEval()
+        {
+            BtnReply.Visibility = Visibility.Collapsed;
+        }
+
         private void BtnReply_Click(object sender, RoutedEventArgs e)
         {
             bool flag = false;

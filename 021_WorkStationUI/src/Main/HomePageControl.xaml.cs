@@ -2,7 +2,6 @@ using Common.Tools;
 using RALTEVEX.Domain;
 using RALTEVEX.Domain.Auxiliary;
 using RALTEVEX.Domain.WebService;
-using RALTEVEX.HomeUI.Views;
 using System;
 using System.Linq;
 using System.Windows;
@@ -39,11 +38,11 @@ namespace WorkStation.UI.Main
         private SignUserListControl signUserListControl;
         private INTConsultListControl intconsultListControl;
         private MessageListControl messageListControl;
-        private BaseDrugCheckControl drugControl;
+        private DrugSearch.DrugCheckControl drugControl;
         private RvPlanListControl rvPlanListControl;
         private AboutPage aboutPage;
         private SearchUser searchUser;
-        private ScheduleControl scheduleControl; 
+        private Schedule.ScheduleControl scheduleControl; 
         private ScheduleOld.ScheduleControl oldScheduleControl;
         private ApptConsultList apptContsultListControl;
         private RealConsultList realContsultListControl;
@@ -654,7 +653,7 @@ namespace WorkStation.UI.Main
                                 if (!Business.GetInstance().IsPause())
                                 {
                                     Controler.GetInstance().ShowNotice("只有暂停服务状态下可以进行培训", 1.5);
-                                    (sender as MainMenuItem).IsSelected = false;
+                                    (sender as WorkStation.UI.Chat.MainMenuItem).IsSelected = false;
                                 }
                                 else
                                 {

@@ -7,14 +7,6 @@ using System.Windows.Media;
 namespace WorkStation.UI.Sympton
 {
     /// <summary>
-    /// Carries the diagnosis of the row that was picked.
-    /// </summary>
-    public class DiagnosisItemSelectArgs : EventArgs
-    {
-        public RALTEVEX.Domain.WebService.Diagnosis diag;
-    }
-
-    /// <summary>
     /// SymptonAssociationItem.xaml 的交互逻辑
     /// </summary>
     public partial class SymptonAssociationItem : UserControl

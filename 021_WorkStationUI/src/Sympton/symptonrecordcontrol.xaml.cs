@@ -199,7 +199,7 @@ namespace WorkStation.UI.Sympton
         /// <param name="userSex"></param>
         /// <param name="monthAge"></param>
         /// <param name="weight"></param>
-        public void SetUserInfo(string userName, string userSex, int monthAge, double weight, string lastBusiTime, string userPhone, int isOwner)
+        public void SetUserInfo(string userName, string userSex, int monthAge, double weight, string lastBusiTime = "", string userPhone = "", int isOwner = -1)
         {
             try
             {

@@ -43,7 +43,7 @@ namespace WorkStation.UI.User
             // A null user leaves the title and both parts unchanged.
             if (user != null)
             {
-                WindowTitle.Text = (user.nickName.IsNullOrEmpty() ? user.phoneNum : user.nickName) + "的病历资料";
+                WindowTitle.Text = (string.IsNullOrEmpty(user.nickName) ? user.phoneNum : user.nickName) + "的病历资料";
                 userInfo.ShowUserInfo(user);
 
                 healthManagement.SetUserInfo(user);

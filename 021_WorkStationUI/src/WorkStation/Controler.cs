@@ -104,7 +104,7 @@ namespace WorkStation
         private WorkStation.UI.SignUser.SignUserListControl signUserListControl2;
         private WorkStation.UI.RvPlan.RvPlanListControl rvPlanListControl;
 
-        private RALTEVEX.HomeUI.Views.BaseDrugCheckControl drugControl;
+        private WorkStation.UI.DrugSearch.DrugCheckControl drugControl;
         private WorkStation.UI.User.SearchUser searchUserControl;
         private WorkStation.UI.Schedule.ScheduleControl schedulControl;
         private WorkStation.UI.ScheduleOld.ScheduleControl oldSchedulControl;
@@ -292,13 +292,13 @@ namespace WorkStation
         /// The removed control's state is dropped, and anyone still holding the old reference keeps
         /// a detached copy.
         /// </summary>
-        public RALTEVEX.HomeUI.Views.BaseDrugCheckControl DrugControl
+        public WorkStation.UI.DrugSearch.DrugCheckControl DrugControl
         {
             get
             {
                 if (drugControl == null || !drugControl.IsLoaded)
                 {
-                    drugControl = new RALTEVEX.HomeUI.Views.BaseDrugCheckControl();
+                    drugControl = new WorkStation.UI.DrugSearch.DrugCheckControl();
                 }
                 return drugControl;
             }

@@ -26,7 +26,7 @@ namespace WorkStation {
 
         public string DateString = "";
 
-        public RvPlanTimeWin(long userId,long originBusiId,int originBusiType,int type,int id = 0)
+        public RvPlanTimeWin(long userId,long originBusiId,int originBusiType,int type = 0,int id = 0)
         {
             InitializeComponent();
 

@@ -1,5 +1,4 @@
 using RALTEVEX.ChatUI.Models;
-using RALTEVEX.ChatUI.Views.ChatView;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
