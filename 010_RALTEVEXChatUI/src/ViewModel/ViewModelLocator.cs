@@ -26,6 +26,9 @@ namespace RALTEVEX.ChatUI.ViewModel
                 SimpleIoc.Default.Register<RALTEVEX.ChatUI.ViewModels.VideoConsultViewModel>();
                 SimpleIoc.Default.Register<RALTEVEX.ChatUI.ViewModels.ModeCConsultViewModel>();
                 SimpleIoc.Default.Register<RALTEVEX.ChatUI.ViewModels.RHYaoFangConsultViewModel>();
+                SimpleIoc.Default.Register<RALTEVEX.ChatUI.ViewModels.ElemeConsultViewModel>();
+                SimpleIoc.Default.Register<RALTEVEX.ChatUI.ViewModels.SearchDrugViewModel>();
+                SimpleIoc.Default.Register<RALTEVEX.ChatUI.ViewModels.ChooseDrugViewModel>();
             }
         }
 
@@ -55,6 +58,21 @@ namespace RALTEVEX.ChatUI.ViewModel
         public RALTEVEX.ChatUI.ViewModels.RHYaoFangConsultViewModel RHYaoFangConsult
         {
             get { return ServiceLocator.Current.GetInstance<RALTEVEX.ChatUI.ViewModels.RHYaoFangConsultViewModel>(); }
+        }
+
+        public RALTEVEX.ChatUI.ViewModels.ElemeConsultViewModel ElemeConsult
+        {
+            get { return ServiceLocator.Current.GetInstance<RALTEVEX.ChatUI.ViewModels.ElemeConsultViewModel>(); }
+        }
+
+        public RALTEVEX.ChatUI.ViewModels.SearchDrugViewModel SearchDrug
+        {
+            get { return ServiceLocator.Current.GetInstance<RALTEVEX.ChatUI.ViewModels.SearchDrugViewModel>(); }
+        }
+
+        public RALTEVEX.ChatUI.ViewModels.ChooseDrugViewModel ChooseDrug
+        {
+            get { return ServiceLocator.Current.GetInstance<RALTEVEX.ChatUI.ViewModels.ChooseDrugViewModel>(); }
         }
 
         public static void Cleanup()

@@ -66,6 +66,17 @@ namespace RALTEVEX.ChatUI.Views
             });
         }
 
+        private void FirstLevel_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            // 选一级原因后二级列表换成它的子原因
+            (DataContext as ViewModels.NoPassReasonViewModel)?.SelectCommand.Execute(firstLevel.SelectedItem as PrescriptionNoPassNode);
+        }
+
+        private void SecondLevel_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            (DataContext as ViewModels.NoPassReasonViewModel)?.RemarksSelectCommand.Execute((secondLevel.SelectedItem as PrescriptionNoPassNode)?.Reason);
+        }
+
         private void CancleBtn_Click(object sender, RoutedEventArgs e)
         {
             this.Close();
