@@ -165,8 +165,7 @@ namespace BusinessModule.WebService
             try
             {
                 Common.Tools.CommandLog.GetLog().WriteLog("Call Appm GetPharFingers");
-                // Unlike the other calls, this one does not reread AppmUrl and uses the sBaseUrl
-                // value currently held by the instance.
+                sBaseUrl = Common.Tools.ConfigHelper.GetXmlConfig("NetConfig.xml", "AppmUrl");
                 string url = sBaseUrl + "phar!getPharFingerprintInfo.ft";
                 GetFingerParam param = new GetFingerParam();
                 param.tokenId = tokenId;
