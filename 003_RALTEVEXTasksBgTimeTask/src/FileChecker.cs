@@ -134,7 +134,7 @@ namespace RALTEVEX.Tasks.BgTimeTask
             // folder, and `?.` then makes the count 0.
             for (int i = 0; i < fileList?.Count && !StatusInfoDmn.Instance.IsTalk(); i++)
             {
-                string fileName = "";
+                string fileName = fileList[i];
                 var index = fileList[i].LastIndexOf('\\');
                 var vals = fileList[i].Substring(index + 1, fileList[i].Length - index - 1).Split('_');
                 if (vals != null && vals.Length >= 3 && !errFileList.Contains(fileName))

@@ -262,6 +262,20 @@ namespace RALTEVEX.Busi.Manager
 
 			switch (cmdType)
 			{
+				case OpCommandType.WebUploadMobileUserInfo:
+					{
+						PhoneUser user = (PhoneUser)cmd.data;
+						long userId = 0;
+						int res = appm.AddPhoneUserInfo(user, ref userId);
+						if (res == 0)
+						{
+							user.userid = user.userId = userId.ToString();
+							content = user;
+						}
+						else
+							throw new Exception(string.Format("错误码：{0}", res));
+					}
+					break;
 				case OpCommandType.WebModifyMobileUserInfo:
 					{
 						PhoneUser user = (PhoneUser)cmd.data;

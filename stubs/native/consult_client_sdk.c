@@ -64,3 +64,16 @@ int PharmacistSendCustomMsg(const char *msg_block) { return 0; }
 /* Success is the state asked for, given back: 1 after true (SetDealHisPresCmd), 0 after false
  * (SetFreeFromHisPresCmd). */
 int PharmacistSetReview(int state) { return state ? 1 : 0; }
+
+/* The face-recognition calls (BusinessModule.FTFaceImp). No camera is opened and no frame is
+ * sent; the callback is never called (the tests hand frames to FTFaceImp themselves). The camera
+ * calls report 0; a stored face reports 1, the success code FTFaceImp checks. */
+int FaceCameraInit(void *callback, void *userdata) { return 0; }
+int FaceCameraStart(void *hwnd, int w, int h, int *actual_w, int *actual_h, int frame, float scale,
+                    int *left, int *right, int *top, int *bottom)
+{
+    return 0;
+}
+int FaceCameraStop(void) { return 0; }
+int FaceStore(const char *ip, int port, const char *face_path, const char *acc) { return 1; }
+int FaceClear(const char *ip, int port, const char *acc) { return 0; }

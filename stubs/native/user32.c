@@ -5,3 +5,9 @@ int GetLastInputInfo(void *plii)
 {
     return 1;
 }
+
+/* Called by WindowsApi.SetLastInputTime when a business is ended (Business.EndBusiness): does
+ * nothing. */
+void mouse_event(unsigned int flags, int dx, int dy, unsigned int data, void *extra)
+{
+}
