@@ -12,7 +12,13 @@ for src in stubs/native/*.c; do
 done
 
 if [ "${1:-}" = "test" ]; then
-  dotnet test ServiceTerminal.sln
+  log=$(mktemp)
+  status=0
+  dotnet test ServiceTerminal.sln 2>&1 | tee "$log" || status=$?
+  # The plain closing line: "tests: N passed, N failed".
+  sed -nE 's/.*Failed: +([0-9]+), Passed: +([0-9]+).*/tests: \2 passed, \1 failed/p' "$log" | tail -1
+  rm -f "$log"
+  exit $status
 else
   dotnet build ServiceTerminal.sln
 fi

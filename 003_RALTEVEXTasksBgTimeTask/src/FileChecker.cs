@@ -894,8 +894,8 @@ namespace RALTEVEX.Tasks.BgTimeTask
                                     List<string> busiData = null;
                                     JsonHelper.ReadObjectFromFile(fileList[i], ref busiData);
                                     // At least 5 entries are needed for positional arguments 0–4.
-                                    // Entry 5 is read as an int when present, and entry 8 is used
-                                    // as signalPay only when there are more than 9 entries.
+                                    // Entry 5 (consultType) is read as an int, entry 7 (custID) is
+                                    // the sfz and entry 8 is IntHospitalDiagnose, each when present.
                                     if (busiData == null || busiData.Count < 5)
                                     {
                                         throw new Exception("json文件数据异常");
@@ -905,7 +905,7 @@ namespace RALTEVEX.Tasks.BgTimeTask
                                     {
                                         // A missing, empty or non-numeric entry 8 leaves signalPay
                                         // at -1.
-                                        if (busiData.Count > 9 && !String.IsNullOrEmpty(busiData[8]))
+                                        if (busiData.Count > 8 && !String.IsNullOrEmpty(busiData[8]))
                                         {
                                             signalPay = Convert.ToInt32(busiData[8]);
                                         }
@@ -913,7 +913,7 @@ namespace RALTEVEX.Tasks.BgTimeTask
                                     catch
                                     {
                                     }
-                                    int iRet = appm.EndBusiness(busiId, busiData[0], busiData[1], busiData[2], busiData[3], busiData[4], busiData.Count >= 6 ? Convert.ToInt32(busiData[5]) : 0, busiData.Count >= 7 ? busiData[5] : "", signalPay);//缓存文件不提供药师评价、单条处方标记类型
+                                    int iRet = appm.EndBusiness(busiId, busiData[0], busiData[1], busiData[2], busiData[3], busiData[4], busiData.Count >= 6 ? Convert.ToInt32(busiData[5]) : 0, busiData.Count >= 8 ? busiData[7] : "", signalPay);//缓存文件不提供药师评价、单条处方标记类型
                                     if (iRet != 0)
                                     {
                                         if (!errFileList.Contains(busiId.ToString()))

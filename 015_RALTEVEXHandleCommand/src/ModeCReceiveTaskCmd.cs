@@ -92,8 +92,8 @@ namespace RALTEVEX.HandleCommand
                 // A missing or wrong-typed data makes param null, so reading status throws
                 // NullReferenceException. The finally block then reports code 2.
                 var param = simpleReq.data as FastPresAuthParam;
-                // Status 2 is treated as approved and leads to end code -1.
-                if (param.status == 2)//业务医生鉴权
+                // 0 is the approval the consult window sends (2 is its rejection); approval ends with code -1.
+                if (param.status == 0)//业务医生鉴权
                     isApprove = true;
                 //业务医生鉴权上传
                 try

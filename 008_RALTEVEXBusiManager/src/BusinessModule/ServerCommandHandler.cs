@@ -1539,7 +1539,7 @@ namespace RALTEVEX.Busi.Manager
                     // business_record carries its JSON in line 2. If that JSON does not parse,
                     // nothing is saved.
                     JsonHelper.ReadObjectFromStringUtf8<INTConsultWebService.PcLogVo>(arr[2], ref pcLogVo);
-                    CommandLog.GetLog().WriteLog($"收到服务器命令business_record, 业务id: {pcLogVo.BusiId},  json内容:{arr[2]}");
+                    CommandLog.GetLog().WriteLog($"收到服务器命令business_record, 业务id: {pcLogVo?.BusiId},  json内容:{arr[2]}");
 
                     if (pcLogVo != null)
                     {
