@@ -54,6 +54,13 @@ namespace RALTEVEX.Tests
             restore.Add(() => { DoctorDmn.Instance.account = account; DoctorDmn.Instance.fullName = fullName; });
             DoctorDmn.Instance.account = "doc1";
             DoctorDmn.Instance.fullName = "李药师";
+            // a customer or diagnosis an earlier test left (DomainTests) would add uploads to the
+            // end of the business: each test starts without them
+            var inquiry = PatientDmn.Instance.inquiryDmnData;
+            string cust = PatientDmn.Instance.CustName, diag = inquiry.TentativeDiagnosisString, suit = inquiry.MainSuit;
+            restore.Add(() => { PatientDmn.Instance.CustName = cust; inquiry.TentativeDiagnosisString = diag; inquiry.MainSuit = suit; });
+            PatientDmn.Instance.CustName = "";
+            inquiry.TentativeDiagnosisString = inquiry.MainSuit = null;
         }
 
         public void Dispose()

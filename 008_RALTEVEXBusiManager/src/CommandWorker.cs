@@ -335,8 +335,7 @@ namespace RALTEVEX.Busi.Manager
                 {
                     var para = new ResultEventArgs();
                     para.data = 3;
-                    // para is built but not sent; the message carries null.
-                    GalaSoft.MvvmLight.Messaging.Messenger.Default.Send<ResultEventArgs>(null, "SpecialBusiEnd");
+                    GalaSoft.MvvmLight.Messaging.Messenger.Default.Send<ResultEventArgs>(para, "SpecialBusiEnd");
                 }
                 else if (StatusInfoDmn.Instance.IsTalk())
                 {

@@ -347,8 +347,7 @@ namespace RALTEVEX.Busi.Manager
                 //否则是以前的话务业务，直接推送，给APP即可
                 else
                 {
-                    // The non-PC path here always sends an empty drug list.
-                    arrDrugs = GetPrescriptionInfo(null);
+                    arrDrugs = GetPrescriptionInfo(drugs);
                 }
 
                 if (arrDrugs != null)

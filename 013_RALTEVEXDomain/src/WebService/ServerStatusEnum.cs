@@ -10,13 +10,14 @@ namespace RALTEVEX.Domain.WebService
 
     /// <summary>
     /// 业务结束状态(BusinessDmn.endStatus): 0非正常结束, 1药师结束, 2已上传推荐结果, 3投诉, 4黑名单, 5完成, 6已清理
+    /// 也是结束对讲的原因: 用户取消等待时ServerCommandHandler以0结束对讲; 5/6之后再结束对讲不回退状态, 也不挡暂停
     /// </summary>
     public enum EndStatus : int
     {
+        USERCANCELWAIT = 0,
         USERHANDEND = 1,
-        USERCANCELWAIT = 7,
-        USERNETEXCEPTION = 8,
-        USERBREAKAVAILABLE = 9,
+        USERNETEXCEPTION = 5,
+        USERBREAKAVAILABLE = 6,
         CAPP_NODEAL = 10,
     }
 
