@@ -95,6 +95,7 @@ namespace RALTEVEX.Tests
 
             // as App starts the program
             IocManager.Instance.Init();
+            TestHost.WaitForUpdaters();
             Business.GetInstance().Init();
             // what the Login command starts once signed in (the history prescription worker on
             // a thread of its own that plays the WPF thread, see UiThreadHisPresWorker)

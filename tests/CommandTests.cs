@@ -119,6 +119,7 @@ namespace RALTEVEX.Tests
             RALTEVEX.CommonUI.LoginViewModel window = new RALTEVEX.CommonUI.LoginViewModel();
             try
             {
+                TestHost.WaitForUpdaters();
                 Outcome o = Run("Init", null, CallbackOf(window, "ShowInitResult"));
                 Assert.True(o.Ok, Convert.ToString(o.Error));
                 Assert.True(window.IsInitSuccess);   // the window lets the pharmacist log in

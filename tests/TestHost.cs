@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Reflection;
 
 namespace System.Runtime.CompilerServices
@@ -26,6 +27,29 @@ namespace RALTEVEX.Tests
             PropertyInfo setupProperty = typeof(AppDomain).GetProperty("SetupInformationNoCopy", BindingFlags.NonPublic | BindingFlags.Instance);
             AppDomainSetup setup = (AppDomainSetup)setupProperty.GetValue(AppDomain.CurrentDomain, null);
             setup.ApplicationBase = dir + "/";
+        }
+
+        /// <summary>
+        /// Init starts Updater.exe (its stand-in ends at once) and reads the name of every running
+        /// process; under Mono a name is read from /proc when asked, so a process that ends meanwhile
+        /// throws. An Init waits for the Updaters of earlier Inits to end first.
+        /// </summary>
+        internal static void WaitForUpdaters()
+        {
+            for (int i = 0; i < 50; i++)
+            {
+                try
+                {
+                    if (Process.GetProcessesByName("Updater").Length == 0)
+                    {
+                        return;
+                    }
+                }
+                catch (InvalidOperationException)
+                {
+                }
+                System.Threading.Thread.Sleep(100);
+            }
         }
     }
 }

@@ -2743,7 +2743,7 @@ namespace RALTEVEX.Busi.Manager
 		/// codes that are not listed. Example: code -99 with errorMessage "x" gives "x", while code
 		/// -5 always gives its fixed text.
 		/// </summary>
-		private string GetWebServiceErr(int nres, string errorMessage = "")
+		internal static string GetWebServiceErr(int nres, string errorMessage = "")
 		{
 			string strErr = "";
 			switch (nres)
