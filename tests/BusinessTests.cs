@@ -41,13 +41,13 @@ namespace RALTEVEX.Tests
         /// <summary>
         /// Mono's WindowsBase has no Dispatcher.BeginInvoke, by which MvvmLight's DispatcherHelper
         /// hands a command's callback to the WPF thread; here the worker's own thread is that
-        /// thread, so the callback runs on it.
+        /// thread (in place of one an earlier test may have left), so the callback runs on it.
         /// </summary>
         private class UiThreadHisPresWorker : HisPresWorker
         {
             public void Start()
             {
-                thThread = new Thread(() => { DispatcherHelper.Initialize(); DoWork(); });
+                thThread = new Thread(() => { DispatcherHelper.Reset(); DispatcherHelper.Initialize(); DoWork(); });
                 thThread.Start();
             }
         }

@@ -57,6 +57,12 @@ namespace RALTEVEX.Tests
             ResultPoster.Instance.ResultCallback += handler;
             try
             {
+                // OldDataOperator posts a result before it takes that command off its queue, and
+                // drops a command of a type still queued: the one before is let go first
+                const BindingFlags Field = BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+                object dataLock = typeof(OldDataOperator).GetField("dataLock", Field).GetValue(null);
+                List<OldCommand> queued = (List<OldCommand>)typeof(OldDataOperator).GetField("mqDataOperates", Field).GetValue(OldDataOperator.Instance);
+                SpinWait.SpinUntil(() => { lock (dataLock) { return !queued.Any(c => c.type == type); } }, 10000);
                 Assert.Equal(0, call());
                 Assert.True(done.Wait(20000), type + " posted no result");
                 return got;
