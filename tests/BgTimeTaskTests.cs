@@ -89,13 +89,13 @@ namespace RALTEVEX.Tests
             string picture = program.Dir + "TempElectPres/0_301.jpg";
             Assert.True(program.WaitFor(() => Requested("/appm/phar!uploadElectPresPic.ft"), 40));
             Assert.False(File.Exists(picture));
-            // in the OSS store under its date, and that address saved with the business
-            string dir = program.Dir + "OssStore/127.0.0.1/" + DateTime.Now.ToString("yyyy/MM/dd");
-            string stored = Directory.GetFiles(dir, "301_*.jpg").Single();
+            // in the shipped OssConfig's bucket and prescription folder under its date, and that address saved with the business
+            string key = "prescription/" + DateTime.Now.ToString("yyyy/MM/dd");
+            string stored = Directory.GetFiles(program.Dir + "OssStore/127.0.0.1/consult/" + key, "301_*.jpg").Single();
             Assert.Equal("pres 301", File.ReadAllText(stored));
             string save = program.Server.Requests.First(r => r.Path == "/appm/phar!uploadElectPresPic.ft").Text;
             Assert.Contains("\"busiId\":301", save);
-            Assert.Contains(Path.GetFileName(stored), save);
+            Assert.Contains("http://consult.127.0.0.1/" + key + "/" + Path.GetFileName(stored), save.Replace("\\/", "/"));
             // the server refused the other save: it stays queued
             Assert.Contains("\"busiId\":302", program.Server.Requests.First(r => r.Path == "/appm/phar!uploadOnlineElectPresPic.ft").Text);
             Assert.True(File.Exists(program.Dir + "TempElectPres/302.json"));

@@ -1,6 +1,14 @@
+using System;
 using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.IO;
+using System.Media;
+using Common.Tools;
+using RALTEVEX.Domain;
 using RALTEVEX.Trade.OldWebService;
 using WorkStation.UI.Common;
+using WorkStation.UI.CyvaRiaHealth;
 using Xunit;
 
 namespace RALTEVEX.Tests
@@ -8,7 +16,8 @@ namespace RALTEVEX.Tests
     /// <summary>
     /// The code under the third-party workbench pages of the workstation (021): the prescription
     /// that SelnoToControl reads out of the Ali page, fragment by fragment, before the
-    /// rational-use check (HtmlPresCheckControl -> GetHtmlPresRisksFunc).
+    /// rational-use check (HtmlPresCheckControl -> GetHtmlPresRisksFunc); and what the pages take
+    /// from the folder ServiceTerminal's build lays out (the tests run on that layout).
     /// </summary>
     public class WorkStationTests
     {
@@ -52,6 +61,49 @@ namespace RALTEVEX.Tests
             // A fragment without the span leaves the user unparsed instead of failing the check.
             pres.ParseUserFromAli("<div>姓名:</div>");
             Assert.Null(pres.user);
+        }
+
+        // J40: ThirdHealthContainerControl shows the phone strip only when its host can be built;
+        // J39: TrainingControl.ShowInfo opens the configured page in the bundled browser
+        [Fact]
+        public void PhoneStripHostIsBuiltAndTrainingPageOpensInTheBundledBrowser()
+        {
+            // the lookup InfoBirdHost's constructor makes (the host itself needs an X display under Mono)
+            Assert.Null(new ComponentResourceManager(typeof(InfoBirdHost)).GetObject("ocx_AgentPanel.OcxState"));
+
+            string url = ConfigHelper.GetXmlConfig("TrainingConfig.xml", "PageUrl") + "?account=doc1";
+            using (Process browser = Process.Start(AppDomain.CurrentDomain.BaseDirectory + "Chrome49\\chrome.exe", "\"" + url + "\""))
+            {
+                Assert.True(browser.WaitForExit(30000));
+                Assert.Equal(0, browser.ExitCode);
+            }
+        }
+
+        // J13: the new-task window (Mission) rings with the sound the consult type names
+        [Fact]
+        public void NewTaskRingsWithTheSoundItsConsultTypeNames()
+        {
+            BusinessDmn busi = BusinessDmn.Instance;
+            int[] old = { busi.busiType, busi.secBusinessType, busi.subBusinessType };
+            try
+            {
+                busi.busiType = 2;   // a video consult of the 微问诊 kind, a revisit
+                busi.secBusinessType = 10;
+                busi.subBusinessType = 1;
+                SoundPlayer ringer = busi.BusiComeSoundPlayer;
+                Assert.EndsWith("revisit.wav", ringer.SoundLocation);
+                ringer.Load();   // a missing file throws here, as PlayLooping would
+                busi.subBusinessType = 0;
+                Assert.EndsWith("consult.wav", busi.BusiComeSoundPlayer.SoundLocation);
+                busi.busiType = 0;
+                busi.BusiComeSoundPlayer.Load();
+            }
+            finally
+            {
+                busi.busiType = old[0];
+                busi.secBusinessType = old[1];
+                busi.subBusinessType = old[2];
+            }
         }
     }
 }
