@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Specialized;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
+using System.Reflection;
 using System.Runtime.Serialization.Json;
 using System.Security.Cryptography;
 using System.Text;
@@ -13,7 +16,8 @@ namespace RALTEVEX.Tests
 {
     /// <summary>
     /// FingerCollect (007) below its windows: the web server is a loopback HttpListener, the ZZ
-    /// reader is the stand-in in stubs/native, OSS is the folder store of stubs/Aliyun.OSS.
+    /// reader is the stand-in in stubs/native (the test lays the finger's image in its buffer),
+    /// OSS is the folder store of stubs/Aliyun.OSS.
     /// </summary>
     public class FingerCollectTests
     {
@@ -51,22 +55,29 @@ namespace RALTEVEX.Tests
                 Business busi = new Business();
                 Finger.FingerSdk sdk = busi.FingerSdk;
                 Assert.IsType<Finger.ZZFingerSdk>(sdk);
-                Assert.True(sdk.GetFingerForCollect1() && sdk.GetFingerForCollect2() && sdk.GetFingerForCollect3());
-                Assert.True(sdk.MixCollectFingers());
+                string template = Enrol(sdk, 1);
 
-                // the picture, under the key Fingercollection.UploadFingerPic builds
-                string key = "fingerPic/phar01-1-" + DateTime.Now.ToString("yyyyMMdd") + ".png";
+                // the picture, as Fingercollection.DoWork_4 saves the last capture and UploadFingerPic
+                // turns it into a PNG under the key it builds
+                string bmp = AppDomain.CurrentDomain.BaseDirectory + "tempFingerImage.bmp";
                 string picture = AppDomain.CurrentDomain.BaseDirectory + "tempFingerImage.png";
-                byte[] png = { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3 };
-                File.WriteAllBytes(picture, png);
+                Assert.True(sdk.SaveBitmap(bmp));
+                using (Bitmap image = new Bitmap(bmp))
+                {
+                    Assert.Equal(new Size(152, 200), image.Size);
+                    Assert.Equal(Color.FromArgb(1, 1, 1).ToArgb(), image.GetPixel(0, 0).ToArgb());
+                    image.Save(picture, ImageFormat.Png);
+                }
+                File.Delete(bmp);
+                string key = "fingerPic/phar01-1-" + DateTime.Now.ToString("yyyyMMdd") + ".png";
+                byte[] png = File.ReadAllBytes(picture);
                 Assert.True(OssSdk.GetInstance().UploadFile(key, picture, DateTime.Now));
                 File.Delete(picture);
                 Assert.Equal(png, File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "OssStore", "127.0.0.1", "picture", key)));
                 string url = OssSdk.GetInstance().CombineOssUrl(key);
                 Assert.Equal("http://picture.127.0.0.1/" + key, url);
 
-                FingerVO fingerVO = new FingerVO { account = "phar01", finger = 1, fingerPic = url };
-                fingerVO.fingerNo = Encoding.Default.GetString(sdk.GetMixedFingerCode());
+                FingerVO fingerVO = new FingerVO { account = "phar01", finger = 1, fingerPic = url, fingerNo = template };
                 Assert.Equal(0, busi.UploadUserFinger(fingerVO));
                 FingerVO saved = Read<FingerVO>(server.Requests[0].Text);
                 Assert.Equal("phar01", saved.account);
@@ -98,18 +109,23 @@ namespace RALTEVEX.Tests
         public void VerificationGetsSavedFingersOfTheAccountAndMatches()
         {
             const string path = "/phar!getPharFingerprintInfo.ft";
-            using (LoopbackServer server = new LoopbackServer().On(path, "{\"resultCode\":\"0\",\"resultObject\":[{\"account\":\"phar01\",\"finger\":0,\"fingerNo\":\"AAA\"},{\"account\":\"phar01\",\"finger\":1,\"fingerNo\":\"BBB\"}]}"))
+            Business busi = new Business();
+            // templates enrolled from two fingers, one saved as the account's finger 0, the other as 1
+            string first = Enrol(busi.FingerSdk, 1), second = Enrol(busi.FingerSdk, 2);
+            string reply = "{\"resultCode\":\"0\",\"resultObject\":[{\"account\":\"phar01\",\"finger\":0,\"fingerNo\":\"" + first.TrimEnd('\0') + "\"},{\"account\":\"phar01\",\"finger\":1,\"fingerNo\":\"" + second.TrimEnd('\0') + "\"}]}";
+            using (LoopbackServer server = new LoopbackServer().On(path, reply))
             {
                 FingerUtility.AppSettings["WebServerUrl"] = server.BaseUrl;
-                Business busi = new Business();
+                busi = new Business();
                 busi.Account = "phar01";
                 FingerVO[] fingers = busi.GetUserFingerInfo();
                 Assert.Equal("phar01", Read<FingerVO>(server.Requests[0].Text).account);
-                Assert.Equal(new[] { "AAA", "BBB" }, Array.ConvertAll(fingers, f => f.fingerNo));
-                Assert.Equal(1, fingers[1].finger);
-                // as AuthConfirm matches the read finger against each saved template
+                Assert.Equal(new[] { 0, 1 }, Array.ConvertAll(fingers, f => f.finger));
+                // as AuthConfirm matches the read finger against each saved template: only the one it was enrolled with
+                Place(busi.FingerSdk, 2);
                 Assert.True(busi.FingerSdk.GetFingerForLogin());
-                Assert.True(busi.FingerSdk.MatchFingers(Encoding.Default.GetBytes(fingers[0].fingerNo)));
+                Assert.False(busi.FingerSdk.MatchFingers(Encoding.Default.GetBytes(fingers[0].fingerNo)));
+                Assert.True(busi.FingerSdk.MatchFingers(Encoding.Default.GetBytes(fingers[1].fingerNo)));
 
                 // no fingers saved, and a refusal that still carries a list
                 server.On(path, "{\"resultCode\":\"0\",\"resultObject\":[]}");
@@ -117,6 +133,25 @@ namespace RALTEVEX.Tests
                 server.On(path, "{\"resultCode\":\"1\",\"resultObject\":[{\"account\":\"phar01\"}]}");
                 Assert.Null(busi.GetUserFingerInfo());
             }
+        }
+
+        /// <summary>Plays the reader: a finger whose image is every byte <paramref name="finger"/> lies on it.</summary>
+        internal static void Place(Finger.FingerSdk sdk, byte finger)
+        {
+            byte[] image = (byte[])typeof(Finger.ZZFingerSdk).GetField("fingerImageByte", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sdk);
+            for (int i = 0; i < image.Length; i++)
+            {
+                image[i] = finger;
+            }
+        }
+
+        /// <summary>Enrols a finger as Fingercollection does (three captures, merged) and gives the template as uploaded.</summary>
+        internal static string Enrol(Finger.FingerSdk sdk, byte finger)
+        {
+            Place(sdk, finger);
+            Assert.True(sdk.GetFingerForCollect1() && sdk.GetFingerForCollect2() && sdk.GetFingerForCollect3());
+            Assert.True(sdk.MixCollectFingers());
+            return Encoding.Default.GetString(sdk.GetMixedFingerCode());
         }
 
         private static T Read<T>(string json)

@@ -20,7 +20,7 @@ using Xunit;
 namespace RALTEVEX.Tests
 {
     /// <summary>
-    /// The consultation jobs (J14, J16, J18-J20, J22-J26) from what their windows call: Business.X
+    /// The consultation jobs (J14-J16, J18-J20, J22-J26) from what their windows call: Business.X
     /// queued on the command worker, or BusinessWrapper.SyncExecute("Name") on the UI thread (the
     /// test thread plays it), down to the platform, played by a loopback server. Each test starts
     /// from a signed-in pharmacist in a touch-screen (PC) business and puts the business back.
@@ -196,6 +196,23 @@ namespace RALTEVEX.Tests
             }
         }
 
+        // J15/J16: QuickPres and SymptonItem pre-select the first drug a template's names find
+        [Fact]
+        public void QuickPrescriptionPreselectsTheFirstDrugTheNamesFind()
+        {
+            server.On("/appm/drug!getFirstKeyWordDrug.ft", "{\"resultCode\":\"0\",\"resultObject\":{\"id\":12,\"controllpinType\":1}}");
+            object window = new object();
+            ResultEventArgs e = WaitResult(OpCommandType.WebGetFirstKeywordDrugs, () => Assert.Equal(0, Business.GetInstance().WebGetFirstKeywordDrugs("7", new List<string> { "布洛芬" }, window)));
+            Assert.True(e.result, Convert.ToString(e.error));
+            Assert.Same(window, e.sender);   // Controler hands it to that window's ShowFirstKeywordDrugs
+            DBDrugInfo drug = Assert.IsType<DBDrugInfo>(e.data);
+            Assert.Equal(12, drug.id);
+            Assert.Equal(1, drug.drugType);   // a controlled drug
+            string sent = Sent("/appm/drug!getFirstKeyWordDrug.ft");
+            Assert.Contains("布洛芬", sent);
+            Assert.Contains("\"storeId\":\"7\"", sent);
+        }
+
         // J16: Shandong medical insurance, as TentativeDiagnosisControl filters co-drugs
         [Fact]
         public void ShandongInsuranceKeepsOnlyTheDrugsThePlatformMarksInsured()
@@ -314,6 +331,11 @@ namespace RALTEVEX.Tests
             o = Run("RHYaoFangPharUpdatePres", Paras("id", 66L, "pharmacistAccount", "doc1", "pharmacistName", "李药师", "reason", "", "rpStatus", 3, "url", "http://oss/pres.jpg"));
             Assert.True(o.Ok, Convert.ToString(o.Error));
             Assert.Contains("\"rpStatus\":3", Sent("/yf/extern/pharmAuditPres"));
+
+            // a refusal of either platform fails the command, so OutPresWindow retries or shows the error
+            server.On("/fp/inside/updateStatus.ft", "{\"resultCode\":\"-1\"}").On("/yf/extern/pharmAuditPres", "{\"code\":1}");
+            Assert.False(Run("UpdateOutPresStatus", Paras("status", 1, "pharAcct", "doc1", "pharName", "李药师", "reason", "", "busiId", 501L, "fastBusiId", "f77", "url", "http://oss/pres.jpg")).Ok);
+            Assert.False(Run("RHYaoFangPharUpdatePres", Paras("id", 66L, "pharmacistAccount", "doc1", "pharmacistName", "李药师", "reason", "", "rpStatus", 3, "url", "http://oss/pres.jpg")).Ok);
         }
 
         // J24: AcceptConsultViewModel accepts a ModeC task, then the consult window ends it

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using BusinessModule;
 using BusinessModule.WebService;
@@ -182,6 +184,26 @@ namespace RALTEVEX.Tests
                 said = Result(OpCommandType.INTSendMessage, () => business.SendINTMessage(61, 1, "还在吗", "tk", "ak", "fl", 0, null, 0, window));
                 Assert.True(said.result);
                 Assert.Equal(-42, said.data);
+
+                // a picture (2) and a voice message (7) go to the file server (NetConfig FileServerAddr)
+                // first, and the message carries the id it was stored under; the voice file is then deleted
+                server.On("/int/sendDocMessage", Ok);
+                string dir = AppDomain.CurrentDomain.BaseDirectory;
+                File.WriteAllBytes(dir + "chat.jpg", new byte[] { 0xFF, 0xD8, 7 });
+                File.WriteAllBytes(dir + "chat.amr", new byte[] { 0x23, 0x21, 8 });
+                foreach (int type in new[] { 2, 7 })
+                {
+                    string file = dir + (type == 2 ? "chat.jpg" : "chat.amr");
+                    byte[] bytes = File.ReadAllBytes(file);
+                    said = Result(OpCommandType.INTSendMessage, () => business.SendINTMessage(61, type, file, "tk", "ak", "fl", 0, null, 0, window));
+                    Assert.True(said.result, Convert.ToString(said.error));
+                    string id = Regex.Match(Sent("/int/sendDocMessage").Replace("\\/", "/"), "\"content\":\"(group1/M00/[^\"]+)\"").Groups[1].Value;
+                    Assert.EndsWith(Path.GetExtension(file), id);
+                    Assert.Equal(bytes, File.ReadAllBytes(dir + "FdfsStore/127.0.0.1/" + id));
+                }
+                Assert.True(File.Exists(dir + "chat.jpg"));
+                Assert.False(File.Exists(dir + "chat.amr"));
+                File.Delete(dir + "chat.jpg");
             }
             finally
             {

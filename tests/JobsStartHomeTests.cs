@@ -179,8 +179,11 @@ namespace RALTEVEX.Tests
         [Fact]
         public void FingerprintLoginMatchesTheAccountsFingersAndLogsInByFinger()
         {
+            // the account's finger, enrolled (FingerCollect) from what the reader gives here, and another one
+            string enrolled = FingerCollectTests.Enrol(new Finger.ZZFingerSdk(), 0).TrimEnd('\0');
+            string other = FingerCollectTests.Enrol(new Finger.ZZFingerSdk(), 3).TrimEnd('\0');
             server.On("/appm/phar!getDoctorLoginType", "{\"resultCode\":\"0\",\"result\":0}")
-                  .On("/appm/phar!getPharFingerprintInfo.ft", "{\"resultCode\":\"0\",\"resultObject\":[{\"fingerNo\":\"FP-3\"}]}")
+                  .On("/appm/phar!getPharFingerprintInfo.ft", "{\"resultCode\":\"0\",\"resultObject\":[{\"fingerNo\":\"" + other + "\"},{\"fingerNo\":\"" + enrolled + "\"}]}")
                   .On("/appm/phar!fingerprintLogin.ft", "{\"resultCode\":\"-2\",\"msg\":\"x\"}");
             LoginViewModel vm = Window(new LoginViewModel { InitResult = true, IsInitSuccess = true, Account = "doc3" });
             // the reader's capture thread is played by the test (GetUserFingerFunc below)
@@ -198,9 +201,17 @@ namespace RALTEVEX.Tests
             // the fetch's callback (as the window's OnFingersReturn gets it): matched, logged in by that finger
             BusinessWrapper.SyncExecute("WebGetPharFingers", new SimpleRequest { data = "doc3" }, vm.OnFingersReturn);
             Assert.Equal(1, vm.FingerCheckResult);
-            string body = WaitRequest("/appm/phar!fingerprintLogin.ft").Text;
-            Assert.Contains("FP-3", body);
+            string body = WaitRequest("/appm/phar!fingerprintLogin.ft").Text.Replace("\\/", "/");
+            Assert.Contains(enrolled, body);
+            Assert.DoesNotContain(other, body);
             Assert.Contains("doc3", body);
+
+            // only another finger saved: no match, the reader is read again
+            server.On("/appm/phar!getPharFingerprintInfo.ft", "{\"resultCode\":\"0\",\"resultObject\":[{\"fingerNo\":\"" + other + "\"}]}");
+            int logins = server.Requests.Count(r => r.Path == "/appm/phar!fingerprintLogin.ft");
+            BusinessWrapper.SyncExecute("WebGetPharFingers", new SimpleRequest { data = "doc3" }, vm.OnFingersReturn);
+            Assert.Equal("指纹不匹配", vm.FingerErrorTips);
+            Assert.Equal(logins, server.Requests.Count(r => r.Path == "/appm/phar!fingerprintLogin.ft"));
 
             // an account without fingers: told so, and the reader is read again
             server.On("/appm/phar!getPharFingerprintInfo.ft", "{\"resultCode\":\"0\",\"resultObject\":[]}");
@@ -230,7 +241,7 @@ namespace RALTEVEX.Tests
         }
 
         [Fact]
-        public void FaceEnrolmentStoresAFrameOnlyAfterGatheringIsArmed()
+        public void FaceEnrolmentStoresAFrameOnlyAfterGatheringIsArmedAndAFrameIsComparedForLogin()
         {
             List<string> results = new List<string>();
             FaceOprateResultEvent seen = (type, ok, msg) => { lock (results) { results.Add(type + ":" + ok + ":" + msg); } };
@@ -255,6 +266,19 @@ namespace RALTEVEX.Tests
                 // a frame within half a second of the last is not looked at
                 frame.Invoke(null, new object[] { buffer, 16, 0, 0, IntPtr.Zero });
                 Assert.Single(results);
+
+                // face login (J4): LoginViewModel.FaceRecognition asks whether the account has a face,
+                // then StartFaceCompare compares a frame; the answer is the face login's reply
+                Assert.True(FTFaceImp.IsFaceExist("doc5"));
+                FTFaceImp.StartFaceComparison(IntPtr.Zero, "doc5");
+                lastDetect.SetValue(null, DateTime.MinValue);
+                frame.Invoke(null, new object[] { buffer, 16, 0, 0, IntPtr.Zero });
+                Assert.Equal("2:True:{\"resultCode\":\"0\",\"resultObject\":{\"account\":\"doc5\"}}", results[1]);
+                // a reconnect's re-login (HandleReconnect) sends the matched picture again
+                string reply = "";
+                Assert.True(FTFaceImp.ReFaceComparison(ref reply));
+                Assert.Contains("doc5", reply);
+                FTFaceImp.UnInitFace();
             }
             finally
             {

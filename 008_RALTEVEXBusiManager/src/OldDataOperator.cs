@@ -2089,6 +2089,19 @@ namespace RALTEVEX.Busi.Manager
 						content = keywordDrugs;
 					}
 					break;
+				case OpCommandType.WebGetFirstKeywordDrugs:
+					{
+						object[] param = (object[])cmd.data;
+						string storeId = (string)param[0];
+						List<string> drugNames = (List<string>)param[1];
+						DBDrugInfo drug = null;
+						if (appm.GetFirstKeyWordDrugs(storeId, drugNames, ref drug) != 0)
+						{
+							throw new Exception("获取关键字药品失败");
+						}
+						content = drug;
+					}
+					break;
 				case OpCommandType.WebGetCoDrugs:
 					{
 						object[] param = (object[])cmd.data;

@@ -210,7 +210,10 @@ namespace RALTEVEX.HandleCommand
                 PelveNo.Instance.WriteLog(string.Format("BravoLorService UpdatePharPres id:{0},rpStatus:{1}, Account:{2}, reason:{3};", param.id,
                                             param.rpStatus, param.pharmacistAccount, param.notPassReason), PelveNoTypeEnum.None);
 
-                BravoLorService.GetInstance().UpdatePharPres(param);
+                if (!BravoLorService.GetInstance().UpdatePharPres(param))
+                {
+                    throw new Exception("更新药房网处方审核状态失败");
+                }
 
                 //药师审核处方，通知调度服务
                 ConsultSDK.PharmacistPrescriptionCheckResult((simpleReq.paras["url"] as string) +

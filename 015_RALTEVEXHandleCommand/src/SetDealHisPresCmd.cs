@@ -33,9 +33,9 @@ namespace RALTEVEX.HandleCommand
             if (Domain.BusinessDataMng.Instance.IsCanSetHisPresState())
             {
                 int iRet = ConsultSDK.PharmacistSetReview(true);
-                // Only a return of 1 counts as success; any other value is logged and reported as
-                // false.
-                if (iRet == 1)
+                // Only a return of 0 counts as success, as for every call of the SDK; any other
+                // value is logged and reported as false.
+                if (iRet == 0)
                 {
                     PelveNo.Instance.WriteLog("设置处理历史业务状态 PharmacistSetReview(true) 调用成功!", PelveNoTypeEnum.None);
                     return true;

@@ -37,14 +37,17 @@ namespace RALTEVEX.HandleCommand
                 PelveNo.Instance.WriteLog(string.Format("FastPresService.GetInstance().UpdateStatus({0}, {1}, {2}, {3}, {4},  {5});",
                     (int)srq.paras["status"], srq.paras["pharAcct"] as string, srq.paras["pharName"] as string,
                     srq.paras["reason"] as string, (long)srq.paras["busiId"], srq.paras["fastBusiId"] as string), PelveNoTypeEnum.None);
-                FastPresService.GetInstance().UpdateStatus(
+                if (!FastPresService.GetInstance().UpdateStatus(
                     (int)srq.paras["status"],
                     srq.paras["pharAcct"] as string,
                     srq.paras["pharName"] as string,
                     srq.paras["reason"] as string,
                     (long)srq.paras["busiId"],
                     srq.paras["fastBusiId"] as string
-                 );
+                 ))
+                {
+                    throw new Exception("更新处方审核状态失败");
+                }
 
                 // The message is pipe-joined as url|url|status|reason, with url repeated; for
                 // example "u|u|1|ok".

@@ -1,3 +1,5 @@
+#include <stdio.h>
+
 /* Stand-in for consult_client_sdk.dll, the dispatch-server client (BusinessModule.ConsultSDK).
  * Every call reports success (0) and does nothing else: no connection is made, nothing is
  * recorded or sent, out-arguments are left as they are, and the callbacks handed in are never
@@ -61,13 +63,12 @@ int PharmacistCloseUdpConnectionImmediate(void) { return 0; }
 int PharmacistVideoOpenNotification(void) { return 0; }
 int GetTransServers(const char *server_ip, int server_port, char **result) { return 0; }
 int PharmacistSendCustomMsg(const char *msg_block) { return 0; }
-/* Success is the state asked for, given back: 1 after true (SetDealHisPresCmd), 0 after false
- * (SetFreeFromHisPresCmd). */
-int PharmacistSetReview(int state) { return state ? 1 : 0; }
+int PharmacistSetReview(int state) { return 0; }
 
 /* The face-recognition calls (BusinessModule.FTFaceImp). No camera is opened and no frame is
  * sent; the callback is never called (the tests hand frames to FTFaceImp themselves). The camera
- * calls report 0; a stored face reports 1, the success code FTFaceImp checks. */
+ * calls report 0; the face-server calls report 1, the success code FTFaceImp checks: a face is
+ * stored, a face is there for every account, and a picture matches the account's face. */
 int FaceCameraInit(void *callback, void *userdata) { return 0; }
 int FaceCameraStart(void *hwnd, int w, int h, int *actual_w, int *actual_h, int frame, float scale,
                     int *left, int *right, int *top, int *bottom)
@@ -77,3 +78,14 @@ int FaceCameraStart(void *hwnd, int w, int h, int *actual_w, int *actual_h, int 
 int FaceCameraStop(void) { return 0; }
 int FaceStore(const char *ip, int port, const char *face_path, const char *acc) { return 1; }
 int FaceClear(const char *ip, int port, const char *acc) { return 0; }
+int FaceExist(const char *ip, int port, const char *acc) { return 1; }
+
+/* The faces match: the answer is the face login's reply for the account, written into the buffer
+ * of *rsp_buff_len bytes, and *rsp_buff_len becomes its length. */
+int FaceComparison(const char *ip, int port, const char *face_path, const char *acc, const char *req_buff,
+                   int req_buff_len, char *rsp_buff, int *rsp_buff_len)
+{
+    int len = snprintf(rsp_buff, *rsp_buff_len, "{\"resultCode\":\"0\",\"resultObject\":{\"account\":\"%s\"}}", acc);
+    *rsp_buff_len = len < *rsp_buff_len ? len : *rsp_buff_len - 1;
+    return 1;
+}

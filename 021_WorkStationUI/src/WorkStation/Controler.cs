@@ -3507,9 +3507,9 @@ namespace WorkStation
                             chatDrugList.CategoryList.ShowDrugCategorys((DrugCategoryInfo[])args.data);
                         }
                         break;
-                    // Both types are handled the same way. An INTDrugList sender gets the drugs
-                    // directly; otherwise the loaded drug window and the loaded chat drug list
-                    // both get them.
+                    // Both types are handled the same way. An INTDrugList or DrugCheckControl
+                    // sender gets the drugs directly; otherwise the loaded drug window and the
+                    // loaded chat drug list both get them.
                     case OpCommandType.DBGetCommonHerb:
                     case OpCommandType.DBGetDrugs:
                         if (args.sender is WorkStation.UI.INTConsult.INTDrugList)
@@ -3520,6 +3520,14 @@ namespace WorkStation
                                 ShowError("获取药品失败，" + args.error.Message, 1.5);
                             }
                             sender.ShowDrugs((DrugInfo[])args.data);
+                        }
+                        else if (args.sender is WorkStation.UI.DrugSearch.DrugCheckControl)
+                        {
+                            if (!args.result)
+                            {
+                                ShowError("获取药品失败，" + args.error.Message, 1.5);
+                            }
+                            (args.sender as WorkStation.UI.DrugSearch.DrugCheckControl).ShowDrugs((DrugInfo[])args.data);
                         }else
                         {
                             if (drugWindow != null && drugWindow.IsLoaded)
