@@ -2,8 +2,9 @@
 
 /* Stand-in for consult_client_sdk.dll, the dispatch-server client (BusinessModule.ConsultSDK).
  * Every call reports success (0) and does nothing else: no connection is made, nothing is
- * recorded or sent, out-arguments are left as they are, and the callbacks handed in are never
- * called; the tests play the dispatch server by calling them themselves. */
+ * recorded or sent, out-arguments are left as they are (but for the face comparison's reply,
+ * below), and the callbacks handed in are never called; the tests play the dispatch server by
+ * calling them themselves. */
 int ConsultSdkInit(void) { return 0; }
 int ConsultSdkUnit(void) { return 0; }
 int ConsultSetLogMsgCallback(void *callback, void *userdata) { return 0; }
