@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 
 using CefSharp;
 using System.Windows.Threading;
@@ -189,24 +190,7 @@ namespace CefSharpControl
                 // Each UTF-16 unit of the typed text is sent to the page as its own WM_CHAR, so a
                 // surrogate pair goes as two messages. Marking the event handled keeps WPF from
                 // delivering the same text a second time.
-                browser.PreviewTextInput += (obj, args) =>
-                {
-                    try
-                    {
-                        // support many languages by send key event
-                        string letter = args.Text;
-                        for (int i = 0; i < letter.Length; i++)
-                        {
-                            char letter_key = letter[i];
-                            browser.GetBrowser().GetHost().SendKeyEvent(
- WM_CHAR, (int)letter_key, 0);
-                        }
-                        args.Handled = true;
-                    }
-                    catch
-                    {
-                    }
-                };
+                browser.PreviewTextInput += Browser_PreviewTextInput;
                 // This is only reached when nothing above threw. After a failure, bInit stays
                 // false, and the next Loaded event retries Init.
                 bInit = true;
@@ -215,6 +199,25 @@ namespace CefSharpControl
             catch (Exception ex)
             {
                 Common.Tools.UILog.GetLog().WriteLog(ex.ToString());
+            }
+        }
+
+        private void Browser_PreviewTextInput(object sender, TextCompositionEventArgs args)
+        {
+            try
+            {
+                // support many languages by send key event
+                string letter = args.Text;
+                for (int i = 0; i < letter.Length; i++)
+                {
+                    char letter_key = letter[i];
+                    browser.GetBrowser().GetHost().SendKeyEvent(
+ WM_CHAR, (int)letter_key, 0);
+                }
+                args.Handled = true;
+            }
+            catch
+            {
             }
         }
 
@@ -230,10 +233,12 @@ namespace CefSharpControl
 
                     // 网页加载错误
                     browser.LoadError -= Browser_LoadError;
+                    browser.PreviewTextInput -= Browser_PreviewTextInput;
 
                     //菜单
                     browser.MenuHandler = null;
 
+                    browser.Dispose();
                     browser = null;
                 }
 
@@ -248,6 +253,8 @@ namespace CefSharpControl
 
                 //菜单
                 browser.MenuHandler = new MenuHandler();
+
+                browser.PreviewTextInput += Browser_PreviewTextInput;
 
                 // The old browser is removed so that Html only ever holds the current one.
                 if (Html.Children.Count != 0)

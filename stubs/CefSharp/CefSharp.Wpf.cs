@@ -51,6 +51,11 @@ namespace CefSharp.Wpf
         {
         }
 
+        /// <summary>No engine holds a browser for this control, so there is nothing to release.</summary>
+        public void Dispose()
+        {
+        }
+
         private class ZoomCommand : ICommand
         {
             private readonly Action execute;

@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 
 namespace CefSharp
 {
-    public interface IWebBrowser
+    public interface IWebBrowser : IDisposable
     {
     }
 
