@@ -133,9 +133,9 @@ namespace Common.Tools
                 // The name keeps the source extension even though the data is always JPEG encoded.
                 // For example, "a.png" becomes "TempPcPres\a_comb.png".
                 savePath = @"TempPcPres\" + System.IO.Path.GetFileNameWithoutExtension(sourceImagePath) +"_comb"+System.IO.Path.GetExtension(sourceImagePath);
-                // OpenWrite does not truncate. If a longer file already exists, its trailing bytes
+                // Create truncates any existing file, so no trailing bytes from an older file
                 // stay after the new JPEG data.
-                System.IO.FileStream stream = System.IO.File.OpenWrite(savePath);
+                System.IO.FileStream stream = System.IO.File.Create(savePath);
                 jpegBitmap.Save(stream);
                 stream.Flush();
                 stream.Dispose();
@@ -209,9 +209,8 @@ namespace Common.Tools
                 JpegBitmapEncoder jpegBitmap = new JpegBitmapEncoder();
                 var frame = BitmapFrame.Create(render);
                 jpegBitmap.Frames.Add(frame);
-                // OpenWrite does not truncate, so a longer existing file at savePath keeps its
-                // tail bytes.
-                stream = System.IO.File.OpenWrite(savePath);
+                // Create truncates any existing file at savePath, so no old tail bytes remain.
+                stream = System.IO.File.Create(savePath);
                 jpegBitmap.Save(stream);
                 // Clears the encoder and render target once the save is done, to release
                 // references to the rendered frame.
@@ -364,12 +363,13 @@ namespace Common.Tools
         {
             int beginHeight = browser.Height;//记录原来的尺寸
             DateTime dtnow = DateTime.Now;
-            // Polls for up to about 15 seconds. Sleeping blocks the calling thread, and the
+            // Polls for up to about 15 seconds, pumping messages so loading can progress, and the
             // capture runs even if loading never completes.
             while (browser.ReadyState != System.Windows.Forms.WebBrowserReadyState.Complete)
             {//wait load complete
                 if ((DateTime.Now - dtnow).TotalSeconds > 15)
                 { break; }
+                System.Windows.Forms.Application.DoEvents();
                 System.Threading.Thread.Sleep(100);
             }
             // Stretches the control to the full scroll height so the snapshot covers the whole

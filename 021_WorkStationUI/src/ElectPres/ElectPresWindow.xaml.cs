@@ -727,7 +727,7 @@ namespace WorkStation.UI.ElectPres
                 {
                 // The screenshot file must exist before AuthElectPres is called; a write failure
                 // returns false and the decision is not sent.
-                fileStream = System.IO.File.OpenWrite(fileName);
+                fileStream = System.IO.File.Create(fileName);
                 this.jpegBitmapEncoder.Save(fileStream);
                 fileStream.Flush();
                 flag = true;

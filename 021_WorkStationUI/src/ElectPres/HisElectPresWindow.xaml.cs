@@ -497,9 +497,8 @@ namespace WorkStation.UI.ElectPres
 
             try
             {
-                // OpenWrite does not truncate, so a smaller image over an older file keeps the old
-                // trailing bytes.
-                fs = File.OpenWrite(fileName);
+                // Create truncates an existing file, so no old trailing bytes remain.
+                fs = File.Create(fileName);
 
                 jpegBitmapEncoder.Save(fs);
                 fs.Flush();
