@@ -120,10 +120,9 @@ namespace Common.Tools
         {
             try
             {
-                // Encoding.Default is the system ANSI code page. Non-ASCII text encoded this way
-                // may fail to parse, because the serializer expects UTF-8 or UTF-16 unless told
+                // The text is encoded as UTF-8, which is what the serializer expects unless told
                 // otherwise.
-                byte[] date = Encoding.Default.GetBytes(josnStr);
+                byte[] date = Encoding.UTF8.GetBytes(josnStr);
 
                 DataContractJsonSerializer json = new DataContractJsonSerializer(typeof(T));
                 MemoryStream stream = new MemoryStream(date);
