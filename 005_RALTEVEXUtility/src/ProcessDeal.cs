@@ -22,8 +22,8 @@ namespace RALTEVEX.Utility
                 String strtemp = processName;
                 foreach (Process item in myproc)
                 {
-                    // Substring match: a name like "App" also ends "MyApp" and "AppHost".
-                    if (item.ProcessName.Contains(strtemp))
+                    // Exact name match: a name like "App" does not match "MyApp" or "AppHost".
+                    if (item.ProcessName == strtemp)
                     {
                         // Any failure, such as access denied or an exited process, jumps to the
                         // empty catch and stops the loop, so later matches are left running.
@@ -53,7 +53,7 @@ namespace RALTEVEX.Utility
                 if (process.Id != current.Id)
                 {
                     //保证要打开的进程同已经存在的进程来自同一文件路径
-                    if (Assembly.GetExecutingAssembly().Location.Replace("/", @"\") == current.MainModule.FileName)
+                    if (current.MainModule.FileName == process.MainModule.FileName)
 
                     {
                         // Returns the first other process with the same name.
