@@ -8,19 +8,36 @@ namespace RALTEVEX.Utility
     {
         public static void SerializeToXml<T>(string filePath, T obj)
         {
+            string tempPath = filePath + ".tmp";
             try
             {
-                // StreamWriter creates or truncates the file before serializing, so a failed
-                // serialize can leave it empty or partial.
-                using (StreamWriter sw = new StreamWriter(filePath))
+                // Serialize into a temporary file first so a failed serialize leaves the
+                // existing file untouched.
+                using (StreamWriter sw = new StreamWriter(tempPath))
                 {
                     XmlSerializer xsl = new XmlSerializer(typeof(T));
-                    // All exceptions are swallowed; the caller gets no sign that saving failed.
+                    // Exceptions are passed on to the caller after cleanup.
                     xsl.Serialize(sw, obj);
+                }
+                if (File.Exists(filePath))
+                {
+                    File.Replace(tempPath, filePath, null);
+                }
+                else
+                {
+                    File.Move(tempPath, filePath);
                 }
             }
             catch (Exception)
             {
+                try
+                {
+                    File.Delete(tempPath);
+                }
+                catch (Exception)
+                {
+                }
+                throw;
             }
         }
 
