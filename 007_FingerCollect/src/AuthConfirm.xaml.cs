@@ -43,6 +43,7 @@ namespace FingerCollect
         {
             InitializeComponent();
             workThread = new Thread(DoWork);
+            workThread.IsBackground = true;
             workThread.Start();
         }
 
@@ -63,9 +64,18 @@ namespace FingerCollect
                 }
                 bDoWork = true;
 
-                while (ArrTask.Count > 0)
+                while (true)
                 {
-                    switch (ArrTask[0])
+                    int nTask;
+                    lock (ArrTask)
+                    {
+                        if (ArrTask.Count == 0)
+                        {
+                            break;
+                        }
+                        nTask = ArrTask[0];
+                    }
+                    switch (nTask)
                     {
                         case 1:
                             DoWork_1();
@@ -76,7 +86,7 @@ namespace FingerCollect
                     }
                     // The task is removed only after it has run, so ArrTask[0] is the task in
                     // progress.
-                    ArrTask.RemoveAt(0);
+                    lock (ArrTask) { ArrTask.RemoveAt(0); }
                 }
                 bDoWork = false;
             }
@@ -134,7 +144,7 @@ namespace FingerCollect
 
                 LabMes.Content = "正在验证指纹！";
 
-                ArrTask.Add(2);
+                lock (ArrTask) { ArrTask.Add(2); }
                 autoEvent.Set();
             }
             else
@@ -144,7 +154,7 @@ namespace FingerCollect
                 onePrinting.Visibility = Visibility.Visible;
                 ok1.Visibility = Visibility.Hidden;
                 err1.Visibility = Visibility.Hidden;
-                ArrTask.Add(1);
+                lock (ArrTask) { ArrTask.Add(1); }
                 autoEvent.Set();
             }
         }
@@ -177,7 +187,7 @@ namespace FingerCollect
                 onePrinting.Visibility = Visibility.Visible;
                 err1.Visibility = Visibility.Visible;
                 ok1.Visibility = Visibility.Hidden;
-                ArrTask.Add(1);
+                lock (ArrTask) { ArrTask.Add(1); }
                 autoEvent.Set();
             }
         }
@@ -204,7 +214,7 @@ namespace FingerCollect
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            ArrTask.Add(1);
+            lock (ArrTask) { ArrTask.Add(1); }
             autoEvent.Set();
         }
 

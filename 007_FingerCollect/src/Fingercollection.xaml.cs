@@ -60,6 +60,7 @@ namespace FingerCollect
           
             mFingerSdk = fingerSdk;
             workThread = new Thread( DoWork);
+            workThread.IsBackground = true;
             workThread.Start(); 
         }
 
@@ -78,9 +79,18 @@ namespace FingerCollect
                 }
                 bDoWork = true;
 
-                while (ArrTask.Count > 0)
+                while (true)
                 {
-                    switch (ArrTask[0])
+                    int nTask;
+                    lock (ArrTask)
+                    {
+                        if (ArrTask.Count == 0)
+                        {
+                            break;
+                        }
+                        nTask = ArrTask[0];
+                    }
+                    switch (nTask)
                     {
                         case 1:
                             DoWork_1();
@@ -95,7 +105,7 @@ namespace FingerCollect
                             DoWork_4();
                             break;
                     }
-                    ArrTask.RemoveAt(0);
+                    lock (ArrTask) { ArrTask.RemoveAt(0); }
                 }
                 bDoWork = false;
             }
@@ -195,7 +205,7 @@ namespace FingerCollect
                
                 ok3.Visibility = Visibility.Visible;
 
-                ArrTask.Add(4);
+                lock (ArrTask) { ArrTask.Add(4); }
                 autoEvent.Set();
             }
             else
@@ -396,7 +406,7 @@ namespace FingerCollect
                 onePrinting.Visibility = Visibility.Visible;
                 ok1.Visibility = Visibility.Hidden;
 
-                ArrTask.Add(1);
+                lock (ArrTask) { ArrTask.Add(1); }
                 autoEvent.Set();
             }
             else
@@ -413,7 +423,7 @@ namespace FingerCollect
                 twoPrinting.Visibility = Visibility.Visible;
                 ok2.Visibility = Visibility.Hidden;
 
-                ArrTask.Add(2);
+                lock (ArrTask) { ArrTask.Add(2); }
                 autoEvent.Set();
             }
             else
@@ -430,7 +440,7 @@ namespace FingerCollect
                 threePrinting.Visibility = Visibility.Visible;
                 ok3.Visibility = Visibility.Hidden;
 
-                ArrTask.Add(3);
+                lock (ArrTask) { ArrTask.Add(3); }
                 autoEvent.Set();
             }
             else
