@@ -203,6 +203,7 @@ namespace FingerCollect
         /// </summary>
         public int MultiPartUploadFile(string bucketName, string key, string localFileName, DateTime remoteTime)
         {
+            System.IO.FileStream fs = null;
             try
             {
                 lock (this)
@@ -263,7 +264,7 @@ namespace FingerCollect
                     }
                 }
 
-                System.IO.FileStream fs = System.IO.File.Open(localFileName, System.IO.FileMode.Open);
+                fs = System.IO.File.Open(localFileName, System.IO.FileMode.Open);
 
                 // The flag is checked before each part, so a stop takes effect only after the
                 // current part finishes.
@@ -325,6 +326,7 @@ namespace FingerCollect
                 // Runs on every exit, so a retry starts with no stale ETags and
                 // IsMultiPartUploading reports false.
                 partETags.Clear();
+                fs?.Dispose();
                 lock (this)
                 {
                     uploadFlag = false;
