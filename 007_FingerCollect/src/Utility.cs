@@ -21,9 +21,9 @@ namespace FingerCollect
                 string videoType = ".avi";
                 foreach (var file in fileArray)
                 {
-                    string extension = file.Substring(file.LastIndexOf(".") + 1);
+                    string extension = System.IO.Path.GetExtension(file);
                     //只删除当前目录下的.avi文件
-                    if (videoType.IndexOf(extension) > -1)
+                    if (string.Equals(extension, videoType, StringComparison.Ordinal))
                     {
                         // A failed delete, such as a file still playing, ends the whole loop, so
                         // later files are left in place.
