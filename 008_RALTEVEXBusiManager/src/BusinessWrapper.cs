@@ -143,8 +143,8 @@ namespace RALTEVEX.Busi.Manager
         }
         /// <summary>
         /// Resolves and executes the command on a thread-pool thread, then posts the callback to
-        /// the UI thread. The catch here only covers queuing the work item. An exception thrown
-        /// inside the work item is not caught by this method.
+        /// the UI thread. The outer catch here only covers queuing the work item. An exception thrown
+        /// inside the work item is caught there, logged and passed to the callback.
         /// </summary>
         public static void AsyncExecute(string strType, ICommandRequest request, Action<ICommandRespone, bool, Exception> callback)
         {
@@ -153,38 +153,50 @@ namespace RALTEVEX.Busi.Manager
                 CmdAsyncEvent Async = new CmdAsyncEvent(strType, request, callback);
                 ThreadPool.QueueUserWorkItem(obj =>
                 {
-                    CmdAsyncEvent cmdEvent = obj as CmdAsyncEvent;
-                    var command = CommandIocFactory.GetInstance(cmdEvent.strType, true) as ICommand;
-                    ICommandRespone rsp = null;
-                    Exception error = null;
-                    Boolean br = false;
-                    if (command == null)
+                    try
                     {
-                        PelveNo.Instance.WriteLog(string.Format("命令:{0} 反射创建命令对象失败，请检测命令配置文件！", cmdEvent.strType));
-                    }
-                    else
-                    {
-                        PelveNo.Instance.WriteLog(string.Format("命令:{0} 开始执行！", cmdEvent.strType));
-                        br = command.Execute(cmdEvent.request, ref rsp, ref error);
-                        if (!br)
+                        CmdAsyncEvent cmdEvent = obj as CmdAsyncEvent;
+                        var command = CommandIocFactory.GetInstance(cmdEvent.strType, true) as ICommand;
+                        ICommandRespone rsp = null;
+                        Exception error = null;
+                        Boolean br = false;
+                        if (command == null)
                         {
-                            PelveNo.Instance.WriteLog(string.Format("Business Execute failed, cmd:{0} rtv:{1} error:{2}", cmdEvent.strType, br, error));
-                        }
-                    }
-                    //异步切换到主线程
-                    DispatcherHelper.CheckBeginInvokeOnUI(new Action(() =>
-                    {
-                        if (cmdEvent.callback != null)
-                        {
-                            cmdEvent.callback?.Invoke(rsp, br, error);
-                            PelveNo.Instance.WriteLog(string.Format("命令:{0} 回调执行完成！", cmdEvent.strType));
+                            PelveNo.Instance.WriteLog(string.Format("命令:{0} 反射创建命令对象失败，请检测命令配置文件！", cmdEvent.strType));
                         }
                         else
                         {
-                            PelveNo.Instance.WriteLog(string.Format("Business callback is null, cmd:{0} rtv:{1} error:{2}", cmdEvent.strType, br, error));
+                            PelveNo.Instance.WriteLog(string.Format("命令:{0} 开始执行！", cmdEvent.strType));
+                            br = command.Execute(cmdEvent.request, ref rsp, ref error);
+                            if (!br)
+                            {
+                                PelveNo.Instance.WriteLog(string.Format("Business Execute failed, cmd:{0} rtv:{1} error:{2}", cmdEvent.strType, br, error));
+                            }
                         }
-                    }));
-                    PelveNo.Instance.WriteLog(string.Format("命令:{0} AsyncExecute执行结束！", cmdEvent.strType));
+                        //异步切换到主线程
+                        DispatcherHelper.CheckBeginInvokeOnUI(new Action(() =>
+                        {
+                            if (cmdEvent.callback != null)
+                            {
+                                cmdEvent.callback?.Invoke(rsp, br, error);
+                                PelveNo.Instance.WriteLog(string.Format("命令:{0} 回调执行完成！", cmdEvent.strType));
+                            }
+                            else
+                            {
+                                PelveNo.Instance.WriteLog(string.Format("Business callback is null, cmd:{0} rtv:{1} error:{2}", cmdEvent.strType, br, error));
+                            }
+                        }));
+                        PelveNo.Instance.WriteLog(string.Format("命令:{0} AsyncExecute执行结束！", cmdEvent.strType));
+                    }
+                    catch (Exception ex)
+                    {
+                        PelveNo.Instance.WriteLog(string.Format("Business AsynExecute failed, cmd:{0} error:{1}", strType, ex));
+                        try
+                        {
+                            DispatcherHelper.CheckBeginInvokeOnUI(new Action(() => callback?.Invoke(null, false, ex)));
+                        }
+                        catch { }
+                    }
                 }, Async);
             }
             catch (Exception ex)
