@@ -171,8 +171,8 @@ namespace RALTEVEX.Busi.Manager
                             if (result != (int)Result.Suc) throw new Exception("启动业务失败," + message);
 
                             // A busiId that is missing or not numeric parses to 0, which is not
-                            // above 0, so busiId is stored as -1. The later busiId < 0 check does
-                            // not reject that 0, however.
+                            // above 0, so busiId is set to -1 and the later busiId check
+                            // rejects it.
                             long.TryParse(data?.busiId, out busiId);
 
                             if (busiId > 0)
@@ -183,6 +183,7 @@ namespace RALTEVEX.Busi.Manager
                             else
                             {
                                 BusinessDmn.Instance.busiId = -1;
+                                busiId = -1;
                             }
                         }
                     }
@@ -341,8 +342,8 @@ namespace RALTEVEX.Busi.Manager
 
                 // Some branches only assign busiId when the service returns a positive id (for
                 // example the AlmeDor path resets to -1). This catches any branch that still leaves
-                // it negative before dispatch is started.
-                if (busiId < 0) throw new Exception("启动业务失败,数据服务异常");
+                // it negative or 0 before dispatch is started.
+                if (busiId <= 0) throw new Exception("启动业务失败,数据服务异常");
 
                 // 设置调度参数
                 string jsonStr = "";
