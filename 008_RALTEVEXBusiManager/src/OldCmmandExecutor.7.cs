@@ -361,26 +361,28 @@ namespace RALTEVEX.Busi.Manager
 
                             // For example, "TempMp3\\x.wav" gives "TempMp3\\x.mp3".
                             string mp3FileName = audioFile.Replace(".wav", ".mp3");
+                            string wavFileName = audioFile;
                             // The conversion takes several seconds, so it runs in the background
-                            // and the command returns at once. audioFile changes to the MP3 name
-                            // only if conversion succeeds; otherwise the WAV is kept. recordFile
+                            // and the command returns at once. The MP3 name is used only if
+                            // conversion succeeds; otherwise the WAV is kept. recordFile
                             // is set only after that, so it names whichever file is left.
                             Task task = new Task(() =>
                             {
                                 try
                                 {
-                                    if (ConvertToMp3(audioFile, mp3FileName))
+                                    string uploadFile = wavFileName;
+                                    if (ConvertToMp3(wavFileName, mp3FileName))
                                     {
-                                        FileInfo wavfile = new FileInfo(audioFile);
+                                        FileInfo wavfile = new FileInfo(wavFileName);
                                         wavfile.Delete();
-                                        audioFile = mp3FileName;
+                                        uploadFile = mp3FileName;
                                     }
                                     else
                                     {
                                         Common.Tools.CommandLog.GetLog().WriteLog("wav转换mp3文件失败，直接上传wav文件");
                                     }
                                     // 提前记录录像文件，减少上次耗时
-                                    BusinessDmn.Instance.recordFile = audioFile;
+                                    BusinessDmn.Instance.recordFile = uploadFile;
                                     Common.Tools.CommandLog.GetLog().WriteLog("HandleEndTalk set BusinessInfoDmn.Instance.recordFile = ", BusinessDmn.Instance.recordFile);
                                 }
                                 catch
@@ -459,9 +461,12 @@ namespace RALTEVEX.Busi.Manager
                         }
                         else
                         {
-                            // recordMethod 2 recorded with FtCodecSdk, so only that recorder is
-                            // stopped. The ConsultSDK intercom is not stopped here.
+                            // recordMethod 2 recorded with FtCodecSdk, so that recorder is
+                            // stopped. The ConsultSDK intercom is stopped as well.
                             FtCodecSdk.GetInstance().StopRecord();
+                            nr = BusinessModule.ConsultSDK.PharmacistStopVideoIntercom();
+                            if (nr != (int)ResultEnum.SUCCESS)
+                                throw new Exception("调用SDK结束对讲接口异常");
                         }
                         // 录像文件上传改为了单个文件上传，并以文件的名字作为标记，所以不能提前设置，否则结束业务失败时会上传一次录像
                         // 为了实现声网录像和WSDK센터录像相同名字的目的
