@@ -346,7 +346,6 @@ namespace RALTEVEX.Busi.Manager
 						int num2 = FdfsSdk.fdfs_upload_file(xmlConfig, num, filename, intPtr, false);
 						if (num2 != 0)
 						{
-							string text = AppDomain.CurrentDomain.BaseDirectory + picture.Replace("//", "\\");
 							// The per-consultation temp folder is deleted and recreated, so only
 							// the files copied on this failure remain in it.
 							string path = AppDomain.CurrentDomain.BaseDirectory + "TempPres\\" + BusinessDmn.Instance.busiId;
@@ -357,7 +356,11 @@ namespace RALTEVEX.Busi.Manager
 							Directory.CreateDirectory(AppDomain.CurrentDomain.BaseDirectory + "TempPres\\" + BusinessDmn.Instance.busiId);
 							foreach (string picture2 in BusinessDmn.Instance.pictures)
 							{
-								File.Copy(text, path + "\\" + Path.GetFileName(text));
+								if (picture2.Substring(0, 4) != "http")
+								{
+									string text2 = AppDomain.CurrentDomain.BaseDirectory + picture2.Replace("//", "\\");
+									File.Copy(text2, path + "\\" + Path.GetFileName(text2), true);
+								}
 							}
 							Marshal.FreeHGlobal(intPtr);
 							throw new Exception("上传文件服务器失败，" + num2 + filename);
