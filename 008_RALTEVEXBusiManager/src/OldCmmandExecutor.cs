@@ -305,7 +305,8 @@ namespace RALTEVEX.Busi.Manager
 				else
 				{
 					KillUpdater();
-					StartUpdater(lastDocAcct);
+					string accountArg = string.IsNullOrEmpty(lastDocAcct) ? string.Empty : "\"" + lastDocAcct.Replace("\"", string.Empty).TrimEnd('\\') + "\"";
+					Process.Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Updater.exe"), string.Format("ServiceTerminal.exe 5 0 {0}", accountArg));
 				}
 			}
 			catch (Exception ex)
