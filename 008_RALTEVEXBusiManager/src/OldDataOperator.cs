@@ -150,9 +150,12 @@ namespace RALTEVEX.Busi.Manager
 		/// </summary>
 		public void WaitForDataOperate(OldCommand cmd)
 		{
-			if (waitDataCmd != null)
-				return;
-			waitDataCmd = cmd;
+			lock (OldDataOperator.dataLock)
+			{
+				if (waitDataCmd != null || !this.mqDataOperates.Contains(cmd))
+					return;
+				waitDataCmd = cmd;
+			}
 			waitDataEvent.WaitOne(-1);
 			waitDataCmd = null;
 		}
@@ -2621,6 +2624,10 @@ namespace RALTEVEX.Busi.Manager
 						int type = (int)param[2];
 						updateOvertimeParam update = new updateOvertimeParam();
 						int nres = appm.updateOvertime(id, reason, type);
+						if (nres != 0)
+						{
+							throw new Exception($"修改报班列表失败：{GetWebServiceErr(nres)}");
+						}
 					}
 					break;
 				case OpCommandType.WebDeleteOvertime:
