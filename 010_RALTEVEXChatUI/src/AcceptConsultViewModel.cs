@@ -716,7 +716,7 @@ namespace RALTEVEX.ChatUI
                 }
                 // If Show throws (for example because the cached window was closed and cannot be
                 // reopened), a fresh instance is requested with the last argument set to true and
-                // is not shown here; the DoNew calls below then run on that new instance.
+                // shown; the DoNew calls below then run on that new instance.
                 try
                 {
                     ConsultText.Show();
@@ -724,6 +724,7 @@ namespace RALTEVEX.ChatUI
                 catch
                 {
                     ConsultText = RALTEVEX.IocFactory.ConsultWndFactory.Instance.GetInstance("ConsultWindow", BusinessType.ToString(), PcBusinessType.ToString(), true) as Window;
+                    ConsultText.Show();
                 }
 
 
