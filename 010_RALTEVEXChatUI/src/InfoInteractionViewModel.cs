@@ -224,6 +224,15 @@ namespace RALTEVEX.ChatUI
                                 {
                                     wxDrug = drugList?.Find(dl => dl.onsellId == drug.storeSellId);
                                 }
+                                if (wxDrug == null)
+                                {
+                                    wxDrug = drugList?.Find(dl => dl.onsellId == drug.chainSellId || dl.onsellId == drug.storeSellId);
+                                }
+                                if (wxDrug == null)
+                                {
+                                    PelveNo.Instance.WriteLog("AddDrugsToWorkArea 未找到匹配的在售ID!");
+                                    continue;
+                                }
 
                                 // A limit of 0 or less means no cap. For example, with limit 5 and
                                 // a chosen count of 8, Number becomes 5 and a red message reports
