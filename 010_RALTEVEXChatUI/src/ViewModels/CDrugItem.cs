@@ -145,6 +145,11 @@ namespace RALTEVEX.ChatUI.ViewModels
             // IndexOf is -1 and doseStr is the whole field.
             int index = strs[1].IndexOf("次");
             string doseStr = strs?[1].Substring(index + 1, strs[1].Length - index - 1);
+            // "10ml/次": the dose precedes the marker
+            if (string.IsNullOrEmpty(doseStr) && index > 0)
+            {
+                doseStr = strs[1].Substring(0, index).TrimEnd('/');
+            }
             // The character class removes everything except digits, '.', '(', ')' and '|'.
             string dose = Regex.Replace(doseStr, @"[^((0-9)|.)]+", "");
 
