@@ -43,7 +43,6 @@ namespace RALTEVEX.ChatUI.ViewModels
                 if (this.currentPage != value)
                 {
                     this.Set(() => CurrentPage, ref currentPage, value);
-                    this.GetDrugs(this.currentCate,this.currentPage);
 
                     // The common-remedies group takes a positional SimpleRequest (page, page size,
                     // false, nearest store) instead of a GetDrugsRequest, so the two paths must
@@ -63,7 +62,6 @@ namespace RALTEVEX.ChatUI.ViewModels
                             click = (int)OrderType.ASK,
                         };
                         // 加载常用药品数据
-                        this.GetDrugs(req);
                         this.GetCommonDrugs(req, "GetDrugs", this.currentPage);
                     }
                 }
@@ -163,6 +161,7 @@ namespace RALTEVEX.ChatUI.ViewModels
             // The category is stored first because the CurrentPage setter pages within
             // currentCate; selecting a category always restarts at page 1.
             this.currentCate = cate;
+            this.Set(() => CurrentPage, ref currentPage, 1);
             this.GetDrugs(cate, 1);
         }
 
