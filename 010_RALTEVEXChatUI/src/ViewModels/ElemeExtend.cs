@@ -256,6 +256,12 @@ namespace RALTEVEX.ChatUI.ViewModels
         {
             Messenger.Default.Send<string>("正在提交业务信息，请稍等...", "ElmShowWait");
             ELeMeSavePresReq saveReq = CreateElemeSavePresInfo();
+            if (saveReq != null && saveReq.body.drugParams.Count != ElmData.drugInfos.Count)
+            {
+                Messenger.Default.Send<object>(null, "ElmHideWait");
+                Messenger.Default.Send<string>("药品信息有误，无法提交处方", "ShowError");
+                return;
+            }
 
             SimpleRequest request = new SimpleRequest();
             request.data = saveReq;
@@ -381,8 +387,8 @@ namespace RALTEVEX.ChatUI.ViewModels
         }
 
         /// <summary>
-        /// A drug whose upcId cannot be converted to a 64-bit integer is left out silently, so the
-        /// saved list can be shorter than the input. A null list throws.
+        /// A drug whose upcId cannot be converted to a 64-bit integer is left out, so the saved list
+        /// can be shorter than the input; OnConfirm then refuses to submit. A null list throws.
         /// </summary>
         public List<ELeMeSaveDrugInfo> CreateElemeSaveDrugList(List<ELeMeDrugInfo> drugs)
         {
