@@ -181,9 +181,8 @@ namespace RALTEVEX.ChatUI.ViewModels
         private void HandleDiseaseInfos()
         {
             CommandLog.GetLog().WriteLog("HandleDiseaseInfos", FastPresData.symptom);
-            // A null symptom throws here, outside the per-item try, so the exception reaches
-            // OnFastPresData before the wait indicator is hidden.
-            string[] disInfos = FastPresData.symptom.Split(',');
+            // A null symptom is treated as empty text, so no labelled fields are filled.
+            string[] disInfos = (FastPresData.symptom ?? "").Split(',');
             foreach (string disInfo in disInfos)
             {
                 try
