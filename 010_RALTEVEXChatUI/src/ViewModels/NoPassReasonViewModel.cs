@@ -201,6 +201,7 @@ namespace RALTEVEX.ChatUI.ViewModels
                         // previous choice.
                         SecondLevelReasons = null;
                     }
+                    SecondLevelReason = null;
                     // Picking a reason that has no sub-reasons is still enough to submit.
                     CanSubmit = true;
                 }
