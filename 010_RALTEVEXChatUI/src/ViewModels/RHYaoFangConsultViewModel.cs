@@ -1099,7 +1099,12 @@ namespace RALTEVEX.ChatUI.ViewModels
         {
             bool ret = true;
             var builder = new StringBuilder();
-            // This throws if Drugs is null, for example when the request had no medicines.
+            // A null Drugs, for example when the request had no medicines, is refused with a reason.
+            if (prescriptionDrugs == null)
+            {
+                noPrescriptionReason = "药品为空，至少需要一个药品";
+                return false;
+            }
             foreach (var drug in prescriptionDrugs)
             {
                 builder.Append("药品");
