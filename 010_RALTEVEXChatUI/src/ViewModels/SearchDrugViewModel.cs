@@ -164,7 +164,7 @@ namespace RALTEVEX.ChatUI.ViewModels
         {
             Spec.Clear();
             if (string.IsNullOrEmpty(searchStr)) return;
-            IsShowRemoveDuplicates = BusinessDmn.Instance.IsMInsuranceBusiness;
+            IsShowRemoveDuplicates = !BusinessDmn.Instance.IsMInsuranceBusiness;
             // A new search text resets the duplicate filter; repeating the same text keeps it,
             // which the filtered search relies on.
             if (!searchStr.Equals(searchDrugsStr))
