@@ -182,6 +182,8 @@ namespace RALTEVEX.ChatUI.Views
         private void Clear()
         {
             busiId = 0;
+            caseId = 0;
+            caseRecord = null;
             this.medicalRecord.CustName = "";
             this.medicalRecord.Sex = 0;
             this.medicalRecord.Age = 0;
