@@ -75,9 +75,10 @@ namespace RALTEVEX.ChatUI.Views
             instance.subPromptText.Text = subText;
 
             // Blocks until the dialog closes; flag is true only if the confirm button was clicked.
-            instance.ShowDialog();
+            ConfirmModuleWindow window = instance;
+            window.ShowDialog();
 
-            return instance.flag;
+            return window.flag;
         }
 
         public static void End()
