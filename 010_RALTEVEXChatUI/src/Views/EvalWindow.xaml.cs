@@ -18,11 +18,11 @@ namespace RALTEVEX.ChatUI.Views
 
         bool _isSave = false;
         /// <summary>
-        /// 保存了结果
+        /// 新业务到达而关闭
         /// </summary>
         public bool IsNewTaskCancel
         {
-            get { return _isSave; }
+            get { return _isNewTaskCancel; }
         }
 
         private bool _isNewTaskCancel = false;
