@@ -247,6 +247,13 @@ namespace RALTEVEX.ChatUI.Views
             {
                 if (!string.IsNullOrEmpty(presUrl))
                 {
+                    if (browser != null)
+                    {
+                        browser.FrameLoadStart -= Browser_FrameLoadStart;
+                        browser.FrameLoadEnd -= Browser_FrameLoadEnd;
+                        Html.Children.Remove(browser);
+                        browser.Dispose();
+                    }
                     // A new browser is created on each refresh instead of reloading the old one,
                     // and it gets the same load handlers. Nothing happens while presUrl is empty.
                     browser = new ChromiumWebBrowser();
@@ -285,6 +292,7 @@ namespace RALTEVEX.ChatUI.Views
             }
             catch (Exception ex)
             {
+                flag = false;
                 UILog.GetLog().WriteLog(ex.ToString());
             }
         }
@@ -305,6 +313,7 @@ namespace RALTEVEX.ChatUI.Views
             }
             catch (Exception ex)
             {
+                flag = false;
                 UILog.GetLog().WriteLog(ex.ToString());
             }
 

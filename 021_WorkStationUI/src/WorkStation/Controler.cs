@@ -1139,6 +1139,7 @@ namespace WorkStation
             }
             catch (Exception ex)
             {
+                flag = false;
                 UILog.GetLog().WriteLog(ex.ToString());
             }
         }
@@ -1175,6 +1176,7 @@ namespace WorkStation
             }
             catch (Exception ex)
             {
+                flag = false;
                 UILog.GetLog().WriteLog(ex.ToString());
             }
         }
