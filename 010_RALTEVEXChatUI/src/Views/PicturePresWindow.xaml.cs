@@ -269,7 +269,7 @@ namespace RALTEVEX.ChatUI.Views
 
             rotate.Angle += 90;
             // Angles stay in 0..270 when rotating right; mixing left and right turns can give
-            // negative values the drag code does not match.
+            // negative values, which the drag code matches with their positive equivalents.
             if (rotate.Angle == 360)
             {
                 rotate.Angle = 0;
@@ -310,19 +310,19 @@ namespace RALTEVEX.ChatUI.Views
                 translate.Y += (dragEnd.Y - dragStart.Y) / transform.ScaleY;
             }
 
-            if (rotate.Angle == 90)
+            if (rotate.Angle == 90 || rotate.Angle == -270)
             {
                 translate.X += (dragEnd.Y - dragStart.Y) / transform.ScaleY;
                 translate.Y += -(dragEnd.X - dragStart.X) / transform.ScaleX;
             }
 
-            if (rotate.Angle == 180)
+            if (rotate.Angle == 180 || rotate.Angle == -180)
             {
                 translate.X += -(dragEnd.X - dragStart.X) / transform.ScaleX;
                 translate.Y += -(dragEnd.Y - dragStart.Y) / transform.ScaleY;
             }
 
-            if (rotate.Angle == 270)
+            if (rotate.Angle == 270 || rotate.Angle == -90)
             {
                 translate.X += -(dragEnd.Y - dragStart.Y) / transform.ScaleY;
                 translate.Y += (dragEnd.X - dragStart.X) / transform.ScaleX;
@@ -430,12 +430,12 @@ namespace RALTEVEX.ChatUI.Views
                     faceVeryfyWindow = new FaceVeryfyWindow(tilte);
                 }
                 faceVeryfyWindow.ShowDialog();
-                // flag keeps its earlier value if showing the dialog throws, because the exception
-                // is only logged.
+                // If showing the dialog throws, the catch below sets flag to false.
                 flag = faceVeryfyWindow.flag;
             }
             catch (Exception ex)
             {
+                flag = false;
                 Common.Tools.UILog.GetLog().WriteLog(ex.ToString());
             }
         }
@@ -453,6 +453,7 @@ namespace RALTEVEX.ChatUI.Views
             }
             catch (Exception ex)
             {
+                flag = false;
                 Common.Tools.UILog.GetLog().WriteLog(ex.ToString());
             }
         }
@@ -575,9 +576,8 @@ namespace RALTEVEX.ChatUI.Views
             var r = f.ShowDialog().Value;
             if (r)
             {
-                // Starts as true because the reason dialog returned true; each verification step
-                // can set it back to false.
-                var flag = r;
+                // Starts as false; each verification step sets it from its dialog result.
+                var flag = false;
                 if (DoctorDmn.Instance.loginType == (int)LoginTypes.指纹验证)
                 {
                     ShowFingerAuth(ref flag);
@@ -636,6 +636,7 @@ namespace RALTEVEX.ChatUI.Views
 
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
+            e.Cancel = true;
             BtnClose_Click(this, null);
         }
 
