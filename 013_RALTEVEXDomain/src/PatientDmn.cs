@@ -75,9 +75,12 @@ namespace RALTEVEX.Domain
                 PelveNo.Instance.WriteLog(string.Format("CopyFromWxUser UserName:{0}", userInfo.custName), PelveNoTypeEnum.None);
                 PatientInfoDmn.Instance.Sex = GetSexValue(userInfo.custSex);
                 SetAgeObj(userInfo.ageMonth.ToString(), userInfo.custAge);
-                // This assignment always runs, so a zero or negative ageMonth replaces the month
-                // count that SetAgeObj would have left untouched.
-                AgeObj.AgeMonth = userInfo.ageMonth;
+                // A positive ageMonth is kept exactly; otherwise the month count SetAgeObj took
+                // from the age text stays.
+                if (userInfo.ageMonth > 0)
+                {
+                    AgeObj.AgeMonth = userInfo.ageMonth;
+                }
                 PatientInfoDmn.Instance.Weight = userInfo.weight;
                 // Allergy history is only overwritten when the channel supplies one, so an empty
                 // value keeps what is already recorded.
@@ -235,12 +238,12 @@ namespace RALTEVEX.Domain
         /// <summary>
         /// A numeric month value takes priority. "30" gives Age "2", because integer division drops
         /// the remainder, and AgeUnit is left untouched. "8" gives Age "8" with unit "月". A numeric
-        /// month of 0 or less sets nothing, because the age text is then never consulted.
+        /// month of 0 or less falls back to the age text.
         /// </summary>
         private void SetAgeObj(string sMonth, string sAge)
         {
             //首先按年龄按年月设置
-            if (ConvertHelper.IsNumberic(sMonth))
+            if (ConvertHelper.IsNumberic(sMonth) && Convert.ToInt32(sMonth) > 0)
             {
                 int ageMonth = Convert.ToInt32(sMonth);
                 if (ageMonth > 0)
@@ -262,7 +265,7 @@ namespace RALTEVEX.Domain
             else if(!string.IsNullOrEmpty(sAge)){
                 // Age text ending in a digit must be entirely numeric and positive. Otherwise its
                 // last character is treated as a unit and dropped, so "35岁" gives 35. A
-                // non-numeric prefix makes Convert.ToInt32 throw.
+                // non-numeric prefix sets nothing.
                 if (ConvertHelper.IsNumberic(sAge.LastOrDefault().ToString()))
                 {
                     if (ConvertHelper.IsNumberic(sAge) && Convert.ToInt32(sAge) > 0)
@@ -272,8 +275,8 @@ namespace RALTEVEX.Domain
                 }
                 else if(sAge.Count()>1)
                 {
-                    int ageYear = Convert.ToInt32(sAge.Substring(0,sAge.Count()-1));
-                    if (ageYear > 0)
+                    int ageYear;
+                    if (int.TryParse(sAge.Substring(0,sAge.Count()-1), out ageYear) && ageYear > 0)
                     {
                         PatientInfoDmn.Instance.Age = ageYear.ToString();
                     }
