@@ -147,8 +147,8 @@ namespace RALTEVEX.Domain.WebService
             System.Runtime.Serialization.Formatters.Binary.BinaryFormatter objBinaryFormatter =
                 new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
             // BinaryFormatter copies every field, public or private, data member or not, so the
-            // clone is fully deep. UserAlrg, UserDiseaseHistory and any handler attached to
-            // PropertyChanged must also be serializable, or this call throws.
+            // clone is fully deep. The PropertyChanged handlers are not copied, so the clone
+            // starts with none. UserAlrg and UserDiseaseHistory must also be serializable, or this call throws.
             objBinaryFormatter.Serialize(memStream, this);
             // Rewind to the start. After Serialize the position is at the end, and Deserialize
             // would find no data.
@@ -162,6 +162,7 @@ namespace RALTEVEX.Domain.WebService
 
         #region INotifyPropertyChanged 成员
 
+        [field: NonSerialized]
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
 
         #endregion
