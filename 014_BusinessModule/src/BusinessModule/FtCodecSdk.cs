@@ -76,8 +76,10 @@ namespace BusinessModule
 
         /// <summary>
         /// Creates a new native recorder on every call and throws on a nonzero status from
-        /// configuration or callback setup. The audio file is opened before capture starts, so the
-        /// callback has a target when data arrives. Pair with StopRecord.
+        /// configuration or callback setup. A nonzero status from opening audio, video, mic or
+        /// speaker releases the recorder and is returned, so the caller logs it and the talk goes
+        /// on. The audio file is opened before capture starts, so the callback has a target when
+        /// data arrives. Pair with StopRecord.
         /// </summary>
         public int StartRecord(string audioFile,string videoFile)
         {
@@ -108,28 +110,32 @@ namespace BusinessModule
             // FileMode.Create truncates an existing file of the same name.
             this.fileMp3 = new System.IO.FileStream(audioFile, System.IO.FileMode.Create);
             //开启音频采集
-            FCRecorderOpenAudio(this.recorder);
+            ret = FCRecorderOpenAudio(this.recorder);
             if (ret != 0)
             {
-                throw new System.Exception("FCRecorderOpenAudio " + ret);
+                StopRecord();
+                return ret;
             }
             //开启视频采集
-            FCRecorderOpenVideo(this.recorder,"mp4", videoFile);
+            ret = FCRecorderOpenVideo(this.recorder,"mp4", videoFile);
             if (ret != 0)
             {
-                throw new System.Exception("FCRecorderOpenVideo " + ret);
+                StopRecord();
+                return ret;
             }
             //开启麦克风采集
-            FCRecorderOpenMic(this.recorder);
+            ret = FCRecorderOpenMic(this.recorder);
             if (ret != 0)
             {
-                throw new System.Exception("FCRecorderOpenMic " + ret);
+                StopRecord();
+                return ret;
             }
             //开启扬声器采集
-            FCRecorderOpenSpeaker(this.recorder);
+            ret = FCRecorderOpenSpeaker(this.recorder);
             if (ret != 0)
             {
-                throw new System.Exception("FCRecorderOpenSpeaker " + ret);
+                StopRecord();
+                return ret;
             }
             return 0;
 
