@@ -142,6 +142,8 @@ namespace BusinessModule
                 }
 
                 System.IO.FileStream fs = System.IO.File.Open(localFileName, System.IO.FileMode.Open);
+                try
+                {
                 // The flag is checked before each part, so a cancel takes effect between parts; a
                 // part already in flight finishes.
                 for (long j = i; (j < partCount && this.uploadFlag); j++)
@@ -162,8 +164,12 @@ namespace BusinessModule
                     // Counts resumed and new parts, so it can be compared with partCount.
                     i++;
                 }
+                }
+                finally
+                {
                 fs.Close();
                 fs.Dispose();
+                }
 
                 //判断文件的完整性
                 if (i != partCount)
