@@ -189,7 +189,7 @@ namespace RALTEVEX.IocFactory
             }
             else
             {   // 返回默认配置
-                return defaultPara.name;
+                return (defaultPara != null) ? defaultPara.name : "";
             }			
         }
 
@@ -248,7 +248,8 @@ namespace RALTEVEX.IocFactory
             // Any doctorType other than 1, including null, gives 0 without reading configuration.
             if (doctorType == 1)
             {
-                wndType = GetSubOrDefault(key, subKey).type;
+                subPara sub = GetSubOrDefault(key, subKey);
+                wndType = (sub != null) ? sub.type : 0;
             }
             else
             {
@@ -291,12 +292,17 @@ namespace RALTEVEX.IocFactory
 
         public int GetThirdDrugType(string key, string subKey)
         {
-            return GetSubOrDefault(key, subKey).thirdDrugType;
+            subPara sub = GetSubOrDefault(key, subKey);
+            return (sub != null) ? sub.thirdDrugType : 0;
         }
 
         public string GetSoundMsgFile(string key, string subKey, string subBusiType = null)
         {
             subPara sub = GetSubOrDefault(key, subKey);
+            if (sub == null)
+            {
+                return null;
+            }
             string soundMsgFile = sub.soundMsgFile;
             // Unlike GetSubParaName, a null or empty subBusiType is not skipped here. The
             // business-type sound replaces the subPara's only when an entry's type equals it
@@ -311,13 +317,15 @@ namespace RALTEVEX.IocFactory
 
         public int GetIsNeedShowBusiTypeDiag(string key, string subKey)
         {
-            return GetSubOrDefault(key, subKey).isNeedShowBusiTypeDiag;
+            subPara sub = GetSubOrDefault(key, subKey);
+            return (sub != null) ? sub.isNeedShowBusiTypeDiag : 0;
         }
 
         public bool GetIsPhoneNeedCheck(string key, string subKey)
         {
             // Only the value 1 counts as true; every other number gives false.
-            return (GetSubOrDefault(key, subKey).isPhoneNeedCheck == 1) ? true :false;
+            subPara sub = GetSubOrDefault(key, subKey);
+            return (sub != null && sub.isPhoneNeedCheck == 1) ? true :false;
         }
 
         /// <summary>
@@ -328,7 +336,7 @@ namespace RALTEVEX.IocFactory
         /// </summary>
         public object GetInstance(string instanceName, string key, string subKey, bool isNew = false)
         {
-            consultItem item = defaultPara[instanceName];
+            consultItem item = (defaultPara != null) ? defaultPara[instanceName] : null;
             if (!string.IsNullOrEmpty(key))
             {
                 para p = paras.Find(delegate(para paraInfo)
