@@ -26,8 +26,12 @@ namespace FingerCollect
                 request.Timeout = timeOut;
                 request.Method = "GET";
 
-                var response = (HttpWebResponse)request.GetResponse();
-                string resultString = new StreamReader(response.GetResponseStream()).ReadToEnd();
+                string resultString;
+                using (var response = (HttpWebResponse)request.GetResponse())
+                using (var reader = new StreamReader(response.GetResponseStream()))
+                {
+                    resultString = reader.ReadToEnd();
+                }
                 DataContractJsonSerializer resultSerializer = new DataContractJsonSerializer(typeof(T));
                 // The body is read as text and re-encoded as UTF-16, which the JSON reader
                 // accepts.

@@ -85,8 +85,12 @@ namespace BusinessModule.WebService
                 request.Timeout = timeOut;
                 request.ReadWriteTimeout = timeOut;
                 request.Method = "GET";
-                HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-                string responseParam = new StreamReader(response.GetResponseStream()).ReadToEnd();
+                string responseParam;
+                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+                using (var reader = new StreamReader(response.GetResponseStream()))
+                {
+                    responseParam = reader.ReadToEnd();
+                }
                 if (this.recordRsp)
                 {
                     DataServiceLog.GetLog().WriteLog(string.Format("GetHttpData Url:{0}, ResponseParam:{1}", httpUrl, responseParam));
@@ -119,8 +123,12 @@ namespace BusinessModule.WebService
 
                 request.ContentType = "application/json;charset=UTF-8";
 
-                HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-                string responseParam = new StreamReader(response.GetResponseStream()).ReadToEnd();
+                string responseParam;
+                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+                using (var reader = new StreamReader(response.GetResponseStream()))
+                {
+                    responseParam = reader.ReadToEnd();
+                }
                 if (this.recordRsp)
                 {
                     DataServiceLog.GetLog().WriteLog(string.Format("GetHttpData2 Url:{0}, ResponseParam:{1}", httpUrl, responseParam));
@@ -154,9 +162,11 @@ namespace BusinessModule.WebService
 
                 request.ContentType = "application/json;charset=UTF-8";
 
-                HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-                var strwr = new StreamReader(response.GetResponseStream());
-                result = strwr.ReadToEnd();
+                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+                using (var strwr = new StreamReader(response.GetResponseStream()))
+                {
+                    result = strwr.ReadToEnd();
+                }
                 if (this.recordRsp)
                 {
                     DataServiceLog.GetLog().WriteLog(string.Format("GetHttpData2 Url:{0}, ResponseParam:{1}", httpUrl, result));
