@@ -365,10 +365,10 @@ namespace BusinessModule.WebService
                     throw new Exception(result.msg);
                 }
                 caseInfo = result.resultObject;
-                // Convert.ToInt32 accepts only numeric codes: a non-numeric string raises
+                // "success" gives 0. Any other code must be numeric: a non-numeric string raises
                 // FormatException, and a null string gives 0. Here that exception is caught below
                 // and wrapped with the Chinese prefix.
-                return Convert.ToInt32(result.resultCode);
+                return result.resultCode == "success" ? 0 : Convert.ToInt32(result.resultCode);
             }
             catch (Exception ex)
             {
@@ -405,7 +405,7 @@ namespace BusinessModule.WebService
                     throw new Exception(result.msg);
                 }
                 caseInfo = result.resultObject;
-                return Convert.ToInt32(result.resultCode);
+                return result.resultCode == "success" ? 0 : Convert.ToInt32(result.resultCode);
             }
             catch (Exception ex)
             {
@@ -446,7 +446,7 @@ namespace BusinessModule.WebService
                     throw new Exception(result.msg);
                 }
                 caseInfo = result.resultObject;
-                return Convert.ToInt32(result.resultCode);
+                return result.resultCode == "success" ? 0 : Convert.ToInt32(result.resultCode);
             }
             catch (Exception ex)
             {
@@ -481,7 +481,7 @@ namespace BusinessModule.WebService
                 {
                     throw new Exception(result.msg);
                 }
-                return Convert.ToInt32(result.resultCode);
+                return result.resultCode == "success" ? 0 : Convert.ToInt32(result.resultCode);
             }
             catch (Exception ex)
             {
