@@ -266,7 +266,7 @@ namespace BusinessModule.WebService
 						item.companyName = info.companyName;
 						item.picpath = info.pictureUrl;
 						item.spec = info.spec;
-						item.price = (info.price.Length > 0) ? Convert.ToDouble(info.price) : 0.0;
+						item.price = (info.price?.Length > 0) ? Convert.ToDouble(info.price) : 0.0;
 						item.rcmd = info.rcmdDrug;
 						item.controllpinType = info.controllpinType;
 						if (info.controllpinType == 1)
@@ -282,7 +282,7 @@ namespace BusinessModule.WebService
 							item.drugType = info.drugType;
 						}
 						item.isAdvance = info.isHighSale;
-						item.dosage = (info.dosage.Length > 100) ? info.dosage.Substring(0, 100) : info.dosage;
+						item.dosage = (info.dosage?.Length > 100) ? info.dosage.Substring(0, 100) : info.dosage;
 						item.oldDosage = item.dosage;
 						item.apprcode = info.apprNumber;
 						item.isLocalDrug = info.isLocalDrug;
