@@ -52,6 +52,7 @@ namespace BusinessModule.WebService
                 if(result.resultCode == "C00010006")
                 {
                     WxTokenSevice.RefreshToken();
+                    requestUrl = String.Format("{0}queryDrugByErp.ft?token={1}", sBaseUrl, WxTokenSevice.GetInstance().Token);
                     web.PostHttpData2<ThirdDrugParam, Result<List<WxDrug>>>(requestUrl, param, ref result, 15000);
                 }
 
@@ -91,6 +92,7 @@ namespace BusinessModule.WebService
                     if (result.resultCode == "C00010006")
                     {
                         WxTokenSevice.RefreshToken();
+                        requestUrl = String.Format("{0}queryStoreNeedErp.ft?token={1}", sBaseUrl, WxTokenSevice.GetInstance().Token);
                         web.PostHttpData2<ThirdDrugParam, Result<List<WxDrug>>>(requestUrl, param, ref result, 15000);
                     }
 
