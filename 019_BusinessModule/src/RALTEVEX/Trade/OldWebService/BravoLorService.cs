@@ -158,8 +158,8 @@ namespace RALTEVEX.Trade.OldWebService
             oSaveVideo.videoUrl = videoUrl;
             GalvaRexResult<object> oRes = null;
             web.PostHttpData<SaveVideoReq, GalvaRexResult<object>>(sUrl, oSaveVideo, ref oRes, 15000);
-            // Returns the pharmacy's raw code, and callers test it for 0.
-            return oRes.code;
+            // Returns the pharmacy's raw code, or -1 when no reply was parsed; callers test it for 0.
+            return oRes?.code ?? -1;
         }
         /// <summary>
         /// 向药房网发送新处方信息
@@ -180,8 +180,8 @@ namespace RALTEVEX.Trade.OldWebService
             web.PostHttpData<WxYaoFangPresReq, GalvaRexResult<YaoFangAddPresRes>>(sUrl, doctorPresInfo, ref oRes, 15000);
             yaoFangAddPres = oRes?.data;
             // strErr receives the server message even when the code is 0.
-            strErr = oRes.message;
-            return oRes.code;
+            strErr = oRes?.message;
+            return oRes?.code ?? -1;
         }
         /// <summary>
         /// 医生处方信息
@@ -196,7 +196,7 @@ namespace RALTEVEX.Trade.OldWebService
             GalvaRexResult<object> oRes = null;
             web.PostHttpData<BravoLorDoctorPres, GalvaRexResult<object>>(sUrl, doctorPresInfo, ref oRes, 15000);
             // True only when the pharmacy answers with code 0.
-            return oRes.code == 0;
+            return oRes?.code == 0;
         }
         /// <summary>
         /// 药师处方信息
@@ -210,7 +210,7 @@ namespace RALTEVEX.Trade.OldWebService
             string sUrl = sBaseUrl + "extern/pharmAuditPres";//药房网相应的请求接口
             GalvaRexResult<object> oRes = null;
             web.PostHttpData<BravoLorPharAuditPres, GalvaRexResult<object>>(sUrl, pharPresInfo, ref oRes, 15000);
-            return oRes.code == 0;
+            return oRes?.code == 0;
         }
     }
 }
