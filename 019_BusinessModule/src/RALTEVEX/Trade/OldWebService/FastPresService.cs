@@ -83,7 +83,7 @@ namespace RALTEVEX.Trade.OldWebService
             req.busiId = fastBusiId;
             RALTEVEX.Domain.WebService.Result<Object> oRes = null;
             web.PostHttpData<FastPresUpdateRequest, RALTEVEX.Domain.WebService.Result<Object>>(sUrl, req, ref oRes, 15000);
-            return oRes.resultCode == "0";
+            return oRes?.resultCode == "0";
         }
         /// <summary>
         /// Plain GET with the id in the query string. When nothing comes back, detail is null and
@@ -107,7 +107,7 @@ namespace RALTEVEX.Trade.OldWebService
             string sUrl = sBaseUrl + "inside/updateDocStatus.ft";
             RALTEVEX.Domain.WebService.Result<Object> oRes = null;
             web.PostHttpData<FastPresAuthParam, RALTEVEX.Domain.WebService.Result<Object>>(sUrl, param, ref oRes, 15000);
-            return oRes.resultCode == "0";
+            return oRes?.resultCode == "0";
         }
 
         /// <summary>
