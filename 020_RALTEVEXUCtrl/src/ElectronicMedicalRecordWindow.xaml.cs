@@ -509,8 +509,8 @@ namespace RALTEVEX.UCtrl
                     }
                     else
                     {
-                        // On failure, error is dereferenced without a null check.
-                        Messenger.Default.Send<string>(error.Message, "ShowError");
+                        // On failure, the error message is shown, or a general one when error is null.
+                        Messenger.Default.Send<string>(error?.Message ?? "保存病历信息失败", "ShowError");
                     }
                 });
             }
