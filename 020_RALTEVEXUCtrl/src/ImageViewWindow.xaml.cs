@@ -118,6 +118,7 @@ namespace RALTEVEX.UCtrl
                 }
                 else
                 {
+                    loading.Stop();
                     tryCount = 0;
                 }
             }));
