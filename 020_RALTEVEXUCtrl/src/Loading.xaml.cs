@@ -29,6 +29,7 @@ namespace RALTEVEX.UCtrl
         /// </summary>
         public void Start()
         {
+            Visibility = System.Windows.Visibility.Visible;
             image.Visibility = System.Windows.Visibility.Visible;
             // Passing true makes the storyboard controllable. Pause(image) in Stop works only on a
             // storyboard begun this way.
