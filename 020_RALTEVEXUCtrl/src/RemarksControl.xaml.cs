@@ -31,7 +31,7 @@ namespace RALTEVEX.UCtrl
         }
         public void SetToolTip(string toolTip)
         {
-            this.RemarkText.ToolTip = this.ToolTip;
+            this.RemarkText.ToolTip = toolTip;
         }
         private void PopRemarkSelectingList()
         {
