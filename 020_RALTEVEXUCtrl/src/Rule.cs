@@ -125,7 +125,15 @@ namespace RALTEVEX.UCtrl
     {
         public override ValidationResult Validate(object value, System.Globalization.CultureInfo cultureInfo)
         {
-            double d = Convert.ToDouble(ConvertHelper.NarrowToSmall((string)value));
+            double d;
+            try
+            {
+                d = Convert.ToDouble(ConvertHelper.NarrowToSmall((string)value));
+            }
+            catch
+            {
+                return new ValidationResult(false, "输入非法");
+            }
 
             // Accepted range is 0 to 200 inclusive.
             if (d > 200d || d < 0)
@@ -144,7 +152,15 @@ namespace RALTEVEX.UCtrl
     {
         public override ValidationResult Validate(object value, System.Globalization.CultureInfo cultureInfo)
         {
-            double d = Convert.ToDouble(ConvertHelper.NarrowToSmall((string)value));
+            double d;
+            try
+            {
+                d = Convert.ToDouble(ConvertHelper.NarrowToSmall((string)value));
+            }
+            catch
+            {
+                return new ValidationResult(false, "输入非法");
+            }
 
             if (d > 200d || d < 0)
             {
@@ -162,7 +178,15 @@ namespace RALTEVEX.UCtrl
     {
         public override ValidationResult Validate(object value, System.Globalization.CultureInfo cultureInfo)
         {
-            double d = Convert.ToDouble(ConvertHelper.NarrowToSmall((string)value));
+            double d;
+            try
+            {
+                d = Convert.ToDouble(ConvertHelper.NarrowToSmall((string)value));
+            }
+            catch
+            {
+                return new ValidationResult(false, "输入非法");
+            }
 
             if (d > 200d || d < 0)
             {
@@ -236,7 +260,15 @@ namespace RALTEVEX.UCtrl
             // Empty weight is accepted; only non-empty text is range-checked.
             if (!string.IsNullOrEmpty((string)value))
             {
-                double d = Convert.ToDouble(ConvertHelper.NarrowToSmall((string)value));
+                double d;
+                try
+                {
+                    d = Convert.ToDouble(ConvertHelper.NarrowToSmall((string)value));
+                }
+                catch
+                {
+                    return new ValidationResult(false, "输入非法");
+                }
 
                 // Only negatives are rejected here; upper limits come from CheckWeight.
                 if (d < 0 )
@@ -246,9 +278,8 @@ namespace RALTEVEX.UCtrl
 
                 if (result == ValidationResult.ValidResult)
                 {
-                    // This second conversion skips NarrowToSmall, so full-width digits that passed
-                    // the first parse can throw here.
-                    var s = CheckWeight(Convert.ToDouble(value));
+                    // The value already parsed from the narrowed text is reused here.
+                    var s = CheckWeight(d);
                     if (!string.IsNullOrEmpty(s))
                     {
                         result = new ValidationResult(false, s);
