@@ -59,9 +59,8 @@ namespace RALTEVEX.UCtrl
                 //体重校验
                 if (result == ValidationResult.ValidResult)
                 {
-                    // Converts the raw value rather than the narrowed text, so input that only
-                    // passes after NarrowToSmall throws here.
-                    string weight = CheckWeight(Convert.ToDouble(value));
+                    // Converts the narrowed text, matching the checks above.
+                    string weight = CheckWeight(Convert.ToDouble(ConvertHelper.NarrowToSmall((string)value)));
                     if (!string.IsNullOrEmpty(weight))
                     {
                         result = new ValidationResult(false, weight);
@@ -75,7 +74,7 @@ namespace RALTEVEX.UCtrl
             {
                 try
                 {
-                    PatientInfoDmn.Instance.Weight = Convert.ToDouble(value);
+                    PatientInfoDmn.Instance.Weight = Convert.ToDouble(ConvertHelper.NarrowToSmall((string)value));
                 }
                 catch
                 {
