@@ -16,6 +16,13 @@ namespace WorkStation.UI.About
         public LogSelectWindow()
         {
             InitializeComponent();
+            IsVisibleChanged += (s, args) =>
+            {
+                if ((bool)args.NewValue)
+                {
+                    Window_Loaded(s, new RoutedEventArgs());
+                }
+            };
         }
 
         private bool IsNumberic(string value)
@@ -79,8 +86,8 @@ namespace WorkStation.UI.About
         }
 
         /// <summary>
-        /// Loaded fires again each time the window is shown, and the list is cleared first so
-        /// entries are not duplicated.
+        /// Runs on Loaded and again each time the window becomes visible, and the list is cleared
+        /// first so entries are not duplicated.
         /// </summary>
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
