@@ -787,6 +787,10 @@ namespace WorkStation.UI.Chat
                 meauseButton.IsSelected = true;
             }
 
+            if (measureControl == null)
+            {
+                measureControl = controler.MeasureControl;
+            }
             measureControl.ShowMeasureInfo(measure);
         }
 
@@ -829,6 +833,10 @@ namespace WorkStation.UI.Chat
                 meauseButton.IsSelected = true;
             }
 
+            if (treatControl == null)
+            {
+                treatControl = controler.TreatControl;
+            }
             treatControl.ShowTreatInfo(treat);
         }
 
@@ -1556,6 +1564,11 @@ namespace WorkStation.UI.Chat
                 }
                 else
                 {
+                    GalaSoft.MvvmLight.Messaging.Messenger.Default.Unregister<object>(this, "ShowStoreInfo", ShowStoreInfo);
+                    GalaSoft.MvvmLight.Messaging.Messenger.Default.Unregister<PhoneUser>(this, "ShowUserInfo", ShowUserInfo);
+                    GalaSoft.MvvmLight.Messaging.Messenger.Default.Register<object>(this, "ShowStoreInfo", ShowStoreInfo);
+                    GalaSoft.MvvmLight.Messaging.Messenger.Default.Register<PhoneUser>(this, "ShowUserInfo", ShowUserInfo);
+
                     // Init runs its body only once. Later Loaded events, such as when the control
                     // is re-parented, do not add the menu or the conflict handler again.
                     Init();
@@ -1994,11 +2007,12 @@ namespace WorkStation.UI.Chat
                             break;
                         case 1:
                             // drugControl is taken again from controler if it is not loaded. Each
-                            // time that happens, another OnDrugSelected handler is attached to the
+                            // time that happens, the OnDrugSelected handler is attached once to the
                             // returned instance.
                             if (drugControl == null || !drugControl.IsLoaded)
                             {
                                 drugControl = controler.ChatDrugList;
+                                drugControl.ItemSelectedEvent -= OnDrugSelected;
                                 drugControl.ItemSelectedEvent += OnDrugSelected;
                             }
 
@@ -3074,7 +3088,7 @@ namespace WorkStation.UI.Chat
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
         {
             // These must match the registrations made in the constructor. A control loaded again
-            // after this does not register again.
+            // after this registers again in UserControl_Loaded.
             GalaSoft.MvvmLight.Messaging.Messenger.Default.Unregister<object>(this, "ShowStoreInfo", ShowStoreInfo);
             GalaSoft.MvvmLight.Messaging.Messenger.Default.Unregister<PhoneUser>(this, "ShowUserInfo", ShowUserInfo);
         }
