@@ -43,6 +43,7 @@ namespace WorkStation.UI.Chat
             if (m_busi == null) return;
             // Drugs are fetched by userType (0 or 1) and come back through ShowBusinessDrugs on
             // this control; any other value fetches none.
+            DurgsArea.Children.Clear();
             if (busi.userType == 0)
             {
                 BusinessModule.Business.GetInstance().GetBusinessDrugs(busi.busiId, this);
@@ -72,11 +73,10 @@ namespace WorkStation.UI.Chat
             this.Diagnosis.Content = busi.syptmFlag;
             this.Advice.Text = busi.pharmAdvice;
 
+            // Old thumbnails are cleared for every record, with or without images.
+            this.PicsArea.Children.Clear();
             if(busi.list != null && busi.list.Count > 0)
             {
-                // Old thumbnails are cleared only when the new record has images, so a record
-                // without images leaves the previous ones shown.
-                this.PicsArea.Children.Clear();
                 foreach(var processUrl in busi.list)
                 {
                     // Only these image extensions get a thumbnail; other attachments are skipped
@@ -102,10 +102,10 @@ namespace WorkStation.UI.Chat
 
         public void ShowBusinessDrugs(List<BusinessDrug> drugs)
         {
-            // An empty or null list returns before clearing, so earlier drug labels stay visible.
+            // Earlier drug labels are cleared first; an empty or null list then shows none.
+            DurgsArea.Children.Clear();
             if (drugs == null || drugs.Count == 0)
                 return;
-            DurgsArea.Children.Clear();
             foreach (BusinessDrug drug in drugs)
             {
                 Label lab = new Label();

@@ -39,9 +39,9 @@ namespace WorkStation.UI.Chat {
                     this.SymptomText.Text = treat.symptom;
                 }
 
+                // Old thumbnails are cleared for every record, with or without images.
+                this.PicsArea.Children.Clear();
                 if (treat.list != null && treat.list.Count > 0) {
-                    // Existing thumbnails are cleared only when a new non-empty list arrives.
-                    this.PicsArea.Children.Clear();
                     foreach (string path in treat.list) {
                         string extName = Path.GetExtension(path).ToLower();
                         // Only paths with these image extensions get thumbnails; the check ignores
