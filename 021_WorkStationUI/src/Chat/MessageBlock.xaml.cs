@@ -282,15 +282,20 @@ namespace WorkStation.UI.Chat
 
         /// <summary>
         /// Each failed download retries the same URL and picId, at most 20 times in total. The
-        /// one-second Sleep runs on the UI thread, so the window freezes during every wait.
+        /// one-second wait runs on a dispatcher timer, so the window stays responsive meanwhile.
         /// tryCount is never reset, so the limit covers the whole life of this block.
         /// </summary>
         private void PictureFailed()
         {
             if (tryCount < 20)
             {
-                System.Threading.Thread.Sleep(1000);
-                ShowImage(imageUrl, picId);
+                var retryTimer = new System.Windows.Threading.DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
+                retryTimer.Tick += (s, args) =>
+                {
+                    retryTimer.Stop();
+                    ShowImage(imageUrl, picId);
+                };
+                retryTimer.Start();
                 UserLog.GetLog().WriteLog("加载图片失败，重新加载第" + ((tryCount + 1).ToString()) + "次");
                 tryCount++;
             }

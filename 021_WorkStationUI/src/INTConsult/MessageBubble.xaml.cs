@@ -372,15 +372,21 @@ namespace WorkStation.UI.INTConsult
         private Image img;
 
         /// <summary>
-        /// Up to three retries. Thread.Sleep blocks the UI thread for one second on each. imageUrl
-        /// is already the expanded URL, so the "group" prefix is not applied again.
+        /// Up to three retries. Each waits one second on a dispatcher timer, so the UI thread is
+        /// not blocked. imageUrl is already the expanded URL, so the "group" prefix is not applied
+        /// again.
         /// </summary>
         private void PictureFailed()
         {
             if (tryCount < 3)
             {
-                Thread.Sleep(1000);
-                this.ShowImage(imageUrl, messageTime);
+                var retryTimer = new System.Windows.Threading.DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
+                retryTimer.Tick += (s, args) =>
+                {
+                    retryTimer.Stop();
+                    this.ShowImage(imageUrl, messageTime);
+                };
+                retryTimer.Start();
                 UserLog.GetLog().WriteLog("加载图片失败，重新加载第" + (tryCount + 1) + "次");
                 tryCount++;
             }
