@@ -239,15 +239,13 @@ namespace WorkStation.UI.Common
             {
                 HtmlAgilityPack.HtmlDocument hDoc = new HtmlAgilityPack.HtmlDocument();
                 hDoc.LoadHtml(html);
-                // Each span's text is matched by prefix; the prefix lengths (3, 4 or 5) must equal
-                // the full-width-colon labels compared against.
+                // Each span's text is matched by prefix against the full-width-colon labels.
                 HtmlAgilityPack.HtmlNodeCollection spanNodes = hDoc.DocumentNode.SelectNodes("/span");
                 foreach (var spanNode in spanNodes)
                 {
                     string content = spanNode.InnerText.Trim();
-                    // A span shorter than the compared prefix makes Substring throw, which ends
-                    // the loop, so later spans are not read.
-                    if (content.Substring(0, 3) == "姓名：")
+                    // A span matching no label is skipped, and later spans are still read.
+                    if (content.StartsWith("姓名：", StringComparison.Ordinal))
                     {
                         if (user == null)
                         {
@@ -256,7 +254,7 @@ namespace WorkStation.UI.Common
                         // Replace removes every occurrence of the label, not only the leading one.
                         user.Name = content.Replace("姓名：", "");
                     }
-                    else if (content.Substring(0, 3) == "性别：")
+                    else if (content.StartsWith("性别：", StringComparison.Ordinal))
                     {
                         if (user == null)
                         {
@@ -264,7 +262,7 @@ namespace WorkStation.UI.Common
                         }
                         user.Sex = content.Replace("性别：", "");
                     }
-                    else if (content.Substring(0, 3) == "年龄：")
+                    else if (content.StartsWith("年龄：", StringComparison.Ordinal))
                     {
                         if (user == null)
                         {
@@ -272,7 +270,7 @@ namespace WorkStation.UI.Common
                         }
                         user.Age = content.Replace("年龄：", "");
                     }
-                    else if (content.Substring(0, 3) == "体重：")
+                    else if (content.StartsWith("体重：", StringComparison.Ordinal))
                     {
                         if (user == null)
                         {
@@ -280,7 +278,7 @@ namespace WorkStation.UI.Common
                         }
                         user.Weight = content.Replace("体重：", "");
                     }
-                    else if (content.Substring(0, 4) == "肝功能：")
+                    else if (content.StartsWith("肝功能：", StringComparison.Ordinal))
                     {
                         if (user == null)
                         {
@@ -288,7 +286,7 @@ namespace WorkStation.UI.Common
                         }
                         user.Liver = content.Replace("肝功能：", "");
                     }
-                    else if (content.Substring(0, 4) == "肾功能：")
+                    else if (content.StartsWith("肾功能：", StringComparison.Ordinal))
                     {
                         if (user == null)
                         {
@@ -296,7 +294,7 @@ namespace WorkStation.UI.Common
                         }
                         user.Kidney = content.Replace("肾功能：", "");
                     }
-                    else if (content.Substring(0, 5) == "妊娠哺乳：")
+                    else if (content.StartsWith("妊娠哺乳：", StringComparison.Ordinal))
                     {
                         if (user == null)
                         {
@@ -321,10 +319,14 @@ namespace WorkStation.UI.Common
             HtmlAgilityPack.HtmlDocument hDoc = new HtmlAgilityPack.HtmlDocument();
             hDoc.LoadHtml(html);
             HtmlAgilityPack.HtmlNodeCollection pNodes = hDoc.DocumentNode.SelectNodes("/p");
+            if (pNodes == null)
+            {
+                return;
+            }
             foreach (var pNode in pNodes)
             {
                 string content = pNode.InnerText.Trim();
-                if (content.Substring(0, 4) == "过敏史：")
+                if (content.StartsWith("过敏史：", StringComparison.Ordinal))
                 {
                     if (user == null)
                     {
@@ -332,7 +334,7 @@ namespace WorkStation.UI.Common
                     }
                     user.Allergy = content.Replace("过敏史：", "");
                 }
-                else if (content.Substring(0, 5) == "其他病史：")
+                else if (content.StartsWith("其他病史：", StringComparison.Ordinal))
                 {
                     if (user == null)
                     {
@@ -340,7 +342,7 @@ namespace WorkStation.UI.Common
                     }
                     user.History = content.Replace("其他病史：", "");
                 }
-                else if (content.Substring(0, 5) == "家族病史：")
+                else if (content.StartsWith("家族病史：", StringComparison.Ordinal))
                 {
                     if (user == null)
                     {
@@ -411,7 +413,7 @@ namespace WorkStation.UI.Common
                 {
                     nameString = nameString.Substring(ind + 1, nameString.Length - ind - 1);
                 }
-                string name = nameString.Replace(specString, "");
+                string name = string.IsNullOrEmpty(specString) ? nameString : nameString.Replace(specString, "");
 
                 return new HtmlDrugInfo
                 {
