@@ -44,6 +44,7 @@ namespace WorkStation.UI.Common
                 bi.BeginInit();
                 bi.UriSource = new Uri(imgUri);
                 bi.DownloadCompleted += new EventHandler(bi_DownloadCompleted);
+                bi.DownloadFailed += (s, ev) => loading.Stop();
                 //图片加载完成
                 bi.EndInit();
                 // A bitmap that is still downloading after EndInit is shown later by
