@@ -85,22 +85,7 @@ namespace WorkStation.UI.CyvaRiaHealth
                 // Typed text is forwarded one char at a time as WM_CHAR to the browser host and
                 // marked handled, so each character reaches the page once. This handler is
                 // attached every time Init runs.
-                browser.PreviewTextInput += (object obj, TextCompositionEventArgs args) =>
-                {
-                    try
-                    {
-                        string str = args.Text;
-                        for (int i = 0; i < str.Length; i++)
-                        {
-                            char c = str[i];
-                            this.browser.GetBrowser().GetHost().SendKeyEvent(WM_CHAR, (int)c, 0);
-                        }
-                        args.Handled = true;
-                    }
-                    catch
-                    {
-                    }
-                };
+                browser.PreviewTextInput += Browser_PreviewTextInput;
 
                 // UserControl_Loaded checks this flag so that re-loading the control does not
                 // rebuild the browser or add another input handler.
@@ -109,6 +94,23 @@ namespace WorkStation.UI.CyvaRiaHealth
             catch (Exception ex)
             {
                 UILog.GetLog().WriteLog(ex.ToString());
+            }
+        }
+
+        private void Browser_PreviewTextInput(object sender, TextCompositionEventArgs args)
+        {
+            try
+            {
+                string str = args.Text;
+                for (int i = 0; i < str.Length; i++)
+                {
+                    char c = str[i];
+                    this.browser.GetBrowser().GetHost().SendKeyEvent(WM_CHAR, (int)c, 0);
+                }
+                args.Handled = true;
+            }
+            catch
+            {
             }
         }
 
@@ -145,6 +147,8 @@ namespace WorkStation.UI.CyvaRiaHealth
         {
             UserLog.GetLog().WriteLog("美团审方 GetUnHandledPreses 开始执行");
             DateTime st = DateTime.Now;
+            try
+            {
             // GetFrame returns null until a frame named "hashframe" exists; in that case nothing
             // is read and the callback is never invoked, so no broadcast goes out that tick.
             var frame = browser.GetBrowser().GetFrame("hashframe");
@@ -217,6 +221,11 @@ namespace WorkStation.UI.CyvaRiaHealth
                     list = null;
                 }
             }
+            }
+            catch (Exception ex)
+            {
+                UILog.GetLog().WriteLog(ex.ToString());
+            }
         }
 
         /// <summary>
@@ -261,7 +270,9 @@ namespace WorkStation.UI.CyvaRiaHealth
                     this.browser.FrameLoadEnd -= Browser_FrameLoadEnd;
                     this.browser.LoadError -= Browser_LoadError;
                     this.browser.PreviewMouseDown -= Browser_PreviewMouseDown;
+                    this.browser.PreviewTextInput -= Browser_PreviewTextInput;
                     this.browser.MenuHandler = null;
+                    this.browser.Dispose();
                     this.browser = null;
                 }
                 browser = new ChromiumWebBrowser();
@@ -270,6 +281,7 @@ namespace WorkStation.UI.CyvaRiaHealth
                 browser.LoadError += Browser_LoadError;
                 browser.PreviewMouseDown += Browser_PreviewMouseDown;
                 browser.MenuHandler = new MenuHandler();
+                browser.PreviewTextInput += Browser_PreviewTextInput;
 
 
                 // The old browser is removed from the panel here, which leaves the new browser as
