@@ -168,8 +168,8 @@ namespace WorkStation.UI
                                     // The countdown length comes from the "CyvaRiaCountDownNumber"
                                     // setting, defaulting to 600. The two key names are where the
                                     // countdown window's saved top and left positions are stored.
-                                    Controler.GetInstance().ShowBusinessCountDownWindow(RALTEVEX.Tools.FunctionConfigHelper.GetIntValueOrDefault("CyvaRiaCountDownNumber", 600), "pack://application:,,,/RALTEVEX.Resource.Images;component/Image/Default/Main/美团图标@2x.png",
-                                        "CyvaRiaCountDownTop", "CyvaRiaCountDownLeft", Window.GetWindow(this));
+                                    this.Dispatcher.Invoke(() => Controler.GetInstance().ShowBusinessCountDownWindow(RALTEVEX.Tools.FunctionConfigHelper.GetIntValueOrDefault("CyvaRiaCountDownNumber", 600), "pack://application:,,,/RALTEVEX.Resource.Images;component/Image/Default/Main/美团图标@2x.png",
+                                        "CyvaRiaCountDownTop", "CyvaRiaCountDownLeft", Window.GetWindow(this)));
                                 }
                                 else
                                 {
@@ -387,16 +387,7 @@ namespace WorkStation.UI
 
                 // Each typed character is sent to the browser host as WM_CHAR. The event is marked
                 // handled so WPF does not deliver the same text a second time.
-                browser.PreviewTextInput += (obj, args) =>
-                {
-                    string str = args.Text;
-                    for (Int32 i = 0; i < str.Length; i++)
-                    {
-                        Char c = str[i];
-                        browser.GetBrowser().GetHost().SendKeyEvent((Int32)WM.WM_CHAR, (Int32)c, 0);
-                    } 
-                    args.Handled = true;
-                };
+                browser.PreviewTextInput += Browser_PreviewTextInput;
 
                 // The check panel gets its page readers and send-button switch from this control.
                 // It also gets the shrink action.
@@ -412,6 +403,17 @@ namespace WorkStation.UI
             {
                 UILog.GetLog().WriteLog(e.ToString());
             }
+        }
+
+        private void Browser_PreviewTextInput(object sender, TextCompositionEventArgs args)
+        {
+            string str = args.Text;
+            for (Int32 i = 0; i < str.Length; i++)
+            {
+                Char c = str[i];
+                browser.GetBrowser().GetHost().SendKeyEvent((Int32)WM.WM_CHAR, (Int32)c, 0);
+            }
+            args.Handled = true;
         }
 
         public void Reload()
@@ -434,7 +436,9 @@ namespace WorkStation.UI
                     browser.LoadError -= Browser_LoadError;
                     browser.PreviewMouseDown -= Browser_PreviewMouseDown;
                     browser.PreviewMouseWheel -= CefWebBrowser_PreviewMouseWheel;
+                    browser.PreviewTextInput -= Browser_PreviewTextInput;
                     browser.MenuHandler = null;
+                    browser.Dispose();
                     browser = null;
                 }
                
@@ -445,6 +449,7 @@ namespace WorkStation.UI
                 browser.PreviewMouseDown += Browser_PreviewMouseDown;
                 browser.PreviewMouseWheel += CefWebBrowser_PreviewMouseWheel;
                 browser.MenuHandler = new SelnoToControl.MenuHandler();
+                browser.PreviewTextInput += Browser_PreviewTextInput;
 
                 if (Html.Children.Count != 0)
                 {
