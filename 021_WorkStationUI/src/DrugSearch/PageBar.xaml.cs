@@ -64,6 +64,7 @@ namespace WorkStation.UI.DrugSearch
             try
             {
                 Pages.Children.Clear();
+                pageItems.Clear();
 
                 // In the last group only the remaining pages are listed; e.g. 23 pages, group 3
                 // lists pages 21 to 23.
@@ -202,8 +203,8 @@ namespace WorkStation.UI.DrugSearch
                 ItemSelectedEvent(sender, args);
             }
 
-            // Clears only the first selected item whose page is different; pageItems keeps items
-            // from groups already replaced, so older items may stay selected.
+            // Clears only the first selected item whose page is different; pageItems holds only
+            // the items of the group shown.
             foreach (PageItem item in pageItems)
             {
                 if (item.IsSelected)
