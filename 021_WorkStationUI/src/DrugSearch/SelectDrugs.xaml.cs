@@ -520,8 +520,10 @@ namespace WorkStation.UI.DrugSearch
                     }
 
                     drugs = new List<DrugInfo>();
-                    for (Int32 i = 0; i < GetSelectDrugs().Count; i++)
+                    for (Int32 i = 0; i < selectDrugs.Count; i++)
                     {
+                        if (!selectDrugs[i].IsExist)
+                            continue;
                         if (busiType == 2 || busiType == 5 || busiType==3 || busiType==9)
                         {
                             if (DoctorDmn.Instance.IsDoctor)
