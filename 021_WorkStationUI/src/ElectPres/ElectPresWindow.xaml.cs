@@ -907,6 +907,11 @@ namespace WorkStation.UI.ElectPres
                         this.totalFailContinuously = 0;
                         }
                     }
+                if (!ImageHelper.IsPictureHasContent(bitmap))
+                    {
+                    bitmap?.Dispose();
+                    throw new Exception("浏览器截图为空");
+                    }
                 TimeSpan timeSpan = DateTime.Now - begin;
                 UserLog.GetLog().WriteLog(string.Format("浏览器截图完成，耗时 {0} ms", timeSpan.TotalMilliseconds));
                 begin = DateTime.Now;

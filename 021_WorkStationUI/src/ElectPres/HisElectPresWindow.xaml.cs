@@ -637,6 +637,12 @@ namespace WorkStation.UI.ElectPres
                     totalFailContinuously = 0;
                 }
 
+                if (!ImageHelper.IsPictureHasContent(bitmap))
+                {
+                    bitmap?.Dispose();
+                    throw new Exception("浏览器截图为空");
+                }
+
                TimeSpan ts1 = DateTime.Now - begin;
                 UserLog.GetLog().WriteLog(string.Format("浏览器截图完成，耗时 {0} ms", ts1.TotalMilliseconds));
 
