@@ -139,22 +139,8 @@ namespace WorkStation.UI.Eleme
 
                 CommandLog.GetLog().WriteLog(string.Format("ElemeHealthControl Init browser.Address = {0}", this.url));
                 // This handler is attached on every Init call, and Init runs only while bInit is
-                // false. The browser built by Refresh never gets this handler.
-                browser.PreviewTextInput += (object obj, TextCompositionEventArgs args) =>
-                {
-                    var text = args.Text;
-                    for (int i = 0; i < text.Length; i++)
-                     {
-                        var ch = text[i];
-                        //发送WM_CHAR，可以输入中文
-                        var browserHost = browser.GetBrowser().GetHost();
-                        // Each character is sent as a separate WM_CHAR so text committed by an
-                        // input method, such as Chinese, reaches the page. Handled is set
-                        // afterwards so WPF does not deliver the same text a second time.
-                        browserHost.SendKeyEvent(WM_CHAR, ch, 0);
-                    }                   
-                    args.Handled = true;
-                };
+                // false. The browser built by Refresh gets the same Browser_PreviewTextInput.
+                browser.PreviewTextInput += Browser_PreviewTextInput;
                 bInit = true;
             }
             catch (Exception ex)
@@ -187,7 +173,10 @@ namespace WorkStation.UI.Eleme
                     browser.LoadError -= Browser_LoadError; //当网页加载出错后 触发此事件
                     browser.PreviewMouseDown -= Browser_PreviewMouseDown;
                     browser.PreviewMouseWheel -= CefWebBrowser_PreviewMouseWheel;
+                    browser.PreviewTextInput -= Browser_PreviewTextInput;
                     browser.MenuHandler = null;
+                    this.Html.Children.Remove(browser);
+                    browser.Dispose();
                     this.browser = null;
                 }
                 browser = new ChromiumWebBrowser();
@@ -197,6 +186,7 @@ namespace WorkStation.UI.Eleme
                 browser.LoadError += Browser_LoadError; //当网页加载出错后 触发此事件
                 browser.PreviewMouseDown += Browser_PreviewMouseDown;
                 browser.PreviewMouseWheel += CefWebBrowser_PreviewMouseWheel;
+                browser.PreviewTextInput += Browser_PreviewTextInput;
 
                 // The old browser is removed from the visual tree before the new one is added, so
                 // the panel holds only one browser.
@@ -227,6 +217,22 @@ namespace WorkStation.UI.Eleme
 
         private void Browser_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
+        }
+
+        private void Browser_PreviewTextInput(object sender, TextCompositionEventArgs args)
+        {
+            var text = args.Text;
+            for (int i = 0; i < text.Length; i++)
+            {
+                var ch = text[i];
+                //发送WM_CHAR，可以输入中文
+                var browserHost = browser.GetBrowser().GetHost();
+                // Each character is sent as a separate WM_CHAR so text committed by an
+                // input method, such as Chinese, reaches the page. Handled is set
+                // afterwards so WPF does not deliver the same text a second time.
+                browserHost.SendKeyEvent(WM_CHAR, ch, 0);
+            }
+            args.Handled = true;
         }
 
 
