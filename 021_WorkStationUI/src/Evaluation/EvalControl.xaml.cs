@@ -102,13 +102,6 @@ namespace WorkStation.UI.Evaluation
 
 
                         sbusiNode.Children.Add(cb);
-                        if (str.Length >= 5)
-                        {
-                            if (str[4].Trim() == "1")
-                            {
-                                cb.IsChecked = true;
-                            }
-                        }
                         if (str.Length >= 6)
                         {
                             if (str[5].Trim() == "1")
@@ -127,6 +120,13 @@ namespace WorkStation.UI.Evaluation
 
 
                         cbOptions.Add(cb, Convert.ToInt32(str[0]));
+                        if (str.Length >= 5)
+                        {
+                            if (str[4].Trim() == "1")
+                            {
+                                cb.IsChecked = true;
+                            }
+                        }
                     }
                     // The service statistics group is shown only to doctors. Its checkboxes are
                     // still built and registered in cbOptions either way.
@@ -371,6 +371,8 @@ namespace WorkStation.UI.Evaluation
                 {
                     SubmmitedEvent("尚未反馈",false);
                 }
+                BtnSubbmit.Visibility = Visibility.Visible;
+                lbSubmmiting.Visibility = Visibility.Collapsed;
                 Controler.GetInstance().ShowError("反馈提交失败," + error.Message, 1.5);
             }
         }
