@@ -61,7 +61,7 @@ namespace WorkStation.UI.INTConsult
 
         public void Init()
         {
-            if (DoctorDmn.Instance.IsAccountValid)
+            if (!DoctorDmn.Instance.IsAccountValid)
             {
                 return;
             }
