@@ -215,6 +215,7 @@ namespace WorkStation.UI
                 {
                     ShowMsg("正在自动登录中", 1);
                     Thread.Sleep(1000);
+                    this.BtnLogin.IsEnabled = true;
                     AutoLogin();
                 } 
                 else
@@ -413,7 +414,7 @@ namespace WorkStation.UI
 
         private void Window_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.Key == Key.Enter)
+            if (e.Key == Key.Enter && this.BtnLogin.IsEnabled)
             {
                 this.BtnLogin_Click(null, null);
             }
