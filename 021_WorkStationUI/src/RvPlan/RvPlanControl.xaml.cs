@@ -371,11 +371,15 @@ namespace WorkStation.UI.RvPlan
                         StartRV(this.ReVR);
                         break;
                     case 1://修改计划
-                        // ShowDialog blocks until the window closes, and the request then uses
-                        // whatever DateString it holds. The answer arrives in ShowResult with type
+                        // ShowDialog blocks until the window closes, and the request is only sent
+                        // when a DateString was chosen. The answer arrives in ShowResult with type
                         // 1.
                         RvPlanTimeWin planWin = new RvPlanTimeWin(rvPlan.userId, rvPlan.originBusiId, rvPlan.originType, 1, rvPlan.id);
                         planWin.ShowDialog();
+                        if (string.IsNullOrEmpty(planWin.DateString))
+                        {
+                            break;
+                        }
 
                         var req = new BusinessModule.WebService.INTConsultWebService.AddRVPlanReq();
                         req.originType = rvPlan.originType;
