@@ -42,6 +42,7 @@ namespace WorkStation.UI.Schedule
         /// </summary>
         ScheduleGridItem[,] scheduleItemMatrix;                             //Grid元素矩阵
         bool bInit;                                                         //是否已经初始化
+        bool bUnSelectingAll;                                               //是否正在清空全部选中
         /// <summary>
         /// Captured once per Init. Past-slot marking, the 24-hour cancel rule and the delete filter
         /// all measure from this moment, not from the live clock.
@@ -89,10 +90,8 @@ namespace WorkStation.UI.Schedule
             }
             if (scheduleOperate.Visibility == Visibility.Visible)
             {
-                // Rect's four-argument constructor takes width and height, so the menu's left and
-                // top offsets are added into the size.
                 Rect rect = new Rect((double)scheduleOperate.GetValue(Canvas.LeftProperty), (double)scheduleOperate.GetValue(Canvas.TopProperty),
-                    (double)scheduleOperate.GetValue(Canvas.LeftProperty) + scheduleOperate.Width, (double)scheduleOperate.GetValue(Canvas.TopProperty) + scheduleOperate.Height);
+                    scheduleOperate.Width, scheduleOperate.Height);
                 // A press outside the open menu closes it. A press inside leaves the menu open so
                 // its own choice can be handled.
                 if (!rect.Contains(startpt))
@@ -249,9 +248,9 @@ namespace WorkStation.UI.Schedule
         {
             try
             {
-                // Type 3 cells are shift or overtime cells. Cancelling one is refused when it
+                // Type 1 cells include saved overtime cells. Cancelling one is refused when it
                 // starts less than 24 hours after dtNow and matches a saved overtime.
-                if (item.type == 3)  //超时
+                if (item.type == 1 && !bUnSelectingAll)  //超时
                 {
                     if ((item.start - dtNow).TotalHours < 24)//小于24小时
                     {
@@ -324,7 +323,7 @@ namespace WorkStation.UI.Schedule
 
         /// <summary>
         /// Builds the grid for the shown period and scrolls to the current week. Every cell and
-        /// subscription is created again on each call.
+        /// subscription is created again on each call, after the old cells are unsubscribed.
         /// </summary>
         private void Init()
         {
@@ -375,6 +374,16 @@ namespace WorkStation.UI.Schedule
                 }
                 // The number of whole day rows, because both ends are midnights.
                 dayCount = (int)(dtEnd - dtStart).TotalDays;
+                if (scheduleItemMatrix != null)
+                {
+                    foreach (ScheduleGridItem old in scheduleItemMatrix)
+                    {
+                        if (old != null)
+                        {
+                            MouseMoveNotice -= old.OnParentMouseMove;
+                        }
+                    }
+                }
                 scheduleItemMatrix = new ScheduleGridItem[dayCount, spanCount];   //初始化grid
                 GridRows.Children.Clear();  //清空原来显示
                 //计算Grid标题栏宽度
@@ -742,6 +751,7 @@ namespace WorkStation.UI.Schedule
         //清空排班情况
         private void UnSelectAllItems()
         {
+            bUnSelectingAll = true;
             for (int i = 0; i < dayCount; i++)
             {
                 for (int j = 0; j < spanCount; j++)
@@ -752,6 +762,7 @@ namespace WorkStation.UI.Schedule
                     gridItem.IsSelected = false;
                 }
             }
+            bUnSelectingAll = false;
         }
 
         /// <summary>
@@ -876,6 +887,7 @@ namespace WorkStation.UI.Schedule
                 // the service.
                 oldOverTimes.AddRange(overTimes);
                 tempSelectedList.Clear();
+                tempSelectedList.AddRange(scheduleItemMatrix.Cast<ScheduleGridItem>().Where(c => c.type == 1 && c.IsSelected));
 
                 Controler.GetInstance().ShowNotice("添加新的报班成功", 1.5);
                 // The queued deletes run next, and their callback refreshes the view.
