@@ -90,8 +90,8 @@ namespace WorkStation.UI.ScheduleOld
             {
                 System.Windows.Rect nrect = new Rect((double)scheduleOperate.GetValue(Canvas.LeftProperty),
                     (double)scheduleOperate.GetValue(Canvas.TopProperty),
-                    (double)scheduleOperate.GetValue(Canvas.LeftProperty) + scheduleOperate.Width,
-                    (double)scheduleOperate.GetValue(Canvas.TopProperty) + scheduleOperate.Height);
+                    scheduleOperate.Width,
+                    scheduleOperate.Height);
 
                 // Clicking outside the popup menu hides it; clicks inside leave it open so its
                 // buttons can be used.
@@ -387,11 +387,19 @@ namespace WorkStation.UI.ScheduleOld
 
                 GridRows.Children.Clear();
 
+                foreach (ScheduleGridItem old in scheduleItemMatrix)
+                {
+                    if (old != null)
+                    {
+                        this.MouseMoveNotice -= old.OnParentMouseMove;
+                    }
+                }
+
                 scheduleItemMatrix = new ScheduleGridItem[14, 24];
 
-                // One header column plus spanCount hour columns; the height splits 16 ways for the
+                // One header column plus spanCount + 1 hour columns; the height splits 16 ways for the
                 // header, 14 day rows and the week separator.
-                double width = GridRows.ActualWidth / (spanCount + 1);
+                double width = GridRows.ActualWidth / (spanCount + 2);
                 double height = GridRows.ActualHeight / 16;
 
                 StackPanel row1 = new StackPanel();
