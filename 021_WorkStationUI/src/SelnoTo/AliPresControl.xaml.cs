@@ -159,21 +159,7 @@ namespace WorkStation.UI.SelnoTo
                 // Each character is sent to the page as a char key event (258 is the Windows
                 // character message). Handled stops WPF from handling the same text again. Errors
                 // are swallowed so typing never throws.
-                browser.PreviewTextInput += (object obj, TextCompositionEventArgs args) =>
-                {
-                    try
-                    {
-                        string argInput = args.Text;
-                        for (int i = 0; i < argInput.Length; i++)
-                        {
-                            char inputChar = argInput[i];
-                            browser.GetBrowser().GetHost().SendKeyEvent(258, inputChar, 0);
-                        }
-                        args.Handled = true;
-                    }
-                    catch
-                    { }
-                };
+                browser.PreviewTextInput += Browser_PreviewTextInput;
                 // Set only when setup succeeds; after a failure the next Loaded tries Init again.
                 bInit = true;
             }
@@ -181,6 +167,22 @@ namespace WorkStation.UI.SelnoTo
             {
                 UILog.GetLog().WriteLog(ex.ToString());
             }
+        }
+
+        private void Browser_PreviewTextInput(object sender, TextCompositionEventArgs args)
+        {
+            try
+            {
+                string argInput = args.Text;
+                for (int i = 0; i < argInput.Length; i++)
+                {
+                    char inputChar = argInput[i];
+                    browser.GetBrowser().GetHost().SendKeyEvent(258, inputChar, 0);
+                }
+                args.Handled = true;
+            }
+            catch
+            { }
         }
 
         private void Browser_PreviewMouseDown(object sender, MouseButtonEventArgs e)
@@ -207,7 +209,10 @@ namespace WorkStation.UI.SelnoTo
                     browser.FrameLoadEnd -= Browser_FrameLoadEnd;
                     browser.LoadError -= Browser_LoadError;
                     browser.PreviewMouseDown -= Browser_PreviewMouseDown;
+                    browser.PreviewTextInput -= Browser_PreviewTextInput;
                     browser.MenuHandler = null;
+                    Html.Children.Remove(browser);
+                    browser.Dispose();
                     browser = null;
                 }
                 browser = new ChromiumWebBrowser();
@@ -216,6 +221,7 @@ namespace WorkStation.UI.SelnoTo
                 browser.LoadError += Browser_LoadError;
                 browser.PreviewMouseDown += Browser_PreviewMouseDown;
                 browser.MenuHandler = new MenuHandler();
+                browser.PreviewTextInput += Browser_PreviewTextInput;
                 if (Html.Children.Count != 0)
                 {
                     // The old browser is removed from the panel before the new one is added, so

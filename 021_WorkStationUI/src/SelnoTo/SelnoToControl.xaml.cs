@@ -310,23 +310,7 @@ namespace WorkStation.UI.SelnoTo
                 // Text typed into the control is forwarded to the browser host as one key event of
                 // type 0x102 per UTF-16 character. Handled stops WPF from delivering the same text
                 // again.
-                browser.PreviewTextInput += (object obj, TextCompositionEventArgs args) =>
-                {
-                       try
-                       {
-                           // args.Text为输入的文本
-                           string value = args.Text;
-                           for (int i = 0; i < value.Length; i++)
-                           {
-                               int key = value[i];
-                               browser.GetBrowser().GetHost().SendKeyEvent(0x102, key, 0);
-                           }
-                           args.Handled = true;
-                       }
-                       catch
-                       {
-                       }
-                };
+                browser.PreviewTextInput += Browser_PreviewTextInput;
 
                 //天猫医院网页处方审查
                 presCheckControl.GetPresInfoFunc = GetHtmlPresInfoFunc;
@@ -338,6 +322,24 @@ namespace WorkStation.UI.SelnoTo
             catch (Exception ex)
             {
                 UILog.GetLog().WriteLog(ex.ToString());
+            }
+        }
+
+        private void Browser_PreviewTextInput(object sender, TextCompositionEventArgs args)
+        {
+            try
+            {
+                // args.Text为输入的文本
+                string value = args.Text;
+                for (int i = 0; i < value.Length; i++)
+                {
+                    int key = value[i];
+                    browser.GetBrowser().GetHost().SendKeyEvent(0x102, key, 0);
+                }
+                args.Handled = true;
+            }
+            catch
+            {
             }
         }
 
@@ -360,16 +362,18 @@ namespace WorkStation.UI.SelnoTo
 
                 if (browser != null)
                 {
-                    // The old browser's handlers are detached before it is dropped, so a late
+                    // The old browser's handlers are detached before it is disposed, so a late
                     // event from it cannot change this control's load state. The old instance
-                    // leaves the visual tree through the Clear below.
+                    // is taken out of the panel and disposed here.
                     browser.FrameLoadStart -= Browser_FrameLoadStart;
                     browser.FrameLoadEnd -= Browser_FrameLoadEnd;
                     browser.LoadError -= Browser_LoadError;
                     browser.PreviewMouseDown -= Browser_PreviewMouseDown;
                     browser.PreviewMouseWheel -= CefWebBrowser_PreviewMouseWheel;
+                    browser.PreviewTextInput -= Browser_PreviewTextInput;
                     browser.MenuHandler = null;
-
+                    Html.Children.Remove(browser);
+                    browser.Dispose();
                     browser = null;
                 }
                 // Refresh always builds a new browser rather than reloading the old one. The load
@@ -381,6 +385,7 @@ namespace WorkStation.UI.SelnoTo
                 browser.PreviewMouseDown += Browser_PreviewMouseDown;
                 browser.PreviewMouseWheel += CefWebBrowser_PreviewMouseWheel;
                 browser.MenuHandler = new MenuHandler();
+                browser.PreviewTextInput += Browser_PreviewTextInput;
 
                 if (Html.Children.Count != 0)
                 {
