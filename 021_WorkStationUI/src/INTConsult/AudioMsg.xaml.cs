@@ -22,6 +22,10 @@ namespace WorkStation.UI.INTConsult
         {
             try
             {
+                if (miniPlayer.player != null)
+                {
+                    return;
+                }
                 // Handlers are attached before opening so an immediate end or error is not missed.
                 miniPlayer.Mp3MediaEnded += PlayEnded;
                 miniPlayer.Mp3MediaError += PlayError;

@@ -48,7 +48,13 @@ namespace ServiceTerminal.HistoryBusiness {
 
         public void OpenMp3(string mp3Url) {
             try {
-                // Each call creates a new player without stopping or detaching the previous one.
+                // Each call creates a new player after stopping and detaching the previous one.
+                if (this.player != null) {
+                    this.player.MediaEnded -= new EventHandler(player_MediaEnded);
+                    this.player.MediaFailed -= new EventHandler<ExceptionEventArgs>(player_MediaFailed);
+                    this.player.Stop();
+                    this.player.Close();
+                }
                 this.player = new MediaPlayer();
                 player.Open(new Uri(mp3Url, UriKind.Absolute));
                 player.MediaEnded += new EventHandler(player_MediaEnded);
