@@ -51,6 +51,8 @@ namespace WorkStation.UI.Sympton
             initId = 0;
             storeId = 0;
             preses = null;
+            remarks = "";
+            tbRemark.Text = "";
             FirstList.Items.Clear();
             templateDrugsMap?.Clear();
             SecList.Children.Clear();
@@ -158,9 +160,9 @@ namespace WorkStation.UI.Sympton
 
                 if (result)
                 {
-                    // Dictionary.Add throws if the name is already present; this can happen when
+                    // The indexer overwrites an entry already present; this can happen when
                     // two requests for the same name both return.
-                    templateDrugsMap.Add(template.templateName, drugs);
+                    templateDrugsMap[template.templateName] = drugs;
                 }
 
                 template.SetDrugs(result, error, drugs);
