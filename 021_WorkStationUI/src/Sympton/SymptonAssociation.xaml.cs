@@ -182,9 +182,9 @@ namespace WorkStation.UI.Sympton
         private void Scroll_ScrollChanged(object sender, ScrollChangedEventArgs e)
         {
             ScrollViewer scrollView = (ScrollViewer)sender;
-            // This also holds when nothing can scroll (both 0), so any scroll change then asks for
-            // more rows.
-            if (scrollView.VerticalOffset == scrollView.ScrollableHeight)
+            // Only a change of the vertical offset counts, so a change of extent or viewport alone
+            // does not ask for more rows.
+            if (e.VerticalChange != 0 && scrollView.VerticalOffset == scrollView.ScrollableHeight)
             {
                 GetOtherItems?.Invoke(this, null);
             }
