@@ -413,7 +413,7 @@ namespace WorkStation.UI.Sympton
                 return false;
             }
 
-            if (Convert.ToInt32(Convert.ToDouble(ConvertHelper.NarrowToSmall(UserAge.Text.Trim())) * ((((ComboBoxItem)AgeType.SelectedItem).Tag.ToString() == "1") ? 1 : 12)) > 2400)
+            if (this.UserAge.Text.Trim().Length != 0 && Convert.ToInt32(Convert.ToDouble(ConvertHelper.NarrowToSmall(UserAge.Text.Trim())) * ((((ComboBoxItem)AgeType.SelectedItem).Tag.ToString() == "1") ? 1 : 12)) > 2400)
             {
                 Controler.GetInstance().ShowNotice("输入的年龄不合理", 1.5);
                 return false;
@@ -440,9 +440,8 @@ namespace WorkStation.UI.Sympton
                 return false;
             }
 
-            // Weight over 500 kg is rejected. Like the age check, this parses the box even when it
-            // is empty.
-            if (Convert.ToDouble(ConvertHelper.NarrowToSmall(UserWeight.Text.Trim())) > 500)
+            // Weight over 500 kg is rejected. Like the age check, an empty box is not parsed.
+            if (this.UserWeight.Text.Trim().Length != 0 && Convert.ToDouble(ConvertHelper.NarrowToSmall(UserWeight.Text.Trim())) > 500)
             {
                 Controler.GetInstance().ShowNotice("输入的体重不合理", 1.5);
                 return false;
