@@ -80,12 +80,15 @@ namespace WorkStation.UI.User
         //从webservice获取回访id
         public void GetRvId(List<UserRvResult> list) 
         {
-            // Item width is taken from ListArea's current ActualWidth, so items added before
-            // layout can get a width of -30 or less.
+            // Item width is taken from ListArea's current ActualWidth; items added before
+            // layout keep their automatic width.
             foreach (UserRvResult rst in list)
             {
                 FansDetailItem item = new FansDetailItem(rst,phoneUser);
-                item.Width = this.ListArea.ActualWidth - 30;
+                if (this.ListArea.ActualWidth - 30 > 0)
+                {
+                    item.Width = this.ListArea.ActualWidth - 30;
+                }
                 item.Margin = new Thickness(10, 10, 10, 0);
                 ListArea.Children.Add(item);
             }

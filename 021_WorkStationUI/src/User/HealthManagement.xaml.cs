@@ -286,7 +286,9 @@ namespace WorkStation.UI.User {
 				}
 				foreach (UserRvResult rv in list) {
 					FansDetailItem rvItem = new FansDetailItem(rv, userInfo);
-					rvItem.Width = HealthArea.ActualWidth - 30;
+					if (HealthArea.ActualWidth - 30 > 0) {
+						rvItem.Width = HealthArea.ActualWidth - 30;
+					}
 					rvItem.Margin = new Thickness(10, 10, 10, 0);
 					HealthArea.Children.Add(rvItem);
 				}
