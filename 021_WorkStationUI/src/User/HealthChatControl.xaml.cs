@@ -180,9 +180,9 @@ namespace WorkStation.UI.User
                         }
                         else
                         {
-                            // An unknown message type ends the whole method: later messages in the
-                            // list are not shown and ScrollToBottom is skipped.
-                            return;
+                            // An unknown message type is skipped; later messages in the list are
+                            // still shown.
+                            continue;
                         }
                     }
 
