@@ -75,11 +75,14 @@ namespace WorkStation.UI.User
 
         /// <summary>
         /// Sends the plan header only; the tasks follow in UploadTaskInfo once ShowResult reports
-        /// success with a plan id. Both dates must be set here, since .Value throws on an empty
-        /// picker.
+        /// success with a plan id. With either date picker empty the click does nothing.
         /// </summary>
         private void Submmit_Click(object sender, RoutedEventArgs e)
         {
+            if (this.StartDate.SelectedDate == null || this.EndDate.SelectedDate == null)
+            {
+                return;
+            }
             Business.GetInstance().UploadHealthPlan(System.Convert.ToInt64(this.userInfo.userid), System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), this.StartDate.SelectedDate.Value.ToString("yyyy-MM-dd"), this.EndDate.SelectedDate.Value.ToString("yyyy-MM-dd"), this.exexDays, this.PlanName.Text.Trim(), this.PlanBrief.Text.Trim(), this);
         }
 
