@@ -51,9 +51,10 @@ namespace WorkStation.UI.User
             {
                 HealthArea.Children.Clear();
                 checkTime = DateTime.Now;
+                oldoffset = 0;
                 page = 1;
-                // First page of up to 10 records, with no type filter.
-                Business.GetInstance().GetHealthRecords(Convert.ToInt64(phoneUser.userid), checkTime.ToString("yyyy-MM-dd HH:mm:ss"), "", 10, 1, this);
+                // First page of up to 10 records, with the current type filter.
+                Business.GetInstance().GetHealthRecords(Convert.ToInt64(phoneUser.userid), checkTime.ToString("yyyy-MM-dd HH:mm:ss"), currentType, 10, 1, this);
             }
             catch (Exception)
             {
