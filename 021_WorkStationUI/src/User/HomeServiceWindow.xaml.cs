@@ -55,8 +55,8 @@ namespace WorkStation.UI.User
             if (visit.apotTime.Length >= 19)
             {
                 ServiceDate.Text = visit.apotTime.Substring(0, 10);
-                // The hour entries are added in Window_Loaded; until they exist, the selected
-                // index may not take effect.
+                // The hour entries are added in Window_Loaded, which selects this hour again once
+                // they exist.
                 ActTime.SelectedIndex = Convert.ToInt32(visit.apotTime.Substring(11, 2));
             }
            
@@ -279,6 +279,11 @@ namespace WorkStation.UI.User
                 ActTime.Items.Add("21:00:00");
                 ActTime.Items.Add("22:00:00");
                 ActTime.Items.Add("23:00:00");
+
+                if (type == 1 && visit != null && visit.apotTime.Length >= 19)
+                {
+                    ActTime.SelectedIndex = Convert.ToInt32(visit.apotTime.Substring(11, 2));
+                }
             }
             catch (Exception)
             {
