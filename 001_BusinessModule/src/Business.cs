@@ -2045,9 +2045,7 @@ namespace BusinessModule
             cmd.type = OpCommandType.WebGetPcUserCaseInfo;
             cmd.data = ftId;
             cmd.sender = sender;
-            oldOperator.DataOperate(cmd);
-
-            return 0;
+            return oldOperator.DataOperate(cmd) ? 0 : 1;
         }
 
         // 获取新继续教育课程

@@ -26,6 +26,12 @@ namespace WorkStation.UI.User
 
         private string tempFtId = "";
 
+        /// <summary>
+        /// The patient of the request in flight, "" when none. A second request is refused while
+        /// one is in flight, so the next answer belongs to this patient.
+        /// </summary>
+        private string sentFtId = "";
+
         internal StackPanel ListArea;
 
         private bool _contentLoaded;
@@ -46,7 +52,7 @@ namespace WorkStation.UI.User
                 if (this.ListArea.Children.Count == 0)
                 {
                     this.tempFtId = this.currentFtId;
-                    BusinessModule.Business.GetInstance().GetPcUserCaseInfo(this.tempFtId, this);
+                    this.SendRequest();
                 }
             }
         }
@@ -62,13 +68,21 @@ namespace WorkStation.UI.User
                 try
                 {
                     this.tempFtId = ftId;
-                    BusinessModule.Business.GetInstance().GetPcUserCaseInfo(ftId, this);
+                    this.SendRequest();
                 }
                 catch
                 {
 
                 }
             }           
+        }
+
+        private void SendRequest()
+        {
+            if (BusinessModule.Business.GetInstance().GetPcUserCaseInfo(this.tempFtId, this) == 0)
+            {
+                this.sentFtId = this.tempFtId;
+            }
         }
 
         /// <summary>
@@ -91,7 +105,19 @@ namespace WorkStation.UI.User
             {
                 // The pending id becomes current even when the request failed, so SetFtId with the
                 // same id will not retry.
-                this.currentFtId = this.tempFtId;
+                // An answer for another patient than the one now wanted is not shown; the wanted
+                // one is asked for instead.
+                string answeredFtId = this.sentFtId;
+                this.sentFtId = "";
+                if (answeredFtId != this.tempFtId)
+                {
+                    if (answeredFtId.Length > 0 && this.tempFtId.Length > 0)
+                    {
+                        this.SendRequest();
+                    }
+                    return;
+                }
+                this.currentFtId = answeredFtId;
                 this.tempFtId = "";
                 this.ListArea.Children.Clear();
 
