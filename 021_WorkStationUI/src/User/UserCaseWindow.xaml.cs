@@ -69,6 +69,11 @@ namespace WorkStation.UI.User
                 tempRemark = userCase.remark;
                 status = userCase.status;
                 //加载头像
+                Avatar.Source = null;
+                if (bitmap != null)
+                {
+                    bitmap.DownloadCompleted -= bitmap_DownloadCompleted;
+                }
                 if (!string.IsNullOrEmpty(userCase.headImgUrl))
                 {
                     bitmap = new BitmapImage();
@@ -78,6 +83,10 @@ namespace WorkStation.UI.User
                     bitmap.BeginInit();
                     bitmap.UriSource = new Uri(userCase.headImgUrl, UriKind.Absolute);
                     bitmap.EndInit();
+                    if (!bitmap.IsDownloading)
+                    {
+                        SetClip(bitmap.Width, bitmap.Height);
+                    }
                 }
                 //加载病例 病例状态 0 未审核 1有效病历 2无效病历
                 if (userCase.status == 0)
