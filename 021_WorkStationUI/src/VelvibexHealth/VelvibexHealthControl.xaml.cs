@@ -193,6 +193,9 @@ namespace WorkStation.UI.VelvibexHealth
         /// <param name="message">指的是发送的内容</param>
         private async void AutoSendMessage(string id, string message)
         {
+            await autoSendLock.WaitAsync();
+            try
+            {
             // An id already handled is never sent twice until hasAutoSendedIds is cleared.
             if (hasAutoSendedIds?.Contains(id) ?? false)
             {
@@ -237,7 +240,7 @@ namespace WorkStation.UI.VelvibexHealth
                                     // Text is written only when the reply box is empty, so a reply
                                     // the user has started is not overwritten. The message is
                                     // placed inside single quotes as is.
-                                    string scriptSendMessage = $"(function() {{ if(document.getElementById('replyTextarea').value.length == 0) {{document.getElementById('replyTextarea').innerText='{message}'; }}}})();";
+                                    string scriptSendMessage = $"(function() {{ var t = document.getElementById('replyTextarea'); if(t.value.length == 0) {{t.value='{message}'; t.dispatchEvent(new Event('input', {{ bubbles: true }})); }}}})();";
                                     var tempSendMessage = await frame.EvaluateScriptAsync(scriptSendMessage);
                                     script = tempSendMessage;
                                     if (script?.Success ?? false)
@@ -284,9 +287,15 @@ namespace WorkStation.UI.VelvibexHealth
             {
                 UserLog.GetLog().WriteLog( $"id:{id}, 对话自动发送失败", script.Message);
             }
+            }
+            finally
+            {
+                autoSendLock.Release();
+            }
         }
 
         List<string> hasAutoSendedIds = new List<string>();
+        private readonly SemaphoreSlim autoSendLock = new SemaphoreSlim(1, 1);
         List<HtmlBusiInfo> busiInfos = new List<HtmlBusiInfo>();
         DispatcherTimer watchTimer;
 
@@ -345,17 +354,7 @@ namespace WorkStation.UI.VelvibexHealth
 
                 // Text input is taken from WPF and sent to the browser host one character at a
                 // time as WM_CHAR. Setting Handled stops WPF from handling the same text again.
-                browser.PreviewTextInput += (obj, args) =>
-                {
-                    string temp = args.Text;
-                    for (int i = 0; i < temp.Length; ++i)
-                    {
-                        char t = temp[i];
-                        //需要驱动浏览器输入
-                        browser.GetBrowser().GetHost().SendKeyEvent(WM_CHAR, (int)t, 0);
-                    }
-                    args.Handled = true;
-                };
+                browser.PreviewTextInput += Browser_PreviewTextInput;
 
                 bInit = true;
             }
@@ -363,6 +362,18 @@ namespace WorkStation.UI.VelvibexHealth
             {
                 UILog.GetLog().WriteLog(ex.ToString());
             }
+        }
+
+        private void Browser_PreviewTextInput(object sender, TextCompositionEventArgs args)
+        {
+            string temp = args.Text;
+            for (int i = 0; i < temp.Length; ++i)
+            {
+                char t = temp[i];
+                //需要驱动浏览器输入
+                browser.GetBrowser().GetHost().SendKeyEvent(WM_CHAR, (int)t, 0);
+            }
+            args.Handled = true;
         }
 
         private void Browser_PreviewMouseDown(object sender, MouseButtonEventArgs e)
@@ -392,7 +403,10 @@ namespace WorkStation.UI.VelvibexHealth
                     browser.LoadError -= Browser_LoadError;
                     browser.PreviewMouseDown -= Browser_PreviewMouseDown;
                     browser.PreviewMouseWheel -= CefWebBrowser_PreviewMouseWheel;
+                    browser.PreviewTextInput -= Browser_PreviewTextInput;
                     browser.MenuHandler = null;
+                    Html.Children.Remove(browser);
+                    browser.Dispose();
                     browser = null;
                 }
 
@@ -407,6 +421,7 @@ namespace WorkStation.UI.VelvibexHealth
                 // 为了实现, 浏览器 + crtl + 鼠标滚轮的缩放
                 browser.PreviewMouseWheel += CefWebBrowser_PreviewMouseWheel;
                 browser.MenuHandler = new MenuHandler();
+                browser.PreviewTextInput += Browser_PreviewTextInput;
 
                 // The old browser is removed from the panel before the new one is added, keeping a
                 // single browser child.
