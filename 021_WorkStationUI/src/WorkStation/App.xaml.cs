@@ -93,6 +93,8 @@ namespace WorkStation
             }
             catch (Exception ex)
             {
+                Common.Tools.UILog.GetLog().WriteLog("StartupException:" + ex.ToString());
+                Shutdown(-1);
             }
         }
 
