@@ -920,7 +920,7 @@ namespace WorkStation
                 CommandLog.GetLog().WriteLog(string.Format("LoadOutPresWindow outPresWindow == null {0}", outPresWindow == null));
                 if (outPresWindow != null)
                 {
-                    outPresWindow.Owner = Window.GetWindow(this);
+                    outPresWindow.Owner = winMain;
                     CommandLog.GetLog().WriteLog(string.Format("LoadPicturePresWindow picturePresWindow.Show()"));
                     outPresWindow.Show();
                     outPresWindow.ShowOutPres(RALTEVEX.Domain.BusinessDmn.Instance.presUrl);
