@@ -129,6 +129,11 @@ namespace RALTEVEX.Tests
             Assert.Equal(7, sent.id);
             Assert.Equal(2, sent.drugNum);
             Assert.Equal("口服;1次10ml;3次/日;饭后服用", sent.dosage);
+            sent = CDrugItem.ToCDrugParams(CDrugItem.FromCDrugList(new List<FastPresDrug>
+            {
+                new FastPresDrug { id = 9, drugNum = "1", dosage = "口服;10ml/次;3次/日;饭后服用;;tid;5.5天" },
+            }))[0];
+            Assert.Equal("口服;1次10ml;3次/日;饭后服用", sent.dosage);
 
             List<string> notices = new List<string>();
             List<string> waits = new List<string>();
@@ -149,6 +154,12 @@ namespace RALTEVEX.Tests
 
                 Assert.Equal(new[] { "药品用法不能为空" }, notices);
                 Assert.Empty(waits);
+
+                // a task without symptom text still hides the wait mask
+                int hides = 0;
+                Messenger.Default.Register<object>(this, "ModeCHideWait", _ => hides++);
+                Messenger.Default.Send<object>(new FastPresDetail { storeName = "店" }, "ShowModeCBusinessData");
+                Assert.Equal(1, hides);
             }
             finally
             {

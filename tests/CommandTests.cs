@@ -245,6 +245,13 @@ namespace RALTEVEX.Tests
                 Assert.Equal("c88", busi.code);
                 Assert.True(StatusInfoDmn.Instance.IsInBusiness);
 
+                // a reply without a business id: no dispatch for business 0
+                StatusInfoDmn.Instance.IsInBusiness = false;
+                server.On("/appm/phar!pcStartBusinessSafe", "{\"resultCode\":\"0\",\"resultObject\":{\"code\":\"c0\"}}");
+                o = Run("ReceiveTask", null);
+                Assert.False(o.Ok);
+                Assert.Equal("启动业务失败,数据服务异常", o.Error.Message);
+
                 // a store the server refuses: no business, no dispatch session
                 StatusInfoDmn.Instance.IsInBusiness = false;
                 server.On("/appm/phar!pcStartBusinessSafe", "{\"resultCode\":\"-1\",\"msg\":\"x\"}");

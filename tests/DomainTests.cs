@@ -62,6 +62,12 @@ namespace RALTEVEX.Tests
             Assert.Equal("35", PatientInfoDmn.Instance.Age);
             Assert.Equal(420, PatientDmn.Instance.AgeObj.AgeMonth);
             Assert.True(PatientDmn.Instance.CheckPatientIntegrity("王五", "2", "否认", PatientDmn.Instance.AgeObj.AgeMonth, "感冒"));
+
+            PatientDmn.Instance.CopyFrom(new WxUser { custName = "赵六", custSex = "1", ageMonth = 0, custAge = "28岁" });
+            Assert.Equal("28", PatientInfoDmn.Instance.Age);
+            Assert.Equal(336, PatientDmn.Instance.AgeObj.AgeMonth);
+            PatientDmn.Instance.CopyFrom(new WxCust { custName = "钱七", custSex = "1", custMonth = "", custAge = "三十岁", custWeight = "60" });
+            Assert.Equal("钱七", PatientInfoDmn.Instance.UserName);
         }
 
         [Fact]

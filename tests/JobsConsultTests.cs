@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -9,6 +10,7 @@ using BusinessModule;
 using GalaSoft.MvvmLight.Threading;
 using RALTEVEX.Busi.Manager;
 using RALTEVEX.Busi.Poster;
+using RALTEVEX.ChatUI.ViewModels;
 using RALTEVEX.Domain;
 using RALTEVEX.Domain.Command;
 using RALTEVEX.Domain.Common;
@@ -235,6 +237,9 @@ namespace RALTEVEX.Tests
             Assert.True(o.Ok, Convert.ToString(o.Error));
             Assert.Equal("王五", Assert.IsType<CaseInfo>(o.Data).name);   // ShowCaseInfo fills the window
             Assert.Contains("11010519491231002X", Sent("/appm/phar!getCaseInfoByIdentityOrPhone"));
+            server.On("/appm/phar!getCaseInfoByIdentityOrPhone", "{\"resultCode\":\"success\",\"resultObject\":{\"name\":\"王五\"}}");
+            o = Run("GetCaseInfoByIdentityOrPhone", Paras("identity", "11010519491231002x", "phone", null));
+            Assert.True(o.Ok, Convert.ToString(o.Error));
 
             Assert.False(Run("GetCaseInfoByIdentityOrPhone", Paras("identity", null, "phone", null)).Ok);
         }
@@ -373,6 +378,19 @@ namespace RALTEVEX.Tests
             Assert.True(o.Ok, Convert.ToString(o.Error));
             Assert.Equal("赵六", Assert.IsType<BravoLorPresInfo>(o.Data).patientName);   // for "ShowBravoLorBusi"
             Assert.Contains("66", Sent("/yf/extern/queryBusiInfo"));
+            // GalvaRexConsultWindow checks the prescription before it is issued
+            RHYaoFangConsultViewModel vm = new RHYaoFangConsultViewModel();
+            try
+            {
+                vm.Diagnosis = new ObservableCollection<TentativeDiagnosis> { new TentativeDiagnosis { DiagnosisName = "感冒" } };
+                string reason;
+                Assert.False(vm.CheckPrescription(out reason));
+                Assert.Equal("药品为空，至少需要一个药品", reason);
+            }
+            finally
+            {
+                GalaSoft.MvvmLight.Messaging.Messenger.Default.Unregister(vm);
+            }
 
             server.On("/yf/extern/queryBusiInfo", "{\"code\":3,\"message\":\"x\"}");
             o = Run("BravoLorReceiveTask", Paras("busiId", 66L));

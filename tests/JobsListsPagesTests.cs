@@ -338,6 +338,11 @@ namespace RALTEVEX.Tests
             e = Result(OpCommandType.WebGetSchedulingList, () => business.WebGetSchedulingList("2024-05-06 00:00:00", "2024-05-12 23:59:59"));
             Assert.True(e.result, Convert.ToString(e.error));
             Assert.Contains(server.Requests, r => r.Path.Contains("querySchedulingList") && r.Text.Contains("2024-05-12 23:59:59"));
+
+            server.On("/appm/phar!updateOvertime.ft", "{\"resultCode\":\"-1\",\"msg\":\"x\"}");
+            e = Result(OpCommandType.WebUpdateOvertime, () => business.WebUpdateOvertime(5, "2024-05-07", 1));
+            Assert.False(e.result);
+            Assert.StartsWith("修改报班列表失败", e.error.Message);
         }
 
         [Fact]

@@ -63,6 +63,19 @@ namespace RALTEVEX.Tests
             Assert.Null(pres.user);
         }
 
+        [Fact]
+        public void CyvariaFragmentsWithShortOrEmptyPartsStillGiveTheLaterFields()
+        {
+            HtmlPresInfo pres = new HtmlPresInfo();
+            pres.ParseUserBasicFromCyvaria("<span>张</span><span>姓名：李四</span>");
+            Assert.Equal("李四", pres.user.Name);
+            pres.ParseUserExtraFromCyvaria("<div>x</div>");
+            pres.ParseUserExtraFromCyvaria("<p>无</p><p>过敏史：青霉素</p>");
+            Assert.Equal("青霉素", pres.user.Allergy);
+            HtmlDrugInfo drug = pres.ParseDrugFromHtmlCyvaria("<div><div><p>[OTC]布洛芬缓释胶囊</p><span></span></div></div>");
+            Assert.Equal("布洛芬缓释胶囊", drug.DrugName);
+        }
+
         // J40: ThirdHealthContainerControl shows the phone strip only when its host can be built;
         // J39: TrainingControl.ShowInfo opens the configured page in the bundled browser
         [Fact]
