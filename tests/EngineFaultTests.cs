@@ -45,7 +45,7 @@ namespace RALTEVEX.Tests
             }
         }
 
-        // J46: a business end that failed is queued by HandleEndBusiness as longitude, latitude,
+        // a business end that failed is queued by HandleEndBusiness as longitude, latitude,
         // address, diagnosis, complaint, consultType, docking_type, custID, IntHospitalDiagnose;
         // the file checker sends it again with the customer id as sfz and the diagnosis flag.
         [Fact]
@@ -69,7 +69,7 @@ namespace RALTEVEX.Tests
                 Assert.Contains("\"confirmed\":1", end);
             }
         }
-        // J25: when the connection drops during a partner-pharmacy (BravoLor) consult, its window
+        // when the connection drops during a partner-pharmacy (BravoLor) consult, its window
         // is told the end reason 3 (connection closed) through SpecialBusiEnd.
         [Fact]
         public void ConnectionLostInPartnerPharmacyConsultTellsItsWindowTheReason()

@@ -22,7 +22,7 @@ using Xunit;
 namespace RALTEVEX.Tests
 {
     /// <summary>
-    /// The consultation jobs (J14-J16, J18-J20, J22-J26) from what their windows call: Business.X
+    /// The consultation jobs from what their windows call: Business.X
     /// queued on the command worker, or BusinessWrapper.SyncExecute("Name") on the UI thread (the
     /// test thread plays it), down to the platform, played by a loopback server. Each test starts
     /// from a signed-in pharmacist in a touch-screen (PC) business and puts the business back.
@@ -136,7 +136,7 @@ namespace RALTEVEX.Tests
             return r.Text;
         }
 
-        // J14: ChatControl's talk, video off/on and hang-up (StopTalk(3)) through OldCmmandExecutor
+        // ChatControl's talk, video off/on and hang-up (StopTalk(3)) through OldCmmandExecutor
         [Fact]
         public void VideoTalkStartsTogglesVideoAndEndsTheBusinessAtThePlatform()
         {
@@ -166,7 +166,7 @@ namespace RALTEVEX.Tests
             Assert.Contains("501", Sent("/appm/phar!pcEndBusinessSafe"));
         }
 
-        // J16: VideoConsultViewModel.SavePatientInfo uploads what the window recorded
+        // VideoConsultViewModel.SavePatientInfo uploads what the window recorded
         [Fact]
         public void SymptomAndAdviceUploadTheRecordAndARefusalReachesTheWindow()
         {
@@ -198,7 +198,7 @@ namespace RALTEVEX.Tests
             }
         }
 
-        // J15/J16: QuickPres and SymptonItem pre-select the first drug a template's names find
+        // QuickPres and SymptonItem pre-select the first drug a template's names find
         [Fact]
         public void QuickPrescriptionPreselectsTheFirstDrugTheNamesFind()
         {
@@ -215,7 +215,7 @@ namespace RALTEVEX.Tests
             Assert.Contains("\"storeId\":\"7\"", sent);
         }
 
-        // J16: Shandong medical insurance, as TentativeDiagnosisControl filters co-drugs
+        // Shandong medical insurance, as TentativeDiagnosisControl filters co-drugs
         [Fact]
         public void ShandongInsuranceKeepsOnlyTheDrugsThePlatformMarksInsured()
         {
@@ -227,7 +227,7 @@ namespace RALTEVEX.Tests
             Assert.Contains("阿莫西林", Sent("/appm/phar!getSdybMedicareDrugs"));
         }
 
-        // J17: ElectronicMedicalRecordWindow looks up the patient's case (its save is tested in
+        // ElectronicMedicalRecordWindow looks up the patient's case (its save is tested in
         // CommandTests)
         [Fact]
         public void MedicalRecordLooksUpTheCaseByUpperCasedIdentity()
@@ -244,7 +244,7 @@ namespace RALTEVEX.Tests
             Assert.False(Run("GetCaseInfoByIdentityOrPhone", Paras("identity", null, "phone", null)).Ok);
         }
 
-        // J18: EvalControl's submit, through Business.UploadBusiEvaluation
+        // EvalControl's submit, through Business.UploadBusiEvaluation
         [Fact]
         public void EvaluationReachesThePlatformAndItsResultGoesBackToTheWindow()
         {
@@ -256,7 +256,7 @@ namespace RALTEVEX.Tests
             Assert.Contains("很好", Sent("/appm/phar!pcUpdateBusinessLog.ft"));
         }
 
-        // J19: VideoConsultViewModel.CallWebConfirmPay after the two confirmations
+        // VideoConsultViewModel.CallWebConfirmPay after the two confirmations
         [Fact]
         public void ConfirmPaySendsTheChargeAndNamesARepeatedCharge()
         {
@@ -273,7 +273,7 @@ namespace RALTEVEX.Tests
             Assert.False(o.Ok);
             Assert.Equal("重复扣费", o.Error.Message);
         }
-        // J20: ElectPresAuth / HisElectPresWindow adopt, once the face or fingerprint re-check (WPF
+        // ElectPresAuth / HisElectPresWindow adopt, once the face or fingerprint re-check (WPF
         // windows) has passed
         [Fact]
         public void ElectronicPrescriptionReviewIsSavedAndRefusedOnceTheBusinessHasEnded()
@@ -297,7 +297,7 @@ namespace RALTEVEX.Tests
             Assert.Equal(asked, server.Requests.Count);
         }
 
-        // J22: picture prescriptions. The stamp on a reviewed picture is drawn with WPF imaging
+        // picture prescriptions. The stamp on a reviewed picture is drawn with WPF imaging
         // (ImageHelper.CombinePicture), which Mono lacks; what runs below it: the pictures left
         // unreviewed when the window closes (PicturePresViewModel.WXCloseDeal), and the refusal
         // once the business has ended
@@ -317,7 +317,7 @@ namespace RALTEVEX.Tests
             Assert.Equal("业务已结束，不能审核图片", o.Error.Message);
         }
 
-        // J23: OutPresWindow's approve (UpdateOutAndCModePresStatus)
+        // OutPresWindow's approve (UpdateOutAndCModePresStatus)
         [Fact]
         public void OutPrescriptionApprovalReachesTheFastPresPlatform()
         {
@@ -343,7 +343,7 @@ namespace RALTEVEX.Tests
             Assert.False(Run("RHYaoFangPharUpdatePres", Paras("id", 66L, "pharmacistAccount", "doc1", "pharmacistName", "李药师", "reason", "", "rpStatus", 3, "url", "http://oss/pres.jpg")).Ok);
         }
 
-        // J24: AcceptConsultViewModel accepts a ModeC task, then the consult window ends it
+        // AcceptConsultViewModel accepts a ModeC task, then the consult window ends it
         [Fact]
         public void ModeCTaskIsReceivedWithItsDetailAndEndedWithTheDoctorsDecision()
         {
@@ -368,7 +368,7 @@ namespace RALTEVEX.Tests
             Assert.Equal("获取C模式处方业务数据失败", o.Error.Message);
         }
 
-        // J25: a partner-pharmacy (non-video) task accepted by AcceptConsultViewModel
+        // a partner-pharmacy (non-video) task accepted by AcceptConsultViewModel
         [Fact]
         public void PartnerPharmacyTaskIsReceivedWithItsDetail()
         {
@@ -398,7 +398,7 @@ namespace RALTEVEX.Tests
             Assert.Equal("获取药房网处方业务数据失败", o.Error.Message);
         }
 
-        // J26: an Ele.me task accepted by AcceptConsultViewModel
+        // an Ele.me task accepted by AcceptConsultViewModel
         [Fact]
         public void ElemeTaskIsReceivedForThePharmacistAndThePlatformsRefusalIsShown()
         {

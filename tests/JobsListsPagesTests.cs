@@ -20,7 +20,7 @@ using Xunit;
 namespace RALTEVEX.Tests
 {
     /// <summary>
-    /// The list and page jobs (J27-J43) from the call each window's handler makes (Business.X, as
+    /// The list and page jobs from the call each window's handler makes (Business.X, as
     /// the window passes it) through CommandWorker / OldDataOperator and the web-service clients
     /// to a loopback platform, and back through ResultPoster as Controler.OperateResultCall takes it.
     /// </summary>
@@ -81,7 +81,7 @@ namespace RALTEVEX.Tests
         }
 
         [Fact]
-        public void J27_RealConsultOrdersOfTodayReachTheList()
+        public void RealConsultOrdersOfTodayReachTheList()
         {
             server.On("/appm/phar!getRealConsultList.ft", "{\"resultCode\":\"0\",\"resultObject\":{\"num\":1,\"result\":[{\"busiId\":31,\"userName\":\"王五\"}]}}");
             object window = new object();
@@ -95,7 +95,7 @@ namespace RALTEVEX.Tests
         }
 
         [Fact]
-        public void J28_AppointmentsListAndCallingTheUserPushesAndCallsBack()
+        public void AppointmentsListAndCallingTheUserPushesAndCallsBack()
         {
             server.On("/appm/phar!getApptConsultList.ft", "{\"resultCode\":\"0\",\"resultObject\":{\"num\":1,\"result\":[{\"busiId\":0,\"apptId\":8}]}}")
                   .On("/appm/phar!pushUserMessgae.ft", Ok).On("/appm/phar!heart.ft", Ok);
@@ -122,7 +122,7 @@ namespace RALTEVEX.Tests
         }
 
         [Fact]
-        public void J29_HistoryListAndReplyToAnItem()
+        public void HistoryListAndReplyToAnItem()
         {
             server.On("/appm/phar!getHistoryBusinessSafe", "{\"resultCode\":\"0\",\"resultObject\":{\"num\":1,\"result\":[{\"code\":\"h1\"}]}}")
                   .On("/appm/phar!updateBusiReply.ft", Ok);
@@ -141,7 +141,7 @@ namespace RALTEVEX.Tests
         }
 
         [Fact]
-        public void J30_AuditHistoryAndAppealWithTheShippedOptions()
+        public void AuditHistoryAndAppealWithTheShippedOptions()
         {
             server.On("/appm/phar!getAuditPresRecordSafe", "{\"resultCode\":\"0\",\"resultObject\":{\"num\":2,\"result\":[]}}")
                   .On("/appm/phar!savePresAppeal", Ok);
@@ -163,7 +163,7 @@ namespace RALTEVEX.Tests
         }
 
         [Fact]
-        public void J31_TextConsultSendsAndEndsThroughTheIntService()
+        public void TextConsultSendsAndEndsThroughTheIntService()
         {
             server.On("/int/endConsult", Ok).On("/int/sendDocMessage", Ok);
             object window = new object();
@@ -221,7 +221,7 @@ namespace RALTEVEX.Tests
         }
 
         [Fact]
-        public void J32_OfflineConsultCreatesEndsAndRecordsTheBusiness()
+        public void OfflineConsultCreatesEndsAndRecordsTheBusiness()
         {
             server.On("/appm/phar!startBusiness.ft", "{\"resultCode\":\"0\",\"resultObject\":71}")
                   .On("/appm/phar!endBusiness.ft", Ok).On("/appm/phar!updateBusiSymptom.ft", Ok)
@@ -237,7 +237,7 @@ namespace RALTEVEX.Tests
         }
 
         [Fact]
-        public void J33_ClinicUsersSearchAddAndEdit()
+        public void ClinicUsersSearchAddAndEdit()
         {
             server.On("/appm/vill!searchPhoneUsers.ft", "{\"resultCode\":\"0\",\"resultObject\":{\"num\":1,\"result\":[{\"userid\":\"3\"}]}}")
                   .On("/appm/vill!addPhoneUser.ft", "{\"resultCode\":\"0\",\"resultObject\":88}")
@@ -266,7 +266,7 @@ namespace RALTEVEX.Tests
         }
 
         [Fact]
-        public void J34_FansSignedUsersArticlesAndGroupMessage()
+        public void FansSignedUsersArticlesAndGroupMessage()
         {
             server.On("/appm/phar!getDocUnreadMsg.ft", "{\"resultCode\":\"0\",\"resultObject\":{\"num\":1,\"result\":[{}]}}")
                   .On("/appm/phar!getSignUserInfoNew.ft", "{\"resultCode\":\"0\",\"resultObject\":{\"num\":1,\"result\":[{\"userid\":\"12\"}]}}")
@@ -288,7 +288,7 @@ namespace RALTEVEX.Tests
         }
 
         [Fact]
-        public void J35_HealthRecordsAndAssessments()
+        public void HealthRecordsAndAssessments()
         {
             server.On("/appm/phar!searchRecentMeasureRecord.ft", "{\"resultCode\":\"0\",\"resultObject\":[{}]}")
                   .On("/appm/phar!searchUserHealth.ft", "{\"resultCode\":\"0\",\"resultObject\":[{}]}");
@@ -305,7 +305,7 @@ namespace RALTEVEX.Tests
         }
 
         [Fact]
-        public void J36_RevisitPlansListed()
+        public void RevisitPlansListed()
         {
             server.On("/int/getVisitPlan", "{\"resultCode\":\"0\",\"resultObject\":{\"total\":1,\"list\":[{}]}}");
             object window = new object();
@@ -326,7 +326,7 @@ namespace RALTEVEX.Tests
         }
 
         [Fact]
-        public void J38_OldAndNewSchedules()
+        public void OldAndNewSchedules()
         {
             server.On("/appm/phar!getScheduleList.ft", "{\"resultCode\":\"0\",\"resultObject\":[{}]}")
                   .On("/appm/phar!querySchedulingList", "{\"resultCode\":\"0\",\"resultObject\":[{}]}")
@@ -346,7 +346,7 @@ namespace RALTEVEX.Tests
         }
 
         [Fact]
-        public void J39_NewTrainingCountFromTheTrainingServer()
+        public void NewTrainingCountFromTheTrainingServer()
         {
             FieldInfo serviceField = typeof(OldDataOperator).GetField("trainingService", BindingFlags.NonPublic | BindingFlags.Instance);
             TrainingService service = (TrainingService)serviceField.GetValue(OldDataOperator.Instance);
@@ -373,7 +373,7 @@ namespace RALTEVEX.Tests
         }
 
         [Fact]
-        public void J40_AliWorkbenchAddressFetchedForTheWorkbench()
+        public void AliWorkbenchAddressFetchedForTheWorkbench()
         {
             server.On("/appm/phar!getAliPlatformUrl", "{\"resultCode\":\"0\",\"result\":\"http://127.0.0.1/ali\"}");
             bool wasLogin = StatusInfoDmn.Instance.isLogin;
@@ -400,7 +400,7 @@ namespace RALTEVEX.Tests
         /// (ServerConfig), behind the permissions the login fetched.
         /// </summary>
         [Fact]
-        public void J41_J42_AuditAndClinicalPathPagesGetTheirAddressesAndMenusAtLogin()
+        public void AuditAndClinicalPathPagesGetTheirAddressesAndMenusAtLogin()
         {
             server.On("/appm/phar!pharLogin.ft", "{\"resultCode\":\"0\",\"resultObject\":{\"loginId\":\"t5\",\"account\":\"doc5\"}}")
                   .On("/appm/phar!getServiceUrl", "{\"resultCode\":\"0\",\"resultObject\":{\"recipe_check_url\":\"http://127.0.0.1/audit\",\"clinical_pathway_url\":\"http://127.0.0.1/path\"}}")
@@ -451,7 +451,7 @@ namespace RALTEVEX.Tests
         }
 
         [Fact]
-        public void J43_ServerBusinessRecordIsPostedAndUploadedAsBusinessLog()
+        public void ServerBusinessRecordIsPostedAndUploadedAsBusinessLog()
         {
             server.On("/appm/phar!savePcBusiLog", Ok);
             List<ServerEventArgs> posted = new List<ServerEventArgs>();

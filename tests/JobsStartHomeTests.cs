@@ -26,7 +26,7 @@ using Xunit;
 namespace RALTEVEX.Tests
 {
     /// <summary>
-    /// Sign-in, quit and home-page jobs (J3-J6, J8-J12, J45) from the highest point below the
+    /// Sign-in, quit and home-page jobs from the highest point below the
     /// windows: the login view models, Business.X with the command worker running, the dispatch
     /// callbacks, FTFaceImp's camera callback and the location checker. The test thread plays the
     /// WPF thread; the platform is a loopback server.
@@ -267,7 +267,7 @@ namespace RALTEVEX.Tests
                 frame.Invoke(null, new object[] { buffer, 16, 0, 0, IntPtr.Zero });
                 Assert.Single(results);
 
-                // face login (J4): LoginViewModel.FaceRecognition asks whether the account has a face,
+                // face login: LoginViewModel.FaceRecognition asks whether the account has a face,
                 // then StartFaceCompare compares a frame; the answer is the face login's reply
                 Assert.True(FTFaceImp.IsFaceExist("doc5"));
                 FTFaceImp.StartFaceComparison(IntPtr.Zero, "doc5");

@@ -12,7 +12,7 @@ namespace RALTEVEX.Tests
     [Collection("NetConfig")]
     public class LowerFaultTests
     {
-        // J3: the fingerprint list is fetched from the AppmUrl in NetConfig.xml like every other
+        // the fingerprint list is fetched from the AppmUrl in NetConfig.xml like every other
         // platform call, not from whatever address the shared client used last.
         [Fact]
         public void GetPharFingersReadsAppmUrlFromConfig()

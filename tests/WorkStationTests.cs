@@ -76,8 +76,8 @@ namespace RALTEVEX.Tests
             Assert.Equal("布洛芬缓释胶囊", drug.DrugName);
         }
 
-        // J40: ThirdHealthContainerControl shows the phone strip only when its host can be built;
-        // J39: TrainingControl.ShowInfo opens the configured page in the bundled browser
+        // ThirdHealthContainerControl shows the phone strip only when its host can be built;
+        // TrainingControl.ShowInfo opens the configured page in the bundled browser
         [Fact]
         public void PhoneStripHostIsBuiltAndTrainingPageOpensInTheBundledBrowser()
         {
@@ -92,7 +92,7 @@ namespace RALTEVEX.Tests
             }
         }
 
-        // J13: the new-task window (Mission) rings with the sound the consult type names
+        // the new-task window (Mission) rings with the sound the consult type names
         [Fact]
         public void NewTaskRingsWithTheSoundItsConsultTypeNames()
         {
