@@ -753,7 +753,7 @@ namespace RALTEVEX.ChatUI
 
             // Secondary type 101 flags the consultation as a quick prescription; this is set after
             // the window is shown and after the accept request is queued.
-            if (BusinessDmn.Instance.secBusinessType == 101)
+            if (BusinessDmn.Instance.secBusinessType == (int)PcSecBusiType.PC_FAST_BUSINESS)
             {
                 PatientInfoDmn.Instance.IsQuickPrescription = true;
             }

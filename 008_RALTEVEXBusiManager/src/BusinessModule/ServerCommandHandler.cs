@@ -1365,7 +1365,7 @@ namespace RALTEVEX.Busi.Manager
                     ConsultJsonReq<RepeatDoctorReq> repeatJson = JsonHelper.NewtonsoftDeserialize<ConsultJsonReq<RepeatDoctorReq>>(jsonvalue);
                     BusinessDmn.Instance.originBusiCode = repeatJson.busiData.code;
                 }
-                else if (BusinessDmn.Instance.secBusinessType == 9)//DTP药品开具推荐
+                else if (BusinessDmn.Instance.secBusinessType == (int)PcSecBusiType.PC_DTP_BUSINESS)//DTP药品开具推荐
                 {
                     ConsultJsonReq<DtpDrugModel> dtpJson = JsonHelper.NewtonsoftDeserialize<ConsultJsonReq<DtpDrugModel>>(jsonvalue);
                     BusinessDmn.Instance.dtpDrugs = new DrugInfo[1];
@@ -1423,7 +1423,7 @@ namespace RALTEVEX.Busi.Manager
                         CommandLog.GetLog().WriteLog("pcBusinessType==11", ex);
                     }
                 }
-                else if (BusinessDmn.Instance.secBusinessType == 101)//小程序处方
+                else if (BusinessDmn.Instance.secBusinessType == (int)PcSecBusiType.PC_FAST_BUSINESS)//小程序处方
                 {
                     ConsultJsonReq<WxCust> wxMsg = JsonHelper.NewtonsoftDeserialize<ConsultJsonReq<WxCust>>(jsonvalue);
                     WxCust cust = null;

@@ -94,7 +94,7 @@ namespace WorkStation.UI.Main
                         //咨询
                         if (DoctorDmn.Instance.permissionDmn.HasSelnoToPermission())
                         {
-                            mainMenu.AddMenuItem(-1, 21, false, "阿里问诊", "/Image/Main/selnoto.png", "/Image/Main/selnoto_w.png", true, true);
+                            mainMenu.AddMenuItem(-1, Convert.ToInt32(MainMenuType.SelnoTo), false, "阿里问诊", "/Image/Main/selnoto.png", "/Image/Main/selnoto_w.png", true, true);
                         }
                     }
                     else
@@ -103,7 +103,7 @@ namespace WorkStation.UI.Main
                         {
                             // The last argument is true only while the menu is still empty. It
                             // applies to whichever entry turns out to be added first.
-                            mainMenu.AddMenuItem(-1, 24, false, "美团审方", "/Image/Main/selnoto.png", "/Image/Main/selnoto_w.png", true, !mainMenu.HasItem());
+                            mainMenu.AddMenuItem(-1, Convert.ToInt32(MainMenuType.CyvariaWebPresAudit), false, "美团审方", "/Image/Main/selnoto.png", "/Image/Main/selnoto_w.png", true, !mainMenu.HasItem());
                         }
                     }
 
@@ -112,20 +112,20 @@ namespace WorkStation.UI.Main
                         //咨询
                         if (DoctorDmn.Instance.permissionDmn.HasCyvariaPermission())
                         {
-                            mainMenu.AddMenuItem(-1, 22, false, "美团问诊", "/Image/Main/selnoto.png", "/Image/Main/selnoto_w.png", true, !mainMenu.HasItem());
+                            mainMenu.AddMenuItem(-1, Convert.ToInt32(MainMenuType.CyvaRiaHealth), false, "美团问诊", "/Image/Main/selnoto.png", "/Image/Main/selnoto_w.png", true, !mainMenu.HasItem());
                         }
                     }
                     else
                     {
                         if (DoctorDmn.Instance.permissionDmn.HasPinganWebPresAudit())
                         {
-                            mainMenu.AddMenuItem(-1, 25, false, "泰康审方", "/Image/Main/selnoto.png", "/Image/Main/selnoto_w.png", true, !mainMenu.HasItem());
+                            mainMenu.AddMenuItem(-1, Convert.ToInt32(MainMenuType.CyvariaWebPresAudit2), false, "泰康审方", "/Image/Main/selnoto.png", "/Image/Main/selnoto_w.png", true, !mainMenu.HasItem());
                         }
                     }
                     
                     if (DoctorDmn.Instance.IsDoctor && DoctorDmn.Instance.permissionDmn.HasELeMeThirdDataModePermission())
                     {
-                        mainMenu.AddMenuItem(-1, 27, false, "饿了么问诊", "/Image/Main/selnoto.png", "/Image/Main/selnoto_w.png", true, !mainMenu.HasItem());
+                        mainMenu.AddMenuItem(-1, Convert.ToInt32(MainMenuType.ElemeHealth), false, "饿了么问诊", "/Image/Main/selnoto.png", "/Image/Main/selnoto_w.png", true, !mainMenu.HasItem());
                     }
 
                     if (DoctorDmn.Instance.IsDoctor && DoctorDmn.Instance.permissionDmn.HasPinDuoDuoPermission())
@@ -137,48 +137,48 @@ namespace WorkStation.UI.Main
                     // The message center passes !HasItem() in a different argument position than
                     // the entries above it. It is marked this way only when none of the
                     // permission-based entries were added.
-                    mainMenu.AddMenuItem(-1, 6, false, "消息中心", "/Image/Main/msg.png", "/Image/Main/msg_w.png", !mainMenu.HasItem());
+                    mainMenu.AddMenuItem(-1, Convert.ToInt32(MainMenuType.MessageCenter), false, "消息中心", "/Image/Main/msg.png", "/Image/Main/msg_w.png", !mainMenu.HasItem());
                     if (DoctorDmn.Instance.isAnalyzesReport == 1)
                     {
-                        mainMenu.AddMenuItem(-1, 17, false, "健康报告", "/Image/Main/checkreport.png", "/Image/Main/checkreport_s.png");
+                        mainMenu.AddMenuItem(-1, Convert.ToInt32(MainMenuType.Report), false, "健康报告", "/Image/Main/checkreport.png", "/Image/Main/checkreport_s.png");
                     }
                     /**
                      * 菜单1 视频咨询
                      */
-                    mainMenu.AddMenuItem(-1, 0, true, "视频咨询", "/Image/Main/consult_icon.png", "/Image/Main/consult_icon_s.png");
-                    mainMenu.AddMenuItem(0, 15, false, "实时咨询订单");
-                    mainMenu.AddMenuItem(0, 13, false, "预约咨询订单");
-                    mainMenu.AddMenuItem(0, 12, false, "电子病历");
+                    mainMenu.AddMenuItem(-1, Convert.ToInt32(MainMenuType.VideoConsult), true, "视频咨询", "/Image/Main/consult_icon.png", "/Image/Main/consult_icon_s.png");
+                    mainMenu.AddMenuItem(Convert.ToInt32(MainMenuType.VideoConsult), Convert.ToInt32(MainMenuType.RealConsult), false, "实时咨询订单");
+                    mainMenu.AddMenuItem(Convert.ToInt32(MainMenuType.VideoConsult), Convert.ToInt32(MainMenuType.ApptConsult), false, "预约咨询订单");
+                    mainMenu.AddMenuItem(Convert.ToInt32(MainMenuType.VideoConsult), Convert.ToInt32(MainMenuType.ConsultInWorking), false, "电子病历");
                     // Prescription audit under video consult is added for pharmacists only. The
                     // web prescription audit below also needs its own permission.
                     if (DoctorDmn.Instance.IsPharmacist)
                     {
-                        mainMenu.AddMenuItem(0, 16, false, "处方审核");
+                        mainMenu.AddMenuItem(Convert.ToInt32(MainMenuType.VideoConsult), Convert.ToInt32(MainMenuType.PerConsult), false, "处方审核");
                     }
 
                     /**
                     * 菜单2 图文咨询
                     */
-                    mainMenu.AddMenuItem(-1, 1, true, "图文咨询", "/Image/Main/intconsult_icon.png", "/Image/Main/intconsult_icon_s.png");
-                    mainMenu.AddMenuItem(1, 4, false, "咨询中");
-                    mainMenu.AddMenuItem(1, 5, false, "已结束");
+                    mainMenu.AddMenuItem(-1, Convert.ToInt32(MainMenuType.GraphicConsult), true, "图文咨询", "/Image/Main/intconsult_icon.png", "/Image/Main/intconsult_icon_s.png");
+                    mainMenu.AddMenuItem(Convert.ToInt32(MainMenuType.GraphicConsult), Convert.ToInt32(MainMenuType.PhotoConsultInworking), false, "咨询中");
+                    mainMenu.AddMenuItem(Convert.ToInt32(MainMenuType.GraphicConsult), Convert.ToInt32(MainMenuType.PhotoConsultOver), false, "已结束");
                     /**
                      * 菜单3 我的用户
                      */
                     if (DoctorDmn.Instance.IsPharmacist && DoctorDmn.Instance.permissionDmn.HasWebPresAudit())
                     {
-                        mainMenu.AddMenuItem(-1, 23, false, "后台审方", "/Image/Main/pres_audit.png", "/Image/Main/pres_audit_s.png");
+                        mainMenu.AddMenuItem(-1, Convert.ToInt32(MainMenuType.WebPresAudit), false, "后台审方", "/Image/Main/pres_audit.png", "/Image/Main/pres_audit_s.png");
                     }
-                    mainMenu.AddMenuItem(-1, 9, false, "回访计划", "/Image/Main/rvPlan_b.png", "/Image/Main/rvPlan_w.png");
-                    mainMenu.AddMenuItem(-1, 2, true, "我的用户", "/Image/Main/signuser_icon.png", "/Image/Main/signuser_icon_s.png");
+                    mainMenu.AddMenuItem(-1, Convert.ToInt32(MainMenuType.RevisitPlan), false, "回访计划", "/Image/Main/rvPlan_b.png", "/Image/Main/rvPlan_w.png");
+                    mainMenu.AddMenuItem(-1, Convert.ToInt32(MainMenuType.My), true, "我的用户", "/Image/Main/signuser_icon.png", "/Image/Main/signuser_icon_s.png");
                     // Outpatient users appear only when isVillage equals 1. Any other value hides
                     // the entry.
                     if (DoctorDmn.Instance.isVillage == 1)
                     {
-                        mainMenu.AddMenuItem(2, 11, false, "门诊用户");
+                        mainMenu.AddMenuItem(Convert.ToInt32(MainMenuType.My), Convert.ToInt32(MainMenuType.VillageClinicUser), false, "门诊用户");
                     }
-                    mainMenu.AddMenuItem(2, 7, false, "我的粉丝");
-                    mainMenu.AddMenuItem(2, 8, false, "签约用户");
+                    mainMenu.AddMenuItem(Convert.ToInt32(MainMenuType.My), Convert.ToInt32(MainMenuType.MyFan), false, "我的粉丝");
+                    mainMenu.AddMenuItem(Convert.ToInt32(MainMenuType.My), Convert.ToInt32(MainMenuType.Contract), false, "签约用户");
                     /**
                      * 菜单6 我的排班
                      */
@@ -186,13 +186,13 @@ namespace WorkStation.UI.Main
                     {
                         // The appointment schedule entry depends on isSchedu equalling 1. The
                         // plain schedule entry below is always added.
-                        mainMenu.AddMenuItem(-1, 19, false, "排班管理(预约)", "/Image/Main/schedule_icon.png", "/Image/Main/schedule_icon_s.png");
+                        mainMenu.AddMenuItem(-1, Convert.ToInt32(MainMenuType.MySchedule), false, "排班管理(预约)", "/Image/Main/schedule_icon.png", "/Image/Main/schedule_icon_s.png");
                     }
-                    mainMenu.AddMenuItem(-1, 14, false, "排班管理", "/Image/Main/schedule_icon.png", "/Image/Main/schedule_icon_s.png");
+                    mainMenu.AddMenuItem(-1, Convert.ToInt32(MainMenuType.OldschedulManage), false, "排班管理", "/Image/Main/schedule_icon.png", "/Image/Main/schedule_icon_s.png");
                     /**
                      * 菜单7 培训学习
                      */
-                    mainMenu.AddMenuItem(-1, 20, false, "培训学习", "/Image/Main/training_icon.png", "/Image/Main/training_icon_s.png");
+                    mainMenu.AddMenuItem(-1, Convert.ToInt32(MainMenuType.Training), false, "培训学习", "/Image/Main/training_icon.png", "/Image/Main/training_icon_s.png");
                     if (DoctorDmn.Instance.permissionDmn.HasClinicalPathwayPermission())
                     {
                         mainMenu.AddMenuItem(-1, Convert.ToInt32(MainMenuType.ClinicalPathGuide), false, "临床路径指南", "/Image/Main/pres_audit.png", "/Image/Main/pres_audit_s.png");
@@ -201,7 +201,7 @@ namespace WorkStation.UI.Main
                     /**
                      * 菜单8 关于软件
                      */
-                    mainMenu.AddMenuItem(-1, 10, false, "关于软件", "/Image/Main/about_icon.png", "/Image/Main/about_icon_s.png");
+                    mainMenu.AddMenuItem(-1, Convert.ToInt32(MainMenuType.About), false, "关于软件", "/Image/Main/about_icon.png", "/Image/Main/about_icon_s.png");
                     #endregion
 
                     doctorInfo.SetDoctorInfo(DoctorDmn.Instance.ConvertToDoctor());

@@ -177,7 +177,7 @@ namespace WorkStation.UI.SelnoTo
                 for (int i = 0; i < argInput.Length; i++)
                 {
                     char inputChar = argInput[i];
-                    browser.GetBrowser().GetHost().SendKeyEvent(258, inputChar, 0);
+                    browser.GetBrowser().GetHost().SendKeyEvent((int)RALTEVEX.Busi.Manager.Event.WM.WM_CHAR, inputChar, 0);
                 }
                 args.Handled = true;
             }

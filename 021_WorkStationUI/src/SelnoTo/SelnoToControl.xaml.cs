@@ -334,7 +334,7 @@ namespace WorkStation.UI.SelnoTo
                 for (int i = 0; i < value.Length; i++)
                 {
                     int key = value[i];
-                    browser.GetBrowser().GetHost().SendKeyEvent(0x102, key, 0);
+                    browser.GetBrowser().GetHost().SendKeyEvent((int)RALTEVEX.Busi.Manager.Event.WM.WM_CHAR, key, 0);
                 }
                 args.Handled = true;
             }

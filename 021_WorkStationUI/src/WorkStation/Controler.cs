@@ -2476,7 +2476,7 @@ namespace WorkStation
                         // busiType 10 with onlyPictureType "2" or "6" opens the picture window and
                         // stops here. Every other combination falls through to the
                         // out-prescription or electronic-prescription choice.
-                        if (BusinessDmn.Instance.busiType == 10)
+                        if (BusinessDmn.Instance.busiType == (int)BusType.BUS_MODE_WECHAT_PRESCRIBE)
                         {
                             if (BusinessDmn.Instance.onlyPictureType == "2" || BusinessDmn.Instance.onlyPictureType== "6")
                             {
@@ -4198,7 +4198,7 @@ namespace WorkStation
         {
             try
             {
-                if(BusinessDmn.Instance.onlyPicture && BusinessDmn.Instance.secBusinessType == 50)
+                if(BusinessDmn.Instance.onlyPicture && BusinessDmn.Instance.secBusinessType == (int)PcSecBusiType.PC_OUT_PRESCRIPTION_BUSINESS)
                 {
                     var outPresWindow = ViewIocFactory.GetInstance("OutPresWindow") as OutPresWindow;
 
@@ -4568,7 +4568,7 @@ namespace WorkStation
         {
             try
             {
-                if (BusinessDmn.Instance.onlyPictureType != "2"&& BusinessDmn.Instance.secBusinessType!=50)
+                if (BusinessDmn.Instance.onlyPictureType != "2"&& BusinessDmn.Instance.secBusinessType!=(int)PcSecBusiType.PC_OUT_PRESCRIPTION_BUSINESS)
                 {
                     cachElectPres = args.data as string;
                     LoadElectPresWindow();
