@@ -577,7 +577,7 @@ namespace RALTEVEX.UCtrl
 
         #region 电子病历
         /// <summary>
-        /// 电子病历查看 REQ-RALTEVEX001-20130925-001
+        /// 电子病历查看
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>

@@ -371,7 +371,7 @@ namespace WorkStation.UI.VelvibexHealth
             {
                 char t = temp[i];
                 //需要驱动浏览器输入
-                browser.GetBrowser().GetHost().SendKeyEvent(WM_CHAR, (int)t, 0);
+                browser.GetBrowser().GetHost().SendKeyEvent(WM_CHAR, t, 0);
             }
             args.Handled = true;
         }
@@ -648,7 +648,7 @@ namespace WorkStation.UI.VelvibexHealth
                     return;
                 }
                 htmlPresCheckData.UsagesAndDosages?.Clear();
-                this.IsFirstSelectUsage = true;//每次选择都将此标记改为true，以确定用户第一次选择用法用量是否要弹窗提醒，需求号：144941
+                this.IsFirstSelectUsage = true;//每次选择都将此标记改为true，以确定用户第一次选择用法用量是否要弹窗提醒
                 htmlPresCheckData.GetUsageAndDosages(htmlPresCheckData.DrugName, htmlPresCheckData.Specification);
 
             }
@@ -737,7 +737,7 @@ namespace WorkStation.UI.VelvibexHealth
             {
                 // The flag is cleared before the dialog, so the prompt appears once per usage
                 // request, even if the user cancels.
-                IsFirstSelectUsage = false;//需求号：144941，当用户选择第一个用法用量的时候，判断自动设置用法用量的时候是否要弹窗提醒，设置为false
+                IsFirstSelectUsage = false;//当用户选择第一个用法用量的时候，判断自动设置用法用量的时候是否要弹窗提醒，设置为false
                 if(!ConfirmSetUsage())
                 {
                     PelveNo.Instance.WriteLog($"拼多多 SetDosageToHtml ConfirmSetUsage()==false", PelveNoTypeEnum.None);
