@@ -212,7 +212,7 @@ namespace CefSharpControl
                 {
                     char letter_key = letter[i];
                     browser.GetBrowser().GetHost().SendKeyEvent(
- WM_CHAR, (int)letter_key, 0);
+ WM_CHAR, letter_key, 0);
                 }
                 args.Handled = true;
             }

@@ -218,9 +218,7 @@ namespace Common.Tools
         {
             // Unlike the methods above, this uses Newtonsoft. Exceptions are not caught here and
             // reach the caller.
-            T result = JsonConvert.DeserializeObject<T>(jsonstr);
-
-            return result;
+            return JsonConvert.DeserializeObject<T>(jsonstr);
         }
 
         /// <summary>

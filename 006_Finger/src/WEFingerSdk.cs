@@ -213,8 +213,7 @@ namespace Finger
 				}
 
 				// The last argument is the security level passed to the library.
-				bool matchState = FPIMatch(fingerData, this.fingerCode, 3) == 0;
-				return matchState;
+				return FPIMatch(fingerData, this.fingerCode, 3) == 0;
 
 			} catch {
 				return false;

@@ -270,7 +270,7 @@ namespace FingerCollect
                 // current part finishes.
                 for (long i = beginIndex; i < partCount && uploadFlag; i++)
                 {
-                    long skipBytes = (long)partSize * i; //设置上线文件从那个位置开始传
+                    long skipBytes = partSize * i; //设置上线文件从那个位置开始传
                     fs.Seek(skipBytes, System.IO.SeekOrigin.Begin);
                     // The last part takes the remainder. For a 600 KiB file at i = 2, it skips 512
                     // KiB and sends 88 KiB. OSS part numbers start at 1, hence i + 1.

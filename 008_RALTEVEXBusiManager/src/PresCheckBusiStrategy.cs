@@ -139,8 +139,7 @@ namespace RALTEVEX.Busi.Manager
 
         public override List<string> AllTips()
         {
-            List<string> rslt = new List<string>();
-            return rslt;
+            return new List<string>();
         }
     }
 }

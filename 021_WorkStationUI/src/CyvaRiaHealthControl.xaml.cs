@@ -411,7 +411,7 @@ namespace WorkStation.UI
             for (Int32 i = 0; i < str.Length; i++)
             {
                 Char c = str[i];
-                browser.GetBrowser().GetHost().SendKeyEvent((Int32)WM.WM_CHAR, (Int32)c, 0);
+                browser.GetBrowser().GetHost().SendKeyEvent((Int32)WM.WM_CHAR, c, 0);
             }
             args.Handled = true;
         }

@@ -167,8 +167,7 @@ namespace RALTEVEX.Domain.WebService
         /// </summary>
         public object Clone()
         {
-            object clonedObj = this.MemberwiseClone();
-            return clonedObj;
+            return this.MemberwiseClone();
         }
 
     }

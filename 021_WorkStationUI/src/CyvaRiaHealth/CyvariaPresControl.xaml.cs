@@ -105,7 +105,7 @@ namespace WorkStation.UI.CyvaRiaHealth
                 for (int i = 0; i < str.Length; i++)
                 {
                     char c = str[i];
-                    this.browser.GetBrowser().GetHost().SendKeyEvent(WM_CHAR, (int)c, 0);
+                    this.browser.GetBrowser().GetHost().SendKeyEvent(WM_CHAR, c, 0);
                 }
                 args.Handled = true;
             }

@@ -782,8 +782,7 @@ function GetDrugElements(){
                 // and logs.
                 throw new Exception("没有获取到frame");
             }
-            var response = (frame.EvaluateScriptAsync(js)).GetAwaiter().GetResult();
-            return response;
+            return frame.EvaluateScriptAsync(js).GetAwaiter().GetResult();
         }
         private void OnShortCutOfGetUsageAndDosage(string message)
         {

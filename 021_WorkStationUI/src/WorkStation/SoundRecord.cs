@@ -102,7 +102,7 @@ namespace WorkStation
 
             //修改数据长度描述字段值
             mWriter.Seek(40, SeekOrigin.Begin);
-            mWriter.Write((int)mSampleCount);
+            mWriter.Write(mSampleCount);
 
             //关闭文件
             mWriter.Close();
@@ -301,15 +301,15 @@ namespace WorkStation
 
             mWriter.Write(RiffCkID);
             // Placeholder size, patched by RecStop once the data length is known.
-            mWriter.Write((int)0);
+            mWriter.Write(0);
             mWriter.Write(WaveCkID);
 
             mWriter.Write(FmtCkID);
-            mWriter.Write((int)16);  //写入格式大小16个字节
+            mWriter.Write(16);  //写入格式大小16个字节
             mWriter.Write((short)FormatTag);
             mWriter.Write((short)wChannels);
-            mWriter.Write((int)dwSamplesPerSec);
-            mWriter.Write((int)dwAvgBytesPerSec);
+            mWriter.Write(dwSamplesPerSec);
+            mWriter.Write(dwAvgBytesPerSec);
             // Written in the block-align position. For 16-bit mono it is 2, the same as
             // BlockAlign.
             mWriter.Write((short)nChannelBits);
@@ -317,7 +317,7 @@ namespace WorkStation
 
             mWriter.Write(DataCkID);
             // Data length placeholder, also patched by RecStop.
-            mWriter.Write((int)0);
+            mWriter.Write(0);
         }
 
         private void VolumNotifyer(byte[] data, int size)

@@ -108,9 +108,7 @@ namespace BusinessModule.WebService
             // query.
             var str = string.Format("appid={0}&flag={1}&secret={2}&timestamp={3}", appId, "workstaion", secret, timestamp);
             var bytes = md5.ComputeHash(Encoding.UTF8.GetBytes(str));
-            var result = BytesToString(bytes);
-
-            return result;
+            return BytesToString(bytes);
         }
 
 

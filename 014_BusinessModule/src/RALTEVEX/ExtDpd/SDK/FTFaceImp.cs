@@ -163,8 +163,7 @@ namespace RALTEVEX.ExtDpd.SDK
             // it. Only the camera init result is returned; the other two results are ignored.
             ConsultSdkInit();
             FT_FACE_Init();
-            int iRet = FaceCameraInit(_cameraInitCallback, IntPtr.Zero);
-            return iRet;
+            return FaceCameraInit(_cameraInitCallback, IntPtr.Zero);
         }
 
         /// <summary>
