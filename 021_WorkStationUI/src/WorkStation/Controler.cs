@@ -51,7 +51,7 @@ namespace WorkStation
         private WorkStation.UI.DrugSearch.DrugCheck drugWindow;
         private WorkStation.UI.DrugSearch.DrugHtmlInfo drugDtailWindow;
         private WorkStation.UI.DrugPartner.PartnerHtmlInfo partnerDtailWindow;
-        private WorkStaion.UI.Chat.Mission misson;
+        private WorkStation.UI.Chat.Mission misson;
         private UI.Message message;
         private CountDownWindow countDownWindow;
         private WorkStation.UI.CyvaRiaHealth.CyvariaPresNoticeWindow cyvariaPresNoticeWindow;
@@ -808,7 +808,7 @@ namespace WorkStation
             {
                 if (misson == null || !misson.IsLoaded)
                 {
-                    misson = new WorkStaion.UI.Chat.Mission();
+                    misson = new WorkStation.UI.Chat.Mission();
                     misson.ShowDialog();
                     misson = null;
                 }

@@ -1,8 +1,8 @@
-namespace WorkStaion.UI.Chat {
+namespace WorkStation.UI.Chat {
     using System;
     using System.Windows;
     using System.Media;
-    using Common.Tools;
+    using global::Common.Tools;
     using System.Windows.Input;
     using System.Windows.Media;
     using System.ComponentModel;
@@ -24,7 +24,7 @@ namespace WorkStaion.UI.Chat {
             try {
                 // TestMode counts as on only when the config value is exactly "1". A missing file,
                 // missing key or read error leaves the window in normal ringing mode.
-                this.bAuto = Common.Tools.ConfigHelper.GetXmlConfig("FunctionConfig.xml", "TestMode") == "1";
+                this.bAuto = global::Common.Tools.ConfigHelper.GetXmlConfig("FunctionConfig.xml", "TestMode") == "1";
             } catch {
                 this.bAuto = false;
             }
