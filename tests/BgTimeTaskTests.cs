@@ -11,7 +11,7 @@ using Xunit;
 namespace RALTEVEX.Tests
 {
     /// <summary>
-    /// The background tasks (003) as Business.Init and the login start them; see StartedProgram.
+    /// The background tasks (RALTEVEX.Tasks.BgTimeTask) as Business.Init and the login start them; see StartedProgram.
     /// </summary>
     [Collection("Program")]
     public class BgTimeTaskTests

@@ -13,7 +13,7 @@ using Xunit;
 namespace RALTEVEX.Tests
 {
     /// <summary>
-    /// The code under the consultation and prescription-review windows (010 ChatUI): the
+    /// The code under the consultation and prescription-review windows (RALTEVEX.ChatUI): the
     /// medical-insurance check of a prescription against a loopback platform, the not-passed
     /// reason form read from the shipped Config\Data file, and the C-mode fast prescription.
     /// </summary>

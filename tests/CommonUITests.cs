@@ -16,7 +16,7 @@ using Xunit;
 namespace RALTEVEX.Tests
 {
     /// <summary>
-    /// The code under the login, change-password and medical-record windows (011 CommonUI, 020 UCtrl):
+    /// The code under the login, change-password and medical-record windows (RALTEVEX.CommonUI, RALTEVEX.UCtrl):
     /// their view models and managers run the commands by name against a loopback platform. Async
     /// callbacks cannot come back under Mono, so what reaches the platform is checked.
     /// </summary>

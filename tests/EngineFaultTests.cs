@@ -13,7 +13,8 @@ using Xunit;
 namespace RALTEVEX.Tests
 {
     /// <summary>
-    /// Slips mended in the engine parts (001, 003, 008, 012, 015), each through the code the job runs.
+    /// Slips mended in the engine parts (BusinessModule, BgTimeTask, Busi.Manager, DataCommand,
+    /// HandleCommand), each through the code the job runs.
     /// </summary>
     [Collection("NetConfig")]
     public class EngineFaultTests

@@ -15,7 +15,7 @@ using Xunit;
 namespace RALTEVEX.Tests
 {
     /// <summary>
-    /// FingerCollect (007) below its windows: the web server is a loopback HttpListener, the ZZ
+    /// FingerCollect below its windows: the web server is a loopback HttpListener, the ZZ
     /// reader is the stand-in in stubs/native (the test lays the finger's image in its buffer),
     /// OSS is the folder store of stubs/Aliyun.OSS.
     /// </summary>

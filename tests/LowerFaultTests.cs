@@ -7,7 +7,7 @@ using Xunit;
 namespace RALTEVEX.Tests
 {
     /// <summary>
-    /// Slips mended in the lower parts (004-019), each through the code the job runs.
+    /// Slips mended in the lower parts (Common.Tools to BusinessModule.WebService), each through the code the job runs.
     /// </summary>
     [Collection("NetConfig")]
     public class LowerFaultTests

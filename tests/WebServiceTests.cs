@@ -14,7 +14,7 @@ using Xunit;
 namespace RALTEVEX.Tests
 {
     /// <summary>
-    /// The consultation platform's clients (018 + 019) against a loopback server that the
+    /// The consultation platform's clients (BusinessModule.WebService) against a loopback server that the
     /// shipped NetConfig.xml key is pointed at.
     /// </summary>
     [Collection("NetConfig")]

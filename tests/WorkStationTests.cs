@@ -14,7 +14,7 @@ using Xunit;
 namespace RALTEVEX.Tests
 {
     /// <summary>
-    /// The code under the third-party workbench pages of the workstation (021): the prescription
+    /// The code under the third-party workbench pages of the workstation (ServiceTerminal): the prescription
     /// that SelnoToControl reads out of the Ali page, fragment by fragment, before the
     /// rational-use check (HtmlPresCheckControl -> GetHtmlPresRisksFunc); and what the pages take
     /// from the folder ServiceTerminal's build lays out (the tests run on that layout).
