@@ -796,6 +796,12 @@ namespace RALTEVEX.Tasks.BgTimeTask
                                         // and their ids were not saved.
                                         File.Delete(fileList[i]);
                                     }
+                                    // Every picture was skipped (its business failed earlier): the
+                                    // folder and its pictures stay.
+                                    if (filesAfterUpload.Count == 0)
+                                    {
+                                        continue;
+                                    }
                                     //删除图片目录
                                     Directory.Delete(item, true);
                                     int iRet = appm.UploadPicturePath(busiId, filesAfterUpload);

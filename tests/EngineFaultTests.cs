@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using BusinessModule;
 using Common.Tools;
 using GalaSoft.MvvmLight.Messaging;
@@ -21,14 +22,16 @@ namespace RALTEVEX.Tests
     {
         private static readonly string Dir = AppDomain.CurrentDomain.BaseDirectory;
 
-        /// <summary>Runs one pass of a new file checker (it scans on its 11th second).</summary>
-        private static void RunFileCheckerPass(Func<bool> done)
+        /// <summary>Runs one pass of a new file checker (it scans on its 11th second), with the
+        /// given uploads already failed.</summary>
+        private static void RunFileCheckerPass(Func<bool> done, params string[] failed)
         {
             StatusInfoDmn status = StatusInfoDmn.Instance;
             bool wasLogin = status.isLogin, wasInBusiness = status.isInBusiness;
             status.isLogin = true;
             status.isInBusiness = false;
             FileChecker checker = new FileChecker();
+            ((List<string>)typeof(FileChecker).GetField("errFileList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(checker)).AddRange(failed);
             checker.StartCheck();
             try
             {
@@ -48,9 +51,10 @@ namespace RALTEVEX.Tests
 
         // a business end that failed is queued by HandleEndBusiness as longitude, latitude,
         // address, diagnosis, complaint, consultType, docking_type, custID, IntHospitalDiagnose;
-        // the file checker sends it again with the customer id as sfz and the diagnosis flag.
+        // the file checker sends it again with the customer id as sfz and the diagnosis flag. The
+        // pictures of a business whose upload failed earlier are skipped, and stay.
         [Fact]
-        public void FileCheckerResendsQueuedBusinessEndWithCustomerIdAndDiagnosisFlag()
+        public void FileCheckerResendsQueuedBusinessEndAndKeepsPicturesOfAFailedBusiness()
         {
             using (LoopbackServer server = new LoopbackServer())
             using (LoopbackServer.SetConfig("NetConfig.xml", "AppmUrl", server.BaseUrl + "appm/"))
@@ -60,8 +64,12 @@ namespace RALTEVEX.Tests
                 Directory.CreateDirectory(Dir + "TempBusi");
                 JsonHelper.SaveObjectToFile(Dir + "TempBusi/4321.json",
                     new List<string> { "120.1", "30.2", "addr", "感冒", "咳嗽", "2", "B001", "330102199001011234", "1" });
+                Directory.CreateDirectory(Dir + "TempPres/4322");
+                File.WriteAllText(Dir + "TempPres/4322/1.jpg", "p");
 
-                RunFileCheckerPass(() => !File.Exists(Dir + "TempBusi/4321.json"));
+                RunFileCheckerPass(() => !File.Exists(Dir + "TempBusi/4321.json"), "4322");
+                Assert.True(File.Exists(Dir + "TempPres/4322/1.jpg"));
+                Directory.Delete(Dir + "TempPres/4322", true);
 
                 string end = server.Requests.First(r => r.Path == "/appm/phar!endBusiness.ft").Text;
                 Assert.Contains("\"busiId\":4321", end);
