@@ -384,8 +384,7 @@ namespace RALTEVEX.Domain
         }
         /// <summary>
         /// Builds a new case record to send. The record id is always 0 and the business id comes
-        /// from BusinessDmn. Sex must be numeric text or null, because the Convert.ToInt32 below is
-        /// outside the try.
+        /// from BusinessDmn. Sex goes through GetSexValue, so a blank or letter code gives a number.
         /// </summary>
         public CaseBaseInfo ToCaseInfo()
         {
@@ -393,7 +392,7 @@ namespace RALTEVEX.Domain
             res.caseInfo = new CaseInfo();
             res.caseInfo.id = this.caseInfoId;
             res.caseInfo.name = this.CustName;
-            res.caseInfo.gender = Convert.ToInt32(this.Sex);
+            res.caseInfo.gender = Convert.ToInt32(GetSexValue(this.Sex ?? ""));
             // Age is sent as a count of months, not years.
             res.caseInfo.age = PatientDmn.Instance.AgeObj.AgeMonth;
             res.caseInfo.identity = this.IDCardNo;

@@ -348,6 +348,14 @@ namespace RALTEVEX.Tests
             Assert.False(o.Ok);
             Assert.Equal("电子病历的身份证号与手机号格式都不正确！", o.Error.Message);
             Assert.Single(server.Requests);
+
+            // while the business waits to end, the window sends PatientDmn's record; a cleared sex is 0
+            PatientDmn.Instance.Clear();
+            PatientDmn.Instance.Phone = "13800138000";
+            CaseBaseInfo record = PatientDmn.Instance.ToCaseInfo();
+            o = Run("SaveCaseRecord", Paras("caseRecord", record.caseRecord, "caseInfo", record.caseInfo));
+            Assert.True(o.Ok, Convert.ToString(o.Error));
+            Assert.Contains("\"gender\":0", server.Requests.Last().Text);
         }
 
         /// <summary>
