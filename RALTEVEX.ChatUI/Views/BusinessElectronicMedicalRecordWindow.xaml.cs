@@ -229,8 +229,19 @@ namespace RALTEVEX.ChatUI.Views
                 return;
             }
             SimpleRequest request = new SimpleRequest();
-            // caseRecord is sent back as it was loaded; edits to vital signs on the form are not
-            // copied into it here.
+            // The loaded caseRecord is sent back with the form's edits.
+            if (caseRecord != null)
+            {
+                caseRecord.temperature = this.medicalRecord.BodyTemperature;
+                caseRecord.heartRate = Convert.ToInt32(this.medicalRecord.HeatRate);
+                caseRecord.weight = this.medicalRecord.Weight;
+                caseRecord.ssy = this.medicalRecord.SystolicPressure;
+                caseRecord.szy = this.medicalRecord.DiastolicPressure;
+                caseRecord.zhusu = this.medicalRecord.MainSuit;
+                caseRecord.xms = this.medicalRecord.CurrentMedicalHistory;
+                caseRecord.comment = this.medicalRecord.Remark;
+                caseRecord.diagnose = this.medicalRecord.Diagnose;
+            }
             request.paras.Add("caseRecord", caseRecord);
             request.paras.Add("caseInfo", GetCaseInfo());
             BusinessWrapper.AsyncExecute("SaveCaseRecord", request, (rsp, result, error) =>
