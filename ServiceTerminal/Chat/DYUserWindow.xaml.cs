@@ -32,20 +32,19 @@ namespace WorkStation.UI.Chat
                 // load takes place.
                 if (userId == this.userId) return;
 
-                this.userId = userId;
-
                 string token = "";
 
                 int ret = dyService.GetDoctorToken(RALTEVEX.Domain.DoctorDmn.Instance.account, ref token);
 
                 // A non-zero return or an empty token stops here with an error shown for 1.5 s;
-                // the user id is already stored, so a retry for the same user is then skipped by
-                // the check above.
+                // the user id is not stored yet, so the same user can be asked for again.
                 if (ret != 0 || string.IsNullOrEmpty(token))
                 {
                     Controler.GetInstance().ShowError("获取token失败", 1.5);
                     return;
                 }
+
+                this.userId = userId;
 
                 // The string to sign holds the method, path and parameters sorted by name as
                 // key=value with no separators, followed by the channel secret; it must use the
