@@ -107,10 +107,9 @@ namespace WorkStation.UI.DrugSearch
                 {
                     if (!IsCancelHide)
                     {
-                        // Invoke blocks while this thread still holds the lock. A UI-thread
-                        // handler that locks the same object at that moment would wait on this
-                        // thread, which in turn waits on the UI thread.
-                        this.Dispatcher.Invoke(() => {
+                        // Queued without waiting, so the lock is not held while the UI thread,
+                        // which also takes it on enter and leave, is busy.
+                        this.Dispatcher.InvokeAsync(() => {
 
                             // IsWaitHide is cleared only when the hide actually runs. After a
                             // cancelled wait it stays true, so later enters keep setting
