@@ -186,6 +186,7 @@ namespace WorkStation
             mRecBuffer = new CaptureBuffer(bufferdescription, mCapDev);
 
             mNextCaptureOffset = 0;
+            mSampleCount = 0;
         }
 
         private bool InitNotifications()
@@ -197,10 +198,12 @@ namespace WorkStation
                 return false;
             }
 
-            mNotificationEvent = new AutoResetEvent(false);
-
             // The wait thread is started only once and loops forever, so later recordings reuse
-            // it. It is not a background thread.
+            // it and the event it waits on. It is not a background thread.
+            if (null == mNotificationEvent)
+            {
+                mNotificationEvent = new AutoResetEvent(false);
+            }
             if (null == mNotifyThread)
             {
                 mNotifyThread = new Thread(new ThreadStart(WaitThread));
